@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+public class MonoTest : MonoBehaviour
+{
+    private void Start()
+    {
+        
+    }
+    private void Update()
+    {
+       
+    }
+}

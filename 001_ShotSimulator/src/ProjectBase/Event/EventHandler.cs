@@ -1,0 +1,7 @@
+namespace ProjectBase.Event
+{
+    /// <summary>
+    /// Handlers get one BaseEventData argument and return nothing.
+    /// </summary>
+    public delegate void EventHandler(BaseEventData eventData);
+}

@@ -1,0 +1,10 @@
+namespace ShotSimulator
+{
+    /// <summary>
+    /// NonTactical is zero, so an unset mode means NonTactical.
+    /// </summary>
+    public enum ModeType
+    {
+        NonTactical, Tactical
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using BaseData;
+using ShotSimulator.Train.Metrics;
+
+namespace ShotSimulator.Train.Info
+{
+	/// <summary>
+	/// Grid-shot drill; its difficulty and score entries are rebuilt from the context menus.
+	/// </summary>
+	[CreateAssetMenu(fileName = "GridShotTrainInfo", menuName = "ShotSimulator/ScriptableObject/训练数据/快速/网格射击")]
+	public class GridShotTrainInfo : BaseTrainInfo
+	{
+		/// <summary>
+		/// Clears the list, then adds one entry per difficulty level.
+		/// </summary>
+		[ContextMenu("初始化难度配置")]
+		public override void ConfigDifficultyData()
+		{
+			base.ConfigDifficultyData();
+
+			AddDifficultyData<GridShotTrainDifficultyData>();
+		}
+
+		[ContextMenu("初始化得分配置")]
+		public override void ConfigScoreData()
+		{
+			base.ConfigScoreData();
+
+			AddScoreData<GridShotTrainScoreData>();
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using BaseData;
+using ShotSimulator.Train.Metrics;
+
+namespace ShotSimulator.Train.Info
+{
+	/// <summary>
+	/// Mozambique drill; its difficulty and score entries are rebuilt from the context menus.
+	/// </summary>
+	[CreateAssetMenu(fileName = "MozambiqueTrainInfo", menuName = "ShotSimulator/ScriptableObject/训练数据/快速/莫桑比克射击")]
+	public class MozambiqueTrainInfo : BaseTrainInfo
+	{
+		/// <summary>
+		/// Clears the list, then adds one entry per difficulty level.
+		/// </summary>
+		[ContextMenu("初始化难度配置")]
+		public override void ConfigDifficultyData()
+		{
+			base.ConfigDifficultyData();
+
+			AddDifficultyData<MozambiqueTrainDifficultyData>();
+		}
+
+		[ContextMenu("初始化得分配置")]
+		public override void ConfigScoreData()
+		{
+			base.ConfigScoreData();
+
+			AddScoreData<MozambiqueTrainScoreData>();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WildAttack
+{
+    /// <summary>
+    /// Implementers reset their singleton state when ClearSingleton is called.
+    /// </summary>
+    public interface ISingletonExpand
+    {
+        void ClearSingleton();
+    }
+}
