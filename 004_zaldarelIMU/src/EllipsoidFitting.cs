@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace zaldarel.IMU
 {
-    public class EllipsoidFitting
+    public partial class EllipsoidFitting
     {
         /// <summary>
         /// Returns null only for a non-convergent decomposition; other failures such as a singular

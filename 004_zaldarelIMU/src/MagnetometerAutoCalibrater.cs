@@ -42,7 +42,7 @@ namespace zaldarel.IMU
             this.FitCountLeft = FitCountLeft;
             NewBlock = 0;
             NewBlockAccumulation = 0;
-            LastTimestamp = zaldarel.ToTimestampMilliseconds(DateTime.MinValue);
+            LastTimestamp = Extension.ToTimestampMilliseconds(DateTime.Now);
             Lock = false;
             Init();
         }
@@ -59,7 +59,7 @@ namespace zaldarel.IMU
            
             if (EllipsoidFitting == null)
             {
-                zaldarel.Log("zaldarel EllipsoidFitting Fail");
+                Log.Write("zaldarel EllipsoidFitting Fail");
                 return;
             }
 
@@ -69,14 +69,14 @@ namespace zaldarel.IMU
             // measures quality.
             foreach (var Vector in VectorByBlock.Values) v[n++] = EllipsoidFitting.Map(Vector).Length;
             Variance = v.Variance();
-            zaldarel.Log("zaldarel EllipsoidFitting Successed Variance " + Variance.ToString());
+            Log.Write("zaldarel EllipsoidFitting Successed Variance " + Variance.ToString());
             // Only complete fits use up the remaining fit count.
             if (Complete) FitCountLeft--;
 
             // A complete fit that turns incomplete restores the earlier fit and locks.
             if (LastComplete && !Complete)
             {
-                zaldarel.Log("zaldarel EllipsoidFitting Interfered, Back To Last Fitting And Lock");
+                Log.Write("zaldarel EllipsoidFitting Interfered, Back To Last Fitting And Lock");
                 Lock = true;
                 Init();
                 EllipsoidFitting = LastEllipsoidFitting;
@@ -85,7 +85,7 @@ namespace zaldarel.IMU
             }
             if(FitCountLeft<=0)
             {
-                zaldarel.Log("zaldarel EllipsoidFitting Finished And Lock");
+                Log.Write("zaldarel EllipsoidFitting Finished And Lock");
                 Lock = true;
                 // Clearing VectorByBlock stops collection; Update then returns early because Lock
                 // is set.
@@ -95,7 +95,7 @@ namespace zaldarel.IMU
         }
         protected void Add(Vector<double> Mag, Boolean TryFitIfNewBlock = true)
         {
-            zaldarel.Log("Mag: " + Mag.ToString() + " Length:" + Mag.Length.ToString() + " Count:" + VectorByBlock.Count.ToString());
+            Log.Write("Mag: " + Mag.ToString() + " Length:" + Mag.Length.ToString() + " Count:" + VectorByBlock.Count.ToString());
             var v = Key(Mag);
             // A sample in an already filled block replaces the one stored there, so each block
             // keeps only its latest sample.
@@ -106,12 +106,12 @@ namespace zaldarel.IMU
                 if (TryFitIfNewBlock)
                 {
                     NewBlock++;
-                    var NewTimestamp = zaldarel.ToTimestampMilliseconds(DateTime.MinValue);
+                    var NewTimestamp = Extension.ToTimestampMilliseconds(DateTime.Now);
                     // Accumulation grows with the running new-block count times the elapsed
                     // seconds.
                     NewBlockAccumulation += NewBlock * (NewTimestamp - LastTimestamp) / 1000d;
                     LastTimestamp = NewTimestamp;
-                    zaldarel.Log(@"zaldarel MagnetometerAutoCalibrater NewBlock: " + NewBlock.ToString());
+                    Log.Write(@"zaldarel MagnetometerAutoCalibrater NewBlock: " + NewBlock.ToString());
                     // A fit needs more than MaxCount/8 blocks, 125 by default, and enough
                     // accumulation.
                     if (VectorByBlock.Count > MaxCount / 8 && NewBlockAccumulation >= FitThreshold) Fit();
@@ -121,7 +121,7 @@ namespace zaldarel.IMU
         }
         public Boolean Update(Vector<double> Mag)
         {
-            zaldarel.Log("Mag: " + Mag.ToString());
+            Log.Write("Mag: " + Mag.ToString());
             if (Lock)
             {
                 // A lock without any fit is treated as an error.
@@ -142,6 +142,7 @@ namespace zaldarel.IMU
                 // Once full, it fits, then lowers CountPerLength so blocks grow coarser and
                 // refills them from the stored samples without triggering further fits.
                 Fit();
+                if (VectorByBlock == null) return Complete;
                 var LastVector = VectorByBlock.Values;
                 CountPerLength--;
                 VectorByBlock = new Dictionary<Vector<int>, Vector<double>>();

@@ -239,7 +239,7 @@ namespace zaldarel
 
             File.WriteAllText(path, s, Encoding.UTF8);
         }
-        private static void CopyStream(Stream input, Stream output)
+        private static void CopyStream(System.IO.Stream input, System.IO.Stream output)
         {
             var bytes = new Byte[2000];
             int len;
@@ -252,12 +252,12 @@ namespace zaldarel
         public static byte[] JavascriptZlibInflate(byte[] str)
         {
             var output = new MemoryStream();
-            var zipOut = new zlib.ZOutputStream(output);
+            var zipOut = new ZLibStream(new MemoryStream(str), CompressionMode.Decompress);
             var input = new MemoryStream(str);
             input.Position = 0;
             try
             {
-                CopyStream(input, zipOut);
+                CopyStream(zipOut, output);
             }
             finally
             {
@@ -451,7 +451,7 @@ namespace zaldarel
             {
                 SQLMessage.Update().Set(nameof(Message.PackCount), PackCount).Where(SQL.Equal(new Message(ClientID, MessageID, 0, 0), null)).Execute();
             }
-            public static long NewTimestamp { get => zaldarel.ToTimestampMilliseconds(DateTime.UtcNow); }
+            public static long NewTimestamp { get => Extension.ToTimestampMilliseconds(DateTime.UtcNow); }
             protected void UpdateTimestamp(long ClientID, long MessageID)
             {
                 try
@@ -861,7 +861,7 @@ namespace zaldarel
             protected bool Disposed;
             protected long MessageSendIntervalMileseconds;
             protected long MessageTimeoutMileseconds;
-            protected static long NewTimestamp { get => zaldarel.ToTimestampMilliseconds(DateTime.UtcNow); }
+            protected static long NewTimestamp { get => Extension.ToTimestampMilliseconds(DateTime.UtcNow); }
             protected long NewMessageID
             {
                 get
@@ -940,7 +940,7 @@ namespace zaldarel
                 foreach (var v in t)
                 {
                     OnSend(Rsaaes.Encode(ClientID, v.MessageID.ToByte().Combine(v.ID.ToByte()).Combine(v.Data)));
-                    SQLReceivePack.Update(new ReceivePack(v.MessageID, v.ID, null, NewTimestamp)).Execute();
+                    SQLSendPack.Update(new SendPack(v.MessageID, v.ID, null, NewTimestamp)).Execute();
                     LastTrySendTimestamp = NewTimestamp;
                     return;
                 }

@@ -161,20 +161,21 @@ namespace zaldarel
                 if(Size.x!=Size.y)
                     throw new Exception("zaldarel FMatrix 非实对称矩阵");
                 // Sums products along wrapped diagonals and subtracts wrapped anti-diagonals; for
-                // 2x2 and 3x3 this matches the Sarrus rule.
+                // 3x3 this matches the Sarrus rule. 1x1 and 2x2 are worked out directly.
+                if(Size.x < 3) return Size.x == 1 ? this[0,0] : this[0,0]*this[1,1] - this[1,0]*this[0,1];
                 float r =0;
                 for(int i = 0; i < Size.x; i++)
                 {
                     float sum_temp=1;
                     for(int j = 0; j < Size.x; j++)
-                        sum_temp*=this[i+j,j];
+                        sum_temp*=this[(i+j).Mod(Size.x),j];
                     r+=sum_temp;
                 }
                 for(int i = 0; i < Size.x; i++)
                 {
                     float sum_temp=1;
                     for(int j = 0; j < Size.x; j++)
-                        sum_temp*=this[i-j,j];
+                        sum_temp*=this[(i-j).Mod(Size.x),j];
                     r-=sum_temp;
                 }
                 return r;

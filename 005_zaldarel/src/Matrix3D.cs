@@ -84,14 +84,14 @@ namespace zaldarel {
 
         public T this[in Vector<double> pos] { get => Extension.ElementAt((IMatrix3DInf<T>)this, pos.x, pos.y, pos.z); }
 
-        public IEnumerator<(Vector<int> pos, T v)> GetEnumerator() => Extension.Range((IMatrix3D<T>)this).GetEnumerator();
+        public IEnumerator<(Vector<int> Key, T Value)> GetEnumerator() => Extension.Range((IMatrix3D<T>)this).GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public IEnumerable<(Vector<int> pos, T v)> Range(in Vector<int> Min, in Vector<int> Max) => Extension.Range((IMatrix3D<T>)this, Min, Max);
 
-        public IEnumerable<(Vector<int> pos, T v)> Face(byte Axis, int Position) => Extension.Face(this, Axis, Position);
+        public IEnumerable<(Vector<int> Key, T Value)> Face(byte Axis, int Position) => Extension.Face(this, Axis, Position);
 
-        IEnumerable<(Vector<int> pos, T v)> IMatrix3DInf<T>.Range(in Vector<int> Min, in Vector<int> Max) => Range(Min, Max);
+        IEnumerable<(Vector<int> Key, T Value)> IMatrix3DInf<T>.Range(in Vector<int> Min, in Vector<int> Max) => Range(Min, Max);
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace zaldarel
 {
-    public class Matrix3DInf<T> : IMatrix3DInf<T>, IEnumerable<(Geometry.Vector<int> Key, T Value)>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object, Type)>>
+    public partial class Matrix3DInf<T> : IMatrix3DInf<T>, IEnumerable<(Geometry.Vector<int> Key, T Value)>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object, Type)>>
     {
         #region Serialisation
         public override bool Equals(object o)

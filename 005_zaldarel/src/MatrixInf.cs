@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace zaldarel
 {
-    public class MatrixInf<T> : IMatrixInf<T>, ISerializeAsArray,
+    public partial class MatrixInf<T> : IMatrixInf<T>, ISerializeAsArray,
         ISerializeAsType<System.Collections.Generic.IEnumerable<(object, System.Type)>>
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace zaldarel{
 	/// <summary>
 	/// 2D grid addressed by integer cells; the double-vector indexer is read-only.
 	/// </summary>
-	public interface IMatrixInf<T> : IEnumerable<(Vector<int>,T)>{
+	public interface IMatrixInf<T> : IEnumerable<(Vector<int> Position,T Element)>{
 		T this[int x, int y]{get;set;}
         T this[in Vector<int> pos]{get;set;}
         /// <summary>
@@ -15,7 +15,7 @@ namespace zaldarel{
         /// </summary>
         Matrix<T> this[in Vector<int> min, in Vector<int> max]{get;}
         T this[in Vector<double> pos]{get;}
-        IEnumerable<(Vector<int>,T)> Range(Vector<int> Min, Vector<int> Max);
+        IEnumerable<(Vector<int> Position,T Element)> Range(Vector<int> Min, Vector<int> Max);
         /// <summary>clear all value.</summary>
         void Clear();
     }

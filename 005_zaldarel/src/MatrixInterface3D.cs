@@ -7,12 +7,12 @@ namespace zaldarel{
 	/// <summary>
 	/// 3D grid; it adds setters for several cells at once and a query for one face.
 	/// </summary>
-	public interface IMatrix3DInf<T> : IEnumerable<(Vector<int>,T)>{
+	public interface IMatrix3DInf<T> : IEnumerable<(Vector<int> Key,T Value)>{
 		T this[int x, int y, int z]{get;set;}
         T this[in Vector<int> pos]{get;set;}
         Matrix3D<T> this[in Vector<int> min, in Vector<int> max]{get;}
         T this[in Vector<double> pos]{get;}
-        IEnumerable<(Vector<int>,T)> Range(in Vector<int> Min,in Vector<int> Max);
+        IEnumerable<(Vector<int> Key,T Value)> Range(in Vector<int> Min,in Vector<int> Max);
         /// <summary>clear all value.</summary>
         void Clear();
         T this[IEnumerable<Vector<int>> pos]{set;}
@@ -24,7 +24,7 @@ namespace zaldarel{
         /// <summary>
         /// Axis picks the axis and Position the plane along it.
         /// </summary>
-        IEnumerable<(Vector<int> where,T value)> Face(byte Axis,int Position);
+        IEnumerable<(Vector<int> Key,T Value)> Face(byte Axis,int Position);
     }
     public interface IMatrix3D<T> : IMatrix3DInf<T>{
         Vector<int> Size{get;}

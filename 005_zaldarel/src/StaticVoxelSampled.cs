@@ -8,7 +8,7 @@ namespace zaldarel
     /// 通过采样表映射的体素
     /// 创建时需要一个采样表，即Voxel是Sample的索引，0表示Sample[0]，-1表示空
     /// </summary>
-    public class StaticVoxelSampled<T> : Matrix3D<int> , IMatrix3D<T>
+    public partial class StaticVoxelSampled<T> : Matrix3D<int> , IMatrix3D<T>
     {
         public Compress.ISample<T> PSample{get;set;}
         [Serialize]
@@ -89,10 +89,10 @@ namespace zaldarel
             if(!updateType)
                 return ;
             // Keeps only the old indices that no cell still references; -1 is never a table entry
-            // and is skipped.
+            // and is dropped.
             foreach(var i in voxOld.ToArray()) 
             {
-                if(i==-1)continue;
+                if(i==-1){voxOld.Remove(i);continue;}
                 // Full scan of the grid per old index, so cost grows with grid size times distinct
                 // overwritten values.
                 foreach(var j in Element) 
@@ -107,11 +107,11 @@ namespace zaldarel
         }}
         IMatrix3D<T>IMatrix3DInf<T>.this[in Geometry.Vector<int> pos,bool EmptyAsRemove]
         {set=>this.Set(this.PSample,value,pos,EmptyAsRemove);}
-        public IEnumerator<(Geometry.Vector<int> pos,T value)> GetEnumerator()=>Extension.Range((IMatrix3D<T>)this).GetEnumerator();
+        public IEnumerator<(Geometry.Vector<int> Key,T Value)> GetEnumerator()=>Extension.Range((IMatrix3D<T>)this).GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()=>GetEnumerator();
         public IEnumerable<(Geometry.Vector<int> pos,T value)> Range(in Geometry.Vector<int> Min,in Geometry.Vector<int> Max)=>Extension.Range((IMatrix3D<T>)this,Min,Max);
-        public IEnumerable<(Geometry.Vector<int> pos,T value)> Face(byte Axis,int Position)=>Extension.Face(this,Axis,Position);
-        IEnumerable<(Geometry.Vector<int> pos,T value)>IMatrix3DInf<T>.Range(in Geometry.Vector<int> Min,in Geometry.Vector<int> Max)=>Range(Min,Max);
+        public IEnumerable<(Geometry.Vector<int> Key,T Value)> Face(byte Axis,int Position)=>Extension.Face(this,Axis,Position);
+        IEnumerable<(Geometry.Vector<int> Key,T Value)>IMatrix3DInf<T>.Range(in Geometry.Vector<int> Min,in Geometry.Vector<int> Max)=>Range(Min,Max);
 
     }
 }

@@ -7,7 +7,7 @@ namespace zaldarel.Compress
 	/// Indexed table backed by a bidirectional map; default values mark free slots so indexes stay
 	/// stable.
 	/// </summary>
-	public class DictionarySample<T> : ISample<T>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object value, System.Type type)>>
+	public class DictionarySample<T> : ISample<T>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object, System.Type)>>
 	{
 		public BiDictionary<int, T> SampleMap;
 		/// <summary>If an element is Removed, it's index is kept until the last element is removed. After all segments at end are removed, these removed indexes are also removed from <see cref="Removed"/></summary>
@@ -16,7 +16,7 @@ namespace zaldarel.Compress
 		/// Writes every slot up to the highest index, with default in free slots, so the array
 		/// position is the index.
 		/// </summary>
-		IEnumerable<(object value, System.Type type)> ISerializeAsType<IEnumerable<(object value, System.Type type)>>.Serialize()
+		IEnumerable<(object, System.Type)> ISerializeAsType<IEnumerable<(object, System.Type)>>.Serialize()
 		{
 			foreach (var i in Extension.Range(SampleMap.Count + Removed.Count))
 			{

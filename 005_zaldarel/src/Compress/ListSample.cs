@@ -7,11 +7,11 @@ namespace zaldarel.Compress
 	/// <summary>
 	/// Table where default marks a removed entry; slots stay in place so indexes remain valid.
 	/// </summary>
-	public class ListSample<T> : ISample<T>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object value, System.Type type)>>
+	public class ListSample<T> : ISample<T>, ISerializeAsArray, ISerializeAsType<IEnumerable<(object, System.Type)>>
 	{
 		//内部添加删除均不shrink，除了Remove的结尾。
 		public List<T> List;
-		IEnumerable<(object value, Type type)> ISerializeAsType<IEnumerable<(object value, Type type)>>.Serialize()
+		IEnumerable<(object, Type)> ISerializeAsType<IEnumerable<(object, Type)>>.Serialize()
 		{
 			foreach (var i in List)
 				yield return (i, typeof(T));

@@ -10,7 +10,7 @@ namespace zaldarel.Geometry
 	public interface IMesh<T> where T : IComparable<T>
 	{
 		Vector<T>[] Vertex { get; }
-		ValueTuple<int, int, int>[] TriangleVertex { get; }
+		(int A, int B, int C)[] TriangleVertex { get; }
 		Triangle<T>[] Triangle { get; }
 		int Count { get; }
 		T Volume { get; }

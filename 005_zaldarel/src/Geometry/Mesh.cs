@@ -292,9 +292,9 @@ namespace zaldarel.Geometry
                 foreach (var (a, b, c) in TriangleVertex)
                     Volume = Volume.Plus(Geometry.Determinant(in Vertex[a], in Vertex[b], in Vertex[c], in origin));
                 // The sign of the total depends on the winding convention; dividing by -6 outside
-                // OpenGL keeps a correctly wound solid positive. For example, the unit cube from
-                // Cuboid(1,1,1) gives a total of 6 or -6, and either way the volume is 1.
-                return Geometry.CoordinateSystem == Geometry.CoordinateSystemEnum.OpenGL
+                // LeftHand keeps a correctly wound solid positive. For example, the unit cube from
+                // Cuboid(1,1,1) gives a total of 6, so its volume is 1 under LeftHand.
+                return Geometry.CoordinateSystem == Geometry.CoordinateSystemType.LeftHand
                     ? Volume.Divide(6.To<int, T>())
                     : Volume.Divide((-6).To<int, T>());
             }
@@ -464,9 +464,9 @@ namespace zaldarel.Geometry
 
         public static Polygon<T> Plane(Direction90 face, T halfSize)
         {
-            // Outside OpenGL the face direction is negated, so the matching face comes out with
+            // Outside LeftHand the face direction is negated, so the matching face comes out with
             // the opposite winding for the other coordinate system.
-            if (Geometry.CoordinateSystem != Geometry.CoordinateSystemEnum.OpenGL) face = -face;
+            if (Geometry.CoordinateSystem != Geometry.CoordinateSystemType.LeftHand) face = -face;
             switch (face.Value)
             {
                 // Left and Right lie on the same x = 0 square and differ only in vertex order, so

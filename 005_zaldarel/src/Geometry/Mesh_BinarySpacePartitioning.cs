@@ -9,7 +9,7 @@ namespace zaldarel.Geometry
     {
         public partial class BinarySpacePartitioning
         {
-            public class Node
+            public partial class Node
             {
                 /// <summary>
                 /// Groups every polygon edge under an undirected Line key. Item1 collects edges
@@ -18,9 +18,9 @@ namespace zaldarel.Geometry
                 /// lists of the same entry.
                 /// </summary>
                 public static void GetLineToTriangle(IIndexedEnumerable<Triangle<T>> w,
-                    out Dictionary<Line<T>, (List<(IPolygon<T>, int)>, List<(IPolygon<T>, int)>)> LineToTriangle)
+                    out Dictionary<Line<T>, (List<(IPolygon<T>, int)>, List<(IPolygon<T>, int)>)> LineToTriangleOut)
                 {
-                    LineToTriangle = new Dictionary<Line<T>, (List<(IPolygon<T>, int)>, List<(IPolygon<T>, int)>)>();
+                    var LineToTriangle = LineToTriangleOut = new Dictionary<Line<T>, (List<(IPolygon<T>, int)>, List<(IPolygon<T>, int)>)>();
                     Action<IPolygon<T>> bdy = polygon =>
                     {
                         foreach (var x in polygon.Index())
@@ -71,7 +71,7 @@ namespace zaldarel.Geometry
                 {
                     // A node built from an empty set has no plane. The default result has both
                     // parts null, and Build checks for that before recursing.
-                    if (!Plane.HasValue)
+                    if (Plane == null)
                         return default;
                     // The first entry of O is the reference that all other entries are ordered
                     // against.
@@ -114,7 +114,7 @@ namespace zaldarel.Geometry
                 public static Node Create(IIndexedEnumerable<Triangle<T>> toCsg)
                 {
                     var node = new Node();
-                    node.Build(toCsg);
+                    node.Insert(toCsg);
                     return node;
                 }
 
@@ -219,13 +219,12 @@ namespace zaldarel.Geometry
             {
                 var treeA = new Node();
                 var treeB = new Node();
-                treeA.Build(A.Triangle);
-                treeB.Build(B.Triangle);
+                treeA.Insert(A.Triangle);
+                treeB.Insert(B.Triangle);
                 var output = new BinarySpacePartitioning();
                 output.treeA = treeA;
                 output.treeB = treeB;
-                output.CSG(new List<(bool, Node)>());
-                return null;
+                return output.CSG(Add23ForAIntersects, Add20AllForAIntersects, Add18ForBIntersects, Add3ForAIntersects, Add5ForBIntersects, Add1ForBIntersects);
             }
         }
     }

@@ -196,7 +196,7 @@ namespace zaldarel.Geometry
 		public int CompareTo(in Vector<T> b)
 		{
 			int t;
-			foreach (var i in Extension.Range(Count))
+			foreach (var i in global::zaldarel.Extension.Range(Count))
 				if ((t = this[i].CompareTo(b[i])) != 0)
 					return t;
 			return 0;
@@ -213,7 +213,7 @@ namespace zaldarel.Geometry
 			if (o == null || this.GetType() != o.GetType())
 				return false;
 			var vec = (Vector<T>)o;
-			foreach (var i in Extension.Range(Count))
+			foreach (var i in global::zaldarel.Extension.Range(Count))
 				if (this[i].Equals((vec[i])) == false)
 					return false;
 			return true;
@@ -306,7 +306,7 @@ namespace zaldarel.Geometry
 			// The component with the largest absolute value picks the axis and its sign picks the
 			// direction. (1, -3, 2) gives Down, and a zero vector throws.
 			var valueArray = new T[] { Num<T>.Abs(v.x), Num<T>.Abs(v.y), Num<T>.Abs(v.z) };
-			var maxIndex = zaldarel.MaxIndex(valueArray);
+			var maxIndex = zaldarel.Extension.MaxIndex(valueArray);
 			var result = v[maxIndex].CompareTo(Num<T>.Zero);
 			if (result == 0) throw new ArgumentOutOfRangeException("Zero Vector No Direction");
 			switch (maxIndex)
@@ -324,8 +324,8 @@ namespace zaldarel.Geometry
 		internal static T0 nx<T0>(T0 lhs, T0 rhs, T0 clampedDelta) where T0 : IComparable<T0>
 		{
 			var deltaValue = rhs.Minus(lhs);
-			if (deltaValue.CompareTo(Num<T0>.Zero) > 0) return lhs.Plus(zaldarel.Min(deltaValue, clampedDelta));
-			else return lhs.Minus(zaldarel.Min(deltaValue.Negative(), clampedDelta));
+			if (deltaValue.CompareTo(Num<T0>.Zero) > 0) return lhs.Plus(zaldarel.Extension.Min(deltaValue, clampedDelta));
+			else return lhs.Minus(zaldarel.Extension.Min(deltaValue.Negative(), clampedDelta));
 		}
 	}
 }

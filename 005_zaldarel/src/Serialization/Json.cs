@@ -1009,7 +1009,7 @@ namespace zaldarel.Serialization
 						default:
 							if ( type == typeof(byte[]) )
 								r = Add(type, new Json(
-									( o, stream, indent ) => new Writer.JsonToStream(stream).Write(Extension.ToBase64((byte[])o)),
+									( o, stream, indent ) => { if ( !WriteNull(stream, o) ) new Writer.JsonToStream(stream).Write(Extension.ToBase64((byte[])o)); },
 									stream => Extension.FromBase64(ReadString(stream))));
 							else if ( type == typeof(object) || type == typeof(zaldarel.Serialize.Object) )
 								r = Add(type, new Json(
@@ -1102,9 +1102,8 @@ namespace zaldarel.Serialization
 			{ }
 
 			/// <summary>
-			/// Backslash only drops itself and yields the next character as written, so "\n" comes
-			/// back as 'n' and not as a newline. Stops after the closing quote and moves one past
-			/// it.
+			/// Undoes the escapes that Writer.JsonToStream writes, so "\n" comes back as a newline.
+			/// Stops after the closing quote and moves one past it.
 			/// </summary>
 			public static IEnumerable<char> EnumerateCharFromJsonString( IStringReader c )
 			{
@@ -1114,7 +1113,7 @@ namespace zaldarel.Serialization
 						case '\\':
 							if ( !c.MoveNext() )
 								yield break;
-							yield return c.Current;
+							yield return Unescape(c.Current);
 							break;
 						case '"':
 							c.MoveNext();
@@ -1123,6 +1122,22 @@ namespace zaldarel.Serialization
 							yield return c.Current;
 							break;
 					}
+			}
+			/// <summary>
+			/// The character an escape letter stands for: n, t, r, f and b give the control
+			/// characters; any other character (\\, ") stands for itself.
+			/// </summary>
+			private static char Unescape( char c )
+			{
+				switch ( c )
+				{
+					case 'n': return '\n';
+					case 't': return '\t';
+					case 'r': return '\r';
+					case 'f': return '\f';
+					case 'b': return '\b';
+					default: return c;
+				}
 			}
 			/// <summary>
 			/// Handles a collection that was written inside a JSON string: the unescaped characters
@@ -1351,9 +1366,8 @@ namespace zaldarel.Serialization
 				return r;
 			}
 			/// <summary>
-			/// Unescapes the same way as EnumerateCharFromJsonString: the character after a
-			/// backslash is kept as written. Input that ends before the closing quote returns what
-			/// was read so far instead of throwing.
+			/// Unescapes the same way as EnumerateCharFromJsonString. Input that ends before the
+			/// closing quote returns what was read so far instead of throwing.
 			/// </summary>
 			public static string StringFromJsonString( IStringReader c )
 			{
@@ -1364,7 +1378,7 @@ namespace zaldarel.Serialization
 					{
 						case '\\':
 							if ( c.MoveNext() )
-								sb.Add(c.Current);
+								sb.Add(Unescape(c.Current));
 							else
 								return new string(sb.ToArray());
 							break;

@@ -8,7 +8,6 @@ using System.Runtime.Serialization;
 using System.Reflection;
 using zaldarel.Serialization;
 using System.Numerics;
-using zaldarel.Serialization.Extension;
 using zaldarel.Expression;
 
 namespace zaldarel.Serialization
@@ -847,7 +846,7 @@ namespace zaldarel.Serialization
 		public delegate void DFromInitialized(ref object o);
 
 		public interface IAsArray : IAsCollection, ISerializeAs {
-			IEnumerable<(object, Type)> Serialize(object o);
+			IEnumerable<(object o, Type type)> Serialize(object o);
 			Func<IEnumerator<IElementDeserializer>, object> DeserializeNew { get; }
 			DAsArrayDeserialize DeserializeExist { get; }
 		}
@@ -859,13 +858,13 @@ namespace zaldarel.Serialization
 		}
 
 		public interface IAsDictionary : IAsCollection, ISerializeAs {
-			IEnumerable<(object, Type, object, Type)> Serialize(object o);
+			IEnumerable<(object key, Type key_type, object value, Type value_type)> Serialize(object o);
 			Func<IEnumerator<(IElementDeserializer, IElementDeserializer)>, object> DeserializeNew { get; }
 			DAsDictionaryDeserialize DeserializeExist { get; }
 		}
 
 		public interface IAsStringDictionary : IAsCollection, ISerializeAs {
-			IEnumerable<(string, object, Type)> Serialize(object o);
+			IEnumerable<(string key, object o, Type)> Serialize(object o);
 			Func<IEnumerator<(string, IElementDeserializer)>, object> DeserializeNew { get; }
 			DAsStringDictionaryDeserialize DeserializeExist { get; }
 		}

@@ -1,0 +1,7 @@
+namespace zaldarel.Stream
+{
+    public interface IStreamWriter<T>
+    {
+        void Write(T value);
+    }
+}
