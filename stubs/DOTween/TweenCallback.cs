@@ -1,0 +1,5 @@
+// Stand-in for DOTween's TweenCallback (DG.Tweening, Demigiant): a callback without parameters.
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+}

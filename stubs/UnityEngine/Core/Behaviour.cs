@@ -1,0 +1,19 @@
+// Stand-in for the Unity engine's Behaviour (UnityEngine): a component that can be enabled and disabled.
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (m_GameObject != null) PlayerLoop.Sync(m_GameObject);
+            }
+        }
+    }
+}

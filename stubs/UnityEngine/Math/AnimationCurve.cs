@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine's AnimationCurve (UnityEngine): keyframes joined by cubic Hermite segments
+// using their tangents; before the first and after the last key the curve holds the end value.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public class AnimationCurve
+    {
+        readonly Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = (Keyframe[])keys.Clone();
+            Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            Keyframe last = keys[keys.Length - 1];
+            if (time >= last.time) return last.value;
+            int i = 1;
+            while (keys[i].time < time) i++;
+            Keyframe a = keys[i - 1], b = keys[i];
+            float dt = b.time - a.time;
+            float t = (time - a.time) / dt;
+            float t2 = t * t, t3 = t2 * t;
+            return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
+                + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine's WrapMode (UnityEngine): what an animation does at its end.
+namespace UnityEngine
+{
+    public enum WrapMode
+    {
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        Default = 0,
+        ClampForever = 8
+    }
+}
