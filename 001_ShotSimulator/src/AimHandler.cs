@@ -276,7 +276,7 @@ public class AimHandler : MonoBehaviour
         var infos = ins.aimDeviceInfos;
         foreach (var item in infos.arry)
         {
-            if ((int)bluetoothPlayer == item.id && item.type == (int)(AimDeviceType.HouYiPro))
+            if ((int)bluetoothPlayer == item.id && item.type == (int)(AimDeviceType.HOUYIPRO))
             {
                 bHOUYI = true;
             }
@@ -289,7 +289,7 @@ public class AimHandler : MonoBehaviour
         var infos = ins.aimDeviceInfos;
         foreach (var item in infos.arry)
         {
-            if ((int)bluetoothPlayer == item.id && item.type == (int)(AimDeviceType.ARTEMISPro))
+            if ((int)bluetoothPlayer == item.id && item.type == (int)(AimDeviceType.ARTEMISPRO))
             {
                 bArtemis = true;
             }
@@ -376,7 +376,7 @@ public class AimHandler : MonoBehaviour
                 if (this.bInitOne)
                 {
                     this.bInitOne = false;
-                    if (aimDeviceInfo.type == (int)(AimDeviceType.N_NULL) || aimDeviceInfo.type == (int)(AimDeviceType.Iris) || aimDeviceInfo.type == (int)(AimDeviceType.Quest3) || aimDeviceInfo.type == (int)(AimDeviceType.HouYi) || aimDeviceInfo.type == (int)(AimDeviceType.M9))
+                    if (aimDeviceInfo.type == (int)(AimDeviceType.N_NULL) || aimDeviceInfo.type == (int)(AimDeviceType.Iris) || aimDeviceInfo.type == (int)(AimDeviceType.Quest3) || aimDeviceInfo.type == (int)(AimDeviceType.HOUYI) || aimDeviceInfo.type == (int)(AimDeviceType.Gun))
                     {
                         AutoResetView.DoIdentity();
                     }
@@ -400,7 +400,7 @@ public class AimHandler : MonoBehaviour
                 else
                 {
                     //在电脑上，按下的是十志键则是归中
-                    if (aimDeviceInfo.type == (int)(AimDeviceType.N_NULL) || aimDeviceInfo.type == (int)(AimDeviceType.Iris) || aimDeviceInfo.type == (int)(AimDeviceType.Quest3) || aimDeviceInfo.type == (int)(AimDeviceType.HouYi) || aimDeviceInfo.type == (int)(AimDeviceType.M9))
+                    if (aimDeviceInfo.type == (int)(AimDeviceType.N_NULL) || aimDeviceInfo.type == (int)(AimDeviceType.Iris) || aimDeviceInfo.type == (int)(AimDeviceType.Quest3) || aimDeviceInfo.type == (int)(AimDeviceType.HOUYI) || aimDeviceInfo.type == (int)(AimDeviceType.Gun))
                     {
                         AutoResetView.DoIdentity();
                     }

@@ -290,7 +290,7 @@ public class ArmBowDoublePlayer: MonoBehaviour {
         Vector3 eulerAngles = rotation1.eulerAngles;
         // Roll is dropped so the projectile spawns level about its forward axis.
         eulerAngles.z = 0;
-        GameObject go = Instantiate(GlobalData.MyDeviceMode == DeviceMode.Archery ? arrow : bullet, shootOutPosition, Quaternion.Euler(eulerAngles));
+        GameObject go = Instantiate(GlobalData.MyDeviceMode == DeviceMode.Archery ? this.arrow : bullet, shootOutPosition, Quaternion.Euler(eulerAngles));
         go.SetActive(true);
 
         if (GlobalData.MyDeviceMode == DeviceMode.Gun)

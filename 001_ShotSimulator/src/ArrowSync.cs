@@ -180,7 +180,7 @@ public class ArrowSync : MonoBehaviour
     }
     void activeEffectTrail(bool value)
     {
-        if (GlobalData.MyDeviceMode == GlobalData.DeviceMode.PC)
+        if (GlobalData.MyDeviceMode == DeviceMode.AirBow)
         {
             guadiantuowei = transform.Find("guadiantuowei");
             if (guadiantuowei == null)
@@ -245,11 +245,11 @@ public class ArrowSync : MonoBehaviour
             transform.position = position;
             transform.rotation = rotation;
 
-            // Still in flight: mirror the flight with a camera on PC, a shoot sound and a trail.
+            // Still in flight: a camera and a shoot sound for the bow, and a trail.
             if (isHit == false || hasDoneNextShoot == false)
             {
                 needCheckHitAnimal = true;
-                if (GlobalData.MyDeviceMode == GlobalData.DeviceMode.PC)
+                if (GlobalData.MyDeviceMode == DeviceMode.AirBow)
                 {
                     var armCameraT = transform.Find("Camera");
                     armCameraT.gameObject.SetActive(true);
@@ -331,16 +331,16 @@ public class ArrowSync : MonoBehaviour
         {
             hasPlayHitAudio = true;
             int tof = syncData.ht;
-            // Non-PC devices use the gun sound for both target and animal hits.
+            // The gun uses the gun sound for both target and animal hits.
             if (tof == Arrow.HitType.TargetInRing || tof == Arrow.HitType.TargetOutRing)
             {
-                if (GlobalData.MyDeviceMode == GlobalData.DeviceMode.PC)
+                if (GlobalData.MyDeviceMode == DeviceMode.AirBow)
                     AudioMgr.ins.PlayHit(AudioMgr.GetAudioSource(TargetBody.ins.gameObject));
                 else AudioMgr.ins.PlayGunShoot(AudioMgr.GetAudioSource(TargetBody.ins.gameObject));
             }
             else if (tof == Arrow.HitType.Animal)
             {
-                if (GlobalData.MyDeviceMode == GlobalData.DeviceMode.PC)
+                if (GlobalData.MyDeviceMode == DeviceMode.AirBow)
                     AudioMgr.ins.PlayArrowEnter();
                 else AudioMgr.ins.PlayGunShoot(AudioMgr.GetAudioSource(TargetBody.ins.gameObject));
             }

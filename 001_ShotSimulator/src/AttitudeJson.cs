@@ -16,15 +16,15 @@ public class AttitudeJson : CustomJson
         // are then read from JSON over it, so a member left out of a list keeps the factory's
         // value after loading.
         InitJsonClass<_9AxisPreProcessor>(() => new _9AxisPreProcessor(default, default, default, false),
-            nameof(_9AxisPreProcessor.AccByteIndex),
-            nameof(_9AxisPreProcessor.GyrByteIndex),
-            nameof(_9AxisPreProcessor.MagByteIndex),
-            nameof(_9AxisPreProcessor.ByteToAcc),
-            nameof(_9AxisPreProcessor.ByteToGyr),
-            nameof(_9AxisPreProcessor.ByteToMag),
+            "AccByteIndex",
+            "GyrByteIndex",
+            "MagByteIndex",
+            "ByteToAcc",
+            "ByteToGyr",
+            "ByteToMag",
             nameof(_9AxisPreProcessor.GyrCalibrater),
             nameof(_9AxisPreProcessor.MagCalibrater),
-            nameof(_9AxisPreProcessor.ByteReverseMS));
+            "ByteReverseMS");
 
         // The member names are checked at compile time through nameof, so renaming a member keeps
         // its entry in step.

@@ -11,7 +11,7 @@ public class CALRAREXWebCamera : MonoBehaviour
     public MaintainAspectRatio maintainAspectRatio;
 
     WebCamTexture _webCamTexture;
-    public WebCamTexture webCamTexture { get => _webCamTexture; }
+    public WebCamTexture webCamTexture { get => _webCamTexture; set => _webCamTexture = value; }
 
     public int cameraIndex = 1;
     public int width = 1280;

@@ -68,7 +68,7 @@ public abstract class ChallengeGameMode : GameMode
         if (time > 0)
         {
             // The clock stands still only in normal matches with train mode on.
-            if (GlobalData.pkMatchType != GlobalData.PKMatchType.Normal || UserSettings.ins.trainMode == false) time -= Time.deltaTime;
+            if (GlobalData.pkMatchType != PKMatchType.None || UserSettings.ins.trainMode == false) time -= Time.deltaTime;
         }
         else
         {

@@ -78,7 +78,7 @@ public class DeviceView_ItemShow : MonoBehaviour
             else
             {
                 var valsaNiaHelperX = BluetoothAim.ins.getValsaNiaHelper2P();
-                if (valsaNiaHelperX != null && valsaNiaHelperX.GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.ConnectSuccess
+                if (valsaNiaHelperX != null && valsaNiaHelperX.GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected
                         && BluetoothAim.ins.get2PBattery() > 0)
                 {
                     RenderBattery(-1, BluetoothAim.ins.get2PBattery());
@@ -140,7 +140,7 @@ public class DeviceView_ItemShow : MonoBehaviour
                     return;
                 }
                 BelraLio.BluetoothStatusEnum statusXX = valsaNiaHelper2P.GetBluetoothStatus();
-                if (statusXX == BelraLio.BluetoothStatusEnum.ConnectSuccess)
+                if (statusXX == BelraLio.BluetoothStatusEnum.Connected)
                 {
                     if (countingTime1 < 5)
                     {
@@ -406,7 +406,7 @@ public class DeviceView_ItemShow : MonoBehaviour
             {
                 return false;
             }
-            return valsaNiaHelperX.GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.ConnectSuccess;
+            return valsaNiaHelperX.GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected;
         }
 
         return false;
@@ -484,7 +484,7 @@ public class DeviceView_ItemShow : MonoBehaviour
         {
             if (BluetoothAim.ins && BluetoothAim.ins.getValsaNiaHelper2P()
                 && BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus()
-                        == BelraLio.BluetoothStatusEnum.ConnectSuccess)
+                        == BelraLio.BluetoothStatusEnum.Connected)
             {
                 // Cleared before DoConnect2P so the 2P connection is not treated as one that
                 // should stay down.

@@ -729,8 +729,8 @@ public class GamingManager : MonoBehaviour
                 // as the direction.
                 Vector3 spawnPos = Cam.transform.position + dir;
 
-                GameObject a = Instantiate((GlobalData.MyDeviceMode == DeviceMode.Bow) ? ArrowPrefab : BulletPrefab, spawnPos, Quaternion.FromToRotation(-Vector3.right, dir));
-                if (GlobalData.MyDeviceMode == DeviceMode.Bow)
+                GameObject a = Instantiate((GlobalData.MyDeviceMode == DeviceMode.Archery) ? ArrowPrefab : BulletPrefab, spawnPos, Quaternion.FromToRotation(-Vector3.right, dir));
+                if (GlobalData.MyDeviceMode == DeviceMode.Archery)
                 {
 
                     a.GetComponent<ArrowBehavior>().Init(speed, dir, true, true);

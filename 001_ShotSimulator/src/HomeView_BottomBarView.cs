@@ -88,7 +88,7 @@ public class HomeView_BottomBarView : MonoBehaviour
     {
         
         AudioMgr.ins.PlayBtn();
-        ViewManager2.getGameObjectAndShowView("Home/SettingsView").GetComponent<SettingsView>().ShowBoxSound(true);
+        ViewManager2.getGameObjectAndShowView("Home/SettingsView").GetComponent<ValsaNia.SettingsView>().ShowBoxSound(true);
     }
     public void GoToShop()
     {
@@ -105,7 +105,7 @@ public class HomeView_BottomBarView : MonoBehaviour
     public void GoToGuider()
     {
         AudioMgr.ins.PlayBtn();
-        ViewManager2.getGameObjectAndShowView("Home/SettingsView").GetComponent<SettingsView>().OnClick_BtnNewUser();
+        ViewManager2.getGameObjectAndShowView("Home/SettingsView").GetComponent<ValsaNia.SettingsView>().OnClick_BtnNewUser();
     }
     public void GoToNewUser()
     {

@@ -25,8 +25,8 @@ public class HunterGameSettleView : MonoBehaviour
         var gameRes = gameMode.Settle()[0].ToString();
         if (gameRes == "胜利")
         {
-            // Progress is saved only for local play outside train mode.
-            if (GlobalData.pkMatchType == PKMatchType.LocalPK && !UserSettings.ins.trainMode)
+            // Progress is saved only for solo play outside train mode.
+            if (GlobalData.pkMatchType == PKMatchType.None && !UserSettings.ins.trainMode)
             {
                 LoginMgr.myUserInfo.SetChallengeLevelPass(GameMgr.gameType, gameMode.currentlevel);
                 LoginMgr.myUserInfo.Save();
@@ -88,7 +88,7 @@ public class HunterGameSettleView : MonoBehaviour
     {
         var NextLevelBtn = base.transform.Find("Btns/Btn2");
 
-        if (GlobalData.pkMatchType != PKMatchType.LocalPK)
+        if (GlobalData.pkMatchType != PKMatchType.None)
         {
             NextLevelBtn.gameObject.SetActive(false);
             return;
@@ -139,7 +139,7 @@ public class HunterGameSettleView : MonoBehaviour
         }
         else
         {
-            if (GlobalData.pkMatchType == PKMatchType.LocalPK && ChallengeGameMode.enterNextLevel == null)
+            if (GlobalData.pkMatchType == PKMatchType.None && ChallengeGameMode.enterNextLevel == null)
             {
                 // With no level chosen, the reload replays the level just played.
                 ChallengeGameMode.enterNextLevel = ((ChallengeGameMode)GameMgr.ins.gameMode).currentlevel.ToString();

@@ -55,7 +55,7 @@ public class HunterGameView : MonoBehaviour
             transform.Find("HpBase").gameObject.SetActive(false);
         }
 
-        if (GlobalData.pkMatchType == PKMatchType.LocalPK && UserSettings.ins.trainMode)
+        if (GlobalData.pkMatchType == PKMatchType.None && UserSettings.ins.trainMode)
         {
             transform.Find("TimeBG").gameObject.SetActive(false);
         }

@@ -9,16 +9,16 @@ public class HyperspaceSceneSelect : MonoBehaviour
 {
     public void LoadSmokeDemo01()
     {
-        SceneManager.LoadScene("hyperspace01");
+        SceneManager.LoadScene("Hyperspace01");
     }
 
     public void LoadSmokeDemo02()
     {
-        SceneManager.LoadScene("hyperspace02");
+        SceneManager.LoadScene("Hyperspace02");
     }
     
     public void LoadSmokeDemo03()
     {
-        SceneManager.LoadScene("hyperspace03");
+        SceneManager.LoadScene("Hyperspace03");
     }
 }

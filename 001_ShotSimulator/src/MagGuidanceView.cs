@@ -235,7 +235,7 @@ public class MagGuidanceView : MonoBehaviour
     {
         // Mirrors ClickResetMag, but uses the 2P helper's status. Stopping does not restore any
         // calibration record.
-        if ( !calibrateMagDoing&&(int)BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() != (int)BelraLio.BluetoothStatusEnum.kBluetoothStatusOn)
+        if ( !calibrateMagDoing&&(int)BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() != (int)BelraLio.BluetoothStatusEnum.Connected)
         {
             PopupMgr.ins.ShowTipTop(TextAutoLanguage2.GetTextByKey("device-calibrate_n-connect"));
             return;

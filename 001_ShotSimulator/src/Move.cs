@@ -100,13 +100,14 @@ public abstract class Move
     /// Shared budget for position attempts.
     /// </summary>
     protected static int RamdomNum = 200;
+    protected delegate bool UIBlockCheck(SpineAnimationLoader target, Vector2 pos, MoveType moveType, bool log = false);
     /// <summary>
     /// Returns true when a target at pos, with its radius, would come too close to a screen edge or
     /// a reserved corner. Distances are measured from the canvas centre in canvas units. Near the
     /// top, LeftToRight and the default types block only the left 372 units, while RightToLeft and
     /// RelativeHor block the whole top band.
     /// </summary>
-    protected Func<SpineAnimationLoader, Vector2, MoveType, bool, bool> IsUIBlock = (target, pos, moveType, log) =>
+    protected UIBlockCheck IsUIBlock = (target, pos, moveType, log) =>
     {
         var radius = target.Radius();
         var canvasSize = GeneratingTarget.gm.GetCanvasSize();

@@ -600,7 +600,7 @@ public class NewUserGuiderManager : MonoBehaviour
             // The render camera is loaded for the preview and unloaded when the guider is
             // destroyed, so each load is paired with one unload.
             RenderModuleCamera.Load();
-            RenderModuleCamera.ins.SetMode((int)RenderModule.ModelMode.Test);
+            RenderModuleCamera.ins.SetMode(RenderModuleMode.forCalibrate9Axis);
             g.action_OnDestroy += () =>
             {
                 RenderModuleCamera.Unload();

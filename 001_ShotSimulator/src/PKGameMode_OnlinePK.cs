@@ -157,7 +157,7 @@ public class PKGameMode_OnlinePK : GameMode//联机pk，指定玩家，随机地
                 if (scr == null)
                 {
                     // The prefab follows this device's mode, not the sender's.
-                    GameObject prefab = GlobalData.MyDeviceMode == DeviceMode.Bad ? badArrowPrefab : goodArrowPrefab;
+                    GameObject prefab = GlobalData.MyDeviceMode == DeviceMode.Archery ? badArrowPrefab : goodArrowPrefab;
                     GameObject obj = GameObject.Instantiate(prefab);
                     obj.SetActive(true);
                     scr = obj.AddComponent<ArrowSync>();

@@ -20,7 +20,7 @@ public class PhoneValidateController : Singleton<PhoneValidateController>
         form.AddField("phone", phone);
         // The language flag is 0 for Chinese and 1 for any other language, and picks the text of
         // the code message.
-        form.AddField("language", TextAutoLanguage2.GetLanguage() == TextAutoLanguage2.Language.Chinese ? 0 : 1);    
+        form.AddField("language", TextAutoLanguage2.GetLanguage() == LanguageEnum.Chinese ? 0 : 1);    
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();

@@ -487,7 +487,7 @@ public class RabbitHuntGameMode_OnlinePK : RabbitHuntGameMode, ChallengeGameMode
 		return currentPlayerIndex;
 	}
 
-	public (float time,float timeMax) GetSingleShootReadyTime() {
+	public (float,float) GetSingleShootReadyTime() {
 		return (singleShootReadyTime,singleShootReadyTimeMax);
 	}
 

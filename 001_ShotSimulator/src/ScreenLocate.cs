@@ -340,7 +340,7 @@ public class ScreenLocate : o0InfraredCameraHandler
     {
         if (Main.DebugOnCALRAREXDemo)
         {
-            Texture2D texture2D = Extension.calrarexAutoLightSimple(pixels, width, height);
+            Texture2D texture2D = o0InfraredLocate.CALRAREX.Extension.calrarexAutoLightSimple(pixels, width, height);
             DebugTexture(7, texture2D);
             try
             {
@@ -886,7 +886,7 @@ public class ScreenLocate : o0InfraredCameraHandler
         Debug.Log("[ScreenLocate] Resize mUVCCameraInfo.SetSize: [" + mUVCCameraInfo.CurrentWidth.ToString() + "," + mUVCCameraInfo.CurrentHeight.ToString() + "]");
     }
 
-    IEnumerator ResetWebCam(PcWebCamera pcWebCamera, int newWidth, int newHeight)
+    IEnumerator ResetWebCam(CALRAREXWebCamera pcWebCamera, int newWidth, int newHeight)
     {
         WebCamTexture webCamTexture = pcWebCamera.webCamTexture;
         webCamTexture.Stop();
@@ -897,7 +897,7 @@ public class ScreenLocate : o0InfraredCameraHandler
         yield return StartCoroutine(StartWebCam(pcWebCamera));
     }
 
-    IEnumerator StartWebCam(PcWebCamera pcWebCamera)
+    IEnumerator StartWebCam(CALRAREXWebCamera pcWebCamera)
     {
         WebCamTexture _webCamTexture = pcWebCamera.webCamTexture;
         _webCamTexture.Play();

@@ -19,8 +19,8 @@ public class ShootCheck : MonoBehaviour
     public float shootSpeed = 0f;
 
     int _lastHandledId = -1;
-    public BluetoothDeviceStatus bluetoothDeviceStatus = BluetoothDeviceStatus.chamber;//弹夹状态
-    private BluetoothDeviceType bluetoothDeviceType = BluetoothDeviceType.none;
+    public BluetoothDeviceStatus bluetoothDeviceStatus = BluetoothDeviceStatus.MagazineLoading;//弹夹状态
+    private BluetoothDeviceType bluetoothDeviceType = BluetoothDeviceType.NONE;
     private ConnectPlatform connectPlatform;
 
 
@@ -405,12 +405,12 @@ public class ShootCheck : MonoBehaviour
 
     public void UpdateTheMagazine(byte[] bytes)
     {
-        var t = bluetoothDeviceType == BluetoothDeviceType.none? BluetoothDeviceType.Project_Bow  : bluetoothDeviceType ;
+        var t = bluetoothDeviceType == BluetoothDeviceType.NONE? BluetoothDeviceType.Project_Bow  : bluetoothDeviceType ;
         if (bytes[1] == 0)
         {
-            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.separation);
+            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.MagazineSeparation);
             Debug.Log("弹夹分离：" + System.BitConverter.ToString(bytes));
-            bluetoothDeviceStatus = BluetoothDeviceStatus.separation;
+            bluetoothDeviceStatus = BluetoothDeviceStatus.MagazineSeparation;
             if (GeneratingTarget.gm)
             {
                 GeneratingTarget.gm.OnSeparation();
@@ -419,10 +419,10 @@ public class ShootCheck : MonoBehaviour
         }
         else if (bytes[1] == 1)
         {
-            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.chamber);
+            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.MagazineLoading);
             AudioMgr.ins.PlayBeLoaded();
             Debug.Log("弹夹上膛：" + System.BitConverter.ToString(bytes));
-            bluetoothDeviceStatus = BluetoothDeviceStatus.chamber;
+            bluetoothDeviceStatus = BluetoothDeviceStatus.MagazineLoading;
 
             if (Billboard.ins)
             {
@@ -459,15 +459,15 @@ public class ShootCheck : MonoBehaviour
     {
 
         Debug.Log("操作上膛状态：" + System.BitConverter.ToString(bytes));
-        var t = bluetoothDeviceType == BluetoothDeviceType.none ? BluetoothDeviceType.Project_Bow : bluetoothDeviceType;
+        var t = bluetoothDeviceType == BluetoothDeviceType.NONE ? BluetoothDeviceType.Project_Bow : bluetoothDeviceType;
         // 1，上膛成功, 0，上膛失败
         if (bytes[1] == 0)
         {
-            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.ChamberStatus_0_fail);
+            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.ChamberEmpty);
         }
         else if (bytes[1] == 1)
         {
-            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.ChamberStatus_1_ok);
+            BluetoothAim.ins.InvokeOnBleDevice(t, BluetoothDeviceStatus.Chambered);
         }
     }
 
@@ -506,7 +506,7 @@ public class ShootCheck : MonoBehaviour
                 connectPlatform = ConnectPlatform.IPhoneConnectPlatform;
                 break;
             case 0x03:
-                connectPlatform = ConnectPlatform.Web_PC;
+                connectPlatform = ConnectPlatform.PC;
                 break;
             default:
                 break;

@@ -31,7 +31,7 @@ public class SoundManager : MonoSingleton<SoundManager>
     /// </summary>
     private void Update()
     {
-        for (int i = 0; i < soundList.Count; i++)
+        for (int i = soundList.Count - 1; i >= 0; i--)
         {
             if (!soundList[i].isPlaying)
             {

@@ -143,8 +143,8 @@ public class TimeLimitGameMode : GameMode {
 			return;
 		}
 		if (time > 0) {
-			// In local PK training mode the clock stays frozen.
-			if (GlobalData.pkMatchType != PKMatchType.localPK || !UserSettings.ins.trainMode) {
+			// In solo training mode the clock stays frozen.
+			if (GlobalData.pkMatchType != PKMatchType.None || !UserSettings.ins.trainMode) {
 				time -= Time.deltaTime;
 			}
 

@@ -236,7 +236,7 @@ public class UserPlayer : JCEntity
     {
         yield return new WaitForSeconds(0.3f);
         GameObject home_tip = ViewManager2.getGameObjectAndShowView("Home/HomeView_Tip");
-        home_tip.GetComponent<HomeView_Tip>().setHomeTip(HomeView_Tip.showType.language);
+        home_tip.GetComponent<HomeView_Tip>().setHomeTip(1); // tip 1 is the language tip; tip 0 is the connect tip
     }
 
     private void DoAfterGetUserInfo(UserInfo userInfo)

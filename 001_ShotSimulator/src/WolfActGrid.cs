@@ -369,7 +369,7 @@ public class WolfActGrid : MonoBehaviour
 
         public void Write()
         {
-            string path = "E:\\UnityProject\\ValsaNia\\Assets\\BowArrow\\Scripts\\GameChallenge\\WoldActGird\\WolfActGrid.json";
+            string path = System.IO.Path.Combine(Application.persistentDataPath, "WolfActGrid.json");
             // Writes only over an existing file and never creates one.
             if (!System.IO.File.Exists(path))
             {

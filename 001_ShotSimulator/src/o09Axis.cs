@@ -290,7 +290,7 @@ public class o09AxisCSBridge
             MagSmooth = state.MagSmooth,
             Qua = state.Qua,
             QuaSmooth = state.QuaSmooth,
-            Variance = (float)state.AccVariance
+            Variance = (float)state.Variance
         };
     }
 

@@ -401,7 +401,8 @@ namespace BelraLio
                 lastError = error.msg;
 
                 // 监听断线
-                if (lastError.Contains("SendDataAsync") && lastError.Contains(selectedDeviceId) && isSubscribed)
+                if (lastError != null && selectedDeviceId != null &&
+                    lastError.Contains("SendDataAsync") && lastError.Contains(selectedDeviceId) && isSubscribed)
                 {
                     HandleConnectFail();
                 }

@@ -43,6 +43,19 @@ namespace BelraLio
         /// <summary>
         /// M416步枪
         /// </summary>
-        RifleM416
+        RifleM416,
+
+        /// <summary>
+        /// G19手枪（与M9同一模型）
+        /// </summary>
+        G19,
+
+        // 设备信息包 '^' 第二字节给出的工程类型：1 弓、2 箭、3 SB、4 开发盒、5 枪、6 猎鸭
+        Project_Bow,
+        Project_Arrow,
+        Project_SB,
+        Development_Box_Change_Cap,
+        Project_Gun,
+        Project_Duck
     }
 }

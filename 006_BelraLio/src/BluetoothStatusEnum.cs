@@ -19,7 +19,8 @@ namespace BelraLio
         MagazineSeparation,  // 弹匣仓分离
         MagazineLoading,     // 装弹状态
         Chambered,           // 上膛状态
-        ChamberEmpty         // 空仓状态
+        ChamberEmpty,        // 空仓状态
+        Connected            // 蓝牙已连接（游戏开局按已装弹处理）
     }
 
     /// <summary>

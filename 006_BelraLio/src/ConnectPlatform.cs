@@ -8,7 +8,9 @@ namespace BelraLio
         NONE,           // 无连接平台
         PHONE,          // 手机连接
         PC,             // PC客户端连接
-        VR              // VR设备连接
+        VR,             // VR设备连接
+        AndroidConnectPlatform, // 安卓手机连接
+        IPhoneConnectPlatform   // 苹果手机连接
     }
 
     /// <summary>

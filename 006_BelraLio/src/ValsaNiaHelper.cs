@@ -163,9 +163,7 @@ namespace BelraLio
         /// <param name="callback"></param>
         public void ValidateEmail(string email, int code, Action<RequestResult> callback)
         {
-            // This forwards to SendEmailValidateCode, passing the code as the language argument,
-            // not to a validation call.
-            valsaNiaNetwork.SendEmailValidateCode(email, code, callback);
+            valsaNiaNetwork.ValidateEmailCode(email, code, callback);
         }
 
         /// <summary>
@@ -371,9 +369,9 @@ namespace BelraLio
         /// <param name="isUseCompanionDeviceManager"></param>
         public bool UseCompanionDeviceManager(bool isUseCompanionDeviceManager = true)
         {
-            // Allowed only while the status is ScanStopped; otherwise the current setting is
+            // Allowed only while the status is None (disconnected); otherwise the current setting is
             // returned unchanged and an error is logged.
-            if (bluetoothAim.bluetoothStatus != BluetoothStatusEnum.ScanStopped)
+            if (bluetoothAim.bluetoothStatus != BluetoothStatusEnum.None)
             {
                 ValsaNiaLogger.LogError(this, "[SetUseCompanionDeviceManager] 只能在断开状态下调用！");
                 return bluetoothAim.isUseCompanionDeviceManager;

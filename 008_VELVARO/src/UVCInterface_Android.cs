@@ -14,7 +14,7 @@ namespace VELVARO
         /// These values are the defaults used until InitCamera supplies the real size and mirror
         /// mode.
         /// </summary>
-        private CameraMirror mCameraMirror = CameraMirror.CameraMirror_Vertical;
+        private CameraMirror mCameraMirror = CameraMirror.VERTICAL;
         private int Width = 1280;
         private int Height = 720;
         private int[] tempSize= { 1280, 720 };

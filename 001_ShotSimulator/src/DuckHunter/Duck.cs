@@ -107,9 +107,9 @@ namespace DuckHunter
             }
             _lastPlayAnimationName = animationName;
             _armature.animation.Play(animationName);
-            // Arrow placement below only happens on Android; other devices just play the
+            // Arrow placement below only happens with the bow; the gun just plays the
             // animation.
-            if (GlobalData.MyDeviceMode != DeviceMode.ANDROID) return;
+            if (GlobalData.MyDeviceMode != DeviceMode.Archery) return;
 
             if (_sequenceRotateForever != null)
             {

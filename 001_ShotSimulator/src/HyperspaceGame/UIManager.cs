@@ -40,7 +40,7 @@ namespace HyperspaceGame
 
             _ins = this;
 
-            if (ShootCheck.ins) ShootCheck.ins.bluetoothDeviceStatus = BelraLio.BluetoothDeviceStatus.BluetoothConnectionSucceeded;
+            if (ShootCheck.ins) ShootCheck.ins.bluetoothDeviceStatus = BelraLio.BluetoothDeviceStatus.Connected;
         }
 
         private void OnDestroy()

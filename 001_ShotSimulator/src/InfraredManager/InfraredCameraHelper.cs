@@ -55,7 +55,7 @@ namespace InfraredManager
         /// Builds the camera object once; later calls return early, so new size or mirror values
         /// need SetCameraResolution instead.
         /// </summary>
-        public void Create(int defWidth = 320, int defHeight = 240, VELVARO.CameraMirror cameraMirror = global::VELVARO.CameraMirror.None)
+        public void Create(int defWidth = 320, int defHeight = 240, VELVARO.CameraMirror cameraMirror = global::VELVARO.CameraMirror.NONE)
         {
             // Unity's overloaded bool test, so an object destroyed by the engine also counts as
             // absent and is rebuilt.

@@ -108,7 +108,7 @@ namespace ShotSimulator
 
         public void ResetAim()
         {
-            InfraredDemo._ins.SetAdjustPointsOffset(BelraLio.PlayerType.FirstPlayer);
+            InfraredDemo._ins.SetAdjustPointsOffset(PlayerType.FirstPlayer);
         }
 
         /// <summary>
@@ -123,14 +123,14 @@ namespace ShotSimulator
             // G19 shares the M9 model. Any type not listed leaves the current model unchanged.
             switch (bleDeviceType)
             {
-                case BluetoothDeviceType.M9:
+                case BluetoothDeviceType.PistolM9:
                 case BluetoothDeviceType.G19:
                     CurrentFirearmDevice = FirearmDeviceType.M9;
                     break;
-                case BluetoothDeviceType.M17:
+                case BluetoothDeviceType.PistolM17:
                     CurrentFirearmDevice = FirearmDeviceType.M17;
                     break;
-                case BluetoothDeviceType.M416:
+                case BluetoothDeviceType.RifleM416:
                     CurrentFirearmDevice = FirearmDeviceType.M416;
                     break;
             }

@@ -289,7 +289,12 @@ namespace VELVARO
         }
         void Awake()
         {
-            UnityEngine.Debug.LogError("Unsupported platform!");
+            _interface = GetComponent<UVCInterface>();
+            if (_interface == null)
+            {
+                UnityEngine.Debug.LogError("Unsupported platform!");
+                return;
+            }
             _interface.systemCameraPermissionHandle += () =>
             {
                 initUVCManagerCamera();
@@ -350,7 +355,7 @@ namespace VELVARO
             };
 
             // The mirror value is passed only when one other than None is chosen.
-            if (DefaultMirror == CameraMirror.None)
+            if (DefaultMirror == CameraMirror.NONE)
             {
                 _interface.InitCamera(DefaultWidth, DefaultHeight);
             }

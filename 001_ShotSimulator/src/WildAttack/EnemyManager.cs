@@ -35,7 +35,7 @@ namespace WildAttack
             GameObject obj;
             if (spawnGroupId <= 0)
             {
-                obj = Instantiate(Resources.Load<GameObject>("Enemy/yellow/duyanguai_skin_flag"));
+                obj = GameObject.Instantiate(Resources.Load<GameObject>("Enemy/yellow/duyanguai_skin_flag"));
             }
             else
             {

@@ -20,7 +20,7 @@ namespace WildAttack
         {
             if (initGameType == GameTypeEnum.LocalTwoPlayer)
             {
-                InfraredDemo._ins?.SetSinglePoint(is1Full: false, screenPointTypeEnum: ScreenPointTypeEnum.FullScreen);
+                InfraredDemo._ins?.SetSinglePoint(value: false, screenPointType: ScreenPointTypeEnum.FullScreen);
             }
 
             SingletonManager.Clear();

@@ -52,7 +52,7 @@ namespace WildAttack
             Debug.Log("UImanager:"+Singleton<GameMananger>.GetInstance().CurrentGameType.ToString());
             // Only one of gameOverPanel and gameOverPanelPK is ever created; the other stays null,
             // which is why later calls use "?.".
-            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameType.PVE)
+            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 GameObject gameOverPrefb = Resources.Load<GameObject>("UI/GameOverPanel");
                 gameOverPanel = GameObject.Instantiate(gameOverPrefb, uiRoot).GetComponent<GameOverPanel>();
@@ -90,7 +90,7 @@ namespace WildAttack
         /// </summary>
         private void onShowResultView()
         {
-            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameType.PVE)
+            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 Singleton<GameMananger>.GetInstance().OnUploadScore();
                 userGameAnalyse1.showResultView(() => { SceneManager.LoadScene("Home"); });
@@ -129,7 +129,7 @@ namespace WildAttack
         {
             crossHair.gameObject.SetActive(false);
 
-            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameType.PVE)
+            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 if (!gameOverPanel.gameObject.activeSelf)
                 {
@@ -165,7 +165,7 @@ namespace WildAttack
             mainPanel.gameObject.SetActive(true);
 
             var mPanel = mainPanel.GetComponent<MainPanel>();
-            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameType.PVE)
+            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 mPanel.RenderUserInfo();
             }

@@ -32,7 +32,7 @@ namespace WildAttack
         /// </summary>
         public void onInit()
         {
-            if(Singleton<GameMananger>.GetInstance().CurrentGameType == GameModeType.Single)
+            if(Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 if (AimHandler.ins.bRuning9Axis())
                 {
@@ -67,7 +67,7 @@ namespace WildAttack
                 Instance = null;
             }
 
-            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameModeType.Single)
+            if (Singleton<GameMananger>.GetInstance().CurrentGameType == GameTypeEnum.SinglePlayer)
             {
                 if (AimHandler.ins.bRuning9Axis())
                 {

@@ -91,13 +91,18 @@ namespace UnityEngine.SceneManagement
             s_Names[handle] = registeredName;
             s_Loaded.Add(handle);
             if (mode == LoadSceneMode.Single || s_ActiveHandle == 0 || !s_Loaded.Contains(s_ActiveHandle)) s_ActiveHandle = handle;
-            GameObject[] roots;
+            // The roots the build makes, also those it passes to DontDestroyOnLoad.
+            HashSet<GameObject> before = new HashSet<GameObject>(GameObject.s_All);
+            List<GameObject> roots = new List<GameObject>();
             s_BuildingHandle = handle;
             PlayerLoop.s_Building++;
             try
             {
                 builder();
-                roots = new Scene(handle).GetRootGameObjects();
+                foreach (GameObject go in GameObject.s_All)
+                {
+                    if (!before.Contains(go) && !go.m_Destroyed && !go.m_IsPrefab && go.transform.parent == null) roots.Add(go);
+                }
                 foreach (GameObject root in roots) SerializedReferences.Fill(root);
             }
             finally

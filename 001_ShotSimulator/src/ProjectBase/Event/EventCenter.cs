@@ -50,7 +50,7 @@ namespace ProjectBase.Event
         }
 
 
-        public void RunEvent(string key, BaseEventData eventData, Dictionary<string,EventHandlerItem> dic=null)
+        public void RunEvent(string key, BaseEventData eventData = null, Dictionary<string,EventHandlerItem> dic=null)
         {
             if (dic == null)
                 dic = eventsDic;

@@ -190,7 +190,7 @@ namespace ProjectBase.UI
                 // Any other scheme leaves the popped view alive but untracked.
                 switch (viewCacheScheme)
                 {
-                    case UIViewCacheScheme.Release:
+                    case UIViewCacheScheme.Remove:
                         ReleaseUIview(view);
                         break;
                     case UIViewCacheScheme.Cache:

@@ -5,6 +5,7 @@ using Random = UnityEngine.Random;
 
 namespace ShotSimulator.Tool
 {
+    using Screen = UnityEngine.Screen;
     /// <summary>
     /// 实际项目的工具类库
     /// </summary>
@@ -97,7 +98,7 @@ namespace ShotSimulator.Tool
         /// <param name="diameter">气球直径</param>
         /// <returns></returns>
         public static bool TryGetNonOverlapRamdonPos(List<Vector3> existPos, Vector3 minRange, Vector3 maxRange,
-            float diameter,  out Vector3 randomPos, bool isInt)
+            float diameter,  out Vector3 randomPos, bool isInt = false)
         {
             // Up to 50 positions are tried before giving up.
             bool overlap; 

@@ -22,7 +22,7 @@ namespace ShotSimulator.Train
         /// <summary>
         /// A JSON array of objects, each with x, y and z. One target is kept alive at each entry.
         /// </summary>
-        private readonly string configJsonPath = @"D:\ShotSimulatorCustomizeTrainConfig.json";
+        private readonly string configJsonPath = System.IO.Path.Combine(Application.streamingAssetsPath, "ShotSimulatorCustomizeTrainConfig.json");
 
         public CustomizeTrainHandle(BaseTrainCallBack callBack, Info.BaseTrainInfo info, DifficultyType difficultyType) : base(callBack, info, difficultyType)
         {

@@ -141,13 +141,13 @@ namespace ShotSimulator.Train
 
 			switch(gunStatusEnum)
 			{
-				case BluetoothDeviceStatus.MagazineRemove:
+				case BluetoothDeviceStatus.MagazineSeparation:
 					curTrainHandle.SeparationMagazine();
 					break;
-				case BluetoothDeviceStatus.MagazineInsert:
+				case BluetoothDeviceStatus.MagazineLoading:
 					curTrainHandle.ReloadMagazine();
 					break;
-				case BluetoothDeviceStatus.HammerOpen:
+				case BluetoothDeviceStatus.Chambered:
 					// Opening the hammer is treated as chambering a round.
 					curTrainHandle.IsChambered = true;
 					break;
@@ -209,7 +209,7 @@ namespace ShotSimulator.Train
 			// opens the hammer.
 			if(Input.GetKeyDown(KeyCode.R))
 			{
-				ChangedMagazineStatus(BluetoothDeviceType.Gun, BluetoothDeviceStatus.MagazineInsert);
+				ChangedMagazineStatus(BluetoothDeviceType.Project_Gun, BluetoothDeviceStatus.MagazineLoading);
 			}
 			else if(Input.GetKeyDown(KeyCode.S))
 			{
@@ -225,7 +225,7 @@ namespace ShotSimulator.Train
 
 			if(Input.GetKeyDown(KeyCode.C))
 			{
-				ChangedMagazineStatus(BluetoothDeviceType.Gun, BluetoothDeviceStatus.HammerOpen);
+				ChangedMagazineStatus(BluetoothDeviceType.Project_Gun, BluetoothDeviceStatus.Chambered);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace ShotSimulator.Train
 			// loaded additively, with the action run when loading ends.
 			if (current_EnvScene != string.Empty && current_EnvScene != sceneName)
 			{
-				BaseManager<ScenesManager>.GetInstance().UnloadSceneAsyn(current_EnvScene);
+				BaseManager<ScenesManager>.GetInstance().UnloadSceneAsyn(current_EnvScene, null);
 			}
 
 			if (current_EnvScene != sceneName)

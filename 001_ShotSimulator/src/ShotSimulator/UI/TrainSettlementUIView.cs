@@ -265,8 +265,8 @@ namespace ShotSimulator.UI
         {
             // Mode follows the current tactical-mode flag at display time, not the mode stored
             // with the run.
-            ModeType modeType = ModeType.Standard;
-            if (MonoSingleton<VirtualMouse>.GetInstance().TacticalMode == true) modeType = ModeType.Tactics;
+            ModeType modeType = ModeType.NonTactical;
+            if (MonoSingleton<VirtualMouse>.GetInstance().TacticalMode == true) modeType = ModeType.Tactical;
             // timeFilterType is left at its default. The server decides what period that means.
             RankingFilter rankingFilter = new RankingFilter()
             {

@@ -66,7 +66,7 @@ namespace zaldarel.Bow
             TrackBack = Math.Min(TrackBack, States.Count);
             var index = States.Count - TrackBack;
             State lastState = null;
-            foreach (var i in Extension.Range(TrackBack))
+            foreach (var i in global::zaldarel.Extension.Range(TrackBack))
             {
                 var state = States[index + i];
                 if (lastState != null)

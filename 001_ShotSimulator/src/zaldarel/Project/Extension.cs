@@ -11,6 +11,7 @@ using Vector3 = UnityEngine.Vector3;
 
 namespace zaldarel.Project
 {
+	using Color = UnityEngine.Color;
 	/// <summary>
 	/// 调测数组用的函数
 	/// </summary>

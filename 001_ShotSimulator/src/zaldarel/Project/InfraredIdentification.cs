@@ -8,12 +8,12 @@ using o0.ImageUtility;
 using zaldarel.Geometry2D;
 using System.Value.Utils;
 using o0.Algorithm;
-using System.ValueTuple.Utils;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using Float = zaldarel.Geometry2D.Float;
 
 namespace zaldarel.Project {
+  using Color = UnityEngine.Color;
   public partial class InfraredIdentification {
     public zaldarel.Geometry2D.Vector<int> Size;
     public InfraredIdentification(zaldarel.Geometry2D.Vector<int> Size) {
@@ -72,9 +72,9 @@ namespace zaldarel.Project {
         }
         Color[] pixel = texture.GetPixels();
         Parallel.For(0, Size.x * Size.y, i => {
-          // A null slot means this is the first white frame for that pixel, so it is set rather
+          // A zero slot means this is the first white frame for that pixel, so it is set rather
           // than added to.
-          if (ScreenLocateTexture[i] == null) {
+          if (ScreenLocateTexture[i] == default) {
             ScreenLocateTexture[i] = (pixel[i]).V3();
           } else {
             ScreenLocateTexture[i] += (pixel[i]).V3();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ValueTuple.Utils;
 using zaldarel.Geometry2D.Float;
 
 namespace zaldarel.Project {

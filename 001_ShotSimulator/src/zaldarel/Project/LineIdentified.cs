@@ -1,4 +1,3 @@
-using System.ValueTuple.Utils;
 using zaldarel.Geometry2D.Float;
 
 namespace zaldarel.Project {

@@ -14,6 +14,7 @@ using Line = zaldarel.Geometry2D.Float.Line;
 
 namespace zaldarel.Project
 {
+    using Color = UnityEngine.Color;
     public partial class ScreenIdentification
     {
         private const string TAG = "ScreenIdentification#";
@@ -25,7 +26,7 @@ namespace zaldarel.Project
         private int delay;
         private int maxCapture;
         private int maxDelay;
-        public Vector<int> o0Size => new((int)Size.x, (int)Size.y);
+        public Geometry2D.Vector<int> o0Size => new((int)Size.x, (int)Size.y);
         public Vector Size => ScreenLocate.Main.CameraSize;
         private float areaPercent => locateArea[locateIndex].size.x;
         private int locateIndex = -1;
@@ -226,14 +227,14 @@ namespace zaldarel.Project
             sumTemp.Clear();
         }
 
-        private Vector<float>[] ScreenBlackTexture;
+        private Geometry.Vector<float>[] ScreenBlackTexture;
 
         public void CaptureBlack(Texture2D cam)
         {
             // Buffers are allocated once per pass at the camera size; Reset and LocateScreen null
             // them so a changed camera size gets new arrays.
             if (ScreenBlackTexture == null)
-                ScreenBlackTexture = new Vector<float>[(int)(Size.x * Size.y)];
+                ScreenBlackTexture = new Geometry.Vector<float>[(int)(Size.x * Size.y)];
             var pixel = cam.GetPixels();
             // Assumes the frame has at least Size.x * Size.y pixels; a smaller texture would index
             // past the pixel array.
@@ -243,12 +244,12 @@ namespace zaldarel.Project
                 ScreenBlackTexture[index] = new(color.r, color.g, color.b);
             });
         }
-        private Vector<float>[] ScreenWhiteTexture;
+        private Geometry.Vector<float>[] ScreenWhiteTexture;
 
         public void CaptureWhite(Texture2D cam)
         {
             if (ScreenWhiteTexture == null)
-                ScreenWhiteTexture = new Vector<float>[(int)(Size.x * Size.y)];
+                ScreenWhiteTexture = new Geometry.Vector<float>[(int)(Size.x * Size.y)];
             var pixel = cam.GetPixels();
             Parallel.For(0, (int)(Size.x * Size.y), index =>
             {

@@ -1,6 +1,7 @@
 using System;
 using o0InfraredLocate.CALRAREX;
 using Strings;
+using OrdinalQuadrilateral = zaldarel.Geometry2D.Float.CALRAREXQuadrilateral;
 
 namespace o0InfraredLocate.CALRAREX
 {

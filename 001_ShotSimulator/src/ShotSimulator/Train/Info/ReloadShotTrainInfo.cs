@@ -30,4 +30,16 @@ namespace ShotSimulator.Train.Info
 		}
 
 	}
+
+	/// <summary>
+	/// 微小目标射击 - 难度数据
+	/// </summary>
+	[System.Serializable]
+	public class SmallTargetShotTrainInfoDifficultyData : BaseDifficultyData
+	{
+		/// <summary>
+		/// 目标持续时间
+		/// </summary>
+		public float duration;
+	}
 }

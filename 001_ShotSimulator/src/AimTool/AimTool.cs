@@ -1,0 +1,4 @@
+// Only using lines name this namespace (InputTest.cs, GeneratingTarget.cs).
+namespace AimTool
+{
+}

@@ -1,0 +1,4 @@
+// Only using lines name this namespace (AboutUsView.cs, CourseView.cs).
+namespace Codes.UI.model.sys
+{
+}

@@ -1,0 +1,2 @@
+// Only a using line (DeviceBatteryView.cs) names this namespace; it holds no types.
+namespace EGGBowAPI { }

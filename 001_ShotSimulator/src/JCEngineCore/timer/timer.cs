@@ -1,0 +1,4 @@
+// Only using lines name this namespace (PKMatchView.cs, RoleSelectView.cs).
+namespace JCEngineCore.timer
+{
+}

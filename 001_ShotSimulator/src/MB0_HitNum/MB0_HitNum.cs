@@ -1,0 +1,4 @@
+// Only using lines name this namespace (HomeFrameView.cs).
+namespace MB0_HitNum
+{
+}

@@ -1,0 +1,2 @@
+// Only a using line (zaldarel/Project/InfraredIdentification.cs) names this namespace; it holds no types.
+namespace System.Value.Utils { }

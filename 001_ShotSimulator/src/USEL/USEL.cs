@@ -1,0 +1,4 @@
+// Named by `using` lines only.
+namespace USEL
+{
+}

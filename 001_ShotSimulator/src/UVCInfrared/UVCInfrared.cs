@@ -1,0 +1,4 @@
+// Only using lines name this namespace (SettingsGameView.cs).
+namespace UVCInfrared
+{
+}

@@ -1,0 +1,4 @@
+// Only a using line names this namespace (GameStartView.cs).
+namespace VelnoVel.Localization
+{
+}

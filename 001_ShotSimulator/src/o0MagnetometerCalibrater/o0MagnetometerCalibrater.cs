@@ -1,0 +1,4 @@
+// Only using lines name this namespace (HomeMgr.cs, WildAttack/GameMananger.cs).
+namespace o0MagnetometerCalibrater
+{
+}
