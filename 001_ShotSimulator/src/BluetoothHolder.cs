@@ -18,7 +18,9 @@ public class BluetoothHolder : MonoBehaviour
         DontDestroyOnLoad(go);
         ins = go.AddComponent<BluetoothHolder>();
         go.AddComponent<BluetoothAim>();
-        go.AddComponent<AimHandler>();
+        // AimHandler sets ins in its Start, a frame late for the Home views that start now (the challenge list
+        // asks it at once), so it is set here as well.
+        AimHandler.ins = go.AddComponent<AimHandler>();
         go.AddComponent<ShootCheck>();
     }
 }

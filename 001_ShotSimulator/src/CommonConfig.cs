@@ -127,6 +127,8 @@ public class CommonConfig
     {
         get
         {
+            // The setting GAME_SERVER_URL (e.g. http://127.0.0.1:11432, the stand-in server) comes first.
+            if (System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") is string url) return url + "/ValsaNiaBusinessServer";
             if (CommonConfig.serverType == CommonConfig.ServerType.Produce)
             {
                 if (CommonConfig.serverIndex == 0)

@@ -16,7 +16,7 @@ namespace BelraLio
         private static string localIPAddress = "192.168.0.108";
         private static bool isLocal = false; // 是否使用本地服务器
         private static string serverPath = "/ValsaNiaBusinessServer";
-        private static string serverURL => isLocal ? $"http://{localIPAddress}:11432{serverPath}" : $"https://api.bowserver.example{serverPath}";
+        private static string serverURL => System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") is string url ? url + serverPath : isLocal ? $"http://{localIPAddress}:11432{serverPath}" : $"https://api.bowserver.example{serverPath}";
 
         private string loginToken;
 

@@ -113,6 +113,12 @@ namespace UnityEngine
         // Adds the component and the ones its [RequireComponent] names, without running its life cycle.
         internal Component AddComponentInternal(Type componentType)
         {
+            // As in Unity, a RectTransform takes the place of the Transform rather than joining it.
+            if (componentType == typeof(RectTransform))
+            {
+                if (!(m_Transform is RectTransform)) m_Transform.BecomeRectTransform();
+                return m_Transform;
+            }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })

@@ -7,21 +7,19 @@ namespace zaldarel.Bow
 {
     public partial class o09AxisAfterXiaMenFromDll
     {
-        private (Vector<double>, Vector<double>, Vector<double>, double) LastIMUInfo;
-
         /// <summary>
         /// Decodes one packet, stores it as the newest state and fuses it with the one before.
-        /// While the pre-processor has no new sample it hands back its last one, and then the
-        /// current attitude is returned unchanged; identity until two states exist.
+        /// Until the pre-processor has decoded a sample it hands back an empty one, and then the
+        /// current attitude is returned unchanged; identity until two states exist. Once decoding
+        /// runs every packet is a new sample, even one equal to the last (a device at rest).
         /// </summary>
         public Quaternion Update(IEnumerable<byte> gyrByte, IEnumerable<byte> accByte, IEnumerable<byte> magByte, byte min, byte sec, byte ms1, byte ms2)
         {
             var info = Attitude.Update(gyrByte, accByte, magByte, min, sec, ms1, ms2);
-            if (info.Equals(LastIMUInfo))
+            if (info.Equals(default((Vector<double>, Vector<double>, Vector<double>, double))))
             {
                 return States.Count == 0 ? Quaternion.Identity : States.Last().Qua;
             }
-            LastIMUInfo = info;
             var Last = States.LastOrDefault() ?? new State();
             var state = new State
             {

@@ -1,0 +1,161 @@
+// The start: plays the host's part of a Unity player and no more. It sets the engine stand-in's folders from
+// settings, points the game's server URLs at 127.0.0.1, registers the scenes and prefabs (Scenes.cs), calls the
+// [RuntimeInitializeOnLoadMethod] methods around loading scene Entry, and runs frames. Between frames it reads
+// typed commands on standard input, one a line (the end of the input quits):
+//   frames N              run N frames, 1/60 s of real time each (an empty line runs one)
+//   click <object>        click a UI object: its name, or a path of names (LoginView/Login)
+//   type <object> <text>  type the text into an input field
+//   key <KeyCode>         press a key (down for a frame, then up)
+//   device <id> <name>    put a simulated BLE device in range (a bow or gun the game can connect)
+//   ble <hex bytes>       the connected simulated device sends that packet
+//   show                  print the active objects with their texts and values
+//   quit
+// Commands other than frames, show and quit run one frame after them. Debug.Log goes to standard output, the
+// stack traces of exceptions to standard error.
+// Settings (environment variables): UNITY_ASSETS_FOLDER (default <repo>/Assets), UNITY_PERSISTENT_DATA_PATH
+// (default <repo>/PersistentData), GAME_SERVER_URL (default http://127.0.0.1:11432, where stubs/GameServer
+// listens unless told otherwise; with no server there, the game simply fails to reach it).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Program
+    {
+        static readonly List<string> s_Devices = new List<string>();
+
+        public static void Main()
+        {
+            string repo = Path.GetDirectoryName(Path.GetDirectoryName(SourceFile()));
+            EngineHost.AssetsFolder = Environment.GetEnvironmentVariable("UNITY_ASSETS_FOLDER") ?? Path.Combine(repo, "Assets");
+            EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? Path.Combine(repo, "PersistentData");
+            Directory.CreateDirectory(EngineHost.PersistentDataPath);
+            if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null) Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:11432");
+            Application.logMessageReceived += (c, stack, t) => { if (t == LogType.Exception) Console.Error.WriteLine(stack); };
+            Scenes.Register();
+            EngineHost.Start("Entry", typeof(Entry).Assembly);
+            Frames(1);
+            string line;
+            while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                try
+                {
+                    if (!Run(line.Trim())) break;
+                }
+                catch (Exception e)
+                {
+                    // A bad command, or a handler that throws on a click, is logged, as Unity's event system does.
+                    Debug.LogException(e);
+                }
+            }
+        }
+
+        static string SourceFile([CallerFilePath] string file = "") { return file; }
+
+        static bool Run(string line)
+        {
+            string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string arg = words.Length > 1 ? words[1] : "";
+            switch (words.Length == 0 ? "frames" : words[0])
+            {
+                case "quit":
+                    return false;
+                case "frames":
+                    Frames(arg.Length == 0 ? 1 : int.Parse(arg));
+                    return true;
+                case "show":
+                    Show();
+                    return true;
+                case "click":
+                    Say(Find(arg) is GameObject target && EngineHost.ClickObject(target), line);
+                    break;
+                case "type":
+                    string[] parts = arg.Split(' ', 2);
+                    Say(Find(parts[0]) is GameObject field && EngineHost.TypeText(field, parts.Length > 1 ? parts[1] : ""), line);
+                    break;
+                case "key":
+                    EngineHost.PressKey(Enum.Parse<KeyCode>(arg, true));
+                    break;
+                case "device":
+                    string[] device = arg.Split(' ', 2);
+                    BleApi.AddDevice(device[0], device.Length > 1 ? device[1] : device[0]);
+                    s_Devices.Add(device[0]);
+                    break;
+                case "ble":
+                    byte[] packet = Convert.FromHexString(arg.Replace(" ", ""));
+                    Say(s_Devices.Count(id => BleApi.Notify(id, packet)) > 0, line);
+                    break;
+                default:
+                    Console.WriteLine("> unknown command: " + line);
+                    return true;
+            }
+            Frames(1);
+            return true;
+        }
+
+        // Frames at the pace of a player, one each FrameStep of real time, so the server and the devices have
+        // the time they take.
+        static void Frames(int count)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+            {
+                EngineHost.RunFrame();
+                int wait = (int)((i + 1) * EngineHost.FrameStep * 1000 - clock.ElapsedMilliseconds);
+                if (wait > 0) Thread.Sleep(wait);
+            }
+        }
+
+        static void Say(bool done, string line) { Console.WriteLine((done ? "> done: " : "> failed: ") + line); }
+
+        // An active object by name, or by a path of names from a root or from any object on the way down.
+        static GameObject Find(string path)
+        {
+            string[] names = path.Split('/', 2);
+            Transform found = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .Select(t => t.name != names[0] ? null : names.Length == 1 ? t : t.Find(names[1])).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy);
+            return found == null ? null : found.gameObject;
+        }
+
+        // The active objects of every loaded scene, DontDestroyOnLoad ones too, as an indented tree.
+        static void Show()
+        {
+            Console.WriteLine("> scene " + SceneManager.GetActiveScene().name);
+            foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.hideFlags == HideFlags.None))
+            {
+                Show(root, 1);
+            }
+        }
+
+        static void Show(Transform t, int depth)
+        {
+            Console.WriteLine(new string(' ', 2 * depth) + t.name + Values(t.gameObject));
+            for (int i = 0; i < t.childCount; i++)
+            {
+                if (t.GetChild(i).gameObject.activeSelf) Show(t.GetChild(i), depth + 1);
+            }
+        }
+
+        static string Values(GameObject go)
+        {
+            string s = "";
+            if (go.GetComponent<Text>() is Text text) s += " \"" + text.text + "\"";
+            if (go.GetComponent<TMP_Text>() is TMP_Text tmp) s += " \"" + tmp.text + "\"";
+            if (go.GetComponent<InputField>() is InputField input) s += " [input \"" + input.text + "\"]";
+            if (go.GetComponent<TMP_InputField>() is TMP_InputField tmpInput) s += " [input \"" + tmpInput.text + "\"]";
+            if (go.GetComponent<Toggle>() is Toggle toggle) s += " [toggle " + (toggle.isOn ? "on" : "off") + "]";
+            if (go.GetComponent<Slider>() is Slider slider) s += " [slider " + slider.value + "]";
+            if (go.GetComponent<Dropdown>() is Dropdown dropdown) s += " [dropdown " + dropdown.value + "]";
+            if (go.GetComponent<Button>() is Button button) s += button.interactable ? " [button]" : " [button, off]";
+            return s;
+        }
+    }
+}

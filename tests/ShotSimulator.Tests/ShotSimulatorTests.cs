@@ -1,0 +1,213 @@
+using ProjectBase.Event;
+using ShotSimulator.Event;
+using ShotSimulator.Screen;
+using ShotSimulator.Target;
+using ShotSimulator.Train;
+using ShotSimulator.Train.Info;
+using UnityEngine;
+using Xunit;
+
+namespace ShotSimulator.Tests;
+
+public class ShotSimulatorTests
+{
+    static readonly List<string> Errors = new();
+
+    static ShotSimulatorTests()
+    {
+        Application.logMessageReceived += (text, stack, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
+        };
+    }
+
+    // ShotSimulatorScene with Main, the UI layers and the virtual mouse; the drill list is open.
+    static TrainTaskLoader Open()
+    {
+        Errors.Clear();
+        EventCenter.GetInstance().Reset();
+        Player.Scenes.Register();
+        UnityEngine.Random.InitState(9);
+        EngineHost.LoadScene("ShotSimulatorScene");
+        EngineHost.RunFrames(2);
+        return TrainTaskLoader.GetInstance();
+    }
+
+    // Chooses a drill on Standard as TrainTaskDetailUIView does and waits out the countdown.
+    static BaseTrainHandle Start(TrainTaskLoader loader, string drill)
+    {
+        loader.PrepareTrain(loader.TrainInfos.Single(i => i.name == drill), DifficultyType.Standard);
+        for (int i = 0; i < 600 && !(loader.CurTrainHandle?.IsRunning ?? false); i++) EngineHost.RunFrame();
+        Assert.True(loader.CurTrainHandle.IsRunning, string.Join("\n", Errors));
+        return loader.CurTrainHandle;
+    }
+
+    // Puts the infrared cursor on a world point (or off every target) and fires with the mouse.
+    static void Shoot(Vector3? at)
+    {
+        VirtualMouse.GetInstance().screenPos = at.HasValue ? (Vector2)Camera.main.WorldToScreenPoint(at.Value) : new Vector2(2, 2);
+        EngineHost.RunFrame();
+        EngineHost.Click(0);
+        EngineHost.RunFrames(2);
+    }
+
+    static double Metric(BaseTrainHandle handle, MetricsType type) => handle.GetTrainResultData().GetMetrics(type).value;
+
+    [Fact]
+    public void EveryDrillAssetStartsItsHandleWithTheDevicesFirearm()
+    {
+        using var engine = new Engine();
+        var loader = Open();
+        Assert.Equal(19, loader.TrainInfos.Length);
+        Assert.Equal(FirearmDeviceType.M9, loader.CurFirearmData.firearmDeviceType);
+        foreach (var info in loader.TrainInfos)
+        {
+            var handle = Start(loader, info.name);
+            Assert.Equal(info.trainHandleClassName, handle.GetType().FullName);
+            Assert.Same(loader.CurFirearmData, handle.FirearmData);
+            Shoot(null);
+            loader.FinishTrain();
+            EngineHost.RunFrame();
+            Assert.True(Errors.Count == 0, info.name + ": " + string.Join("\n", Errors));
+        }
+    }
+
+    [Fact]
+    public void GridShotScoresHitsAndMissesThroughTheRaycastAndReportsItsMetrics()
+    {
+        using var engine = new Engine();
+        var loader = Open();
+        ScreenEffectManager.GetInstance().SetTargetColorIndex(1);
+        var handle = Start(loader, "GridShotTrainInfo");
+        var targets = UnityEngine.Object.FindObjectsOfType<SphereShotTarget>();
+        Assert.Equal(3, targets.Length);
+        Assert.All(targets, t => Assert.Equal(Color.cyan, t.GetComponentInChildren<MeshRenderer>().material.color));
+
+        Shoot(targets[0].transform.position);              // 10 + best hit 5 within 0.8 s of the start
+        Assert.False(targets[0]);
+        Assert.Equal(15, Metric(handle, MetricsType.Score));
+        Shoot(null);                                        // a miss costs ceil(10 x 0.5)
+        Assert.Equal(10, Metric(handle, MetricsType.Score));
+        Assert.Equal(0.5, Metric(handle, MetricsType.Precision));
+        Assert.Equal(Train.Info.ValueType.Percentage, handle.GetTrainResultData().GetMetrics(MetricsType.Precision).valueType);
+
+        loader.SetContinueOrPauseTrain(true);               // paused: shots are dropped, the clock stops
+        float left = handle.m_TaskTimer.remainingTime;
+        Shoot(targets[1].transform.position);
+        Assert.True(targets[1]);
+        Assert.Equal(left, handle.m_TaskTimer.remainingTime);
+        loader.SetContinueOrPauseTrain(false);
+
+        EngineHost.RunFrames(60 * 60);
+        Assert.True(handle.IsComplete, string.Join("\n", Errors));
+        Assert.Equal(1, Metric(handle, MetricsType.KillTotal));
+        Assert.Equal(4, Metric(handle, MetricsType.Target));     // the 3 first spheres and the one that replaced the hit
+        Assert.Equal(60, Metric(handle, MetricsType.TimeToKill));
+        Assert.Equal(0.02, Metric(handle, MetricsType.Kill_Sec));
+        Assert.Equal(10, Metric(handle, MetricsType.Score));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<SphereShotTarget>());
+    }
+
+    [Fact]
+    public void ReloadDrillSpendsTheMagazineAndTimesTheReload()
+    {
+        using var engine = new Engine();
+        var loader = Open();
+        var bullets = new List<int>();
+        var magazine = new List<MagazineStateEventData>();
+        int empty = 0, unchambered = 0;
+        EventCenter.GetInstance().RegisterEvent("OnBulletNumsChanged", e => bullets.Add(((BulletNumsEventData)e).magazineBulletNums));
+        EventCenter.GetInstance().RegisterEvent("OnMagazineStateChanged", e => magazine.Add((MagazineStateEventData)e));
+        EventCenter.GetInstance().RegisterEvent("OnShootWitchEmptyBullets", e => empty++);
+        EventCenter.GetInstance().RegisterEvent("OnShootWitchChamberEmpty", e => unchambered++);
+        var handle = Start(loader, "ReloadShotTrainInfo");
+        Assert.Equal(new[] { 15 }, bullets);                // the M9's magazine, chambered
+        Assert.True(handle.IsChambered);
+
+        for (int i = 0; i < 16; i++) Shoot(null);           // 15 rounds, then an empty click
+        Assert.Equal(Enumerable.Range(0, 16).Reverse(), bullets);
+        Assert.Equal(1, empty);
+        Assert.False(handle.IsChambered);
+
+        EngineHost.PressKey(KeyCode.S);                      // magazine out, 1.5 s, magazine in
+        EngineHost.RunFrames(90);
+        EngineHost.PressKey(KeyCode.R);
+        EngineHost.RunFrames(2);
+        Assert.Equal(new[] { MagazineState.Separation, MagazineState.ReLoad }, magazine.Select(m => m.state));
+        Assert.Equal(1.5, magazine[1].reloadedTime, 1);
+        Assert.Equal(15, handle.MagazineBulletNums);
+
+        Shoot(null);                                        // still needs the slide
+        Assert.Equal(1, unchambered);
+        EngineHost.PressKey(KeyCode.C);
+        EngineHost.RunFrames(2);
+        Shoot(null);
+        Assert.Equal(14, handle.MagazineBulletNums);
+
+        EngineHost.RunFrames(60 * 60);
+        Assert.True(handle.IsComplete);
+        Assert.Equal(1.5, Metric(handle, MetricsType.ReloadTime), 1);
+    }
+
+    [Fact]
+    public void ObserveDrillEndsWhenItsTargetCountRunsOut()
+    {
+        using var engine = new Engine();
+        var loader = Open();
+        var left = new List<int>();
+        EventCenter.GetInstance().RegisterEvent("OnExecutingTrainDataUpdated", e => left.Add(((ExecutingTrainEventData)e).currentNumber));
+        var handle = Start(loader, "ObserveShotTrainInfo");  // 20 targets, each left to time out
+        for (int i = 0; i < 60 * 200 && !handle.IsComplete; i++) EngineHost.RunFrame();
+        Assert.True(handle.IsComplete);
+        Assert.Equal(Enumerable.Range(0, 21).Reverse(), left);
+    }
+
+    [Fact]
+    public void SphereTargetLosesHealthPerClickOrPerSecondOfHoverAndFollowsItsPath()
+    {
+        using var engine = new Engine();
+        var target = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/SphereTarget")).GetComponent<SphereShotTarget>();
+        var color = target.GetComponentInChildren<MeshRenderer>().material;
+        target.IsRunning = true;
+        target.Init(3, ReduceHealthTriggerType.OnClick, true, ReduceHealthType.Per, MotionType.None, Vector3.one);
+        target.OnEnter();
+        Assert.Equal(target.onHoveringColor, color.color);
+        target.OnHovering();
+        target.OnClick();
+        Assert.Equal(2, target.CurHealth);
+        Assert.Equal(target.onClickColor, color.color);
+        target.OnExit();
+        Assert.Equal(target.defaultColor, color.color);
+
+        var path = new List<Vector3> { new(1, 0, 0), new(2, 0, 0), new(3, 0, 0) };
+        target.Init(2, ReduceHealthTriggerType.OnHovering, true, ReduceHealthType.Time, MotionType.Foreach, Vector3.zero, path, 6f);
+        for (int i = 0; i < 60; i++)                        // one second on it: 6 units along 0→1→2→3→1→2
+        {
+            EngineHost.RunFrame();
+            target.OnHovering();
+        }
+        Assert.Equal(1, target.CurHealth, 3);
+        Assert.Equal(new Vector3(2, 0, 0), target.transform.position);
+        Assert.Equal(2, target.curTargetPosIndex);
+
+        target.curTargetPosIndex = 0;
+        target.Init(1, ReduceHealthTriggerType.OnClick, true, ReduceHealthType.Per, MotionType.PingPong, Vector3.zero, path, 6f);
+        EngineHost.RunFrames(60);                           // 0→1→2→3→2→1→2
+        Assert.Equal(new Vector3(2, 0, 0), target.transform.position);
+        target.IsRunning = false;                           // a stopped target stands and takes no hits
+        EngineHost.RunFrames(10);
+        target.OnClick();
+        Assert.Equal(new Vector3(2, 0, 0), target.transform.position);
+        Assert.Equal(1, target.CurHealth);
+    }
+
+    [Fact]
+    public void SettlementRadarRatesAMetricAcrossItsStages()
+    {
+        var timeToKill = new List<float> { 5, 3, 2, 1, 0.5f };   // GridShot's stages: lower is better
+        Assert.Equal(0.375f, new GraphData("", 2.5f, timeToKill).Rate, 4);
+        Assert.Equal(1f, new GraphData("", 0.1f, timeToKill).Rate, 4);
+        Assert.Equal(0f, new GraphData("", float.PositiveInfinity, timeToKill).Rate);
+        Assert.Equal(0f, new GraphData("", 1, new List<float> { 0 }).Rate);
+    }
+}
