@@ -112,6 +112,12 @@ namespace Player
             EngineHost.RegisterPrefab("SphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SmallSphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SpiderObj", go => Child(go, "Spider"));
+            // A metric's row on the settlement screen: its name from the string table and its value.
+            EngineHost.RegisterPrefab("MetricsItem", go =>
+            {
+                Child(go, "MetricsTypeText").AddComponent<Text>().gameObject.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+                Child(go, "ValueText").AddComponent<Text>();
+            });
         }
 
         static void Scene(string name, Type driver)

@@ -5,6 +5,7 @@ using ShotSimulator.Target;
 using ShotSimulator.Train;
 using ShotSimulator.Train.Info;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using Xunit;
 
 namespace ShotSimulator.Tests;
@@ -77,6 +78,7 @@ public class ShotSimulatorTests
     {
         using var engine = new Engine();
         var loader = Open();
+        LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale(new UnityEngine.Localization.LocaleIdentifier("en"));
         ScreenEffectManager.GetInstance().SetTargetColorIndex(1);
         var handle = Start(loader, "GridShotTrainInfo");
         var targets = UnityEngine.Object.FindObjectsOfType<SphereShotTarget>();
@@ -106,6 +108,17 @@ public class ShotSimulatorTests
         Assert.Equal(0.02, Metric(handle, MetricsType.Kill_Sec));
         Assert.Equal(10, Metric(handle, MetricsType.Score));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<SphereShotTarget>());
+
+        // The settlement screen: a row and a radar label per metric, named from the string table.
+        var settlement = (UI.TrainSettlementUIView)ProjectBase.UI.UIManager.GetInstance().GetOnShowUIView("TrainSettlementUIView");
+        int count = handle.GetTrainResultData().metricsDic.Count;
+        Assert.Equal(count, settlement.m_MetricsDataItemConetnt.childCount);
+        var row = settlement.m_MetricsDataItemConetnt.GetChild(0);
+        Assert.Equal("Score", row.Find("MetricsTypeText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("10", row.Find("ValueText").GetComponent<UnityEngine.UI.Text>().text);
+        var labels = settlement.radar.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
+        Assert.Contains($"<color=#F2E9B3>Precision</color>\n{0.5:P0}", labels);
+        Assert.Equal(count, labels.Count(l => l.StartsWith("<color=")));
     }
 
     [Fact]
