@@ -20,7 +20,13 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return new Tweener(duration, null, () =>
+            return To(null, getter, setter, endValue, duration);
+        }
+
+        // The same, for a shortcut: the tween dies with its target.
+        internal static Tweener To(UnityEngine.Object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            return new Tweener(duration, target, () =>
             {
                 float start = getter();
                 return t => setter(start + (endValue - start) * t);

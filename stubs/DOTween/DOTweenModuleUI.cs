@@ -9,30 +9,22 @@ namespace DG.Tweening
     {
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.color.a, v =>
             {
-                float start = target.color.a;
-                return t =>
-                {
-                    Color c = target.color;
-                    c.a = start + (endValue - start) * t;
-                    target.color = c;
-                };
-            });
+                Color p = target.color;
+                p.a = v;
+                target.color = p;
+            }, endValue, duration);
         }
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.anchoredPosition.x, v =>
             {
-                float start = target.anchoredPosition.x;
-                return t =>
-                {
-                    Vector2 p = target.anchoredPosition;
-                    p.x = start + (endValue - start) * t;
-                    target.anchoredPosition = p;
-                };
-            });
+                Vector2 p = target.anchoredPosition;
+                p.x = v;
+                target.anchoredPosition = p;
+            }, endValue, duration);
         }
     }
 }

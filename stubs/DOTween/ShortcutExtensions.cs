@@ -20,44 +20,32 @@ namespace DG.Tweening
 
         public static Tweener DOMoveX(this Transform target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.position.x, v =>
             {
-                float start = target.position.x;
-                return t =>
-                {
-                    Vector3 p = target.position;
-                    p.x = start + (endValue - start) * t;
-                    target.position = p;
-                };
-            });
+                Vector3 p = target.position;
+                p.x = v;
+                target.position = p;
+            }, endValue, duration);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.localPosition.x, v =>
             {
-                float start = target.localPosition.x;
-                return t =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.x = start + (endValue - start) * t;
-                    target.localPosition = p;
-                };
-            });
+                Vector3 p = target.localPosition;
+                p.x = v;
+                target.localPosition = p;
+            }, endValue, duration);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.localPosition.y, v =>
             {
-                float start = target.localPosition.y;
-                return t =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.y = start + (endValue - start) * t;
-                    target.localPosition = p;
-                };
-            });
+                Vector3 p = target.localPosition;
+                p.y = v;
+                target.localPosition = p;
+            }, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -71,16 +59,12 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            return new Tweener(duration, target, () =>
+            return DOTween.To(target, () => target.localScale.x, v =>
             {
-                float start = target.localScale.x;
-                return t =>
-                {
-                    Vector3 s = target.localScale;
-                    s.x = start + (endValue - start) * t;
-                    target.localScale = s;
-                };
-            });
+                Vector3 p = target.localScale;
+                p.x = v;
+                target.localScale = p;
+            }, endValue, duration);
         }
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration)
