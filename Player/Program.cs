@@ -6,8 +6,14 @@
 //   click <object>        click a UI object: its name, or a path of names (LoginView/Login)
 //   type <object> <text>  type the text into an input field
 //   key <KeyCode>         press a key (down for a frame, then up)
+//   drag <object> <dx> <dy>  drag a UI object by that many pixels (press, move, release)
+//   mouse <x> <y>         move the pointer to that screen point (Input.mousePosition)
+//   set <object> <value>  set a Slider's, Dropdown's or Toggle's value (true/false), firing its change event
+//   save <object> <file>  write the picture that an Image or RawImage shows to a PNG file
 //   device <id> <name>    put a simulated BLE device in range (a bow or gun the game can connect)
-//   ble <hex bytes>       the connected simulated device sends that packet
+//   ble [<id>] <hex bytes>  that simulated device sends the packet (without an id, each one put in range does)
+//   scene <name>          load a scene, as the editor plays an open scene (GameDouble and WildAttackDouble, which
+//                         no code loads)
 //   show                  print the active objects with their texts and values
 //   quit
 // Commands other than frames, show and quit run one frame after them. Debug.Log goes to standard output, the
@@ -60,7 +66,8 @@ namespace Player
 
         static string SourceFile([CallerFilePath] string file = "") { return file; }
 
-        static bool Run(string line)
+        // One typed command (the tests type theirs here too); false for quit.
+        public static bool Run(string line)
         {
             string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string arg = words.Length > 1 ? words[1] : "";
@@ -84,14 +91,35 @@ namespace Player
                 case "key":
                     EngineHost.PressKey(Enum.Parse<KeyCode>(arg, true));
                     break;
+                case "drag":
+                    string[] drag = arg.Split(' ');
+                    Say(Find(drag[0]) is GameObject handle && EngineHost.DragObject(handle, new Vector2(float.Parse(drag[1]), float.Parse(drag[2]))), line);
+                    break;
+                case "mouse":
+                    string[] point = arg.Split(' ');
+                    EngineHost.MousePosition = new Vector3(float.Parse(point[0]), float.Parse(point[1]));
+                    break;
+                case "set":
+                    string[] set = arg.Split(' ', 2);
+                    Say(Find(set[0]) is GameObject control && Set(control, set[1]), line);
+                    break;
+                case "save":
+                    string[] save = arg.Split(' ', 2);
+                    Say(Find(save[0]) is GameObject picture && Save(picture, save[1]), line);
+                    break;
+                case "scene":
+                    SceneManager.LoadScene(arg);
+                    break;
                 case "device":
                     string[] device = arg.Split(' ', 2);
                     BleApi.AddDevice(device[0], device.Length > 1 ? device[1] : device[0]);
                     s_Devices.Add(device[0]);
                     break;
                 case "ble":
-                    byte[] packet = Convert.FromHexString(arg.Replace(" ", ""));
-                    Say(s_Devices.Count(id => BleApi.Notify(id, packet)) > 0, line);
+                    string[] ble = arg.Split(' ', 2);
+                    bool one = ble.Length > 1 && s_Devices.Contains(ble[0]);
+                    byte[] packet = Convert.FromHexString((one ? ble[1] : arg).Replace(" ", ""));
+                    Say((one ? new List<string> { ble[0] } : s_Devices).Count(id => BleApi.Notify(id, packet)) > 0, line);
                     break;
                 default:
                     Console.WriteLine("> unknown command: " + line);
@@ -112,6 +140,23 @@ namespace Player
                 int wait = (int)((i + 1) * EngineHost.FrameStep * 1000 - clock.ElapsedMilliseconds);
                 if (wait > 0) Thread.Sleep(wait);
             }
+        }
+
+        static bool Set(GameObject go, string value)
+        {
+            if (go.GetComponent<Slider>() is Slider slider) slider.value = float.Parse(value);
+            else if (go.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = int.Parse(value);
+            else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = bool.Parse(value);
+            else return false;
+            return true;
+        }
+
+        static bool Save(GameObject go, string file)
+        {
+            Texture2D picture = go.GetComponent<RawImage>()?.texture as Texture2D ?? go.GetComponent<Image>()?.sprite?.texture;
+            if (picture == null) return false;
+            File.WriteAllBytes(file, picture.EncodeToPNG());
+            return true;
         }
 
         static void Say(bool done, string line) { Console.WriteLine((done ? "> done: " : "> failed: ") + line); }

@@ -1,5 +1,6 @@
 // Stand-in for Best HTTP's HTTPUpdateDelegator (BestHTTP): the hidden DontDestroyOnLoad component that hands
 // the events of the network threads to the engine's main thread, in its Update (so one frame after they came).
+// Events for a delegator that is gone (the player ended) are dropped.
 using System;
 using System.Collections.Concurrent;
 using UnityEngine;
@@ -8,29 +9,30 @@ namespace BestHTTP
 {
     public sealed class HTTPUpdateDelegator : MonoBehaviour
     {
-        static readonly ConcurrentQueue<Action> s_Events = new ConcurrentQueue<Action>();
+        readonly ConcurrentQueue<Action> m_Events = new ConcurrentQueue<Action>();
         static HTTPUpdateDelegator s_Instance;
 
-        // Called on the main thread before the first network work starts.
-        internal static void CheckInstance()
+        // Called on the main thread before network work starts; gives the delegator that runs its events.
+        internal static HTTPUpdateDelegator CheckInstance()
         {
-            if (s_Instance) return;
+            if (s_Instance) return s_Instance;
             GameObject go = new GameObject("HTTP Update Delegator");
             go.hideFlags = HideFlags.HideAndDontSave;
             DontDestroyOnLoad(go);
             s_Instance = go.AddComponent<HTTPUpdateDelegator>();
+            return s_Instance;
         }
 
         // Any thread: runs the event on the main thread at the next frame.
-        internal static void Post(Action e)
+        internal void Post(Action e)
         {
-            s_Events.Enqueue(e);
+            m_Events.Enqueue(e);
         }
 
         void Update()
         {
-            int count = s_Events.Count;
-            while (count-- > 0 && s_Events.TryDequeue(out Action e)) e();
+            int count = m_Events.Count;
+            while (count-- > 0 && m_Events.TryDequeue(out Action e)) e();
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for DOTween's hidden runner component (DG.Tweening, Demigiant): its Update plays the tweens once a
-// frame.
+// frame; when it is destroyed, the tweens are killed.
 using UnityEngine;
 
 namespace DG.Tweening
@@ -9,6 +9,12 @@ namespace DG.Tweening
         void Update()
         {
             DOTween.Update();
+        }
+
+        // It goes only when the player ends, and its tweens with it.
+        void OnDestroy()
+        {
+            DOTween.KillAll();
         }
     }
 }

@@ -18,8 +18,6 @@ namespace ShotSimulator.Tests
         public GameEnv()
         {
             Application.logMessageReceived += Log;
-            // A run that an earlier test ended by Application.Quit (an expired login) starts again.
-            typeof(EngineHost).GetProperty(nameof(EngineHost.QuitRequested)).SetValue(null, false);
             UnityEngine.Object.DontDestroyOnLoad(devices);
             devices.AddComponent<AimHandler>();
             devices.AddComponent<ShootCheck>();

@@ -2,8 +2,9 @@ using UnityEngine;
 
 namespace ShotSimulator.Tests
 {
-    // Shared engine setup: `using var engine = new Engine();` gives a fresh PersistentDataPath (so fresh
-    // PlayerPrefs), AssetsFolder = the repo's Assets/, and an empty scene; Dispose loads the empty scene again.
+    // Shared engine setup: `using var engine = new Engine();` gives a new run of the player (no object of an earlier
+    // test is left, DontDestroyOnLoad ones included), a fresh PersistentDataPath (so fresh PlayerPrefs),
+    // AssetsFolder = the repo's Assets/, and an empty scene; Dispose ends the run.
     // Unless GameServerFixture has set it, the setting GAME_SERVER_URL points at a closed port of 127.0.0.1, so
     // the game's server calls fail at once and none goes to an address that the code names.
     public sealed class Engine : IDisposable
@@ -19,6 +20,7 @@ namespace ShotSimulator.Tests
             EngineHost.AssetsFolder = Path.Combine(RepoRoot, "Assets");
             EngineHost.PersistentDataPath = DataPath;
             if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null) Environment.SetEnvironmentVariable("GAME_SERVER_URL", NoServer);
+            EngineHost.Reset();
             Empty();
         }
 
@@ -30,7 +32,7 @@ namespace ShotSimulator.Tests
 
         public void Dispose()
         {
-            Empty();
+            EngineHost.Reset();
             Directory.Delete(DataPath, true);
         }
 

@@ -23,7 +23,7 @@ namespace VelnoVel
                 }
                 if (!_instance)
                 {
-                    GameObject go = new GameObject(typeof(T).Name, typeof(RectTransform), typeof(Canvas));
+                    GameObject go = new GameObject(typeof(T).Name, typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster));
                     _instance = go.AddComponent<T>();
                 }
                 return _instance;

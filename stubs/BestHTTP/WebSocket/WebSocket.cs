@@ -1,6 +1,6 @@
 // Stand-in for Best HTTP's WebSocket client (BestHTTP.WebSocket): a System.Net.WebSockets.ClientWebSocket.
 // Open connects in the background; OnOpen, OnMessage (text), OnBinary, OnClosed (code, reason) and OnError
-// come on the engine's main thread at the next frame. Send and Close go out in the order they were called.
+// come on the engine's main thread at the next frame (none once the player that opened it has ended). Send and Close go out in the order they were called.
 // StartPingThread keeps the connection alive with pings. InternalRequest.Response holds the server's answer
 // to the upgrade request.
 using System;
@@ -20,6 +20,7 @@ namespace BestHTTP.WebSocket
         readonly ClientWebSocket m_Socket = new ClientWebSocket();
         readonly object m_Lock = new object();
         Task m_Chain = Task.CompletedTask;
+        HTTPUpdateDelegator m_Delegator;
 
         public Action<WebSocket> OnOpen;
         public Action<WebSocket, string> OnMessage;
@@ -39,7 +40,7 @@ namespace BestHTTP.WebSocket
 
         public void Open()
         {
-            HTTPUpdateDelegator.CheckInstance();
+            m_Delegator = HTTPUpdateDelegator.CheckInstance();
             m_Socket.Options.KeepAliveInterval = StartPingThread ? TimeSpan.FromSeconds(1) : TimeSpan.Zero;
             m_Socket.Options.CollectHttpResponseDetails = true;
             Chain(Connect);
@@ -82,7 +83,7 @@ namespace BestHTTP.WebSocket
 
         void Raise(Action e)
         {
-            HTTPUpdateDelegator.Post(e);
+            m_Delegator?.Post(e);
         }
 
         async Task Connect()

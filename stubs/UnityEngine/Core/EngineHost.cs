@@ -8,11 +8,12 @@
 //   Scenes:   RegisterScene(name, build) registers a scene: build creates its root objects and components.
 //             Start(firstScene, assemblies) calls the [RuntimeInitializeOnLoadMethod] methods of those
 //             assemblies around loading the first scene. RegisterPrefab(name, build) says what the prefab of that
-//             name (the last segment of a Resources path) carries: build adds its components. LoadScene(name) loads a scene at once.
+//             name (the last segment of a Resources path), or of that whole path, carries: build adds its components. LoadScene(name) loads a scene at once.
 //             SceneManager.GetActiveScene().GetRootGameObjects() lists what is loaded.
 //   Frames:   RunFrame() runs one frame, RunFrames(n) runs n; QuitRequested turns true on Application.Quit.
+//             Reset() starts a new run, as after a quit and a new start of the player.
 //   Input:    for the next frame: KeyDown/KeyUp/PressKey(KeyCode), MousePosition, MouseDown/MouseUp/Click(button),
-//             ClickObject(go) and TypeText(go, text) click or type into a UI object at once.
+//             ClickObject(go), TypeText(go, text) and DragObject(go, delta) click, type into or drag a UI object at once.
 //             SetAxis(name, value), SetTouch(fingerId, position) (a touch begins or moves), EndTouch(fingerId). UnityEngine.Random.InitState(seed) makes random numbers repeatable.
 using System;
 using System.Collections.Generic;
@@ -94,6 +95,19 @@ namespace UnityEngine
             for (int i = 0; i < count && !QuitRequested; i++) RunFrame();
         }
 
+        // Every object goes, DontDestroyOnLoad, hidden and prefab ones too, with their coroutines and timers; the loaded
+        // assets load anew, no key is held, and QuitRequested is false again.
+        public static void Reset()
+        {
+            foreach (GameObject go in GameObject.s_All.ToArray())
+            {
+                if (go.transform.parent == null) Object.DestroyImmediate(go);
+            }
+            Resources.s_Loaded.Clear();
+            Input.Reset();
+            QuitRequested = false;
+        }
+
         public static void KeyDown(KeyCode key) { Input.s_PendingDown.Add(key); }
         public static void KeyUp(KeyCode key) { Input.s_PendingUp.Add(key); }
 
@@ -111,6 +125,7 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) { Input.s_Axes[axisName] = value; }
         public static bool ClickObject(GameObject go) { return EventSystems.UIHost.Click(go); }
         public static bool TypeText(GameObject go, string text) { return EventSystems.UIHost.Type(go, text); }
+        public static bool DragObject(GameObject go, Vector2 delta) { return EventSystems.UIHost.Drag(go, delta); }
         public static void SetTouch(int fingerId, Vector2 position) { Input.s_PendingTouches[fingerId] = position; }
         public static void EndTouch(int fingerId) { Input.s_PendingTouches[fingerId] = null; }
     }

@@ -49,6 +49,14 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
         // Applies what the host set since the last frame; a tapped key goes up one frame after it went down.
+        internal static void Reset()
+        {
+            foreach (HashSet<KeyCode> keys in new[] { s_PendingDown, s_PendingUp, s_Taps, s_Held, s_Down, s_Up, s_ReleaseNext }) keys.Clear();
+            s_Axes.Clear();
+            s_PendingTouches.Clear();
+            s_Touches.Clear();
+        }
+
         internal static void BeginFrame()
         {
             s_Down.Clear();

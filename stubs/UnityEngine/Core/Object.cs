@@ -253,6 +253,7 @@ namespace UnityEngine
                 ? Activator.CreateInstance(type, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopySerializedFields(value, instance, map, depth + 1);
+            if (value is Events.UnityEventBase unityEvent) unityEvent.CopyPersistentTo((Events.UnityEventBase)instance, map);
             return instance;
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Resources (UnityEngine): assets by path under EngineHost.AssetsFolder/Resources.
 // A GameObject (or component) path gives a prefab named after the last path segment, carrying the project
-// MonoBehaviour of that name when one exists and what EngineHost.RegisterPrefab gives that name, with its
+// MonoBehaviour of that name when one exists (the one in the namespace that the path's first folder names, else the
+// one with no namespace) and what EngineHost.RegisterPrefab gives that path, or else that name, with its
 // serialized references filled (a RectTransform root when that class holds UI fields). A TextAsset is the
 // file of that name (any extension), null where none exists. A ScriptableObject is a .json file of its
 // serialized fields ("m_Script" may name a subclass). Other assets (Sprite, Texture2D, AudioClip, Material,
@@ -16,7 +17,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> s_ProjectTypes = new Dictionary<string, Type>();
 
         static string Root { get { return Path.Combine(EngineHost.AssetsFolder, "Resources"); } }
@@ -69,11 +70,11 @@ namespace UnityEngine
             {
                 if (prefab == null)
                 {
-                    Type project = ProjectType(name);
+                    Type project = ProjectType(name, path.Split('/')[0]);
                     prefab = new GameObject(name, project != null && SerializedReferences.UsesUI(project));
                     prefab.m_IsPrefab = true;
                     if (project != null) prefab.AddComponentInternal(project);
-                    if (EngineHost.s_Prefabs.TryGetValue(name, out Action<GameObject> build)) build(prefab);
+                    if (EngineHost.s_Prefabs.TryGetValue(path, out Action<GameObject> build) || EngineHost.s_Prefabs.TryGetValue(name, out build)) build(prefab);
                     s_Loaded[key] = prefab;
                 }
                 if (component != null && prefab.GetComponent(component) == null) prefab.AddComponentInternal(component);
@@ -86,10 +87,11 @@ namespace UnityEngine
             return prefab;
         }
 
-        // The project's MonoBehaviour class of that simple name, from the loaded assemblies.
-        static Type ProjectType(string name)
+        // The project's MonoBehaviour class of that simple name, from the loaded assemblies: the one in that namespace,
+        // else the one with no namespace, else any.
+        static Type ProjectType(string name, string space)
         {
-            if (s_ProjectTypes.TryGetValue(name, out Type found)) return found;
+            if (s_ProjectTypes.TryGetValue(space + "/" + name, out Type found)) return found;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (assembly == typeof(Object).Assembly || assembly.IsDynamic) continue;
@@ -104,10 +106,10 @@ namespace UnityEngine
                 }
                 foreach (Type t in types)
                 {
-                    if (t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && (found == null || t.Namespace == null)) found = t;
+                    if (t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && (found == null || t.Namespace == null && found.Namespace != space || t.Namespace == space)) found = t;
                 }
             }
-            s_ProjectTypes[name] = found;
+            s_ProjectTypes[space + "/" + name] = found;
             return found;
         }
 

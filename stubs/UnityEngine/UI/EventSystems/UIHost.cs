@@ -86,6 +86,33 @@ namespace UnityEngine.EventSystems
             return down != null || click != null;
         }
 
+        // Drags an active object by a screen distance, as a press on it, one move and a release: begin drag, drag and
+        // end drag on the nearest of it and its parents that handle them; false when nothing handles a drag.
+        internal static bool Drag(GameObject go, Vector2 delta)
+        {
+            GameObject drag = go == null || !go.activeInHierarchy ? null : GetEventHandler<IDragHandler>(go);
+            if (drag == null)
+            {
+                return false;
+            }
+            PointerEventData eventData = PointerAt(go);
+            foreach (IBeginDragHandler handler in Handlers<IBeginDragHandler>(drag))
+            {
+                handler.OnBeginDrag(eventData);
+            }
+            eventData.position += delta;
+            eventData.delta = delta;
+            foreach (IDragHandler handler in Handlers<IDragHandler>(drag))
+            {
+                handler.OnDrag(eventData);
+            }
+            foreach (IEndDragHandler handler in Handlers<IEndDragHandler>(drag))
+            {
+                handler.OnEndDrag(eventData);
+            }
+            return true;
+        }
+
         // Types text into the InputField or TMP_InputField on the object: focus, the new text, the end of the edit.
         internal static bool Type(GameObject go, string text)
         {

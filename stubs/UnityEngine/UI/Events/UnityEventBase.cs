@@ -1,6 +1,9 @@
 // Stand-in for Unity's UnityEventBase (UnityEngine.Events): a list of listeners that Invoke calls in the order they were added.
+// A listener added while the host builds a scene or a prefab stands for a call set in the editor (a persistent call):
+// RemoveAllListeners keeps it, and Instantiate copies it, aimed at the copy's own objects where it pointed into the original.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -8,24 +11,56 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> listeners = new List<Delegate>();
+        private readonly List<Delegate> persistent = new List<Delegate>();
 
         protected void Add(Delegate call)
         {
             if (call != null)
             {
                 listeners.Add(call);
+                if (PlayerLoop.s_Building > 0)
+                {
+                    persistent.Add(call);
+                }
             }
         }
 
         public void RemoveAllListeners()
         {
-            listeners.Clear();
+            listeners.RemoveAll(call => !persistent.Contains(call));
         }
 
         // The listeners as they stand when Invoke starts: one added or removed meanwhile counts from the next Invoke.
         protected Delegate[] Calls()
         {
             return listeners.ToArray();
+        }
+
+        // The persistent calls into a copy of this event; a call's target (or a captured object of a lambda) that the map
+        // copies is replaced by its copy.
+        internal void CopyPersistentTo(UnityEventBase copy, Dictionary<Object, Object> map)
+        {
+            foreach (Delegate call in persistent)
+            {
+                object target = Remap(call.Target, map);
+                if (target != null && !(target is Object))
+                {
+                    object closure = target.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+                    foreach (FieldInfo field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        field.SetValue(closure, Remap(field.GetValue(closure), map));
+                    }
+                    target = closure;
+                }
+                Delegate remapped = target == null ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method);
+                copy.listeners.Add(remapped);
+                copy.persistent.Add(remapped);
+            }
+        }
+
+        private static object Remap(object value, Dictionary<Object, Object> map)
+        {
+            return value is Object o && map.TryGetValue(o, out Object mapped) ? mapped : value;
         }
     }
 }
