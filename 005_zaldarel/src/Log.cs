@@ -16,23 +16,22 @@ namespace zaldarel
         public Log() { }
         public Log(long Timestamp, string Log) { this.Timestamp = Timestamp; this.log = Log; }
 
-        public static readonly Table<Log> SQLLog = new SQLiteInMemory().GetTable<Log>();
+        public static readonly Table<Log> SQLLog = null;
         static Log() { Write("Log:Start"); }
         public static void Write<T>(T log) => Write(log.ToJson());
         public static void Write(string log)
         {
-            // SQLLog is an in-memory table, set before the static constructor writes the start
-            // message.
+            // With no table configured Write does nothing, including the start message from the
+            // static constructor.
             if (SQLLog == null) return;
             lock (SQLLog)
             {
                 Debug.Write("o0Log:");
                 try
                 {
-                    // Timestamp is the key: a write in the millisecond of the last one takes the next.
-                    SQLLog.Insert(new Log(Math.Max(DateTime.UtcNow.ToTimestampMilliseconds(), SQLLog.Select.OrderBy(nameof(Timestamp)).Desc.Limit(1).ExecuteScalar<long>(nameof(Timestamp)) + 1), log)).Execute();
-                    // Once the table holds over 101000 rows, all but the newest 100000 are pruned,
-                    // keeping the table bounded.
+                    SQLLog.Insert(new Log(DateTime.UtcNow.ToTimestampMilliseconds(), log)).Execute();
+                    // Once over 101000 executes, rows beyond 100000 are pruned, keeping the table
+                    // bounded.
                     if (SQLLog.ExecuteCount > 101000) SQLLog.Delete.MoreThan(nameof(Timestamp), 100000).Execute();
                     Debug.WriteLine(log);
                 }

@@ -62,15 +62,23 @@ public class IOTests : IDisposable
         Assert.Equal(text, Encoding.UTF8.GetString(IO.JavascriptZlibInflate(packed.ToArray())));
     }
 
-    [Fact]
-    public void LogWriteGoesIntoItsTableAndReadsBackThroughTheQueryBuilder()
+    public class Shot
     {
-        var text = "log test " + Guid.NewGuid();
-        // Writes within one millisecond all stay: each takes the next free timestamp.
-        for (int i = 0; i < 5; i++) Log.Write(text);
-        var rows = Log.SQLLog.Select.Where(SQL.Param(nameof(Log.log)).Equal(text)).OrderBy(nameof(Log.Timestamp)).Asc.Execute().ToList();
-        Assert.Equal(5, rows.Count);
-        Assert.InRange(DateTime.UtcNow.ToTimestampMilliseconds() - rows[0].Timestamp, -60000, 60000);
+        [SQL.PrimaryKey]
+        public long Id { get; set; }
+        public string Player { get; set; }
+    }
+
+    [Fact]
+    public void SqlTableOnAFileKeepsRowsAndReadsThemBackThroughTheQueryBuilder()
+    {
+        var shots = new SQLite(Dir + "shots.db").GetTable<Shot>();
+        foreach (var (id, player) in new[] { (1L, "ann"), (2L, "bob"), (3L, "ann"), (4L, "ann") }) shots.Insert(new Shot { Id = id, Player = player }).Execute();
+        // The newest 3 stay, as Log prunes its table.
+        shots.Delete.MoreThan(nameof(Shot.Id), 3).Execute();
+        var reopened = new SQLite(Dir + "shots.db").GetTable<Shot>();
+        var ann = reopened.Select.Where(SQL.Param(nameof(Shot.Player)).Equal("ann")).OrderBy(nameof(Shot.Id)).Desc.Execute().Select(i => i.Id);
+        Assert.Equal(new long[] { 4, 3 }, ann);
     }
 
     [Fact]

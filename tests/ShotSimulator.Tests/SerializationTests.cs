@@ -65,4 +65,30 @@ public class SerializationTests
         var r = (Sample)Json.Serializer[typeof(Sample)].Deserialize(json);
         Assert.True(r.Items == null && r.Map == null && r.Child == null && r.Name == null && r.Data == null);
     }
+
+    public class Save
+    {
+        [Serialize] public int Score;
+    }
+
+    // A read that hangs fails here with a TimeoutException instead of holding up the run.
+    static Task<Save> ReadSoon(Func<object> read) => Task.Run(() => (Save)read()).WaitAsync(TimeSpan.FromSeconds(10));
+
+    [Fact]
+    public async Task TruncatedJsonStringFailsAtOnceAndAWholeOneReads()
+    {
+        Assert.Equal(5, (await ReadSoon(() => Json.Serializer[typeof(Save)].Deserialize("{\"Score\":5}"))).Score);
+        await Assert.ThrowsAsync<EndOfStreamException>(() => ReadSoon(() => Json.Serializer[typeof(Save)].Deserialize("{\"Score\":5")));
+    }
+
+    [Fact]
+    public async Task TruncatedJsonFileFailsAtOnceAndAWholeOneReads()
+    {
+        var path = Path.GetTempFileName();
+        path.FileWriteJson(new Save { Score = 5 });
+        Assert.Equal(5, (await ReadSoon(() => path.FileReadJson<Save>())).Score);
+        File.WriteAllText(path, File.ReadAllText(path)[..^1]);
+        await Assert.ThrowsAsync<EndOfStreamException>(() => ReadSoon(() => path.FileReadJson<Save>()));
+        File.Delete(path);
+    }
 }

@@ -1190,7 +1190,7 @@ namespace zaldarel.Serialization
 
 			/// <summary>
 			/// Returns when the reader is on a non-space character or has run out of input; callers
-			/// then look at Current either way.
+			/// then look at Current, which throws EndOfStreamException once the input has run out.
 			/// </summary>
 			public static void SkipSpace( IStringReader c )
 			{

@@ -5,7 +5,7 @@ namespace zaldarel.Stream
     /// </summary>
     public interface IStringReader
     {
-        /// <summary>Steps to the next character; false once the input has run out.</summary>
+        /// <summary>Steps to the next character; false when the input runs out.</summary>
         bool MoveNext();
         char Current { get; }
         /// <summary>Starts capturing the text from Current on.</summary>

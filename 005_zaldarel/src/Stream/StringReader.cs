@@ -4,26 +4,33 @@ using System.Text;
 namespace zaldarel.Stream
 {
     /// <summary>
-    /// IStringReader over a string, a char sequence or a stream. After the input has run out
-    /// Current is '\0'.
+    /// IStringReader over a string, a char sequence or a stream. MoveNext answers false when the
+    /// input runs out; reading on after that (Current or MoveNext) throws EndOfStreamException, so
+    /// a reader waiting for a closing character of truncated input fails instead of looping.
     /// </summary>
     public abstract class StringReader : IStringReader
     {
         private readonly IEnumerator<char> Source;
         private bool HasCurrent;
+        private bool Ended;
+        private char current;
         private StringBuilder Recording;
 
         protected StringReader(IEnumerable<char> Source) => this.Source = Source.GetEnumerator();
 
-        public char Current { get; private set; }
+        public char Current => Ended ? throw PastTheEnd() : current;
 
         public bool MoveNext()
         {
-            if (HasCurrent) Recording?.Append(Current);
+            if (Ended) throw PastTheEnd();
+            if (HasCurrent) Recording?.Append(current);
             HasCurrent = Source.MoveNext();
-            Current = HasCurrent ? Source.Current : '\0';
+            Ended = !HasCurrent;
+            if (HasCurrent) current = Source.Current;
             return HasCurrent;
         }
+
+        private static System.IO.EndOfStreamException PastTheEnd() => new System.IO.EndOfStreamException("The input ended before the value did.");
 
         public void Record() => Recording = new StringBuilder();
 
