@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
@@ -74,6 +74,12 @@ namespace Player
                 new GameObject("VirtualMouse", typeof(VirtualMouse));
             });
             EngineHost.RegisterScene("ShotSimulatorEnvironment", () => { });
+            RegisterHome();
+            RegisterAccount();
+            RegisterInfrared();
+            RegisterDevices();
+            RegisterArchery();
+            RegisterMiniGames();
 
             EngineHost.RegisterPrefab("HomeView", HomeView);
             EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
@@ -119,6 +125,15 @@ namespace Player
                 Child(go, "ValueText").AddComponent<Text>();
             });
         }
+
+        // Each area's scenes and prefabs, in a file of its own (Scenes.<Area>.cs); they come after the ones above, so
+        // an area's registration of a name stands.
+        static partial void RegisterHome();
+        static partial void RegisterAccount();
+        static partial void RegisterInfrared();
+        static partial void RegisterDevices();
+        static partial void RegisterArchery();
+        static partial void RegisterMiniGames();
 
         static void Scene(string name, Type driver)
         {
@@ -201,13 +216,32 @@ namespace Player
             return view;
         }
 
-        // Home's page: the two gender icons, the connect button, the battery bars, and the game carousel: a level for each game it offers (the Shot
-        // Simulator's is added by HomeView) and the product panel's scroll view.
+        // Home's page: the two gender icons, the connect button, the battery bars, the top bar's device-mode tabs, the
+        // bottom bar's buttons, and the game carousel: a level for each game it offers (the Shot Simulator's is added by
+        // HomeView) and the product panel's scroll view.
         static void HomeView(GameObject go)
         {
             HomeView view = go.GetComponent<HomeView>();
             Set(view, "genders", new[] { Child(go, "Gender1"), Child(go, "Gender2") });
-            Set(view, "btnConnectBow", Child(go, "btnConnectBow")).AddComponent<Button>().onClick.AddListener(view.OnClick_ConnectBLE);
+            Set(view, "btnConnectBow", Child(go, "btnConnectBow")).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(view.OnClick_ConnectBLE);
+            // A tab for each device mode, in the order of their values: its icon, label, button, and the container that
+            // the battery icons move into.
+            HomeView_TopBarView top = Set(view, "topBarView", Child(go, "topBarView").AddComponent<HomeView_TopBarView>());
+            top.topBarButtonInfos = new List<TopBarButtonInfo>();
+            foreach (DeviceMode mode in new[] { DeviceMode.BaShou505, DeviceMode.Gun })
+            {
+                GameObject tab = Child(top.gameObject, mode.ToString());
+                Text label = Child(tab, "Text").AddComponent<Text>();
+                label.text = mode.ToString();
+                top.topBarButtonInfos.Add(new TopBarButtonInfo { Name = mode.ToString(), Icon = Child(tab, "Icon").AddComponent<Image>(), text = label, deviceMode = mode, container = Child(tab, "Container") });
+                tab.AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(() => top.onChangeType((int)mode));
+            }
+            HomeView_BottomBarView bottom = Child(go, "BottomBarView").AddComponent<HomeView_BottomBarView>();
+            foreach ((string icon, UnityEngine.Events.UnityAction onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("IconConnect", bottom.GoToConnect),
+                ("IconGuider", bottom.GoToGuider), ("IconFriend", bottom.GoToFriends), ("IconRank", bottom.GoToRanking), ("IconSetUp", bottom.GoToSetup) })
+            {
+                Child(bottom.gameObject, icon).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(onClick);
+            }
             Set(view, "betteryBar", Child(go, "betteryBar")).AddComponent<Image>();
             Set(view, "betteryBar2", Child(go, "betteryBar2")).AddComponent<Image>();
             HomeView_ChallengeOption options = Set(view, "challengeOption", Child(go, "challengeOption").AddComponent<HomeView_ChallengeOption>());

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
@@ -36,31 +37,36 @@ namespace UnityEngine.Events
             return listeners.ToArray();
         }
 
-        // The persistent calls into a copy of this event; a call's target (or a captured object of a lambda) that the map
-        // copies is replaced by its copy.
+        // The persistent calls into a copy of this event; a call's target, or an object that a lambda captured, that the
+        // map copies is replaced by its copy.
         internal void CopyPersistentTo(UnityEventBase copy, Dictionary<Object, Object> map)
         {
             foreach (Delegate call in persistent)
             {
-                object target = Remap(call.Target, map);
-                if (target != null && !(target is Object))
-                {
-                    object closure = target.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
-                    foreach (FieldInfo field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        field.SetValue(closure, Remap(field.GetValue(closure), map));
-                    }
-                    target = closure;
-                }
-                Delegate remapped = target == null ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method);
+                object target = Remap(call.Target, map, 0);
+                Delegate remapped = target == call.Target ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method);
                 copy.listeners.Add(remapped);
                 copy.persistent.Add(remapped);
             }
         }
 
-        private static object Remap(object value, Dictionary<Object, Object> map)
+        // A lambda's captures (and the captures of the scopes around it) are copied with their objects remapped.
+        private static object Remap(object value, Dictionary<Object, Object> map, int depth)
         {
-            return value is Object o && map.TryGetValue(o, out Object mapped) ? mapped : value;
+            if (value is Object o)
+            {
+                return map.TryGetValue(o, out Object mapped) ? mapped : value;
+            }
+            if (value == null || depth > 4 || !value.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+            {
+                return value;
+            }
+            object closure = value.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+            foreach (FieldInfo field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                field.SetValue(closure, Remap(field.GetValue(closure), map, depth + 1));
+            }
+            return closure;
         }
     }
 }
