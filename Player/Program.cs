@@ -54,7 +54,8 @@ namespace Player
             {
                 try
                 {
-                    if (!Run(line.Trim())) break;
+                    if (line.Trim() == "quit") break;
+                    Run(line.Trim());
                 }
                 catch (Exception e)
                 {
@@ -66,15 +67,15 @@ namespace Player
 
         static string SourceFile([CallerFilePath] string file = "") { return file; }
 
-        // One typed command (the tests type theirs here too); false for quit.
+        // One typed command (the tests type theirs here too); false when it failed: no such active object, nothing on it
+        // that takes the command, or no device that sends.
         public static bool Run(string line)
         {
+            bool done = true;
             string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string arg = words.Length > 1 ? words[1] : "";
             switch (words.Length == 0 ? "frames" : words[0])
             {
-                case "quit":
-                    return false;
                 case "frames":
                     Frames(arg.Length == 0 ? 1 : int.Parse(arg));
                     return true;
@@ -82,18 +83,18 @@ namespace Player
                     Show();
                     return true;
                 case "click":
-                    Say(Find(arg) is GameObject target && EngineHost.ClickObject(target), line);
+                    done = Say(Find(arg) is GameObject target && EngineHost.ClickObject(target), line);
                     break;
                 case "type":
                     string[] parts = arg.Split(' ', 2);
-                    Say(Find(parts[0]) is GameObject field && EngineHost.TypeText(field, parts.Length > 1 ? parts[1] : ""), line);
+                    done = Say(Find(parts[0]) is GameObject field && EngineHost.TypeText(field, parts.Length > 1 ? parts[1] : ""), line);
                     break;
                 case "key":
                     EngineHost.PressKey(Enum.Parse<KeyCode>(arg, true));
                     break;
                 case "drag":
                     string[] drag = arg.Split(' ');
-                    Say(Find(drag[0]) is GameObject handle && EngineHost.DragObject(handle, new Vector2(float.Parse(drag[1]), float.Parse(drag[2]))), line);
+                    done = Say(Find(drag[0]) is GameObject handle && EngineHost.DragObject(handle, new Vector2(float.Parse(drag[1]), float.Parse(drag[2]))), line);
                     break;
                 case "mouse":
                     string[] point = arg.Split(' ');
@@ -101,11 +102,11 @@ namespace Player
                     break;
                 case "set":
                     string[] set = arg.Split(' ', 2);
-                    Say(Find(set[0]) is GameObject control && Set(control, set[1]), line);
+                    done = Say(Find(set[0]) is GameObject control && Set(control, set[1]), line);
                     break;
                 case "save":
                     string[] save = arg.Split(' ', 2);
-                    Say(Find(save[0]) is GameObject picture && Save(picture, save[1]), line);
+                    done = Say(Find(save[0]) is GameObject picture && Save(picture, save[1]), line);
                     break;
                 case "scene":
                     SceneManager.LoadScene(arg);
@@ -119,14 +120,14 @@ namespace Player
                     string[] ble = arg.Split(' ', 2);
                     bool one = ble.Length > 1 && s_Devices.Contains(ble[0]);
                     byte[] packet = Convert.FromHexString((one ? ble[1] : arg).Replace(" ", ""));
-                    Say((one ? new List<string> { ble[0] } : s_Devices).Count(id => BleApi.Notify(id, packet)) > 0, line);
+                    done = Say((one ? new List<string> { ble[0] } : s_Devices).Count(id => BleApi.Notify(id, packet)) > 0, line);
                     break;
                 default:
                     Console.WriteLine("> unknown command: " + line);
-                    return true;
+                    return false;
             }
             Frames(1);
-            return true;
+            return done;
         }
 
         // Frames at the pace of a player, one each FrameStep of real time, so the server and the devices have
@@ -159,10 +160,14 @@ namespace Player
             return true;
         }
 
-        static void Say(bool done, string line) { Console.WriteLine((done ? "> done: " : "> failed: ") + line); }
+        static bool Say(bool done, string line)
+        {
+            Console.WriteLine((done ? "> done: " : "> failed: ") + line);
+            return done;
+        }
 
         // An active object by name, or by a path of names from a root or from any object on the way down.
-        static GameObject Find(string path)
+        public static GameObject Find(string path)
         {
             string[] names = path.Split('/', 2);
             Transform found = UnityEngine.Object.FindObjectsOfType<Transform>()

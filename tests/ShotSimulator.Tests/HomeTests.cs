@@ -25,6 +25,21 @@ public class HomeTests : IClassFixture<GameServerFixture>, IDisposable
         return n < content.childCount ? content.GetChild(n).gameObject : null;
     }
 
+    // The top bar's tabs switch Home between bow and gun: the carousel then offers that device's games.
+    [Fact]
+    public void TheTopBarSwitchesHomeBetweenBowAndGunGames()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("tabs01");
+        run.Type("click Gun", "frames 1");
+        Assert.Equal(DeviceMode.Gun, GlobalData.MyDeviceMode);
+        Assert.NotNull(Player.Program.Find("scrollView/ShotSimulator"));
+        Assert.Null(Player.Program.Find("scrollView/WolfHunt"));
+        run.Type("click BaShou505", "frames 1");
+        Assert.NotNull(Player.Program.Find("scrollView/WolfHunt"));
+        run.AssertNoErrors();
+    }
+
     // Two players' game results (RankComp) make the month's ranking (RankingView's BoxRankList): rows by score
     // with medals, mail-like names masked, the season bar and the asking player's own row.
     [Fact]
