@@ -40,9 +40,6 @@ namespace Player
                 Button(popup, "Disagree", popup.OnClick_Disagree);
             });
             Scene("Home", typeof(HomeMgr));
-            Scene("Game", typeof(GameMgr));
-            Scene("GameChallenge", typeof(GameMgr));
-            Scene("GameDouble", typeof(GameController));
             Scene("DuckHunter", typeof(DuckHunter.GameManager));
             Scene("WildAttack", typeof(WildAttack.GameEnter));
             Scene("WildAttackDouble", typeof(WildAttack.GameEnter));
@@ -223,6 +220,11 @@ namespace Player
         {
             HomeView view = go.GetComponent<HomeView>();
             Set(view, "genders", new[] { Child(go, "Gender1"), Child(go, "Gender2") });
+            // The start menu (GameStartView) and the online game picker (PKGameOptionView), by the keys their buttons pass.
+            foreach ((string button, string target) in new[] { ("StartGame", "开始游戏"), ("OnlineGame", "联机游戏") })
+            {
+                Child(go, button).AddComponent<Button>().onClick.AddListener(() => view.GoTo(target));
+            }
             Set(view, "btnConnectBow", Child(go, "btnConnectBow")).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(view.OnClick_ConnectBLE);
             // A tab for each device mode, in the order of their values: its icon, label, button, and the container that
             // the battery icons move into.

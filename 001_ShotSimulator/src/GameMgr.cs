@@ -10,7 +10,7 @@ public class GameMgr : MonoBehaviour
 {
     /// <summary>
     /// Set by the menus before the scene loads: 1 time limit, 2/9 local/online PK archery, 3/4/5
-    /// rabbit/pheasant/wolf hunt, 6/7/8 their local PK, 10/12 rabbit/wolf online PK; any other
+    /// rabbit/pheasant/wolf hunt, 6/7/8 their local PK, 10/11/12 their online PK; any other
     /// value builds the test mode.
     /// </summary>
     public static int gameType = 0;
@@ -54,7 +54,9 @@ public class GameMgr : MonoBehaviour
     {
         ins = this;
         userGameAnalyse = new UserGameAnalyse(gameType);
-        // Built here so the bow and arrows find the mode from their own Start on.
+        // Built here so the bow and arrows find the mode from their own Start on. The bow camera
+        // under this object wakes after it, and the online mode takes it at once.
+        BowCamera.ins = GetComponentInChildren<BowCamera>();
         gameMode = CreateGameMode();
     }
 
@@ -72,6 +74,7 @@ public class GameMgr : MonoBehaviour
             case 7: return new YejiHuntGameMode_LocalPK(this);
             case 8: return new WolfHuntGameMode_LocalPK(this);
             case 10: return new RabbitHuntGameMode_OnlinePK(this);
+            case 11: return new YejiHuntGameMode_OnlinePK(this);
             case 12: return new WolfHuntGameMode_OnlinePK(this);
             default: return new GameModeTest(this);
         }

@@ -20,7 +20,9 @@ public class Yeji : TargetAnimal
 
     /// <summary>
     /// What a mirror copies: the uid, the state (0 hovering, 1 flying, 2 dead), a counter raised
-    /// by every hurt, and the wing-beat speed.
+    /// by every hurt, and the wing-beat speed. In an online match the owner writes them with its
+    /// pose into outputSyncData every frame; a mirror (on the other device) follows
+    /// inputSyncData, and a hit on it goes to the owner as "uid,part" in onHitData.
     /// </summary>
     public class OnlineHandler
     {
@@ -28,6 +30,16 @@ public class Yeji : TargetAnimal
         public int mirrorState = 0;
         public int injuredID = 0;
         public float animatroSpeed = 1;
+
+        public bool isMirror;
+        public YejiSyncData outputSyncData;
+        public bool isInvalid;
+        public string onHitData;
+        /// <summary>Set when a replayed hit (with no arrow) brings it down.</summary>
+        public bool onDoNextShootWillDestroy;
+
+        public YejiSyncData inputSyncData;
+        public bool hasUpdateBySyncData;
     }
 
     Animator animator;
@@ -82,6 +94,11 @@ public class Yeji : TargetAnimal
 
     void Start()
     {
+        // A mirror keeps to the owner's trees through its pose.
+        if (onlineHandler.isMirror)
+        {
+            return;
+        }
         currentArea = NearestFreeArea(null);
         Occupy(currentArea);
         Hover();
@@ -89,7 +106,10 @@ public class Yeji : TargetAnimal
 
     void OnDestroy()
     {
-        Occupy(null);
+        if (!onlineHandler.isMirror)
+        {
+            Occupy(null);
+        }
         if (hasPreHeight)
         {
             freePreHeights.Add(flyHeight);
@@ -98,6 +118,19 @@ public class Yeji : TargetAnimal
 
     void Update()
     {
+        if (onlineHandler.isMirror)
+        {
+            FollowSyncData();
+            return;
+        }
+        if (GlobalData.pkMatchType == PKMatchType.OnlinePK)
+        {
+            if (onlineHandler.outputSyncData == null)
+            {
+                onlineHandler.outputSyncData = new YejiSyncData();
+            }
+            onlineHandler.outputSyncData.SetData(this);
+        }
         if (dead)
         {
             // Falls to the ground and stays there.
@@ -134,6 +167,39 @@ public class Yeji : TargetAnimal
             }
         }
         onlineHandler.animatroSpeed = animator ? animator.speed : 1;
+    }
+
+    /// <summary>
+    /// A mirror snaps to the first pose it gets, then eases toward each new one; it takes the
+    /// owner's state and wing-beat speed, and sounds each new hurt once.
+    /// </summary>
+    void FollowSyncData()
+    {
+        YejiSyncData data = onlineHandler.inputSyncData;
+        if (data == null)
+        {
+            return;
+        }
+        Vector3 position = new Vector3(data.px, data.py, data.pz);
+        Quaternion rotation = new Quaternion(data.rx, data.ry, data.rz, data.rw);
+        float t = onlineHandler.hasUpdateBySyncData ? Time.deltaTime * 15 : 1;
+        onlineHandler.hasUpdateBySyncData = true;
+        transform.position = Vector3.Lerp(transform.position, position, t);
+        transform.rotation = Quaternion.Lerp(transform.rotation, rotation, t);
+        onlineHandler.uid = data.id;
+        onlineHandler.mirrorState = data.ms;
+        dead = data.ms == 2;
+        if (data.ii != onlineHandler.injuredID)
+        {
+            onlineHandler.injuredID = data.ii;
+            AudioMgr.ins.PlayAnimalEffect("yeji_injured", AudioMgr.GetAudioSource(gameObject));
+        }
+        if (animator)
+        {
+            animator.SetBool("fly", data.ms == 1);
+            animator.SetBool("dead", dead);
+            animator.speed = data.asp;
+        }
     }
 
     void Hover()
@@ -209,6 +275,22 @@ public class Yeji : TargetAnimal
         arrow.Head().position = hitPoint + arrow.transform.forward * 0.1f;
         arrow.Hit();
 
+        // A mirror takes no hurt itself: the owner replays the hit.
+        if (onlineHandler.isMirror)
+        {
+            onlineHandler.onHitData = onlineHandler.uid + "," + partName;
+        }
+        else
+        {
+            OnHitLogic(arrow, partName);
+        }
+    }
+
+    /// <summary>
+    /// The hurt of a hit on that part; arrow is null for a hit replayed from the other device.
+    /// </summary>
+    public void OnHitLogic(Arrow arrow, string partName)
+    {
         // Head and body bring it down; a wing, leg or tail costs one point and sends it off.
         int hurt = (partName == "Head" || partName == "Body") ? 2 : 1;
         hp -= hurt;
@@ -238,11 +320,19 @@ public class Yeji : TargetAnimal
         {
             animator.SetBool("dead", true);
         }
-        // It stays on the ground until the next shot, as the other animals do.
-        arrow.onDoNextShoot += () =>
+        // It stays on the ground until the next shot, as the other animals do; without an arrow
+        // the mode removes it then.
+        if (arrow != null)
         {
-            Destroy(gameObject);
-        };
+            arrow.onDoNextShoot += () =>
+            {
+                Destroy(gameObject);
+            };
+        }
+        else
+        {
+            onlineHandler.onDoNextShootWillDestroy = true;
+        }
         onDie?.Invoke(this);
     }
 
