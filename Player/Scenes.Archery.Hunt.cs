@@ -35,6 +35,11 @@ namespace Player
                 string cells = string.Join("\\n", Enumerable.Range(0, 8).Select(r => string.Join(" ", Enumerable.Range(-3, 7).Select(c => $"{c * 1.2f}_0_{12 + 2 * r}"))));
                 Set(grid.AddComponent<WolfActGrid>(), "jsonText", new TextAsset("{\"posMatrix\":\"" + cells + "\"}"));
                 Animals();
+                // The ground the animals stand on, which stops an arrow that misses them: a sphere so large that it is
+                // flat to within 5 cm over the range.
+                SphereCollider ground = new GameObject("Ground").AddComponent<SphereCollider>();
+                ground.radius = 10000;
+                ground.center = new Vector3(0, -10000.2f, 0);
                 mgr.AddComponent<GameMgr>();
             });
         }

@@ -157,8 +157,10 @@ namespace Player
                 Child(go, "BG").AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(view.Click);
                 Child(go, "BG/Panel/Content").AddComponent<Text>().gameObject.AddComponent<TextAutoLanguage>();
             });
+            // The result of a left game, on a canvas of its own that sorts over the game.
             EngineHost.RegisterPrefab("GameResultView", go =>
             {
+                go.AddComponent<Canvas>();
                 Set(go.GetComponent<GameResultView>(), "gameName", Child(go, "gameName").AddComponent<Text>()).gameObject.AddComponent<TextAutoLanguage2>();
                 Button(go.GetComponent<GameResultView>(), "back", go.GetComponent<GameResultView>().OnClick_Back);
             });

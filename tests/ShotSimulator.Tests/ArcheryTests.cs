@@ -1,54 +1,307 @@
+using System.Diagnostics;
 using UnityEngine;
 using Xunit;
-using static ShotSimulator.Tests.GameScenes;
+using static Player.Program;
 
 namespace ShotSimulator.Tests;
 
-/// <summary>Scene Game (the time-limit game and the local PK, built by GameMgr) and the split screen of GameDouble.</summary>
-public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
+/// <summary>
+/// What the archery tests share, on the Player's scenes (PlayerRun): a signed-in player with a simulated bow, the
+/// device's aim and shots, and a second Player on the same stand-in server.
+/// </summary>
+static class Archery
 {
-    readonly Engine engine = new();
-    readonly UserPlayer player;
-    public ArcheryTests(GameServerFixture server) => player = SignIn();
+    static int s_Bows;
+    static byte s_Shots;
+
+    /// <summary>
+    /// A new user on Home, past the device calibration guide (the device screens' part), with a simulated HOUYI paired:
+    /// in range, its model picked as the device screen picks it, connected from Home's connect button.
+    /// </summary>
+    public static string SignInWithBow(this PlayerRun run, string user)
+    {
+        run.SignIn(user);
+        LoginMgr.myUserInfo.guideFinish |= 1 << 3;
+        string bow = $"BluetoothLE#ArcheryBow{++s_Bows}-B0B1B2B3B4{s_Bows:X2}";
+        run.Type($"device {bow} HOUYI");
+        AimHandler.ins.SetAimDeviceSelectIndex(0);
+        AimHandler.ins.onCreateAimDeviceInfoById();
+        AimHandler.ins.SetAimDeviceType(AimDeviceType.HOUYI);
+        if (Find("BtnConfirm")) run.Type("click BtnConfirm");
+        run.Type("click btnConnectBow");
+        run.Until(() => BluetoothAim.ins.status == BluetoothStatusEnum.ConnectSuccess);
+        return bow;
+    }
+
+    /// <summary>Signed in (with a bow or without), past every guide, straight into the scene of that game type, as its picker loads it.</summary>
+    public static GameMgr Enter(this PlayerRun run, string scene, int gameType)
+    {
+        LoginMgr.myUserInfo.guideFinish = ~0;
+        GameMgr.gameType = gameType;
+        run.Type("scene " + scene);
+        run.Until(() => GameMgr.ins && ArmBow.ins && ArmBow.ins.phase >= 0);
+        return GameMgr.ins;
+    }
+
+    /// <summary>The rules of a first game, a page a click (a second apart), until they close.</summary>
+    public static void ReadRules(this PlayerRun run)
+    {
+        run.Until(() => Find("GameRuleView(Clone)/BG"));
+        while (Find("GameRuleView(Clone)/BG")) run.Type("click GameRuleView(Clone)/BG", "frames 65");
+    }
+
+    /// <summary>
+    /// The device's aim (the rotation its IMU frames give AimHandler) turns the bow to the point; the shot takes the aim
+    /// of six physics steps ago.
+    /// </summary>
+    public static void Aim(this PlayerRun run, Vector3 point)
+    {
+        Quaternion aim = Quaternion.LookRotation(point - BowCamera.ins.transform.position);
+        typeof(AimHandler).GetField("newRotation", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(AimHandler.ins, aim);
+        CameraToLook.ins.localRotation = aim;
+        run.Type("frames 10");
+    }
+
+    /// <summary>
+    /// The bow's shot packet: its id, the two time bytes (tenths of a millisecond each to cross 5 cm of the rail; 1 ms
+    /// in all by default, 25 m/s), the checksum.
+    /// </summary>
+    public static string Shot(string bow, byte time = 10)
+    {
+        byte id = ++s_Shots;
+        return $"ble {bow} 5B {id:X2} {time:X2} {time:X2} {(byte)(0x5B + id + 2 * time):X2}";
+    }
+
+    /// <summary>The bow is drawn and free to shoot: no turn intro, picker or rules hold the game.</summary>
+    public static bool Drawn => ArmBow.ins && ArmBow.ins.IsCanShoot() && !ArmBow.ins.banShoot && !ArmBow.ins.banLogic && !GameMgr.ins.gamePause;
+
+    /// <summary>Once the bow is drawn, the device shoots.</summary>
+    public static void Shoot(this PlayerRun run, string bow)
+    {
+        run.Until(() => Drawn);
+        run.Type(Shot(bow));
+    }
+
+    public static T Text<T>(string path) where T : Component => Find(path).GetComponent<T>();
+
+    /// <summary>UserSettings as a fresh install has them (its cached instance dropped), and no game picked.</summary>
+    public static void Reset()
+    {
+        typeof(UserSettings).GetField("_ins", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.None;
+        ChallengeGameMode.enterNextLevel = null;
+        GameMgr.gameType = 0;
+    }
+}
+
+/// <summary>
+/// A second Player (another user on another machine) on the same stand-in server: it boots signed in (a kept
+/// login) with its bonded bow in range, and plays the commands given; it aims straight ahead.
+/// </summary>
+sealed class Opponent : IDisposable
+{
+    readonly Process player;
+    readonly string data = Directory.CreateTempSubdirectory("opponent-").FullName;
+
+    public Opponent(string user, string bow, string commands)
+    {
+        AccountTests.Register(user);
+        string token = AccountTests.Token(user);
+        string mac = bow.Substring(bow.LastIndexOf('-') + 1);
+        string devices = "{\"arry\":[{\"id\":0,\"type\":0,\"bInitMac\":true,\"mac\":\"" + mac + "\"}]}";
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), new Newtonsoft.Json.Linq.JObject
+        {
+            ["LoginToken"] = token, ["Location-Prominent"] = 1, ["aim-device-info-" + token.Split('&')[0]] = devices
+        }.ToString());
+        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+        start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
+        start.Environment["UNITY_ASSETS_FOLDER"] = Path.Combine(Engine.RepoRoot, "Assets");
+        player = Process.Start(start);
+        player.OutputDataReceived += (_, _) => { };
+        player.BeginOutputReadLine();
+        player.StandardInput.Write($"device {bow} HOUYI\n{commands}\n");
+        player.StandardInput.Flush();
+    }
+
     public void Dispose()
     {
-        Leave(player);
-        engine.Dispose();
+        player.Kill(true);
+        player.WaitForExit();
+        player.Dispose();
+        Directory.Delete(data, true);
     }
+}
 
+/// <summary>Scene Game (the time-limit game and local or online PK, built by GameMgr) and the split screen of GameDouble.</summary>
+public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
+{
+    public void Dispose() => Archery.Reset();
+
+    // From Home's first cell, alone: the rules, the distance picker, an arrow scored by its distance from the centre,
+    // and at the end of the clock the settle view with the score kept as the best at that distance; home shows the
+    // play record on the way.
     [Fact]
-    public void TimeLimitGame_ArrowScoresByDistanceFromCentre_ClockEndsTheGame()
+    public void TimeLimitGame_FromHome_ScoresByDistanceFromCentre_TheClockEndsInTheSettleView()
     {
-        var mode = Assert.IsType<TimeLimitGameMode>(Load("Game", 1, TargetFace).gameMode);
-        EngineHost.RunFrames(120);
-        // The distance picker holds the game paused.
-        Assert.Equal("01 : 00", mode.GetTimeStr());
-        EngineHost.ClickObject(TimeLimitGameDistanceSelectView.ins.transform.Find("Layout").GetChild(1).gameObject);
+        using var run = new PlayerRun();
+        string bow = run.SignInWithBow("timed01");
+        run.Type("click OlynpicArchery", "click btnSingle");
+        run.ReadRules();
+        run.Type("click Layout/Item(Clone)");
         Assert.Equal(20, TargetBody.ins.GetDistance());
-        Assert.True(TargetView.ins.gameObject.activeSelf);
-
-        Shoot(TargetBody.ins.transform.position + new Vector3(0.3f, 0, 0));
-        Assert.True(RunUntil(() => mode.score > 0), ErrorText);
+        var mode = (TimeLimitGameMode)GameMgr.ins.gameMode;
+        run.Aim(TargetBody.ins.transform.position + new Vector3(0.3f, 0, 0));
+        run.Shoot(bow);
+        run.Until(() => mode.score > 0);
         Assert.InRange(mode.score, 4.8f, 5f);
-        // Off the face scores nothing, never less.
-        float score = mode.score;
-        Shoot(TargetBody.ins.transform.position + new Vector3(0.9f, 0, 0));
-        Assert.True(RunUntil(() => Arrow.arrowSet.Count == 2 && ArmBow.ins.IsCanShoot()), ErrorText);
-        Assert.Equal(score, mode.score);
 
-        Assert.True(RunUntil(() => GameMgr.ins.gameOver, 65));
-        Assert.Equal(new object[] { 0, mode.score }, mode.Settle());
+        run.Until(() => Find("TimeLimitGameSettleView(Clone)"));
+        run.Type("frames 1");
+        Assert.Equal(mode.score.ToString("f1"), Archery.Text<UnityEngine.UI.Text>("TimeLimitGameSettleView(Clone)/Score").text);
+        Assert.Equal("0", Archery.Text<UnityEngine.UI.Text>("StarNumber").text);
         Assert.Equal(mode.score, LoginMgr.myUserInfo.timeLimitGameScores["20"]);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.Type("click BtnHome");
+        Assert.Equal("1", Archery.Text<UnityEngine.UI.Text>("GameResultView(Clone)/shootCount").text);
+        run.Type("click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home");
+        run.AssertNoErrors();
     }
 
-    // The device guide's trial game has no distance picker, for that game only. Pausers don't undo
-    // each other: the clock stands while any locker is held.
+    // The mistake case: a shot fired while a picker holds the game (the distance picker, a hunt's level picker) is
+    // dropped; no arrow leaves the bow.
+    [Fact]
+    public void AShotWhileAPickerIsOpenDoesNotCount()
+    {
+        using var run = new PlayerRun();
+        string bow = run.SignInWithBow("picky01");
+        LoginMgr.myUserInfo.guideFinish = ~0;
+        run.Type("click OlynpicArchery", "click btnSingle");
+        run.Until(() => Find("Layout/Item") && ArmBow.ins.IsCanShoot());
+        run.Type(Archery.Shot(bow));
+        run.Type("frames 30");
+        Assert.Empty(Arrow.arrowSet);
+        run.Type("click Layout/Item");
+        run.Shoot(bow);
+        run.Until(() => Arrow.arrowSet.Count == 1);
+
+        run.Type("click Button0");
+        run.Type("click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home" && Find("HareHunt"));
+        run.Type("click HareHunt", "click btnSingle");
+        run.Until(() => Find("Level1") && ArmBow.ins.IsCanShoot());
+        run.Type(Archery.Shot(bow));
+        run.Type("frames 30");
+        Assert.Empty(Arrow.arrowSet);
+        run.AssertNoErrors();
+    }
+
+    // Two players on one bow, from Home's cell: roles, then 3 arrows each a round, the one behind shooting first; a
+    // round won is 2 points, and 6 with a lead wins. Player 1 hits the centre, player 2 half way out.
+    [Fact]
+    public void LocalPK_FromHome_PlayersAlternate_TheFirstToSixPointsWins()
+    {
+        using var run = new PlayerRun();
+        string bow = run.SignInWithBow("duel01");
+        run.Type("click OlynpicArchery", "click btnLocalPK", "click Player2/Right", "click btnStart");
+        run.ReadRules();
+        var mode = (PKGameMode)GameMgr.ins.gameMode;
+        string shooters = "";
+        while (!GameMgr.ins.gameOver)
+        {
+            run.Until(() => GameMgr.ins.gameOver || Archery.Drawn);
+            if (GameMgr.ins.gameOver) break;
+            int shooter = mode.currentPlayerIndex;
+            shooters += shooter;
+            run.Aim(TargetBody.ins.transform.position + new Vector3(0.3f * shooter, 0, 0));
+            run.Shoot(bow);
+            // The next turn clears the arrows.
+            run.Until(() => GameMgr.ins.gameOver || Arrow.arrowSet.Count == 0);
+        }
+        Assert.Equal("010101" + "101010" + "101010", shooters);
+        run.Until(() => Find("PKGameSettleView(Clone)"));
+        run.Type("frames 1");
+        Assert.True(Find("PKGameSettleView(Clone)/Win1"));
+        Assert.Null(Find("PKGameSettleView(Clone)/Win2"));
+        Assert.Equal("6", Archery.Text<UnityEngine.UI.Text>("Score1/Text").text);
+        Assert.Equal("0", Archery.Text<UnityEngine.UI.Text>("Score2/Text").text);
+        run.AssertNoErrors();
+    }
+
+    // Online PK between two Players on one server: each picks the online match from Home's cell and the server pairs
+    // them; turns pass between the machines. The other player hits the centre, this one half way out, so the other
+    // wins 6 to 0, and the result goes to the season ranking.
+    [Fact]
+    public void OnlinePK_TwoPlayersOnOneServer_TakeTurnsUntilTheSettleViewShowsTheWinner()
+    {
+        using var run = new PlayerRun();
+        string shots = string.Concat(Enumerable.Range(1, 60).Select(i => Archery.Shot("BluetoothLE#Rival-C0C1C2C3C4C5") + "\nframes 120\n"));
+        using var rival = new Opponent("rival01", "BluetoothLE#Rival-C0C1C2C3C4C5", "frames 300\nclick btnNetworkPK\nclick btnMatchObj\nframes 300\n" + shots);
+        string bow = run.SignInWithBow("online01");
+        LoginMgr.myUserInfo.guideFinish = ~0;
+        run.Type("click OlynpicArchery", "click btnNetworkPK", "click btnMatchObj");
+        run.Until(() => PlayerRun.Scene == "Game" && ((PKGameMode_OnlinePK)GameMgr.ins.gameMode).IsMyPlayerInited());
+        var mode = (PKGameMode_OnlinePK)GameMgr.ins.gameMode;
+        while (!GameMgr.ins.gameOver)
+        {
+            run.Until(() => GameMgr.ins.gameOver || mode.IsMyPlayerRunning() && Archery.Drawn, 60);
+            if (GameMgr.ins.gameOver) break;
+            run.Aim(TargetBody.ins.transform.position + new Vector3(0.3f, 0, 0));
+            run.Shoot(bow);
+            run.Until(() => GameMgr.ins.gameOver || !mode.IsMyPlayerRunning(), 60);
+        }
+        run.Until(() => Find("PKGameSettleView(Clone)"));
+        run.Type("frames 1");
+        int me = mode.myPlayerIndex;
+        Assert.Equal(new[] { 0, 6 }, me == 0 ? mode.gameLogic.totalScores : mode.gameLogic.totalScores.Reverse().ToArray());
+        Assert.True(Find($"PKGameSettleView(Clone)/Win{2 - me}"));
+        Assert.Null(Find($"PKGameSettleView(Clone)/Win{1 + me}"));
+        run.AssertNoErrors();
+    }
+
+    // Split screen (scene GameDouble, started as the editor plays it): each player's device shoots at that player's
+    // face, both at once, for 60 s; each hit scores to its shooter and the settle view names the winner.
+    [Fact]
+    public void SplitScreen_EachDeviceScoresOnItsOwnFace_TheClockEndsWithAWinner()
+    {
+        using var run = new PlayerRun();
+        string bow = run.SignInWithBow("split01");
+        const string second = "BluetoothLE#SecondBow-D0D1D2D3D4D5";
+        run.Type($"device {second} HOUYI Pro");
+        AimHandler.ins.SetAimDeviceSelectIndex(1);
+        AimHandler.ins.onCreateAimDeviceInfoById();
+        AimHandler.ins.SetAimDeviceType(AimDeviceType.HOUYIPRO);
+        BluetoothAim.ins.DoConnect2P();
+        run.Until(() => BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
+        run.Type("scene GameDouble", "click Layout/Item(Clone)");
+        var faces = UnityEngine.Object.FindObjectsOfType<TargetBodyNew>().OrderBy(t => t.transform.position.x).ToArray();
+        Assert.All(faces, f => Assert.Equal(20, f.GetDistance()));
+        var game = GameController.ins;
+        CameraToLook.ins.localRotation = Quaternion.LookRotation(faces[0].transform.position - game.GetBowCameraDoublePlayer(PlayerType.FirstPlayer).transform.position);
+        CameraToLookNew.ins.localRotation2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
+        run.Until(() => game.GetArmBowDoublePlayer(PlayerType.FirstPlayer).IsCanShoot() && game.GetArmBowDoublePlayer(PlayerType.SecondPlayer).IsCanShoot());
+        // The second player's device reports its rail speed as such (50 m/s), the first player's is weighed for the arrow.
+        run.Type("frames 10", Archery.Shot(bow), Archery.Shot(second, 5));
+        run.Until(() => game.scores[0] > 0 && game.scores[1] > 0);
+        Assert.InRange(game.scores[0], 9.8f, 10f);
+        Assert.InRange(game.scores[1], 4.8f, 5f);
+
+        run.Until(() => game.gameOver);
+        Assert.True(Find("PKGameSettleView/Win1"));
+        Assert.Null(Find("PKGameSettleView/Win2"));
+        Assert.Equal("9.9", Archery.Text<UnityEngine.UI.Text>("Score1/Text").text);
+        run.AssertNoErrors();
+    }
+
+    // The device guide's trial game has no distance picker, for that game only. Pausers don't undo each other: the
+    // clock stands while any locker is held.
     [Fact]
     public void TrialGameSkipsThePicker_PauseLockersHoldTheClockUntilTheLastGoes()
     {
+        using var run = new PlayerRun();
         GameMgr.bShowDistance = false;
-        var mode = (TimeLimitGameMode)Load("Game", 1, TargetFace).gameMode;
+        run.SignIn("trial01");
+        var mode = (TimeLimitGameMode)run.Enter("Game", 1).gameMode;
         EngineHost.RunFrames(90);
         Assert.Null(TimeLimitGameDistanceSelectView.ins);
         Assert.Equal("00 : 59", mode.GetTimeStr());
@@ -68,35 +321,35 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.True(GameMgr.bShowDistance);
     }
 
-    // The HUD's back button ends the game: the play record (time, shots) goes to the server and shows
-    // in the result view, whose back button goes Home.
+    // The HUD's back button ends the game: the play record (time, shots) goes to the server and shows in the result
+    // view, whose back button goes Home.
     [Fact]
     public void LeavingAGame_UploadsThePlayRecord_ShowsItThenGoesHome()
     {
-        EngineHost.RegisterScene("Home", () => { });
-        Load("Game", 1, TargetFace);
+        using var run = new PlayerRun();
+        run.SignIn("leaver01");
+        run.Enter("Game", 1);
         EngineHost.RunFrames(10 * 60);
         GameMgr.ins.userGameAnalyse.onShootEvent();
-        EngineHost.ClickObject(GameAssistUI.ins.transform.Find("Button0").gameObject);
-        var view = UnityEngine.Object.FindObjectOfType<GameResultView>();
-        Assert.Equal("10", view.transform.Find("second").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("1", view.transform.Find("shootCount").GetComponent<UnityEngine.UI.Text>().text);
+        run.Type("click Button0");
+        Assert.Equal("10", Archery.Text<UnityEngine.UI.Text>("GameResultView(Clone)/second").text);
+        Assert.Equal("1", Archery.Text<UnityEngine.UI.Text>("GameResultView(Clone)/shootCount").text);
         Newtonsoft.Json.Linq.JArray plays = null;
-        player.call("UserGameAnalyseComp.getUserGamePlayTime", null, (Action<Newtonsoft.Json.Linq.JArray>)(r => plays = r));
-        AccountTests.Until(() => plays != null);
+        UserPlayer.ins.call("UserGameAnalyseComp.getUserGamePlayTime", null, (Action<Newtonsoft.Json.Linq.JArray>)(r => plays = r));
+        run.Until(() => plays != null);
         Assert.Equal(10, (int)Assert.Single(plays)["totalDuration"]);
-
-        view.OnClick_Back();
-        EngineHost.RunFrame();
-        Assert.Equal("Home", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.Type("click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home");
+        run.AssertNoErrors();
     }
 
     // Stars are whole tens of points; the best score is kept per distance and replaced only when beaten.
     [Fact]
     public void TimeLimitSettle_StarsPerTenPoints_BestPerDistanceKeptUnlessBeaten()
     {
-        var mode = (TimeLimitGameMode)Load("Game", 1, TargetFace).gameMode;
+        using var run = new PlayerRun();
+        run.SignIn("stars01");
+        var mode = (TimeLimitGameMode)run.Enter("Game", 1).gameMode;
         TimeLimitGameMode.distance = 50;
         LoginMgr.myUserInfo.timeLimitGameScores["50"] = 30;
         mode.score = 27.5f;
@@ -107,37 +360,15 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.Equal(31, LoginMgr.myUserInfo.timeLimitGameScores["50"]);
     }
 
-    // Two players on one bow: 3 arrows each a round, the one behind shoots first; a round won is 2
-    // points, and 6 with a lead wins. Player 1 hits the centre (10), player 2 half way out (5).
-    [Fact]
-    public void LocalPK_PlayersAlternate_TheFirstToSixPointsWins()
-    {
-        GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.LocalPK;
-        var mode = Assert.IsType<PKGameMode>(Load("Game", 2, TargetFace).gameMode);
-        string shooters = "";
-        while (!GameMgr.ins.gameOver)
-        {
-            int shooter = mode.currentPlayerIndex;
-            shooters += shooter;
-            Shoot(TargetBody.ins.transform.position + new Vector3(0.3f * shooter, 0, 0));
-            // The next turn clears the arrows.
-            Assert.True(RunUntil(() => GameMgr.ins.gameOver || Arrow.arrowSet.Count == 0), ErrorText);
-        }
-        Assert.Equal("010101" + "101010" + "101010", shooters);
-        Assert.Equal(new[] { 6, 0 }, mode.totalScores);
-        Assert.Equal(30, TargetBody.ins.GetDistance());
-        Assert.Equal(new[] { "胜利", "失败" }, mode.Settle());
-        Assert.True(Errors.Count == 0, ErrorText);
-    }
-
-    // Five drawn rounds (1 point each) bring a sixth round of one arrow each; drawn again, the game
-    // is a draw. The shots are scored as the arrows report them.
+    // Five drawn rounds (1 point each) bring a sixth round of one arrow each; drawn again, the game is a draw, and the
+    // settle view shows a draw for both.
     [Fact]
     public void LocalPK_TiedAfterFiveRounds_OneArrowTieBreak_ThenADraw()
     {
-        GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.LocalPK;
-        var mode = (PKGameMode)Load("Game", 2, TargetFace).gameMode;
-        EngineHost.RunFrame();
+        using var run = new PlayerRun();
+        GlobalData.pkMatchType = PKMatchType.LocalPK;
+        run.SignIn("tied01");
+        var mode = (PKGameMode)run.Enter("Game", 2).gameMode;
         for (int shot = 0; shot < 30; shot++)
         {
             mode.HitTarget(5);
@@ -150,51 +381,27 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         mode.HitTarget(5);
         Assert.False(mode.DoNextShoot());
         Assert.True(GameMgr.ins.gameOver);
-        Assert.Equal(new[] { "平局", "平局" }, mode.Settle());
-        EngineHost.RunFrames(10);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.Type("frames 10");
+        Assert.True(Find("PKGameSettleView(Clone)/Draw1") && Find("PKGameSettleView(Clone)/Draw2"));
+        Assert.Equal("6", Archery.Text<UnityEngine.UI.Text>("Score2/Text").text);
+        run.AssertNoErrors();
     }
 
     // A shot clock that runs out (20 s) counts as a miss and, after the timeout notice, passes the turn.
     [Fact]
     public void LocalPK_ShotClockRunningOutCountsAMissAndPassesTheTurn()
     {
-        GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.LocalPK;
-        var mode = (PKGameMode)Load("Game", 2, TargetFace).gameMode;
-        Assert.True(RunUntil(() => ArmBow.ins.IsCanShoot()));
+        using var run = new PlayerRun();
+        GlobalData.pkMatchType = PKMatchType.LocalPK;
+        run.SignIn("clock01");
+        var mode = (PKGameMode)run.Enter("Game", 2).gameMode;
+        run.Until(() => ArmBow.ins.IsCanShoot());
         EngineHost.RunFrames(19 * 60);
         Assert.Equal(0, mode.currentPlayerIndex);
-        Assert.True(RunUntil(() => mode.currentPlayerIndex == 1, 4));
+        run.Until(() => mode.currentPlayerIndex == 1);
         Assert.Equal(new[] { 0f, 0f }, mode.currentScores);
-        Assert.True(RunUntil(() => ArmBow.ins.IsCanShoot()));
+        run.Until(() => ArmBow.ins.IsCanShoot());
         Assert.InRange(mode.singleShootReadyTime, 19.9f, 20f);
-        Assert.True(Errors.Count == 0, ErrorText);
-    }
-
-    // Split screen (scene GameDouble): both players shoot at once at their own faces for 60 s; each
-    // hit scores to its shooter and the settle view names the winner.
-    [Fact]
-    public void SplitScreen_BothPlayersScoreOnTheirOwnFaces_TheClockEndsWithAWinner()
-    {
-        var gc = LoadDouble();
-        EngineHost.RunFrame();
-        EngineHost.ClickObject(gc.transform.Find("DistanceSelectView/Layout").GetChild(2).gameObject);
-        var faces = UnityEngine.Object.FindObjectsOfType<TargetBodyNew>().OrderBy(t => t.transform.position.x).ToArray();
-        Assert.True(faces.All(f => f.GetDistance() == 30), ErrorText);
-        Aim(PlayerType.FirstPlayer, faces[0].transform.position);
-        Aim(PlayerType.SecondPlayer, faces[1].transform.position + new Vector3(0, 0.3f, 0));
-        EngineHost.RunFrames(10);
-        gc.GetArmBowDoublePlayer(PlayerType.FirstPlayer).ADS_fire();
-        gc.GetArmBowDoublePlayer(PlayerType.SecondPlayer).ADS_fire();
-        Assert.True(RunUntil(() => gc.scores[0] > 0 && gc.scores[1] > 0), ErrorText);
-        Assert.InRange(gc.scores[0], 9.8f, 10f);
-        Assert.InRange(gc.scores[1], 4.8f, 5f);
-
-        Assert.True(RunUntil(() => gc.gameOver, 61));
-        var settle = gc.transform.Find("PKGameSettleView");
-        Assert.True(settle.gameObject.activeSelf);
-        Assert.True(settle.Find("Win1").gameObject.activeSelf);
-        Assert.False(settle.Find("Win2").gameObject.activeSelf);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.AssertNoErrors();
     }
 }

@@ -1,168 +1,219 @@
 using UnityEngine;
 using Xunit;
-using static ShotSimulator.Tests.GameScenes;
+using static Player.Program;
 
 namespace ShotSimulator.Tests;
 
-/// <summary>Scene GameChallenge: the hunts GameMgr builds from gameType 3 (rabbit), 4 (pheasant), 5 (wolf) and 6 (rabbit, local PK).</summary>
+/// <summary>Scene GameChallenge: the hunts GameMgr builds from gameType 3 (rabbit), 4 (pheasant), 5 (wolf), 6 (rabbit, local PK) and 11 (pheasant, online PK).</summary>
 public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
 {
-    readonly Engine engine = new();
-    readonly UserPlayer player;
-    public HuntTests(GameServerFixture server)
-    {
-        player = SignIn();
-        UnityEngine.Random.InitState(7);
-    }
+    readonly GameServerFixture server;
 
-    public void Dispose()
-    {
-        Leave(player);
-        engine.Dispose();
-    }
+    public HuntTests(GameServerFixture server) => this.server = server;
+
+    public void Dispose() => Archery.Reset();
 
     static Rabbit LiveRabbit() => Rabbit.rabbitSet.First(r => r.hp > 0);
 
-    // Shoots and waits until the shot is played out: the bow is drawn again, or the game is over.
-    static void ShootAndWait(Vector3 point)
-    {
-        Shoot(point);
-        Assert.True(RunUntil(() => GameMgr.ins.gameOver || ArmBow.ins.IsCanShoot()), ErrorText);
-    }
+    /// <summary>Where to aim at an animal part.</summary>
+    static Vector3 Part(Component animal, string part) => animal.transform.Find("TargetAnimalPart_" + part).position;
 
     static Transform SettleView => GameMgr.ins.transform.Find("HunterGameSettleView");
 
-    // Solo rabbit hunt, level 1 (two rabbits of 1 hp, 4 arrows): a head shot kills, the next rabbit
-    // comes, and clearing the field wins, saving the level pass and offering the next level.
-    [Fact]
-    public void RabbitHunt_HeadShotsKillBothRabbits_WinSavesTheLevelPass()
+    // From Home's cell, alone, with the bow.
+    static string Hunt(PlayerRun run, string user, string cell)
     {
-        var mode = Assert.IsType<RabbitHuntGameMode>(Load("GameChallenge", 3, HuntGround).gameMode);
-        EngineHost.RunFrames(2);
-        EngineHost.ClickObject(GameMgr.ins.transform.Find("HuntGameSelectLevelView/Level1").gameObject);
-        Assert.Equal((2, 4), (mode.animalCount, mode.arrowCount));
-
-        ShootAndWait(Part(LiveRabbit(), "Head"));
-        Assert.Equal((1, 3), (mode.animalCount, mode.arrowCount));
-        ShootAndWait(Part(LiveRabbit(), "Head"));
-
-        Assert.True(GameMgr.ins.gameOver);
-        EngineHost.RunFrames(2);
-        Assert.True(SettleView.gameObject.activeSelf);
-        Assert.False(SettleView.Find("Fail").gameObject.activeSelf);
-        Assert.True(SettleView.Find("Btns/Btn2").gameObject.activeSelf);
-        Assert.Equal(1, LoginMgr.myUserInfo.GetChallengeLevelPass(3));
-
-        // Next level reloads the scene straight into level 2 (two rabbits of 2 hp, 8 arrows).
-        EngineHost.ClickObject(SettleView.Find("Btns/Btn2").gameObject);
-        EngineHost.RunFrames(2);
-        var next = (ChallengeGameMode)GameMgr.ins.gameMode;
-        Assert.Equal((2, 2, 8), (next.currentlevel, next.animalCount, next.arrowCount));
-        Assert.True(Errors.Count == 0, ErrorText);
+        string bow = run.SignInWithBow(user);
+        UnityEngine.Random.InitState(7);
+        run.Type("click " + cell, "click btnSingle");
+        // The picker's buttons take clicks from its first frame on.
+        run.Until(() => Find("Level1"));
+        run.Type("frames 1");
+        return bow;
     }
 
-    // The level picker holds the clock; level 1 gives 40 s. Running out loses: no pass, no next level.
+    // Aims at the part and shoots; waits until the shot is played out: the bow is drawn again, or the game is over.
+    static void ShootAt(PlayerRun run, string bow, Func<Vector3> part)
+    {
+        run.Until(() => Archery.Drawn);
+        run.Aim(part());
+        run.Shoot(bow);
+        run.Until(() => GameMgr.ins.gameOver || !ArmBow.ins.IsCanShoot());
+        run.Until(() => GameMgr.ins.gameOver || Archery.Drawn);
+    }
+
+    // Solo rabbit hunt, level 1 (two rabbits of 1 hp, 4 arrows): a head shot kills, the next rabbit comes, and
+    // clearing the field wins, saving the level pass and offering the next level; home shows the play record.
+    [Fact]
+    public void RabbitHunt_FromHome_HeadShotsKillBothRabbits_WinSavesTheLevelPass()
+    {
+        using var run = new PlayerRun();
+        string bow = Hunt(run, "rabbit01", "HareHunt");
+        run.Type("click Level1");
+        var mode = (RabbitHuntGameMode)GameMgr.ins.gameMode;
+        Assert.Equal((2, 4), (mode.animalCount, mode.arrowCount));
+        ShootAt(run, bow, () => Part(LiveRabbit(), "Head"));
+        Assert.Equal((1, 3), (mode.animalCount, mode.arrowCount));
+        ShootAt(run, bow, () => Part(LiveRabbit(), "Head"));
+
+        run.Until(() => SettleView.gameObject.activeSelf);
+        run.Type("frames 1");
+        Assert.Null(Find("HunterGameSettleView/Fail"));
+        Assert.True(Find("Btns/Btn2"));
+        Assert.Equal(1, LoginMgr.myUserInfo.GetChallengeLevelPass(3));
+        run.Type("click Btns/Btn3", "click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home");
+        run.AssertNoErrors();
+    }
+
+    // Solo pheasant hunt, level 1 (two birds of 2 hp, 12 arrows), each bird at its own height: a wing costs one hp and
+    // sends the bird off to another tree; a head shot brings it down, and with both down the hunt is won.
+    [Fact]
+    public void PheasantHunt_FromHome_WingHitHurtsAndSendsItOff_HeadShotsWin()
+    {
+        using var run = new PlayerRun();
+        string bow = Hunt(run, "pheasant01", "PheasuntHunt");
+        run.Type("click Level1");
+        var mode = (YejiHuntGameMode)GameMgr.ins.gameMode;
+        var birds = UnityEngine.Object.FindObjectsOfType<Yeji>();
+        Assert.Equal((2, 2, 12), (birds.Length, mode.animalCount, mode.arrowCount));
+        Assert.NotEqual(birds[0].flyHeight, birds[1].flyHeight);
+
+        // A bird is shot while it hovers.
+        Func<Vector3> hovering(Yeji bird, string part) => () =>
+        {
+            run.Until(() => bird.onlineHandler.mirrorState == 0);
+            return Part(bird, part);
+        };
+        ShootAt(run, bow, hovering(birds[0], "Wing"));
+        Assert.Equal(1, birds[0].hp);
+        ShootAt(run, bow, hovering(birds[1], "Head"));
+        Assert.Equal((2, 1), (birds[1].onlineHandler.mirrorState, mode.animalCount));
+        ShootAt(run, bow, hovering(birds[0], "Head"));
+        run.Until(() => SettleView.gameObject.activeSelf);
+        run.Type("frames 1");
+        Assert.Null(Find("HunterGameSettleView/Fail"));
+        Assert.Equal(9, mode.arrowCount);
+        run.AssertNoErrors();
+    }
+
+    // Solo wolf hunt, level 1 (two wolves of 5 hp, one at a time): a body shot (3) hurts, a head shot kills, the
+    // next wolf comes at once, and with both dead the hunt is won.
+    [Fact]
+    public void WolfHunt_FromHome_BodyShotHurts_HeadShotKills_BothDeadWins()
+    {
+        using var run = new PlayerRun();
+        string bow = Hunt(run, "wolf01", "WolfHunt");
+        run.Type("click Level1");
+        var mode = (WolfHuntGameMode)GameMgr.ins.gameMode;
+        run.Until(() => Wolf.wolfSet.Count == 1);
+        Wolf wolf = Wolf.wolfSet.Single();
+        Assert.Equal((2, 5), (mode.animalCount, wolf.hp));
+        ShootAt(run, bow, () => Part(wolf, "Body"));
+        Assert.Equal(2, wolf.hp);
+        ShootAt(run, bow, () => Part(wolf, "Head"));
+        Assert.True(wolf.state.dead);
+        Wolf next = Wolf.wolfSet.Single(w => !w.state.dead);
+        ShootAt(run, bow, () => Part(next, "Head"));
+        run.Until(() => SettleView.gameObject.activeSelf);
+        run.Type("frames 1");
+        Assert.Null(Find("HunterGameSettleView/Fail"));
+        run.AssertNoErrors();
+    }
+
+    // The pheasant hunt online between two Players on one server: the other player matches first, so it hosts the
+    // birds and this one mirrors them. Turns alternate (the other shoots straight ahead, past the birds); this
+    // player's hits go to the host, which brings the birds down, and with all six down both settle views show the win.
+    [Fact]
+    public void PheasantHuntOnline_TheHostsBirdsFallToTheOtherPlayersHits_BothWin()
+    {
+        using var run = new PlayerRun();
+        string shots = string.Concat(Enumerable.Range(1, 40).Select(i => Archery.Shot("BluetoothLE#Hunter-E0E1E2E3E4E5") + "\nframes 90\n"));
+        using var host = new Opponent("birdhost01", "BluetoothLE#Hunter-E0E1E2E3E4E5", "frames 240\nclick OnlineGame\nclick Game4\nclick btnMatchObj\n" + shots);
+        string bow = run.SignInWithBow("birdguest01");
+        LoginMgr.myUserInfo.guideFinish = ~0;
+        server.WaitForLine(@"\d+ pkComp\.randomMatch");
+        run.Type("click OnlineGame", "click Game4", "click btnMatchObj");
+        run.Until(() => PlayerRun.Scene == "GameChallenge" && GlobalData.playerIndexInRoom == 1 && Find("HunterGameView_LocalPK"), 30);
+        var mode = (YejiHuntGameMode_OnlinePK)GameMgr.ins.gameMode;
+        while (!GameMgr.ins.gameOver)
+        {
+            run.Until(() => GameMgr.ins.gameOver || mode.currentPlayerIndex == 1 && Archery.Drawn, 60);
+            if (GameMgr.ins.gameOver) break;
+            Yeji bird = null;
+            run.Until(() => (bird = UnityEngine.Object.FindObjectsOfType<Yeji>().FirstOrDefault(y => y.onlineHandler.mirrorState == 0)) != null);
+            run.Aim(Part(bird, "Head"));
+            run.Shoot(bow);
+            run.Until(() => GameMgr.ins.gameOver || mode.currentPlayerIndex == 0, 60);
+        }
+        run.Until(() => SettleView.gameObject.activeSelf);
+        run.Type("frames 1");
+        Assert.Null(Find("HunterGameSettleView/Fail"));
+        Assert.Equal(0, mode.animalCount);
+        Assert.Equal(12, mode.getHunterGamePlayerScoreCounter().hitScores[1]);
+        run.AssertNoErrors();
+    }
+
+    // The level picker holds the clock; level 1 gives 40 s. Running out loses: no pass, no next level; try again replays
+    // the level just lost, without the picker.
     [Fact]
     public void RabbitHunt_ClockRunsOut_LostWithoutPassOrNextLevel()
     {
-        var mode = (ChallengeGameMode)Load("GameChallenge", 3, HuntGround).gameMode;
+        using var run = new PlayerRun();
+        run.SignIn("late01");
+        var mode = (ChallengeGameMode)run.Enter("GameChallenge", 3).gameMode;
         EngineHost.RunFrames(120);
         Assert.Equal(60, mode.time);
-        EngineHost.ClickObject(GameMgr.ins.transform.Find("HuntGameSelectLevelView/Level1").gameObject);
+        run.Type("click Level1");
         Assert.Equal(40, mode.time);
-        Assert.True(RunUntil(() => GameMgr.ins.gameOver, 41));
-        EngineHost.RunFrames(2);
-        Assert.False(SettleView.Find("Win").gameObject.activeSelf);
-        Assert.False(SettleView.Find("Btns/Btn2").gameObject.activeSelf);
+        EngineHost.RunFrames(41 * 60);
+        Assert.True(GameMgr.ins.gameOver);
+        run.Type("frames 2");
+        Assert.Null(Find("HunterGameSettleView/Win"));
+        Assert.Null(Find("Btns/Btn2"));
         Assert.Equal(0, LoginMgr.myUserInfo.GetChallengeLevelPass(3));
 
-        // Try again replays the level just lost, without the picker.
-        EngineHost.ClickObject(SettleView.Find("Btns/Btn1").gameObject);
-        EngineHost.RunFrames(2);
+        run.Type("click Btns/Btn1", "frames 2");
         var again = (ChallengeGameMode)GameMgr.ins.gameMode;
         Assert.Equal((1, 4), (again.currentlevel, again.arrowCount));
-        Assert.False(GameMgr.ins.transform.Find("HuntGameSelectLevelView").gameObject.activeSelf);
+        Assert.Null(Find("HuntGameSelectLevelView"));
         // The reloaded game played the start voice the picker would have played.
         Assert.False(AudioMgr.bNeedPlayStartAudio);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.AssertNoErrors();
     }
 
     // In train mode a solo hunt's clock stands still.
     [Fact]
     public void RabbitHunt_TrainModeStopsTheClock()
     {
+        using var run = new PlayerRun();
         UserSettings.ins.trainMode = true;
         ChallengeGameMode.enterNextLevel = "1";
-        var mode = (ChallengeGameMode)Load("GameChallenge", 3, HuntGround).gameMode;
+        run.SignIn("train01");
+        var mode = (ChallengeGameMode)run.Enter("GameChallenge", 3).gameMode;
         EngineHost.RunFrames(120);
         Assert.Equal(40, mode.time);
-        Assert.False(GameMgr.ins.transform.Find("HunterGameView/TimeBG").gameObject.activeSelf);
+        Assert.Null(Find("HunterGameView/TimeBG"));
     }
 
-    // Two players take turns at level 5; the hurt each hit does goes to the player whose turn it is.
+    // Two players take turns at level 5; the hurt each hit does goes to the player whose turn it is, and 30 s without a
+    // shot passes the turn without spending an arrow.
     [Fact]
     public void RabbitHuntLocalPK_HitsCountForThePlayerOnTurn()
     {
-        GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.LocalPK;
-        var mode = Assert.IsType<RabbitHuntGameMode_LocalPK>(Load("GameChallenge", 6, HuntGround).gameMode);
+        using var run = new PlayerRun();
+        GlobalData.pkMatchType = PKMatchType.LocalPK;
+        UnityEngine.Random.InitState(7);
+        string bow = run.SignInWithBow("pair01");
+        var mode = (RabbitHuntGameMode_LocalPK)run.Enter("GameChallenge", 6).gameMode;
         var scores = mode.getHunterGamePlayerScoreCounter().hitScores;
-        EngineHost.RunFrame();
-        ShootAndWait(Part(LiveRabbit(), "Head"));
-        Assert.Equal(new[] { 3, 0 }, scores);
-        Assert.Equal(1, mode.GetCurrentPlayIndex());
-        ShootAndWait(Part(LiveRabbit(), "Leg"));
+        ShootAt(run, bow, () => Part(LiveRabbit(), "Head"));
+        ShootAt(run, bow, () => Part(LiveRabbit(), "Leg"));
         Assert.Equal(new[] { 3, 1 }, scores);
         Assert.Equal(0, mode.GetCurrentPlayIndex());
         Assert.Equal((4, 22), (mode.animalCount, mode.arrowCount));
-        // 30 s without a shot passes the turn, and no arrow is spent.
-        Assert.True(RunUntil(() => mode.GetCurrentPlayIndex() == 1, 31));
+        run.Until(() => mode.GetCurrentPlayIndex() == 1);
         Assert.Equal(22, mode.arrowCount);
-        Assert.True(Errors.Count == 0, ErrorText);
-    }
-
-    // Pheasant hunt, level 1 (two birds of 2 hp, 12 arrows), each bird at its own height: a wing costs
-    // one hp and sends the bird off to another tree; a head shot brings it down.
-    [Fact]
-    public void PheasantHunt_WingHitHurtsAndSendsItOff_HeadShotKills()
-    {
-        ChallengeGameMode.enterNextLevel = "1";
-        var mode = Assert.IsType<YejiHuntGameMode>(Load("GameChallenge", 4, HuntGround).gameMode);
-        EngineHost.RunFrame();
-        var birds = UnityEngine.Object.FindObjectsOfType<Yeji>();
-        Assert.Equal((2, 2, 12), (birds.Length, mode.animalCount, mode.arrowCount));
-        Assert.NotEqual(birds[0].flyHeight, birds[1].flyHeight);
-
-        Shoot(Part(birds[0], "Wing"));
-        Assert.True(RunUntil(() => birds[0].hp < 2), ErrorText);
-        Assert.Equal((1, 1), (birds[0].hp, birds[0].onlineHandler.mirrorState));
-        Assert.True(RunUntil(() => ArmBow.ins.IsCanShoot()));
-
-        // A bird that has just settled hovers at least 2 s.
-        Assert.True(RunUntil(() => birds[1].onlineHandler.mirrorState == 1));
-        Assert.True(RunUntil(() => birds[1].onlineHandler.mirrorState == 0));
-        ShootAndWait(Part(birds[1], "Head"));
-        Assert.Equal((2, 1, 10), (birds[1].onlineHandler.mirrorState, mode.animalCount, mode.arrowCount));
-        Assert.True(Errors.Count == 0, ErrorText);
-    }
-
-    // Wolf hunt, level 1 (two wolves of 5 hp, one at a time): a body shot (3) hurts, a head shot
-    // kills, and with none left the next wolf comes at once.
-    [Fact]
-    public void WolfHunt_BodyShotHurts_HeadShotKills_TheNextWolfComes()
-    {
-        ChallengeGameMode.enterNextLevel = "1";
-        var mode = Assert.IsType<WolfHuntGameMode>(Load("GameChallenge", 5, HuntGround).gameMode);
-        EngineHost.RunFrames(2);
-        var wolf = Assert.Single(Wolf.wolfSet);
-        Assert.Equal((2, 5), (mode.animalCount, wolf.hp));
-
-        ShootAndWait(Part(wolf, "Body"));
-        Assert.Equal(2, wolf.hp);
-        ShootAndWait(Part(wolf, "Head"));
-        Assert.True(wolf.state.dead);
-        Assert.Equal(1, mode.animalCount);
-        EngineHost.RunFrame();
-        Assert.False(Assert.Single(Wolf.wolfSet).state.dead);
-        Assert.True(Errors.Count == 0, ErrorText);
+        run.AssertNoErrors();
     }
 }

@@ -36,10 +36,11 @@ namespace ShotSimulator.Tests
             foreach (string command in commands) Assert.True(Player.Program.Run(command), command);
         }
 
-        // Frames until done holds, with a little real time for the server's answers and the devices; fails after 20 s.
-        public void Until(Func<bool> done)
+        // Frames until done holds, with a little real time for the server's answers and the devices; fails after the
+        // seconds given (20 by default).
+        public void Until(Func<bool> done, int seconds = 20)
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(20);
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
             while (!done() && DateTime.UtcNow < end)
             {
                 EngineHost.RunFrame();
