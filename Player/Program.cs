@@ -14,7 +14,7 @@
 //   ble [<id>] <hex bytes>  that simulated device sends the packet (without an id, each one put in range does)
 //   scene <name>          load a scene, as the editor plays an open scene (GameDouble and WildAttackDouble, which
 //                         no code loads)
-//   show                  print the active objects with their texts and values
+//   show                  print the active objects with their texts and values (and a shader's vectors: the puzzle's gap)
 //   quit
 // Commands other than frames, show and quit run one frame after them. Debug.Log goes to standard output, the
 // stack traces of exceptions to standard error.
@@ -205,6 +205,11 @@ namespace Player
             if (go.GetComponent<Slider>() is Slider slider) s += " [slider " + slider.value + "]";
             if (go.GetComponent<Dropdown>() is Dropdown dropdown) s += " [dropdown " + dropdown.value + "]";
             if (go.GetComponent<Button>() is Button button) s += button.interactable ? " [button]" : " [button, off]";
+            // What a shader draws, which the stand-in doesn't run, shows as the vectors it is given (the puzzle's gap and piece).
+            if (go.GetComponent<Graphic>() is Graphic graphic && graphic.material.GetPropertyNames(MaterialPropertyType.Vector) is string[] vectors && vectors.Length > 0)
+            {
+                s += " [" + graphic.material.shader.name + string.Concat(vectors.Select(v => " " + v + " " + graphic.material.GetVector(v))) + "]";
+            }
             return s;
         }
     }

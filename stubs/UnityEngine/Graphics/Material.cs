@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Material (UnityEngine): a shader and the colour, float, vector and texture properties set
 // on it.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -66,6 +67,19 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value)
         {
             m_Vectors[name] = value;
+        }
+
+        // A vector, or a colour as a vector; zero where none is set.
+        public Vector4 GetVector(string name)
+        {
+            if (m_Colors.TryGetValue(name, out Color c)) return new Vector4(c.r, c.g, c.b, c.a);
+            return m_Vectors.TryGetValue(name, out Vector4 value) ? value : default(Vector4);
+        }
+
+        // The names of the properties of that type set on it; colours are vectors and ints are floats, as in Unity.
+        public string[] GetPropertyNames(MaterialPropertyType type)
+        {
+            return type == MaterialPropertyType.Vector ? m_Colors.Keys.Concat(m_Vectors.Keys).ToArray() : m_Floats.Keys.ToArray();
         }
 
         // The shader's properties are unknown here, so a material has the properties set on it.
