@@ -25,20 +25,6 @@ namespace Player
                 Canvas("CanvasLogo");
                 new GameObject("Entry", typeof(Entry));
             });
-            EngineHost.RegisterScene("Login", () =>
-            {
-                GameObject canvas = Root("Canvas", typeof(LoginMgr));
-                LoginMgr mgr = canvas.GetComponent<LoginMgr>();
-                LoginView login = Set(mgr, "loginView", Child(canvas, "LoginView").AddComponent<LoginView>());
-                Button(login, "Login", login.OnClick_Login);
-                Button(login, "Register", login.OnClick_Register);
-                Button(login, "RetrievePassword", login.OnClick_RetrievePassword);
-                // The register form and its agreement popup start hidden: opening the form opens the popup.
-                Set(mgr, "registerView", RegisterView(Child(canvas, "RegisterView", false)));
-                AgreementPopup popup = Child(canvas, "AgreementPopup", false).AddComponent<AgreementPopup>();
-                Button(popup, "Agree", popup.OnClick_Agree);
-                Button(popup, "Disagree", popup.OnClick_Disagree);
-            });
             Scene("Home", typeof(HomeMgr));
             Scene("Game", typeof(GameMgr));
             Scene("GameChallenge", typeof(GameMgr));
@@ -84,26 +70,6 @@ namespace Player
             EngineHost.RegisterPrefab("HomeView", HomeView);
             EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
             EngineHost.RegisterPrefab("LogReporter", go => go.AddComponent<Reporter>());
-            // The confirm dialog: ModalConfirmView.Show adds the class itself, so the prefab holds only the frame.
-            EngineHost.RegisterPrefab("ModalConfirmView", go =>
-            {
-                UnityEngine.Object.DestroyImmediate(go.GetComponent<ModalConfirmView>());
-                Child(go, "Frame/Text").AddComponent<Text>();
-                Child(go, "Frame/BtnConfirm").AddComponent<Button>();
-                Set(Child(go, "Frame/BtnConfirm/Text").AddComponent<Text>().gameObject.AddComponent<TextAutoLanguage2>(), "textKey", "common_confirm");
-            });
-            // The puzzle that guards sending a code: labels, the success mask, the piece and its drag bar.
-            EngineHost.RegisterPrefab("ValidateJigsawView", go =>
-            {
-                go.AddComponent<RectTransform>();
-                Child(go, "Frame/Label").AddComponent<Text>();
-                Child(go, "Frame/Tip").AddComponent<Text>();
-                Child(go, "Frame/MaskValidateOK/Text").AddComponent<Text>();
-                Child(go, "Frame/MaskValidateOK", false);
-                Child(go, "Frame/Jigsaw").AddComponent<Image>().gameObject.AddComponent<VelnoVel.UI.ValidateJigsaw>();
-                ((RectTransform)Child(go, "Frame/DragBar").transform).sizeDelta = new Vector2(300, 40);
-                ((RectTransform)Child(go, "Frame/DragBar/Handle").AddComponent<VelnoVel.UI.ValidateJigsawDragBar>().transform).sizeDelta = new Vector2(40, 40);
-            });
             // The infrared camera's view on PC: the screen locator and the PC camera.
             EngineHost.RegisterPrefab("WebCameraView_Pc", go =>
             {
@@ -185,35 +151,6 @@ namespace Player
         {
             owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
             return value;
-        }
-
-        // The register form as RegisterView finds its parts: fields with a label "Text" and an input
-        // "GameObject/InputField" (with a "Placeholder") or an input "InputField", the code's send button and
-        // picture, the gender toggles, the agreement box, the buttons and the puzzle that guards sending a code.
-        static RegisterView RegisterView(GameObject go)
-        {
-            RegisterView view = go.AddComponent<RegisterView>();
-            foreach (string part in new[] { "registerInUser", "registerInPhone", "registerInCaptcha" })
-            {
-                GameObject field = Set(view, part, Child(go, part));
-                Child(field, "Text").AddComponent<Text>();
-                Child(field, "GameObject/InputField").AddComponent<InputField>();
-                Child(field, "GameObject/InputField/Placeholder").AddComponent<Text>();
-            }
-            foreach (string part in new[] { "registerInPWD1", "registerInPWD2", "registerInEmail", "registerInNickname", "registerInBirthday", "registerInLocation" })
-            {
-                Child(Set(view, part, Child(go, part)), "InputField").AddComponent<InputField>();
-            }
-            Child(go, "registerInPhone/GameObject/Send/Text").AddComponent<Text>();
-            Child(go, "registerInCaptcha/GameObject/Mask/CodeImage").AddComponent<Image>();
-            Child(Set(view, "registerInGender", Child(go, "registerInGender")), "ToggleGroup/Male").AddComponent<Toggle>();
-            Child(go, "registerInGender/ToggleGroup/Female").AddComponent<Toggle>();
-            Set(view, "agreenment", Child(go, "agreenment")).AddComponent<AgreenmentOption>();
-            Set(view, "SendBtn", Child(go, "SendBtn").AddComponent<Button>()).onClick.AddListener(view.OnClick_SendCode);
-            Set(view, "btnNext", Child(go, "btnNext")).AddComponent<Button>().onClick.AddListener(view.RegisterNext);
-            Set(view, "btnSave", Child(go, "btnSave")).AddComponent<Button>().onClick.AddListener(view.RegisterSave);
-            Set(view, "_prefabValidateJigsawView", Resources.Load<GameObject>("ValidateJigsawView"));
-            return view;
         }
 
         // Home's page: the two gender icons, the connect button, the battery bars, the top bar's device-mode tabs, the

@@ -72,8 +72,8 @@ public class ModalDeleteAccount : MonoBehaviour
     private IEnumerator RunDeleteAccount()
     {
         var tf = transform.parent.Find("AccountDeleting");
-        Text textUI = tf.GetComponentInChildren<Text>();
-        TextAutoLanguage2 tal2 = tf.GetComponentInChildren<TextAutoLanguage2>();
+        Text textUI = tf.GetComponentInChildren<Text>(true);
+        TextAutoLanguage2 tal2 = tf.GetComponentInChildren<TextAutoLanguage2>(true);
         Color textColor = Color.white;
         tal2.SetTextKey("me_delete-account-c4");
         textUI.color = textColor;
