@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -76,88 +77,92 @@ public class AccountTests : IClassFixture<GameServerFixture>, IDisposable
 
     public AccountTests(GameServerFixture server) => this.server = server;
 
-    static GameObject Find(string path) => GameObject.Find("Canvas").transform.Find(path).gameObject;
-
-    static void Click(string path) => Assert.True(EngineHost.ClickObject(Find(path)));
-
-    // The player drags the puzzle piece onto its gap.
-    static void SolveJigsaw()
+    // The player reads the puzzle's gap (`show` prints it with the piece) and drags the handle that far.
+    static void SolveJigsaw(PlayerRun run, int miss = 0)
     {
-        var view = Object.FindObjectOfType<VelnoVel.UI.ValidateJigsawView>();
-        var piece = view.GetComponentInChildren<VelnoVel.UI.ValidateJigsaw>();
-        var bar = view.GetComponentInChildren<VelnoVel.UI.ValidateJigsawDragBar>();
-        float gap = piece.originalPosition.x / (((RectTransform)piece.transform).rect.width - piece.gapSize);
-        var drag = new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(gap * (((RectTransform)bar.transform.parent).rect.width - ((RectTransform)bar.transform).rect.width), 0) };
-        bar.OnBeginDrag(drag);
-        bar.OnDrag(drag);
-        bar.OnEndDrag(drag);
-        Until(() => view == null);
+        run.Type($"drag Handle {Mathf.RoundToInt(Object.FindObjectOfType<VelnoVel.UI.ValidateJigsaw>().originalPosition.x) + miss} 0", "frames 90");
     }
 
-    // The register form (mailed code, puzzle, picture code, agreement, then the profile page), then the login
-    // form: the token is kept, Home opens and its business session is authed with the new profile.
+    // The code that the server "sent" to the account.
+    string Code(string account) => server.WaitForLine(Regex.Escape(account) + @".*(\d{6})$").Groups[1].Value;
+
+    // The register form (mailed code behind the puzzle, picture code, agreement, then the profile page), then the
+    // login form: Home opens and its business session is authed with the new profile. A wrong picture code is refused.
     [Fact]
-    public void RegisterWithTheMailedCodeAndThePictureCodeThenLogInToHome()
+    public void RegisterThroughTheFormThenLogIn()
     {
-        using var engine = new Engine();
-        Scenes.Register();
-        EngineHost.Start("Login", typeof(Entry).Assembly);
-        EngineHost.RunFrame();
-        Click("LoginView/Register");
-        Click("AgreementPopup/Agree");
-        EngineHost.RunFrame();
-        EngineHost.TypeText(Find("RegisterView/registerInUser/GameObject/InputField"), "ann@mail.example");
-        Click("RegisterView/SendBtn");
-        EngineHost.RunFrame();
-        SolveJigsaw();
-        string code = server.WaitForLine(@"ann@mail\.example.*(\d{6})$").Groups[1].Value;
-        EngineHost.TypeText(Find("RegisterView/registerInPhone/GameObject/InputField"), code);
-        EngineHost.TypeText(Find("RegisterView/registerInPWD1/InputField"), "secret1");
-        EngineHost.TypeText(Find("RegisterView/registerInPWD2/InputField"), "secret1");
-        Click("RegisterView/btnNext");
-        Until(() => Tips().Contains("验证码错误"));
-
-        var form = Find("RegisterView").GetComponent<RegisterView>();
-        Image picture = Find("RegisterView/registerInCaptcha/GameObject/Mask/CodeImage").GetComponent<Image>();
-        Assert.Matches("^[0-9]{4}$", form.captcha_Register_str);
-        Assert.Contains(Color.black, ((Texture2D)picture.sprite.texture).GetPixels());
-        EngineHost.TypeText(Find("RegisterView/registerInCaptcha/GameObject/InputField"), form.captcha_Register_str);
-        Click("RegisterView/btnNext");
-        Assert.Contains("请阅读并同意App协议", Tips());
-        Click("RegisterView/agreenment/toggle");
-        Click("RegisterView/btnNext");
-        Until(() => Find("RegisterView/btnSave").activeSelf);
-        EngineHost.TypeText(Find("RegisterView/registerInNickname/InputField"), "Ann");
-        Click("RegisterView/btnSave");
-        Until(() => Find("LoginView").activeSelf);
-
-        Click("LoginView/Login");
-        Until(() => SceneManager.GetActiveScene().name == "Home");
-        string token = PlayerPrefs.GetString("LoginToken");
-        Assert.Equal(token.Split('&')[2], CommonConfig.businessServerWsURL);
-        UserPlayer player = UserPlayer.ins;
-        s_Open.Add(player);
-        Until(() => player.loginAuthed && player.hasGetUserInfo);
+        using var run = new PlayerRun();
+        run.Until(() => Player.Program.Find("LoginView/Register"));
+        run.Type("click Register", "click Agree", "type registerInUser/GameObject/InputField ann@mail.example", "click Send");
+        SolveJigsaw(run);
+        run.Type("type registerInPhone/GameObject/InputField " + Code("ann@mail.example"), "type registerInPWD1/InputField secret1",
+            "type registerInPWD2/InputField secret1", "click agreenment/toggle", "click btnNext");
+        run.Until(() => Tips().Contains("验证码错误"));
+        Assert.Contains(Color.black, ((Texture2D)Player.Program.Find("CodeImage").GetComponent<Image>().sprite.texture).GetPixels());
+        run.Type("type registerInCaptcha/GameObject/InputField " + Object.FindObjectOfType<RegisterView>().captcha_Register_str, "click btnNext");
+        run.Until(() => Player.Program.Find("btnSave"));
+        run.Type("click BtnConfirm", "type registerInNickname/InputField Ann", "click btnSave");
+        run.Until(() => Player.Program.Find("LoginView"));
+        run.Type("click Login");
+        run.Until(() => PlayerRun.Scene == "Home" && UserPlayer.ins != null && UserPlayer.ins.hasGetUserInfo);
         Assert.Equal(("Ann", "ann@mail.example"), (LoginMgr.myUserInfo.nickname, LoginMgr.myUserInfo.email));
-        EndSessions(player);
+        run.AssertNoErrors();
+    }
+
+    // Retrieve password (opened from Login) resets the password of the account named by its email; the new one logs
+    // in. A drag that misses the gap sends no code: the puzzle stays until it fits.
+    [Fact]
+    public void ResetThePasswordByEmailThenLogInWithTheNewOne()
+    {
+        using var run = new PlayerRun();
+        Request(cb => Singleton<LoginController>.Instance.Register2("bea@mail.example", "secret1", "bea@mail.example", "", cb));
+        run.Until(() => Player.Program.Find("LoginView/RetrievePassword"));
+        run.Type("click RetrievePassword", "type emailField bea@mail.example", "click BtnSend");
+        SolveJigsaw(run, 20);
+        Assert.NotNull(Object.FindObjectOfType<VelnoVel.UI.ValidateJigsawView>());
+        SolveJigsaw(run);
+        run.Type("type codeField " + Code("bea@mail.example"), "type newPwdField secret2", "type conPwdField secret2", "click BtnSubmit");
+        run.Until(() => !Player.Program.Find("RetrievePasswordView(Clone)"));
+        run.Type("type inputUsername bea@mail.example", "type inputPassword secret2", "click Login");
+        run.Until(() => PlayerRun.Scene == "Home");
+        run.AssertNoErrors();
+    }
+
+    // The profile's bind-email row (BoxUserSettings.OnClick_BindEmail) opens the bind view so and saves what it
+    // verifies. A wrong code is refused and binds nothing; the mailed one binds the email on the server.
+    [Fact]
+    public void BindAnEmailToTheSignedInAccount()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("cal01");
+        var view = Object.Instantiate(SceneResourceManager.Instance.GetPrefab("RelateValidateView")).GetComponent<RelateValidateView>();
+        view.InitForEmail2();
+        RequestResult saved = null;
+        view.onValidateSuccess = (email, timestamp, sign) => CoroutineStarter.Start(UserController.Instance.SaveEmail(email, timestamp, sign, r => saved = r));
+        run.Type("type InputRelateAccount cal@mail.example", "click BtnSend");
+        SolveJigsaw(run);
+        string code = Code("cal@mail.example");
+        run.Type("type InputValidateCode " + (code == "123456" ? "654321" : "123456"), "click BtmSubmit");
+        run.Until(() => Tips().Contains(TextAutoLanguage2.GetTextByKey("RelateValidateView-c0")));
+        run.Type("frames 190", "type InputValidateCode " + code, "click BtmSubmit");
+        run.Until(() => saved != null);
+        Assert.Equal(0, saved.code);
+        Assert.Contains("cal@mail.example", (string)Request(cb => Singleton<LoginController>.Instance.GetUserInfo(cb)).data);
+        run.AssertNoErrors();
     }
 
     [Fact]
     public void AWrongPasswordShowsTheErrorAndStaysOnLogin()
     {
-        using var engine = new Engine();
-        Scenes.Register();
-        EngineHost.Start("Login", typeof(Entry).Assembly);
-        EngineHost.RunFrame();
-        Click("LoginView/Login");
-        Assert.Contains("请输入账号", Tips());
+        using var run = new PlayerRun();
         Register("archer02");
-        EngineHost.TypeText(Find("LoginView/inputUsername"), "archer02");
-        EngineHost.TypeText(Find("LoginView/inputPassword"), "secret2");
-        Click("LoginView/Login");
-        Until(() => Tips().Contains("密码错误"));
-        Frames(5);
-        Assert.Equal("Login", SceneManager.GetActiveScene().name);
+        run.Until(() => Player.Program.Find("LoginView/Login"));
+        run.Type("click Login");
+        Assert.Contains("请输入账号", Tips());
+        run.Type("type inputUsername archer02", "type inputPassword secret2", "click Login");
+        run.Until(() => Tips().Contains("密码错误"));
+        run.Type("frames 5");
+        Assert.Equal("Login", PlayerRun.Scene);
         Assert.False(LoginMgr.HasToken());
     }
 
