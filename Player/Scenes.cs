@@ -39,7 +39,6 @@ namespace Player
                 Button(popup, "Agree", popup.OnClick_Agree);
                 Button(popup, "Disagree", popup.OnClick_Disagree);
             });
-            Scene("Home", typeof(HomeMgr));
             Scene("Game", typeof(GameMgr));
             Scene("GameChallenge", typeof(GameMgr));
             Scene("GameDouble", typeof(GameController));
@@ -81,7 +80,6 @@ namespace Player
             RegisterArchery();
             RegisterMiniGames();
 
-            EngineHost.RegisterPrefab("HomeView", HomeView);
             EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
             EngineHost.RegisterPrefab("LogReporter", go => go.AddComponent<Reporter>());
             // The confirm dialog: ModalConfirmView.Show adds the class itself, so the prefab holds only the frame.
@@ -214,46 +212,6 @@ namespace Player
             Set(view, "btnSave", Child(go, "btnSave")).AddComponent<Button>().onClick.AddListener(view.RegisterSave);
             Set(view, "_prefabValidateJigsawView", Resources.Load<GameObject>("ValidateJigsawView"));
             return view;
-        }
-
-        // Home's page: the two gender icons, the connect button, the battery bars, the top bar's device-mode tabs, the
-        // bottom bar's buttons, and the game carousel: a level for each game it offers (the Shot Simulator's is added by
-        // HomeView) and the product panel's scroll view.
-        static void HomeView(GameObject go)
-        {
-            HomeView view = go.GetComponent<HomeView>();
-            Set(view, "genders", new[] { Child(go, "Gender1"), Child(go, "Gender2") });
-            Set(view, "btnConnectBow", Child(go, "btnConnectBow")).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(view.OnClick_ConnectBLE);
-            // A tab for each device mode, in the order of their values: its icon, label, button, and the container that
-            // the battery icons move into.
-            HomeView_TopBarView top = Set(view, "topBarView", Child(go, "topBarView").AddComponent<HomeView_TopBarView>());
-            top.topBarButtonInfos = new List<TopBarButtonInfo>();
-            foreach (DeviceMode mode in new[] { DeviceMode.BaShou505, DeviceMode.Gun })
-            {
-                GameObject tab = Child(top.gameObject, mode.ToString());
-                Text label = Child(tab, "Text").AddComponent<Text>();
-                label.text = mode.ToString();
-                top.topBarButtonInfos.Add(new TopBarButtonInfo { Name = mode.ToString(), Icon = Child(tab, "Icon").AddComponent<Image>(), text = label, deviceMode = mode, container = Child(tab, "Container") });
-                tab.AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(() => top.onChangeType((int)mode));
-            }
-            HomeView_BottomBarView bottom = Child(go, "BottomBarView").AddComponent<HomeView_BottomBarView>();
-            foreach ((string icon, UnityEngine.Events.UnityAction onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("IconConnect", bottom.GoToConnect),
-                ("IconGuider", bottom.GoToGuider), ("IconFriend", bottom.GoToFriends), ("IconRank", bottom.GoToRanking), ("IconSetUp", bottom.GoToSetup) })
-            {
-                Child(bottom.gameObject, icon).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(onClick);
-            }
-            Set(view, "betteryBar", Child(go, "betteryBar")).AddComponent<Image>();
-            Set(view, "betteryBar2", Child(go, "betteryBar2")).AddComponent<Image>();
-            HomeView_ChallengeOption options = Set(view, "challengeOption", Child(go, "challengeOption").AddComponent<HomeView_ChallengeOption>());
-            options.levelInfos = new List<LevelInfo>();
-            foreach ((string textId, int gameType) in new[] { ("OlynpicArchery", 1), ("OlynpicArcheryGun", 1), ("HareHunt", 3), ("PheasuntHunt", 4), ("WolfHunt", 5),
-                ("LevelDuckHunter", 13), ("LevelWildAttack", 14), ("FruitExpert", 15), ("MovingTarget", 16) })
-            {
-                options.levelInfos.Add(new LevelInfo(textId, textId, Resources.Load<Sprite>("Textures/GameIcon/" + textId + "_level"), 2, gameType));
-            }
-            ScrollRect products = Child(options.gameObject, "productsPanel").AddComponent<ScrollRect>();
-            products.content = (RectTransform)Child(products.gameObject, "Content").transform;
-            Set(options, "productsPanel", products.gameObject.AddComponent<OBVATO.ScrollPanel>());
         }
 
         // The infrared debug panel: what its Start finds by name, the see button's label, and the full-screen

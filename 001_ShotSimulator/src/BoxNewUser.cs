@@ -135,9 +135,7 @@ public class BoxNewUser : MonoBehaviour
 
         scrollViewContentItem.SetActive(false);
         int index = 1;
-        // The loop starts at 1, so id 0 is never shown as an item even though the click handler
-        // has a case for it.
-        for (int i = 1; i < titleIds.Count; i++)
+        for (int i = 0; i < titleIds.Count; i++)
         {
             // A copy is kept per pass so that each click closure captures its own id.
             int titleId = titleIds[i];
@@ -147,6 +145,7 @@ public class BoxNewUser : MonoBehaviour
             string text = TextAutoLanguage2.GetTextByKey("course_title_" + titleId);
 
             GameObject item = Instantiate(scrollViewContentItem, scrollViewContent.transform);
+            item.SetActive(true);
 
             var com = item.GetComponentInChildren<Text>();
             // The display number counts separately from the id, starting at 1.
@@ -173,8 +172,6 @@ public class BoxNewUser : MonoBehaviour
                     Application.OpenURL(videoUrlDict[titleId]);
                 }
             });
-
-            item.SetActive(true);
         }
     }
 }

@@ -385,7 +385,8 @@ public class HomeView : ViewBase
     IEnumerator RefreshFriendBar()
     {
         yield return null;
-
+        // The friend tab fills the bar that RefreshFriendRankBar sets up, with the friend list.
+        yield return RefreshFriendRankBar();
     }
 
     GameObject friendItemPrefab;
@@ -447,7 +448,7 @@ public class HomeView : ViewBase
 
     /// <summary>
     /// Sets up the template and content once, then waits each frame until login is authed and user
-    /// info has arrived before asking the server for the rank list.
+    /// info has arrived before asking the server for the current tab's list (friends or ranking).
     /// </summary>
     IEnumerator RefreshFriendRankBar()
     {
@@ -471,7 +472,14 @@ public class HomeView : ViewBase
             }
             yield return null;
         }
-        UserPlayer.ins.call("rankComp.getFriendRankList", null, new Action<JArray>(RenderFriendRankList));
+        if (flag_SwapFriendAndRank == 0)
+        {
+            UserPlayer.ins.call("friendComp.getMyFriends", null, new Action<JArray>(RenderFriendList));
+        }
+        else
+        {
+            UserPlayer.ins.call("rankComp.getFriendRankList", null, new Action<JArray>(RenderFriendRankList));
+        }
     }
 
     void RenderFriendRankList(JArray list)

@@ -2,12 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using VelnoVel;
 using Xunit;
+using static Player.Program;
 using static ShotSimulator.Tests.AccountTests;
-using Object = UnityEngine.Object;
 
 namespace ShotSimulator.Tests;
 
-// Home's server-backed screens against the stand-in game server: friends and the season ranking.
+// Home's screens in the Player against the stand-in game server: the device-mode tabs, friends, the season
+// ranking, the profile, the shop and the new-user guide. A second user is signed in on a business session of
+// their own before the run's user signs in.
 public class HomeTests : IClassFixture<GameServerFixture>, IDisposable
 {
     readonly GameServerFixture server;
@@ -16,13 +18,14 @@ public class HomeTests : IClassFixture<GameServerFixture>, IDisposable
 
     public void Dispose() => EndOpenSessions();
 
-    static string Text(GameObject row, string part) => row.transform.Find(part).GetComponent<Text>().text;
+    static string Text(string path) => Find(path).GetComponent<Text>().text;
 
-    // The n-th row of the list (0 is the hidden template).
-    static GameObject Ranked(Component list, int n)
+    static UserPlayer Other(string user)
     {
-        Transform content = list.transform.Find("ScrollView/Viewport/Content");
-        return n < content.childCount ? content.GetChild(n).gameObject : null;
+        Register(user);
+        UserPlayer other = Session(Token(user));
+        UserPlayer.ins = null;
+        return other;
     }
 
     // The top bar's tabs switch Home between bow and gun: the carousel then offers that device's games.
@@ -33,161 +36,167 @@ public class HomeTests : IClassFixture<GameServerFixture>, IDisposable
         run.SignIn("tabs01");
         run.Type("click Gun", "frames 1");
         Assert.Equal(DeviceMode.Gun, GlobalData.MyDeviceMode);
-        Assert.NotNull(Player.Program.Find("scrollView/ShotSimulator"));
-        Assert.Null(Player.Program.Find("scrollView/WolfHunt"));
+        Assert.NotNull(Find("scrollView/ShotSimulator"));
+        Assert.Null(Find("scrollView/WolfHunt"));
         run.Type("click BaShou505", "frames 1");
-        Assert.NotNull(Player.Program.Find("scrollView/WolfHunt"));
+        Assert.NotNull(Find("scrollView/WolfHunt"));
         run.AssertNoErrors();
     }
 
-    // Two players' game results (RankComp) make the month's ranking (RankingView's BoxRankList): rows by score
-    // with medals, mail-like names masked, the season bar and the asking player's own row.
+    // A first login asks for the location notice; once agreed, Home shows its language tip, closed by a click.
     [Fact]
-    public void UploadedScoresMakeTheSeasonRankingWithMaskedMailNamesAndTheOwnRow()
+    public void AFirstLoginShowsTheLanguageTip()
     {
-        using var engine = new Engine();
-        AudioMgr.Init();
-        Register("sharp.eye@mail.example");
-        Register("archer07");
-        UserPlayer a = Session(Token("sharp.eye@mail.example"));
-        UserPlayer b = Session(Token("archer07"));
+        using var run = new PlayerRun();
+        run.SignIn("tip01");
+        run.Type("frames 1", "click BtnConfirm");
+        run.Until(() => Find("HomeView_Tip(Clone)/Tip1"));
+        Assert.Null(Find("HomeView_Tip(Clone)/Tip0"));
+        run.Type("click HomeView_Tip(Clone)", "frames 1");
+        Assert.Null(Find("HomeView_Tip(Clone)"));
+        run.AssertNoErrors();
+    }
+
+    // Another player asks to be friends: the friend bar's dot shows only then; friends open on the request, which is
+    // accepted; the friend is listed online and deleted after the confirm, on both sides.
+    [Fact]
+    public void AFriendRequestIsAcceptedListedAndTheFriendDeleted()
+    {
+        using var run = new PlayerRun();
+        UserPlayer other = Other("pal02");
+        int otherId = LoginMgr.myUserInfo.id;
+        run.SignIn("pal01");
+        Assert.Null(Find("friendBarTipBottom"));
+        other.call("friendComp.requestAddFriend", LoginMgr.myUserInfo.id);
+        run.Until(() => Find("friendBarTipBottom"));
+        run.Type("click IconFriend");
+        run.Until(() => Find($"BoxFriendRequest/ScrollView/Viewport/Content/{otherId}"));
+        run.Type($"click {otherId}/BtnAgree", "click BtnFriendList");
+        run.Until(() => Find($"BoxFriendList/ScrollView/Viewport/Content/{otherId}/OnlineTip/PointOnline"));
+        Assert.Null(Find("friendBarTipBottom"));
+        Assert.Equal("pal02", Text($"{otherId}/Name"));
+        run.Type($"click {otherId}/BtnDelete", "click ModalConfirmDeleteFriend/BtnYes");
+        run.Until(() => !Find($"BoxFriendList/ScrollView/Viewport/Content/{otherId}"));
+        server.WaitForLine("friendComp.deleteMyFriend");
+        Newtonsoft.Json.Linq.JArray friends = null;
+        other.call("friendComp.getMyFriends", null, new Action<Newtonsoft.Json.Linq.JArray>(list => friends = list));
+        run.Until(() => friends != null);
+        Assert.Empty(friends);
+        run.AssertNoErrors();
+    }
+
+    // Search by id lists the player with an add button; a second search within 3 s is refused.
+    [Fact]
+    public void SearchFindsAPlayerByIdAndRefusesASearchTooSoonAfter()
+    {
+        using var run = new PlayerRun();
+        Other("pal04");
+        int otherId = LoginMgr.myUserInfo.id;
+        run.SignIn("pal03");
+        run.Type("click IconFriend", "click BtnSearchPlayer", $"type SearchBox/InputField {otherId}", "click SearchBox/BtnSearch");
+        run.Until(() => Find($"{otherId}/BtnAdd"));
+        run.Type($"click {otherId}/BtnAdd", "click SearchBox/BtnSearch");
+        Assert.False(Find($"{otherId}/BtnAdd").GetComponent<Button>().interactable);
+        Assert.Contains("操作过于频繁", Tips());
+        server.WaitForLine("friendComp.requestAddFriend");
+        run.AssertNoErrors();
+    }
+
+    // Two players' game results (RankComp) make the month's ranking: rows by score with medals, mail-like names
+    // masked, the season bar and the own row; the country list needs a region and says so.
+    [Fact]
+    public void TwoPlayersResultsAreRankedWithTheOwnRow()
+    {
+        using var run = new PlayerRun();
+        UserPlayer other = Other("archer07");
         GlobalData.singlePlayerGameType = 13;
-        UserPlayer.ins = a;
+        UserPlayer.ins = other;
+        Singleton<RankComp>.Instance.uploadSinglePlayerGameRes(80);
+        UserPlayer.ins = null;
+        server.WaitForLine("uploadSeasonSinglePlayerGameRes");
+        run.SignIn("sharp.eye@mail.example");
         Singleton<RankComp>.Instance.uploadSinglePlayerGameRes(120);
         server.WaitForLine("uploadSeasonSinglePlayerGameRes");
-        UserPlayer.ins = b;
-        Singleton<RankComp>.Instance.uploadSinglePlayerGameRes(80);
-
-        var view = new GameObject("RankingView", typeof(RectTransform));
-        view.SetActive(false);
-        GameObject tabs = Build.Child(view, "PanelLeft");
-        foreach (string tab in new[] { "BtnGlobalRanking", "BtnCountryRanking" })
-        {
-            GameObject item = Build.Child(tabs, tab);
-            Build.Child(item, "Text", typeof(Text));
-            Build.Child(item, "LightMask").SetActive(tab == "BtnGlobalRanking");
-        }
-        Build.Set(view.AddComponent<RankingView>(), "panelLeftContent", tabs.transform);
-        Build.Child(view, "Games").AddComponent<BoxRankGames>();
-        BoxRankList list = ListBox<BoxRankList>("MyRankItem");
-        list.seasonBar = Build.Child(list.gameObject, "Season", typeof(Text)).GetComponent<Text>();
-        list.transform.SetParent(view.transform, false);
-        list.gameObject.SetActive(true);
-        view.SetActive(true);
-        Until(() => Ranked(list, 1) != null);
-
-        GameObject first = Ranked(list, 1), second = Ranked(list, 2), mine = list.transform.Find("MyRankItem").gameObject;
-        Assert.Equal(("sharp.***@mail.example", "120"), (Text(first, "Name"), Text(first, "Score")));
-        Assert.True(first.transform.Find("Rank1").gameObject.activeSelf);
-        Assert.Equal(("archer07", "80"), (Text(second, "Name"), Text(second, "Score")));
-        Assert.True(mine.activeSelf && mine.transform.Find("Rank2").gameObject.activeSelf);
-        System.DateTime now = System.DateTime.UtcNow;
-        Assert.Equal($"{now:yyyy-MM} ({now:yyyy.M}.1~{now:yyyy.M}.{System.DateTime.DaysInMonth(now.Year, now.Month)})", list.seasonBar.text);
-
-        // The country list needs the player's region; without one it stays empty and says why.
-        view.GetComponent<RankingView>().OnClick_PanelLeftItem(tabs.transform.Find("BtnCountryRanking"));
-        EngineHost.RunFrame();
-        Assert.Null(Ranked(list, 1));
+        run.Type("click IconRank");
+        const string rows = "BoxRankList/ScrollView/Viewport/Content";
+        run.Until(() => Find(rows).transform.childCount == 3);
+        Transform first = Find(rows).transform.GetChild(1), second = Find(rows).transform.GetChild(2);
+        Assert.Equal(("sharp.***@mail.example", "120"), (first.Find("Name").GetComponent<Text>().text, first.Find("Score").GetComponent<Text>().text));
+        Assert.True(first.Find("Rank1").gameObject.activeSelf);
+        Assert.Equal(("archer07", "80"), (second.Find("Name").GetComponent<Text>().text, second.Find("Score").GetComponent<Text>().text));
+        Assert.NotNull(Find("MyRankItem/Rank1"));
+        DateTime now = DateTime.UtcNow;
+        Assert.Equal($"{now:yyyy-MM} ({now:yyyy.M}.1~{now:yyyy.M}.{DateTime.DaysInMonth(now.Year, now.Month)})", Text("seasonBar"));
+        run.Type("click BtnCountryRanking");
+        Assert.Equal(1, Find(rows).transform.childCount);
         Assert.Contains("你尚未设置所属地区，无法查看该排行榜！", Tips());
-        EndSessions(a, b);
-        Object.Destroy(view);
+        run.AssertNoErrors();
     }
 
-    // The Me page lists the play time the games reported, per game (the PK forms of a hunt count as the hunt),
-    // with the game's name.
+    // The profile: a new nickname, the other gender and a picked avatar are saved over the business socket and come
+    // back at the next login; Home shows the new name.
     [Fact]
-    public void ThePersonalPageListsPlayTimePerGame()
+    public void AProfileChangeIsSavedAndComesBackAtTheNextLogin()
     {
-        using var engine = new Engine();
-        Register("archer09");
-        UserPlayer player = Session(Token("archer09"));
+        using var run = new PlayerRun();
+        run.SignIn("profile01");
+        run.Type("click myAvatarSprite", "click BtnUserSettings", "type Nickname/InputField Robin", "click ItemBox/Gender",
+            "click FixBox/Avatar", "click Grid/7", "click FrameBox/BtnClose");
+        Assert.Equal("Robin", Text("HomeView/nickNameText"));
+        Assert.Equal("Robin", Text("PanelLeft/UserTitle/Text"));
+        for (int i = 0; i < 3; i++) server.WaitForLine("userComp.saveUserInfo");
+        var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<UserInfo>((string)Request(cb => Singleton<LoginController>.Instance.GetUserInfo(cb)).data);
+        Assert.Equal(("Robin", 2, 7), (saved.nickname, saved.gender, saved.avatarID));
+        run.AssertNoErrors();
+    }
+
+    // The profile lists the play time the games reported, per game (the PK forms of a hunt count as the hunt), with
+    // the game's name.
+    [Fact]
+    public void TheProfileListsPlayTimePerGame()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("archer09");
         foreach ((int gameType, int seconds) in new[] { (13, 3725), (3, 60), (10, 30) })
-            player.call("UserGameAnalyseComp.uploadUserGameAnalyse", gameType, seconds, 5);
-        EngineHost.RegisterScene("Personal", () =>
-        {
-            var page = new GameObject("PersonalView", typeof(RectTransform));
-            GameScenes.Node(page.transform, "PanelLeft/UserTitle/Avatar/Sprite", typeof(Image));
-            GameScenes.Node(page.transform, "PanelLeft/UserTitle/Text", typeof(Text));
-            GameScenes.Node(page.transform, "PanelContent/BoxPersonalProfile", typeof(BoxPersonalProfile));
-            GameScenes.Node(page.transform, "PanelContent/BoxUserSettings");
-            page.AddComponent<PersonalView>();
-        });
-        EngineHost.LoadScene("Personal");
-        Transform row = ((GameObject)Build.Get(Object.FindObjectOfType<PersonalView>(), "gameRecordItem")).transform;
-        row.gameObject.SetActive(false);
-        GameScenes.Node(row, "time/Text", typeof(Text), typeof(TextAutoLanguage2));
-        GameScenes.Node(row, "name/Label", typeof(Text));
-        GameScenes.Node(row, "Icon/Sprite", typeof(Image));
-        Transform rows = ((GameObject)Build.Get(Object.FindObjectOfType<PersonalView>(), "gameRecordContent")).transform;
-        Until(() => rows.childCount == 2);
-
+            UserPlayer.ins.call("UserGameAnalyseComp.uploadUserGameAnalyse", gameType, seconds, 5);
+        run.Type("click myAvatarSprite");
+        Transform rows = Find("BoxPersonalProfile/gameRecordContent").transform;
+        run.Until(() => rows.childCount == 2);
         string Time(int h, int m, int s) => string.Format(TextAutoLanguage2.GetTextByKey("Personal_RecordTime2"), h, m, s);
-        Assert.Equal((TextAutoLanguage2.GetTextByKey("LevelDuckHunter"), Time(1, 2, 5)), (Text(rows.GetChild(0).gameObject, "name/Label"), Text(rows.GetChild(0).gameObject, "time/Text")));
-        Assert.Equal((TextAutoLanguage2.GetTextByKey("HareHunt"), Time(0, 1, 30)), (Text(rows.GetChild(1).gameObject, "name/Label"), Text(rows.GetChild(1).gameObject, "time/Text")));
-        EndSessions(player);
+        Assert.Equal((TextAutoLanguage2.GetTextByKey("LevelDuckHunter"), Time(1, 2, 5)), (rows.GetChild(0).Find("name/Label").GetComponent<Text>().text, rows.GetChild(0).Find("time/Text").GetComponent<Text>().text));
+        Assert.Equal((TextAutoLanguage2.GetTextByKey("HareHunt"), Time(0, 1, 30)), (rows.GetChild(1).Find("name/Label").GetComponent<Text>().text, rows.GetChild(1).Find("time/Text").GetComponent<Text>().text));
+        run.AssertNoErrors();
     }
 
-    // The list boxes of the social and ranking views: a Content with a hidden template row.
-    static T ListBox<T>(params string[] rows) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.SetActive(false);
-        foreach (string row in rows.Prepend("ScrollView/Viewport/Content/Item"))
-        {
-            GameObject item = go;
-            foreach (string part in row.Split('/')) item = Build.Child(item, part);
-            Build.Child(Build.Child(item, "Avatar"), "Sprite", typeof(Image));
-            foreach (string text in new[] { "Name", "Score", "Country", "RankNum", "OnlineTip" }) Build.Child(item, text, typeof(Text));
-            Build.Child(item.transform.Find("OnlineTip").gameObject, "PointOnline");
-            foreach (string name in new[] { "Rank1", "Rank2", "Rank3" }) Build.Child(item, name);
-            foreach (string button in new[] { "BtnAdd", "BtnAgree", "BtnIgnore", "BtnDelete" }) Build.Child(item, button, typeof(Button));
-        }
-        return go.AddComponent<T>();
-    }
-
-    static GameObject Row(Component box, int id) => box.transform.Find("ScrollView/Viewport/Content/" + id)?.gameObject;
-
-    // The social view's boxes: A finds B by id and asks; B is told, accepts, and A's friend list shows B online.
+    // The shop, opened from the top bar, lists its items; with no diamonds a purchase is refused: nothing reaches the
+    // bag and the item stays for sale.
     [Fact]
-    public void AFriendRequestFoundByIdIsAcceptedAndBothSeeTheFriend()
+    public void TheShopRefusesAPurchaseWithoutDiamonds()
     {
-        using var engine = new Engine();
-        AudioMgr.Init();
-        Register("archer04");
-        Register("archer05");
-        UserPlayer a = Session(Token("archer04"));
-        int idA = LoginMgr.myUserInfo.id;
-        UserPlayer b = Session(Token("archer05"));
-        int idB = LoginMgr.myUserInfo.id;
+        using var run = new PlayerRun();
+        run.SignIn("shop01");
+        run.Type("click IconShop", "click Card(Clone)/BtnBuy", "click Bag");
+        Assert.Null(Find("bagPanel/Content/Card(Clone)"));
+        Assert.Empty(PropMgr.ins.ListForBag());
+        run.Type("click Products");
+        Assert.True(Find("Card(Clone)/BtnBuy").GetComponent<Button>().interactable);
+        run.AssertNoErrors();
+    }
 
-        UserPlayer.ins = a;
-        BoxSearchPlayer search = ListBox<BoxSearchPlayer>();
-        Build.Child(Build.Child(search.gameObject, "SearchBox"), "InputField", typeof(InputField));
-        search.gameObject.SetActive(true);
-        EngineHost.TypeText(search.transform.Find("SearchBox/InputField").gameObject, idB.ToString());
-        search.OnClick_SearchPlayer();
-        Until(() => Row(search, idB) != null);
-        Assert.Equal("archer05", Text(Row(search, idB), "Name"));
-        EngineHost.ClickObject(Row(search, idB).transform.Find("BtnAdd").gameObject);
-        Until(() => b.tempData.hasFriendRequest);
-        Assert.Contains(TextAutoLanguage2.GetTextByKey("tip_friend-receive-request"), Tips());
-
-        UserPlayer.ins = b;
-        BoxFriendRequest requests = ListBox<BoxFriendRequest>();
-        requests.gameObject.SetActive(true);
-        Until(() => Row(requests, idA) != null);
-        EngineHost.ClickObject(Row(requests, idA).transform.Find("BtnAgree").gameObject);
-        Assert.False(b.tempData.hasFriendRequest);
-
-        UserPlayer.ins = a;
-        var friends = ListBox<ValsaNia.BoxFriendList>();
-        server.WaitForLine("friendComp.decideAddFriend");
-        friends.gameObject.SetActive(true);
-        Until(() => Row(friends, idB) != null);
-        Assert.True(Row(friends, idB).transform.Find("OnlineTip/PointOnline").gameObject.activeSelf);
-        EndSessions(a, b);
-        Object.Destroy(search.gameObject);
-        Object.Destroy(requests.gameObject);
-        Object.Destroy(friends.gameObject);
+    // The guide icon opens the tutorials; the new-user guide steps on by OK and by a tap, then is skipped, which marks
+    // it done for this player.
+    [Fact]
+    public void TheNewUserGuideStepsOnAndIsSkipped()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("guide01");
+        run.Type("click IconGuider", "click Item(Clone)/Btn", "frames 4");
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("new-user-guider_tip_投屏建议"), Text("frameTip/Text"));
+        run.Type("click BtnOK", "frames 4", "click hollowOutMask", "frames 4");
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("new-user-guider_tip_连接设备"), Text("frameTip/Text"));
+        run.Type("click BtnSkip", "frames 1");
+        Assert.Null(Find("NewUserGuider(Clone)"));
+        Assert.True(LoginMgr.myUserInfo.IsGuideFinish(0));
+        run.AssertNoErrors();
     }
 }

@@ -2,12 +2,14 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Player.Program;
 using Object = UnityEngine.Object;
 
 namespace ShotSimulator.Tests;
 
-// The app shell: views by class, the back key, the settings boxes and the sound managers.
-public class ShellTests
+// The app shell: views by class, the back key, the settings (in the Player against the stand-in server) and the
+// sound managers.
+public class ShellTests : IClassFixture<GameServerFixture>
 {
     // A new launch: the settings are read again from PlayerPrefs.
     static void Relaunch() => typeof(UserSettings).GetField("_ins", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -50,77 +52,67 @@ public class ShellTests
         Assert.True(settings == null);
     }
 
-    // Settings' sound box: a switch is saved in PlayerPrefs and shown again after a new launch.
+    // Settings (the top bar's icon) opens on the sound box: both switches turned off are saved, and shown off
+    // again after a new launch.
     [Fact]
-    public void SoundSwitchesAreSavedAndReadAgainAtTheNextLaunch()
+    public void TheSoundTurnedOffInSettingsStaysOffAtTheNextLaunch()
     {
-        using var engine = new Engine();
+        using var run = new PlayerRun();
+        run.SignIn("sound01");
+        run.Type("click IconSetUp", "click ItemBGM/Switcher", "click ItemEffect/Switcher");
+        Assert.False(UserSettings.ins.openBGM || UserSettings.ins.openEffect);
+        Sprite off = Find("ItemBGM/Switcher").GetComponent<Image>().sprite;
         Relaunch();
-        AudioMgr.Init();
-        var go = new GameObject("BoxSound");
-        go.SetActive(false);
-        Image bgm = Build.Child(Build.Child(Build.Child(go, "Layout"), "ItemBGM"), "Switcher").AddComponent<Image>();
-        Image effect = Build.Child(Build.Child(go.transform.Find("Layout").gameObject, "ItemEffect"), "Switcher").AddComponent<Image>();
-        BoxSound box = go.AddComponent<BoxSound>();
-        Sprite on = Resources.Load<Sprite>("on"), off = Resources.Load<Sprite>("off");
-        Build.Set(box, "spriteSwitchOn", on);
-        Build.Set(box, "spriteSwitchOff", off);
-        go.SetActive(true);
-        Assert.Same(on, bgm.sprite);
-
-        box.OnClick_SwitchBGM(bgm.transform);
-        Relaunch();
-        go.SetActive(false);
-        go.SetActive(true);
-        Assert.Same(off, bgm.sprite);
-        Assert.Same(on, effect.sprite);
-        Assert.False(UserSettings.ins.openBGM);
-        Object.Destroy(go);
+        run.Type("click BtnBack", "click IconSetUp");
+        Assert.Equal(off, Find("ItemEffect/Switcher").GetComponent<Image>().sprite);
+        Assert.False(UserSettings.ins.openBGM || UserSettings.ins.openEffect);
+        run.Type("click ItemBGM/Switcher");
+        Assert.NotEqual(off, Find("ItemBGM/Switcher").GetComponent<Image>().sprite);
+        run.AssertNoErrors();
         Relaunch();
     }
 
-    // Settings' language box switches both text tables at once and the choice is the next launch's language.
+    // Settings' language box switches both text tables at once, and the choice is the next launch's language.
     [Fact]
     public void TheLanguagePickedInSettingsSwitchesTheTextsAndIsKeptForTheNextLaunch()
     {
-        using var engine = new Engine();
-        AudioMgr.Init();
-        TextAutoLanguage.ChangeLanguage(LanguageEnum.Chinese);
-        TextAutoLanguage2.ChangeLanguage(LanguageEnum.Chinese);
-        var go = new GameObject("BoxLanguage", typeof(RectTransform));
-        go.SetActive(false);
-        GameObject rows = Build.Child(go, "Content");
-        foreach (string row in new[] { "English", "Japan", "Chinese" })
+        using var run = new PlayerRun();
+        try
         {
-            GameObject item = Build.Child(rows, row, typeof(Image));
-            Build.Child(item, "IconCheck");
-            Build.Child(item, "TextB");
+            run.SignIn("lang01");
+            run.Type("click IconSetUp", "click BtnLanguage", "click Chinese");
+            Assert.Equal("好友", Find("FrameBtnTop/Text").GetComponent<Text>().text);
+            run.Type("click English");
+            Assert.Equal(("Friends", LanguageEnum.English), (Find("FrameBtnTop/Text").GetComponent<Text>().text, TextAutoLanguage.GetLanguage()));
+            Assert.NotNull(Find("English/IconCheck"));
+            Assert.Null(Find("Chinese/IconCheck"));
+            // A new launch starts with no language loaded, and reads the saved one.
+            foreach ((string field, object value) in new[] { ("inited", (object)false), ("currentLanguageEnum", LanguageEnum.Chinese), ("languageDictionary", null) })
+                typeof(TextAutoLanguage2).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+            Assert.Equal("Send", TextAutoLanguage2.GetTextByKey("common_send"));
+            run.AssertNoErrors();
         }
-        BoxLanguage box = go.AddComponent<BoxLanguage>();
-        Build.Set(box, "layoutContent", rows.transform);
-        go.SetActive(true);
-        Text send = Build.Label(go, "Send", "common_send");
-        Text login = Build.Child(go, "Login", typeof(Text)).AddComponent<TextAutoLanguage>().GetComponent<Text>();
-        Build.Set(login.GetComponent<TextAutoLanguage>(), "textID", 33);
-        EngineHost.RunFrame();
-        Assert.Equal(("发送", "登录"), (send.text, login.text));
-        Assert.True(rows.transform.Find("Chinese/IconCheck").gameObject.activeSelf);
+        finally
+        {
+            TextAutoLanguage.ChangeLanguage(LanguageEnum.Chinese);
+            TextAutoLanguage2.ChangeLanguage(LanguageEnum.Chinese);
+            ImageAutoLanguage.ChangeLanguage(LanguageEnum.Chinese);
+        }
+    }
 
-        box.OnClick_LanguageItem(rows.transform.Find("English"));
-        Assert.Equal(("Send", "Login"), (send.text, login.text));
-        Assert.True(rows.transform.Find("English/IconCheck").gameObject.activeSelf);
-        Assert.False(rows.transform.Find("Chinese/IconCheck").gameObject.activeSelf);
-        // A new launch starts with no language loaded, and reads the saved one.
-        foreach ((string field, object value) in new[] { ("inited", (object)false), ("currentLanguageEnum", LanguageEnum.Chinese), ("languageDictionary", null) })
-            typeof(TextAutoLanguage2).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-        Assert.Equal(LanguageEnum.English, TextAutoLanguage2.GetLanguage());
-        Assert.Equal("Send", TextAutoLanguage2.GetTextByKey("common_send"));
-
-        Object.Destroy(go);
-        EngineHost.RunFrame();
-        TextAutoLanguage.ChangeLanguage(LanguageEnum.Chinese);
-        TextAutoLanguage2.ChangeLanguage(LanguageEnum.Chinese);
-        ImageAutoLanguage.ChangeLanguage(LanguageEnum.Chinese);
+    // Sign-out asks first: no keeps Home, yes ends the session and goes back to Login without the kept token.
+    [Fact]
+    public void SigningOutAsksFirstThenGoesBackToLoginWithoutTheToken()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("out01");
+        run.Type("click IconSetUp", "click BtnSignOut", "click ModalConfirmSignOut/BtnNo");
+        Assert.Null(Find("ModalConfirmSignOut"));
+        run.Type("click BtnSignOut", "click ModalConfirmSignOut/BtnYes");
+        run.Until(() => PlayerRun.Scene == "Login" && Find("inputUsername"));
+        Assert.False(LoginMgr.HasToken());
+        Assert.Null(UserPlayer.ins);
+        run.AssertNoErrors();
     }
 
     // Every effect that has stopped is dropped in the same frame, also the one after another dropped one.

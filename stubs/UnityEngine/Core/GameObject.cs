@@ -79,6 +79,7 @@ namespace UnityEngine
             PlayerLoop.Sync(this);
         }
 
+        // A path ("Monster/Arm/Hand") starts at an object of that name anywhere, or at a root when it starts with '/'.
         public static GameObject Find(string name)
         {
             if (name.IndexOf('/') >= 0)
@@ -88,7 +89,7 @@ namespace UnityEngine
                 string rootName = slash < 0 ? path : path.Substring(0, slash);
                 foreach (GameObject go in s_All.ToArray())
                 {
-                    if (go.m_Destroyed || go.IsAsset || go.m_Transform.parent != null || go.m_Name != rootName) continue;
+                    if (go.m_Destroyed || go.IsAsset || (name[0] == '/' && go.m_Transform.parent != null) || go.m_Name != rootName) continue;
                     Transform found = slash < 0 ? go.m_Transform : go.m_Transform.Find(path.Substring(slash + 1));
                     if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
                 }

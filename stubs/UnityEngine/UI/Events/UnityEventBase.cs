@@ -50,12 +50,18 @@ namespace UnityEngine.Events
             }
         }
 
-        // A lambda's captures (and the captures of the scopes around it) are copied with their objects remapped.
+        // A lambda's captures (and the captures of the scopes around it, and the targets of the delegates it captured) are
+        // copied with their objects remapped.
         private static object Remap(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value is Object o)
             {
                 return map.TryGetValue(o, out Object mapped) ? mapped : value;
+            }
+            if (value is Delegate call && call.Target != null && depth <= 4)
+            {
+                object target = Remap(call.Target, map, depth + 1);
+                return target == call.Target ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method);
             }
             if (value == null || depth > 4 || !value.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
             {
