@@ -14,7 +14,7 @@
 //   ble [<id>] <hex bytes>  that simulated device sends the packet (without an id, each one put in range does)
 //   scene <name>          load a scene, as the editor plays an open scene (GameDouble and WildAttackDouble, which
 //                         no code loads)
-//   show                  print the active objects with their texts and values
+//   show                  print the active objects with their texts, values and pictures
 //   quit
 // Commands other than frames, show and quit run one frame after them. Debug.Log goes to standard output, the
 // stack traces of exceptions to standard error.
@@ -197,6 +197,7 @@ namespace Player
         static string Values(GameObject go)
         {
             string s = "";
+            if (go.GetComponent<Image>() is Image image && image.sprite != null) s += " [image " + image.sprite.name + "]";
             if (go.GetComponent<Text>() is Text text) s += " \"" + text.text + "\"";
             if (go.GetComponent<TMP_Text>() is TMP_Text tmp) s += " \"" + tmp.text + "\"";
             if (go.GetComponent<InputField>() is InputField input) s += " [input \"" + input.text + "\"]";

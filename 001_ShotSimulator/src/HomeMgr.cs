@@ -92,6 +92,8 @@ public class HomeMgr : MonoBehaviour
             ins = null;
         }
         ViewManager<ViewMgr>.Instance.DestroyAllViewsExcludeDontDestroy();
+        // Home's screens that ViewManager2 opened (settings, friends...) go with it too.
+        ViewManager2.HideAllView();
         // These two views survive DestroyAllViewsExcludeDontDestroy because they were marked
         // don't-destroy in Awake, so they are hidden here instead.
         ViewManager<ViewMgr>.Instance.HideView<RoleSelectView>();

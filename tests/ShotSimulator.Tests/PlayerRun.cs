@@ -48,13 +48,13 @@ namespace ShotSimulator.Tests
             Assert.True(done());
         }
 
-        // A user that the stand-in server knows, logged in through Login's form: the run is on Home.
+        // A user that the stand-in server knows, logged in through Login's form: the run is on Home, its session authed.
         public void SignIn(string user, string password = "secret1")
         {
             AccountTests.Request(cb => VelnoVel.Singleton<LoginController>.Instance.Register(user, password, cb));
             Until(() => Scene == "Login" && Player.Program.Find("inputUsername"));
             Type("type inputUsername " + user, "type inputPassword " + password, "click Login");
-            Until(() => Scene == "Home" && UserPlayer.ins != null && UserPlayer.ins.hasGetUserInfo);
+            Until(() => Scene == "Home" && UserPlayer.ins != null && UserPlayer.ins.hasGetUserInfo && UserPlayer.ins.loginAuthed);
         }
 
         public void AssertNoErrors()

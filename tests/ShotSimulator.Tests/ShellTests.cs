@@ -115,6 +115,25 @@ public class ShellTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
+    // A screen size typed in settings must lie within 1 to 120 inches: one outside is refused with a tip and not
+    // saved, one inside is saved and shown with the advised distance.
+    [Fact]
+    public void AScreenSizeOutsideItsRangeIsRefusedAndOneInsideIsSaved()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("screen01");
+        float size = UserSettings.ins.bowRotateConvert.screenSize;
+        run.Type("click IconSetUp", "click BtnScreenDistance", "type inputSize 150");
+        Assert.Contains("输入值不在常规范围内", AccountTests.Tips());
+        Assert.Equal(size, UserSettings.ins.bowRotateConvert.screenSize);
+        run.Type("type inputSize 55");
+        Assert.Equal(55, UserSettings.ins.bowRotateConvert.screenSize);
+        Assert.Equal(("55Inch", UserSettings.ins.bowRotateConvert.GetAdviseScreenDistance().ToString("#0.00") + "M"),
+            (Find("screenSizeText").GetComponent<Text>().text, Find("distanceText").GetComponent<Text>().text));
+        run.AssertNoErrors();
+        Relaunch();
+    }
+
     // Every effect that has stopped is dropped in the same frame, also the one after another dropped one.
     [Fact]
     public void SoundManagerDropsEveryStoppedEffectInOneFrame()
