@@ -135,19 +135,30 @@ public class AccountTests : IClassFixture<GameServerFixture>, IDisposable
     {
         using var run = new PlayerRun();
         run.SignIn("cal01");
-        var view = Object.Instantiate(SceneResourceManager.Instance.GetPrefab("RelateValidateView")).GetComponent<RelateValidateView>();
-        view.InitForEmail2();
-        RequestResult saved = null;
-        view.onValidateSuccess = (email, timestamp, sign) => CoroutineStarter.Start(UserController.Instance.SaveEmail(email, timestamp, sign, r => saved = r));
-        run.Type("type InputRelateAccount cal@mail.example", "click BtnSend");
+        run.Type("click myAvatarSprite", "click BtnUserSettings", "click Email/BtnBind", "type InputRelateAccount cal@mail.example", "click BtnSend");
         SolveJigsaw(run);
         string code = Code("cal@mail.example");
         run.Type("type InputValidateCode " + (code == "123456" ? "654321" : "123456"), "click BtmSubmit");
         run.Until(() => Tips().Contains(TextAutoLanguage2.GetTextByKey("RelateValidateView-c0")));
         run.Type("frames 190", "type InputValidateCode " + code, "click BtmSubmit");
-        run.Until(() => saved != null);
-        Assert.Equal(0, saved.code);
+        run.Until(() => Player.Program.Find("Email/InputField").GetComponent<InputField>().text == "cal@mail.example");
         Assert.Contains("cal@mail.example", (string)Request(cb => Singleton<LoginController>.Instance.GetUserInfo(cb)).data);
+        run.AssertNoErrors();
+    }
+
+    // The profile's delete button opens the modal; yes, then the puzzle, deletes the account on the server and goes back
+    // to Login, where it no longer logs in.
+    [Fact]
+    public void DeleteTheAccountFromTheProfile()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("dan01");
+        run.Type("click myAvatarSprite", "click BtnUserSettings", "click BtnDeleteAccount", "click BtnYes");
+        SolveJigsaw(run);
+        run.Until(() => PlayerRun.Scene == "Login" && Player.Program.Find("LoginView/Login"));
+        Assert.False(LoginMgr.HasToken());
+        run.Type("type inputUsername dan01", "type inputPassword secret1", "click Login");
+        run.Until(() => Tips().Contains("该用户尚未注册"));
         run.AssertNoErrors();
     }
 
