@@ -82,7 +82,6 @@ namespace Player
             RegisterMiniGames();
 
             EngineHost.RegisterPrefab("HomeView", HomeView);
-            EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
             EngineHost.RegisterPrefab("LogReporter", go => go.AddComponent<Reporter>());
             // The confirm dialog: ModalConfirmView.Show adds the class itself, so the prefab holds only the frame.
             EngineHost.RegisterPrefab("ModalConfirmView", go =>
@@ -103,12 +102,6 @@ namespace Player
                 Child(go, "Frame/Jigsaw").AddComponent<Image>().gameObject.AddComponent<VelnoVel.UI.ValidateJigsaw>();
                 ((RectTransform)Child(go, "Frame/DragBar").transform).sizeDelta = new Vector2(300, 40);
                 ((RectTransform)Child(go, "Frame/DragBar/Handle").AddComponent<VelnoVel.UI.ValidateJigsawDragBar>().transform).sizeDelta = new Vector2(40, 40);
-            });
-            // The infrared camera's view on PC: the screen locator and the PC camera.
-            EngineHost.RegisterPrefab("WebCameraView_Pc", go =>
-            {
-                go.AddComponent<ScreenLocate>();
-                go.AddComponent<CALRAREXWebCamera>();
             });
             foreach (string view in new[] { "CursorUIView", "TrainTaskInfoUIView", "ExecuteTrainUIView", "TrainSettlementUIView", "SettingUIView",
                 "RankingUIView", "MainScreenUIView", "TacticalModeSettingUIView", "TrainTaskDetailUIView" })
@@ -254,22 +247,6 @@ namespace Player
             ScrollRect products = Child(options.gameObject, "productsPanel").AddComponent<ScrollRect>();
             products.content = (RectTransform)Child(products.gameObject, "Content").transform;
             Set(options, "productsPanel", products.gameObject.AddComponent<OBVATO.ScrollPanel>());
-        }
-
-        // The infrared debug panel: what its Start finds by name, the see button's label, and the full-screen
-        // button and calibration text in boxes of their own (their boxes are hidden, not the panel).
-        static void InfraredDemo(GameObject go)
-        {
-            InfraredDemo demo = go.GetComponent<InfraredDemo>();
-            Child(go, "Background");
-            Child(go, "InfraredCamera");
-            Child(go, "SPText").AddComponent<Text>();
-            GameObject seeText = Child(Set(demo, "mBtnSee", Child(go, "mBtnSee").AddComponent<Button>()).gameObject, "Text");
-            seeText.AddComponent<Text>();
-            Set(seeText.AddComponent<TextAutoLanguage2>(), "textKey", "DebugInfrared");
-            Set(demo, "cameraObj1", Child(go, "cameraObj1").AddComponent<Button>().transform);
-            Set(demo, "toggleButton", Child(go, "FullScreen/toggleButton").AddComponent<Button>());
-            Set(demo, "_calibrationFixedText", Child(go, "CalibrationFixed/_calibrationFixedText").AddComponent<Text>());
         }
 
         // A Shot Simulator view holds its config (Resources/ScriptableObjects/UI); the countdown has a picture a

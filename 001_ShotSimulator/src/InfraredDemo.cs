@@ -1815,6 +1815,7 @@ public class InfraredDemo : VelnoVel.ViewBase
         _btnReset.onClick.AddListener(OnClick_Reset);
         _btnScreenLocateManual.onClick.AddListener(OnClick_ScreenLocateManual);
         _btnScreenLocateManualAuto.onClick.AddListener(OnClick_ScreenLocateManualAuto);
+        InitOffsetBtns();
 
 
         SetCaptureValue(captureValue.Get());
