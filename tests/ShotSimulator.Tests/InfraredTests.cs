@@ -1,180 +1,242 @@
 using System.Reflection;
 using o0InfraredLocate.CALRAREX;
+using o0InfraredLocate.UnityTool;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using zaldarel.Geometry2D.Float;
 
 namespace ShotSimulator.Tests;
 
-public class InfraredTests : IDisposable
+// The infrared camera in the Player: the camera plays pictures made here (320×240, dark, with a bright spot or a lit
+// screen), Home's debug panel (InfraredDemo) drives it, and ViewManager2's pages mark the screen by hand. The
+// expiry check (UnityTimeChecker) stays in force: in a run where it clears the spots, no spot is reported.
+public class InfraredTests : IClassFixture<GameServerFixture>, IDisposable
 {
-    const int W = 160, H = 120;
-    readonly Engine engine = new Engine();
-    readonly ScreenLocate locate, kept = ScreenLocate.Main;
-    readonly List<Vector2> keptCorners = ScreenLocate.quadUnityVectorList;
-
-    // The camera object as the scene has it: ScreenLocate on "WebCameraView", whose Background child holds
-    // the quad that paints the screen black or white while the screen is located. A camera object that
-    // Home's tests keep (DontDestroyOnLoad) steps aside meanwhile.
-    public InfraredTests()
-    {
-        SetMain(null);
-        var root = new GameObject("WebCameraView", typeof(RectTransform));
-        locate = root.AddComponent<ScreenLocate>();
-        locate.Info = root.AddComponent<Text>();
-        var back = new GameObject("Background", typeof(RectTransform), typeof(RawImage));
-        back.transform.SetParent(root.transform);
-        locate.BackQuad = (RectTransform)new GameObject("Quad", typeof(RectTransform), typeof(RawImage)).transform;
-        locate.BackQuad.SetParent(back.transform);
-        locate.SetCameraSize(new Vector(W, H));
-    }
-
-    static void SetMain(ScreenLocate main) => typeof(ScreenLocate).GetProperty(nameof(ScreenLocate.Main)).SetValue(null, main);
+    const int W = 320, H = 240;
+    readonly string camera = Directory.CreateTempSubdirectory("camera-").FullName;
 
     public void Dispose()
     {
-        SetMain(kept);
-        ScreenLocate.quadUnityVectorList = keptCorners;
-        engine.Dispose();
+        AccountTests.EndOpenSessions();
+        Directory.Delete(camera, true);
     }
 
-    static bool Near(Vector2 a, Vector2 b, float d = 0.01f) => (a - b).magnitude < d;
-
-    [Fact]
-    public void InfraredLocateFindsOneAndTwoSpots()
+    // A camera picture: dark, and bright where lit(x, y) says (from the left-bottom, as Unity's rows).
+    void Picture(string name, Func<int, int, bool> lit)
     {
-        // The camera's area check: an ellipse over 0.8 of the picture.
-        var area = new GameObject("PixelCheaker", typeof(RectTransform));
-        area.transform.SetParent(locate.transform);
-        var cheaker = area.AddComponent<PixelCheaker>();
-        (cheaker.BorderArea = (RectTransform)area.transform).localScale = new Vector3(0.8f, 0.8f, 1);
-        cheaker.Start();
-        var infrared = new InfraredLocate(locate, new ScreenMap(locate));
-        InfraredSpot.RefreshMinVerifyLength(new Vector(W, H));
-        // The expiry check stays in force: this begins at the step that runs once it has passed.
-        var step = typeof(InfraredLocate).GetMethod("LocateSpots", BindingFlags.NonPublic | BindingFlags.Instance);
-        Vector2?[] Frame(float level, params (int x, int y, int r)[] spots)
+        Texture2D picture = new Texture2D(W, H);
+        picture.SetPixels(Enumerable.Range(0, W * H).Select(i => lit(i % W, i / W) ? Color.white : new Color(0.1f, 0.1f, 0.1f)).ToArray());
+        File.WriteAllBytes(Path.Combine(camera, name + ".png"), picture.EncodeToPNG());
+    }
+
+    static Func<int, int, bool> Spot(int x, int y, int r = 2) => (px, py) => Math.Abs(px - x) <= r && Math.Abs(py - y) <= r;
+
+    // A signed-in Player on Home whose camera plays the pictures made so far.
+    PlayerRun Start(string user)
+    {
+        PlayerRun run = new PlayerRun(camera);
+        run.SignIn(user);
+        run.Until(() => ScreenLocate.Main != null && ScreenLocate.Main.ScreenIdentification != null);
+        return run;
+    }
+
+    // Whether the expiry check lets spots through in this run (it goes by the date and the index it keeps).
+    static bool CheckPasses()
+    {
+        object locate = typeof(ScreenLocate).GetField("infraredLocate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenLocate.Main);
+        return ((UnityTimeChecker)typeof(InfraredLocate).GetField("timeChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(locate)).IsActive();
+    }
+
+    static bool Near(Vector2 a, Vector2 b, float d) => (a - b).magnitude < d;
+
+    // The screen corners as the game keeps them: left-bottom, right-bottom, left-top, right-top, 0..1 of the picture.
+    static void AssertScreen(params Vector2[] corners)
+    {
+        Assert.Equal(4, ScreenLocate.quadUnityVectorList.Count);
+        for (int i = 0; i < 4; i++) Assert.True(Near(corners[i], ScreenLocate.quadUnityVectorList[i], 0.01f), ScreenLocate.Main.PrintVector2List(ScreenLocate.quadUnityVectorList));
+    }
+
+    // A screen seen from below: its diagonals cross at (160, 140) of the picture.
+    static readonly Vector2[] Marked = { new(60f / W, 40f / H), new(260f / W, 40f / H), new(100f / W, 200f / H), new(220f / W, 200f / H) };
+
+    // Marks Marked's corners in the order the marker asks for them (top-left, top-right, bottom-right, bottom-left),
+    // each by a double-click at its screen point, then a pause; the last corner is given.
+    static void Mark(PlayerRun run, Vector2 last)
+    {
+        foreach (Vector2 corner in new[] { Marked[2], Marked[3], Marked[1], last })
         {
-            var px = Enumerable.Repeat(new Color(0.1f, 0.1f, 0.1f), W * H).ToArray();
-            foreach (var (x, y, r) in spots)
-                for (int dy = -r; dy <= r; dy++)
-                    for (int dx = -r; dx <= r; dx++) px[x + dx + (y + dy) * W] = new Color(level, level, level);
-            step.Invoke(infrared, new object[] { px });
-            return infrared.InfraredSpotBuffer.Select(s => s.CameraLocation).ToArray();
+            run.Type($"mouse {corner.x * UnityEngine.Screen.width} {corner.y * UnityEngine.Screen.height}", "key Mouse0", "key Mouse0", "frames 20");
         }
-        // One spot: the larger one, when bright enough.
-        Assert.Equal(new Vector2?[] { null, null }, Frame(0.7f, (70, 80, 2)));
-        infrared.SetBrightnessThreshold(0.6f);
-        Assert.Equal(new Vector2?[] { new Vector2(70, 80), null }, Frame(1, (90, 40, 1), (70, 80, 2)));
-        Assert.True(Near(new Vector2(70f / W, 80f / H), infrared.InfraredSpotBuffer[0].ScreenUV.Value));
-        // Two spots: new ones fill the slots from the right; then each slot keeps following its spot,
-        // even when the two have swapped sides.
-        infrared.SetSinglePoint(false);
-        Assert.Equal(new Vector2?[] { null, null }, Frame(1));
-        Assert.Equal(new Vector2?[] { new Vector2(90, 40), new Vector2(70, 80) }, Frame(1, (90, 40, 1), (70, 80, 2)));
-        Assert.Equal(new Vector2?[] { new Vector2(65, 45), new Vector2(85, 78) }, Frame(1, (65, 45, 1), (85, 78, 2)));
-        // A spot outside the camera's area is no spot.
-        Assert.Equal(new Vector2?[] { null, null }, Frame(1, (155, 60, 2)));
     }
 
+    // A signed-in Player whose camera sees a spot at (x, y), on Marked's screen marked by hand from the debug panel.
+    PlayerRun StartOnMarkedScreen(string user, int x, int y)
+    {
+        Picture("frame", Spot(x, y));
+        PlayerRun run = Start(user);
+        run.Type("click mBtnSee", "click _btnScreenLocateManual", "frames 2");
+        Mark(run, Marked[0]);
+        run.Type("click completeButton", "frames 2");
+        return run;
+    }
+
+    // Automatic locating paints the screen black, then white, and finds the screen in the difference of the two
+    // pictures it takes. This camera cannot see the screen, so its pictures change by themselves: four dark, then
+    // four with the screen lit. The pass takes its black picture 60 frames after it starts and its white one 60 later
+    // (half a round of pictures on), so it starts just after the lit pictures come round: the black one is then dark.
     [Fact]
-    public void ScreenMapMapsCameraPointsToScreen()
+    public void AutoLocatingFindsTheLitScreen()
     {
-        var screen = new ScreenMap(locate)
+        // The screen: left of each side from (x[k], y[k]) to the next corner.
+        int[] x = { 60, 260, 250, 70 }, y = { 40, 50, 190, 200 };
+        bool Screen(int px, int py) => Enumerable.Range(0, 4).All(k => (x[(k + 1) % 4] - x[k]) * (py - y[k]) - (y[(k + 1) % 4] - y[k]) * (px - x[k]) >= 0);
+        for (int i = 0; i < 8; i++)
         {
-            QuadInCamera = new QuadrilateralInCamera(new Vector(30, 20), new Vector(130, 25), new Vector(35, 100), new Vector(125, 95), new Vector(W, H))
-        };
-        // With a fixed height the screen is 1 high and as wide as the game view's aspect.
-        var size = new Vector2((float)UnityEngine.Screen.width / UnityEngine.Screen.height, 1);
-        Assert.True(Near(size, screen.UVSize));
-        Assert.True(Near(Vector2.zero, screen.TransformToScreen(new Vector2(30, 20))));
-        Assert.True(Near(new Vector2(size.x, 0), screen.TransformToScreen(new Vector2(130, 25))));
-        Assert.True(Near(size, screen.TransformToScreen(new Vector2(125, 95))));
-        Assert.True(Near(new Vector2(35, 100), screen.TransformToCamera(new Vector2(0, 1))));
-        var spot = new InfraredSpot();
-        spot.Set(new Vector2(125, 95) * 0.5f + new Vector2(30, 20) * 0.5f, screen);
-        Assert.NotNull(spot.ScreenUV);
-        spot.Set(new Vector2(10, 10), screen);
-        Assert.Null(spot.ScreenUV);
-        // The camera now sends frames of twice the size: the quad follows.
-        locate.SetCameraSize(new Vector(2 * W, 2 * H));
-        Assert.True(locate.RefreshCameraSize());
-        Assert.True(Near(size, screen.TransformToScreen(new Vector2(250, 190))));
-    }
-
-    // A locating pass seen by a camera that finds the screen lit, where lit(pixel) says, while the screen
-    // quad shows white; true when the pass ended.
-    bool LocatingPass(zaldarel.Project.ScreenIdentification identification, Func<Vector2, bool> lit)
-    {
-        Texture2D Camera()
-        {
-            bool white = locate.BackQuad.parent.gameObject.activeSelf && locate.BackQuad.GetComponent<RawImage>().color == Color.white;
-            var frame = new Texture2D(W, H);
-            frame.SetPixels(Enumerable.Range(0, W * H).Select(i => white && lit(new Vector2(i % W, i / W)) ? new Color(0.9f, 0.9f, 0.9f) : new Color(0.1f, 0.1f, 0.1f)).ToArray());
-            return frame;
+            Picture("frame" + i, (px, py) => i >= 4 && Screen(px, py));
         }
-        bool ended = false;
-        identification.OnLocateScreenEnd += () => ended = true;
-        identification.LocateScreen(2, 2);
-        while (identification.Update(Camera())) ;
-        return ended;
-    }
-
-    void AssertQuad(QuadrilateralInCamera q, params Vector2[] corners)
-    {
-        for (int i = 0; i < 4; i++) Assert.True(Near(corners[i], new Vector2(q.Quad[i].x, q.Quad[i].y), 2), $"{i}: {q}");
-    }
-
-    [Fact]
-    public void LocatingPassFindsScreenCornersFromBlackAndWhiteFrames()
-    {
-        var identification = new zaldarel.Project.ScreenIdentification(locate);
-        Vector2[] corners = { new(30, 20), new(130, 25), new(35, 100), new(125, 95) };
-        Vector2[] ring = { corners[0], corners[1], corners[3], corners[2] };
-        Assert.True(LocatingPass(identification, p => Enumerable.Range(0, 4).All(i =>
-        {
-            Vector2 a = ring[i], b = ring[(i + 1) % 4];
-            return (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x) >= 0;
-        })));
-        AssertQuad(identification.Screen.QuadInCamera, corners);
-        // The corners are kept for the next start.
+        using PlayerRun run = Start("infrared01");
+        run.Type("click mBtnSee");
+        bool Lit() => ((Texture2D)ScreenLocate.Main.getUVCTexture).GetPixels()[W / 2 + H / 2 * W].r > 0.5f;
+        run.Until(() => !Lit());
+        run.Until(Lit);
+        run.Type("frames 2", "click _btnScreenLocateManualAuto", "frames 125");
+        Assert.Equal("已识别到屏幕", ScreenLocate.Main.Info.text);
+        AssertScreen(new(60f / W, 40f / H), new(260f / W, 50f / H), new(70f / W, 200f / H), new(250f / W, 190f / H));
         Assert.Equal(4, PlayerPrefs.GetString("ScreenLocateVectorList").Split(';').Length);
+        Assert.StartsWith("左下(0.19, 0.17),右下(0.81, 0.21)", Player.Program.Find("_quadUnityVectorListText").GetComponent<Text>().text);
+        run.AssertNoErrors();
     }
 
+    // A camera that never sees the screen change: the pass ends with the screen unrecognised and keeps none.
     [Fact]
-    public void LocatingPassFallsBackToManualScreen()
+    public void AutoLocatingWithAStillCameraLeavesTheScreenUnrecognised()
     {
-        var identification = new zaldarel.Project.ScreenIdentification(locate);
-        var manual = identification.QuadManual = new QuadrilateralInCamera(new Vector(5, 25), new Vector(155, 25), new Vector(5, 95), new Vector(155, 95), new Vector(W, H));
-        // A camera that does not see the screen change keeps the manual screen.
-        Assert.True(LocatingPass(identification, p => false));
-        Assert.Same(manual, identification.Screen.QuadInCamera);
-        // A screen wider than the picture: its top and bottom found go into the manual screen's sides.
-        Assert.True(LocatingPass(identification, p => p.y >= 20 + p.x * 0.05f && p.y <= 100 - p.x * 0.03f));
-        Assert.Null(identification.QuadAuto);
-        Assert.Equal(new[] { true, false, true, false }, identification.LastQuadSemiAutoState);
-        AssertQuad(identification.Screen.QuadInCamera, new(5, 20.25f), new(155, 27.75f), new(5, 99.85f), new(155, 95.35f));
+        Picture("frame", (x, y) => false);
+        using PlayerRun run = Start("infrared02");
+        run.Type("click mBtnSee", "click _btnScreenLocateManualAuto", "frames 125");
+        Assert.Equal("识别屏幕失败", ScreenLocate.Main.Info.text);
+        Assert.False(ScreenLocate.Main.IsScreenLoateOK());
+        Assert.Empty(ScreenLocate.quadUnityVectorList);
+        Assert.StartsWith("[ScreenLocate] OnLocateScreenEnd  屏幕未识别", Assert.Single(run.Errors));
     }
 
+    // The guide page that the device screen and Settings open leads to the positioning view, where a double-click
+    // marks each corner the marker asks for; completing hands the screen over, stores it and returns to the guide.
     [Fact]
-    public void ManualScreenIsTakenStoredAndRestored()
+    public void MarkingTheCornersByHandLocatesTheScreen()
     {
-        locate.CrosshairInCamera = Enumerable.Range(0, 2).Select(_ => (RectTransform)new GameObject("Crosshair", typeof(RectTransform)).transform).ToList();
-        locate.WebCamIsReady(new Texture2D(W, H));
-        EngineHost.RunFrame();
-        // The corners the user put on the camera picture: left-bottom, right-bottom, right-top, left-top.
-        var points = new List<Vector2> { new(0.2f, 0.1f), new(0.8f, 0.15f), new(0.75f, 0.9f), new(0.25f, 0.85f) };
-        var expected = new[] { points[0], points[1], points[3], points[2] }.Select(p => Vector2.Scale(p, new Vector2(W, H))).ToArray();
-        locate.QuitScreenLocateManual(points);
-        Assert.True(locate.SelectScreenAfterLocate(ScreenLocate.ScreenIdentificationTag.Manual));
-        locate.UpdateQuadUnityVectorList();
-        AssertQuad(locate.CurrentScreenQuad, expected);
-        // The next start reads the stored corners back (InfraredCameraHelper.InitScreenLocateManual).
-        locate.ScreenIdentification.ClearQuadCache();
-        ScreenLocate.quadUnityVectorList = new List<Vector2>();
-        Assert.True(ScreenLocate.GetScreenLocateVectorList());
-        locate.QuadUnityVectorListToScreenQuad(ScreenLocate.quadUnityVectorList);
-        AssertQuad(locate.CurrentScreenQuad, expected);
+        Picture("frame", (x, y) => false);
+        using PlayerRun run = Start("infrared03");
+        ViewManager2.ShowView(ViewManager2.Path_InfraredView);
+        run.Type("frames 1", "click layout1/BtnNext", "click layout2/BtnScreenPositioning", "frames 2");
+        Mark(run, Marked[0]);
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("TipMarkComplete"), Player.Program.Find("instructionText").GetComponent<Text>().text);
+        run.Type("click completeButton", "frames 2");
+        AssertScreen(Marked);
+        Assert.True(ScreenLocate.Main.IsScreenLoateOK());
+        Assert.Null(Player.Program.Find("PointMarker"));
+        Assert.NotNull(Player.Program.Find("layout1/BtnNext"));
+        run.AssertNoErrors();
+    }
+
+    static string LastTip()
+    {
+        Transform tips = GameObject.Find("PopupMgr").transform;
+        return tips.GetChild(tips.childCount - 1).GetComponentInChildren<Text>().text;
+    }
+
+    // The marker completes nothing before the four corners, and takes back a fourth corner that makes the screen
+    // concave; the corners marked before it stay.
+    [Fact]
+    public void MarkingRefusesAnIncompleteOrConcaveScreen()
+    {
+        Picture("frame", (x, y) => false);
+        using PlayerRun run = Start("infrared04");
+        run.Type("click mBtnSee", "click _btnScreenLocateManual", "frames 2", "click completeButton");
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("Incomplete"), LastTip());
+        Mark(run, new Vector2(0.6f, 0.6f));
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("TipQuadError"), LastTip());
+        Assert.Equal(3, Player.Program.Find("Bg").GetComponentsInChildren<Transform>().Count(t => t.name == "markerPrefab(Clone)"));
+        run.Type("click completeButton");
+        Assert.Equal(TextAutoLanguage2.GetTextByKey("Incomplete"), LastTip());
+        Assert.False(ScreenLocate.Main.IsScreenLoateOK());
+        run.AssertNoErrors();
+    }
+
+    // The spot reads as the screen's centre in the next frames, or, where the expiry check clears the spots, is not
+    // reported.
+    static void AssertCentreReported(PlayerRun run)
+    {
+        Vector2? point = null;
+        InfraredDemo.infraredCameraHelper.OnPositionUpdate += (p, cameraLocation) => point = p;
+        run.Type("frames 3");
+        Assert.True(CheckPasses() ? Near(new Vector2(960, 540), point.Value, 1) : point == null, point.ToString());
+    }
+
+    // Quits the Player and starts it again on the same saved data: the kept login goes straight to Home.
+    static void Restart(PlayerRun run)
+    {
+        run.Restart();
+        run.Until(() => PlayerRun.Scene == "Home" && ScreenLocate.Main != null && ScreenLocate.Main.IsScreenLoateOK());
+    }
+
+    // The spot where the diagonals of the screen marked by hand cross is at the screen's centre; the debug panel's
+    // crosshair shows it on the camera picture (in gun mode, where the bow's sensors do not aim). Where the expiry
+    // check clears the spots, none is reported.
+    [Fact]
+    public void ASpotIsReportedAtItsScreenPoint()
+    {
+        using PlayerRun run = StartOnMarkedScreen("infrared05", 160, 140);
+        run.Type("click Gun");
+        AssertCentreReported(run);
+        Assert.Equal(CheckPasses(), ScreenLocate.Main.infraredSpotBuffer[0].CameraLocation == new Vector2(160, 140));
+        Assert.Equal(CheckPasses(), (bool)Player.Program.Find("cameraObj1/Crosshair0"));
+        run.AssertNoErrors();
+    }
+
+    // Restarted on the same saved data (the kept login goes straight to Home): the screen marked by hand is read back
+    // into the screen locating and the debug panel, and maps the spot as before.
+    [Fact]
+    public void ARestartRestoresTheScreen()
+    {
+        using PlayerRun run = StartOnMarkedScreen("infrared06", 160, 140);
+        Restart(run);
+        AssertScreen(Marked);
+        run.Type("click mBtnSee", "frames 1");
+        Assert.StartsWith("左下(0.19, 0.17),右下(0.81, 0.17)", Player.Program.Find("_quadUnityVectorListText").GetComponent<Text>().text);
+        AssertCentreReported(run);
+        run.AssertNoErrors();
+    }
+
+    // Aiming at the screen's centre with the spot elsewhere, the aim-centre button stores how far the spot is from
+    // the centre; from the next start the same spot reads as the centre. Where the expiry check clears the spots,
+    // nothing is stored and nothing reported.
+    [Fact]
+    public void TheAimCentreCalibrationMakesTheSpotTheScreenCentre()
+    {
+        using PlayerRun run = StartOnMarkedScreen("infrared07", 200, 170);
+        run.Type("click _infraredOffsetBtn1P");
+        Assert.Equal(CheckPasses(), PlayerPrefs.HasKey("ic_screenUV_x") && PlayerPrefs.HasKey("ic_cameraLocation_x"));
+        Restart(run);
+        AssertCentreReported(run);
+        run.AssertNoErrors();
+    }
+
+    // The camera parameter panel that the adjust button opens holds the brightness slider made at start: moving it
+    // brightens the pictures the screen locating takes, and is kept; its reset button puts it back.
+    [Fact]
+    public void TheBrightnessSliderBrightensTheCameraPictures()
+    {
+        Picture("frame", (x, y) => false);
+        using PlayerRun run = Start("infrared08");
+        float Level() => ((Texture2D)ScreenLocate.Main.getUVCTexture).GetPixels()[0].r;
+        run.Type("click mBtnSee", "click _btnAdjusting", "set PU_BRIGHTNESS 0.5", "frames 1");
+        Assert.Equal(0.6f, Level(), 0.01f);
+        Assert.Equal("0.5", Player.Program.Find("PU_BRIGHTNESS/text").GetComponent<Text>().text);
+        Assert.Equal(0.5f, PlayerPrefs.GetFloat("ic_pc_PU_BRIGHTNESS"));
+        run.Type("click _cameraParameterPanel/Reset", "frames 1");
+        Assert.Equal(0.1f, Level(), 0.01f);
+        Assert.Equal(0f, PlayerPrefs.GetFloat("ic_pc_PU_BRIGHTNESS"));
+        run.AssertNoErrors();
     }
 }

@@ -70,12 +70,29 @@ namespace ShotSimulator.Tests
             if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
         }
 
-        public void Dispose()
+        // Quits the Player and starts it again on the same saved data (PlayerPrefs, the kept login, the camera).
+        public void Restart()
         {
-            Application.logMessageReceived -= Log;
+            Quit();
+            EngineHost.Reset();
+            EngineHost.Start("Entry", typeof(Entry).Assembly);
+        }
+
+        // What a quitting process lets go of: the game's static state.
+        static void Quit()
+        {
             if (UserPlayer.ins != null && UserPlayer.ins.channel != null) UserPlayer.ins.Close();
             UserPlayer.ins = null;
             CommonConfig.businessServerWsURL = null;
+            InfraredManager.InfraredCameraHelper.GetInstance().Dispose();
+            InfraredDemo.infraredCameraHelper = null;
+            ScreenLocate.quadUnityVectorList = new List<Vector2>();
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+            Quit();
             engine.Dispose();
         }
     }
