@@ -23,6 +23,7 @@ namespace ShotSimulator.Tests
             this.camera = camera;
             Environment.SetEnvironmentVariable("UNITY_WEBCAM_FOLDER", camera);
             BleApi.Reset();
+            ClearStatics();
             Application.logMessageReceived += Log;
             Scenes.Register();
             EngineHost.Start("Entry", typeof(Entry).Assembly);
@@ -73,13 +74,13 @@ namespace ShotSimulator.Tests
         // Quits the Player and starts it again on the same saved data (PlayerPrefs, the kept login, the camera).
         public void Restart()
         {
-            Quit();
+            ClearStatics();
             EngineHost.Reset();
             EngineHost.Start("Entry", typeof(Entry).Assembly);
         }
 
-        // What a quitting process lets go of: the game's static state.
-        static void Quit()
+        // The game's static state as a new process has it (an earlier test may have left some).
+        static void ClearStatics()
         {
             if (UserPlayer.ins != null && UserPlayer.ins.channel != null) UserPlayer.ins.Close();
             UserPlayer.ins = null;
@@ -92,7 +93,7 @@ namespace ShotSimulator.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= Log;
-            Quit();
+            ClearStatics();
             engine.Dispose();
         }
     }
