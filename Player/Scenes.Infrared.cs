@@ -56,7 +56,7 @@ namespace Player
             Set(seeText.AddComponent<TextAutoLanguage2>(), "textKey", "DebugInfrared");
             GameObject picture = Child(go, "InfraredCamera/cameraObj1");
             Set(demo, "cameraObj1", picture.AddComponent<Button>().transform);
-            RawImage render = Set(demo, "_cameraRender", picture.AddComponent<RawImage>());
+            Set(demo, "_cameraRender", picture.AddComponent<RawImage>());
             for (int i = 0; i < 4; i++)
             {
                 Child(picture, "Points/Point" + i, false);
