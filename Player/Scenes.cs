@@ -66,14 +66,7 @@ namespace Player
             RegisterArchery();
             RegisterMiniGames();
 
-            EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
             EngineHost.RegisterPrefab("LogReporter", go => go.AddComponent<Reporter>());
-            // The infrared camera's view on PC: the screen locator and the PC camera.
-            EngineHost.RegisterPrefab("WebCameraView_Pc", go =>
-            {
-                go.AddComponent<ScreenLocate>();
-                go.AddComponent<CALRAREXWebCamera>();
-            });
             foreach (string view in new[] { "CursorUIView", "TrainTaskInfoUIView", "ExecuteTrainUIView", "TrainSettlementUIView", "SettingUIView",
                 "RankingUIView", "MainScreenUIView", "TacticalModeSettingUIView", "TrainTaskDetailUIView" })
             {
@@ -149,22 +142,6 @@ namespace Player
         {
             owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
             return value;
-        }
-
-        // The infrared debug panel: what its Start finds by name, the see button's label, and the full-screen
-        // button and calibration text in boxes of their own (their boxes are hidden, not the panel).
-        static void InfraredDemo(GameObject go)
-        {
-            InfraredDemo demo = go.GetComponent<InfraredDemo>();
-            Child(go, "Background");
-            Child(go, "InfraredCamera");
-            Child(go, "SPText").AddComponent<Text>();
-            GameObject seeText = Child(Set(demo, "mBtnSee", Child(go, "mBtnSee").AddComponent<Button>()).gameObject, "Text");
-            seeText.AddComponent<Text>();
-            Set(seeText.AddComponent<TextAutoLanguage2>(), "textKey", "DebugInfrared");
-            Set(demo, "cameraObj1", Child(go, "cameraObj1").AddComponent<Button>().transform);
-            Set(demo, "toggleButton", Child(go, "FullScreen/toggleButton").AddComponent<Button>());
-            Set(demo, "_calibrationFixedText", Child(go, "CalibrationFixed/_calibrationFixedText").AddComponent<Text>());
         }
 
         // A Shot Simulator view holds its config (Resources/ScriptableObjects/UI); the countdown has a picture a

@@ -23,6 +23,7 @@ namespace ShotSimulator.Tests
             this.camera = camera;
             Environment.SetEnvironmentVariable("UNITY_WEBCAM_FOLDER", camera);
             BleApi.Reset();
+            ClearStatics();
             Application.logMessageReceived += Log;
             Scenes.Register();
             EngineHost.Start("Entry", typeof(Entry).Assembly);
@@ -70,12 +71,29 @@ namespace ShotSimulator.Tests
             if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
         }
 
-        public void Dispose()
+        // Quits the Player and starts it again on the same saved data (PlayerPrefs, the kept login, the camera).
+        public void Restart()
         {
-            Application.logMessageReceived -= Log;
+            ClearStatics();
+            EngineHost.Reset();
+            EngineHost.Start("Entry", typeof(Entry).Assembly);
+        }
+
+        // The game's static state as a new process has it (an earlier test may have left some).
+        static void ClearStatics()
+        {
             if (UserPlayer.ins != null && UserPlayer.ins.channel != null) UserPlayer.ins.Close();
             UserPlayer.ins = null;
             CommonConfig.businessServerWsURL = null;
+            InfraredManager.InfraredCameraHelper.GetInstance().Dispose();
+            InfraredDemo.infraredCameraHelper = null;
+            ScreenLocate.quadUnityVectorList = new List<Vector2>();
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Log;
+            ClearStatics();
             engine.Dispose();
         }
     }
