@@ -28,7 +28,7 @@ static class Archery
         AimHandler.ins.onCreateAimDeviceInfoById();
         AimHandler.ins.SetAimDeviceType(AimDeviceType.HOUYI);
         if (Find("BtnConfirm")) run.Type("click BtnConfirm");
-        run.Type("click btnConnectBow");
+        run.Type("click BtnConnectBLE");
         run.Until(() => BluetoothAim.ins.status == BluetoothStatusEnum.ConnectSuccess);
         return bow;
     }

@@ -129,11 +129,11 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
     {
         using var run = new PlayerRun();
         string shots = string.Concat(Enumerable.Range(1, 40).Select(i => Archery.Shot("BluetoothLE#Hunter-E0E1E2E3E4E5") + "\nframes 90\n"));
-        using var host = new Opponent("birdhost01", "BluetoothLE#Hunter-E0E1E2E3E4E5", "frames 240\nclick OnlineGame\nclick Game4\nclick btnMatchObj\n" + shots);
+        using var host = new Opponent("birdhost01", "BluetoothLE#Hunter-E0E1E2E3E4E5", "frames 240\nclick RightPanel/Item (1)\nclick Game4\nclick btnMatchObj\n" + shots);
         string bow = run.SignInWithBow("birdguest01");
         LoginMgr.myUserInfo.guideFinish = ~0;
         server.WaitForLine(@"\d+ pkComp\.randomMatch");
-        run.Type("click OnlineGame", "click Game4", "click btnMatchObj");
+        run.Type("click RightPanel/Item (1)", "click Game4", "click btnMatchObj");
         run.Until(() => PlayerRun.Scene == "GameChallenge" && GlobalData.playerIndexInRoom == 1 && Find("HunterGameView_LocalPK"), 30);
         var mode = (YejiHuntGameMode_OnlinePK)GameMgr.ins.gameMode;
         while (!GameMgr.ins.gameOver)

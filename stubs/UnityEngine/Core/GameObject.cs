@@ -79,6 +79,7 @@ namespace UnityEngine
             PlayerLoop.Sync(this);
         }
 
+        // A path ("Monster/Arm/Hand") starts at an object of that name anywhere, or at a root when it starts with '/'.
         public static GameObject Find(string name)
         {
             if (name.IndexOf('/') >= 0)
@@ -88,7 +89,7 @@ namespace UnityEngine
                 string rootName = slash < 0 ? path : path.Substring(0, slash);
                 foreach (GameObject go in s_All.ToArray())
                 {
-                    if (go.m_Destroyed || go.IsAsset || go.m_Transform.parent != null || go.m_Name != rootName) continue;
+                    if (go.m_Destroyed || go.IsAsset || (name[0] == '/' && go.m_Transform.parent != null) || go.m_Name != rootName) continue;
                     Transform found = slash < 0 ? go.m_Transform : go.m_Transform.Find(path.Substring(slash + 1));
                     if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
                 }
@@ -147,14 +148,14 @@ namespace UnityEngine
         }
 
         // Depth first from this object, active objects only.
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!activeInHierarchy) return default(T);
+            if (!includeInactive && !activeInHierarchy) return default(T);
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform child in m_Transform.m_Children)
             {
-                T found = child.gameObject.GetComponentInChildren<T>();
+                T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }
             return default(T);
