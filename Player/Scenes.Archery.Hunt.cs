@@ -17,6 +17,9 @@ namespace Player
                 GameObject mgr = BowRig();
                 Hud(mgr);
                 Child(mgr, "StoneObstacle", false);
+                // A wolf's bite reddens the screen and blurs the bow camera's view.
+                Child(View(mgr, "ScreenInjured"), "Image").AddComponent<Image>();
+                mgr.transform.Find("BowCamera").gameObject.AddComponent<UnityStandardAssets.ImageEffects.Blur>();
                 HuntViews(mgr);
                 // The pheasants' fly plane and their two trees (radius 1), 14 m out either side of the line of fire.
                 Child(mgr, "FlyPlane").transform.localPosition = new Vector3(0, 1, 0);

@@ -1,8 +1,6 @@
 // Archery: the pickers that lead into a game (the mode, roles, online match, hunt and start menus), scene Game (the
 // time-limit game and local or online PK on one target face), and the parts that the hunts (Scenes.Archery.Hunt.cs)
 // and the split screen (Scenes.Archery.Double.cs) share with it: the bow rig, its arrow and the HUD.
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,12 +62,11 @@ namespace Player
             EngineHost.RegisterPrefab("PKMatchView", go =>
             {
                 PKMatchView view = go.GetComponent<PKMatchView>();
-                Set(view, "matchHeadBGList", Sprites("MatchHeadBG", 2));
-                Set(view, "btnMatchTextures", Sprites("BtnMatch", 2));
+                Set(view, "matchHeadBGList", new[] { Resources.Load<Sprite>("Textures/PKMatch/RandomHeadBG"), Resources.Load<Sprite>("Textures/PKMatch/FriendHeadBG") });
+                Set(view, "btnMatchTextures", new[] { Resources.Load<Sprite>("Textures/PKMatch/BtnPicked"), Resources.Load<Sprite>("Textures/PKMatch/BtnPick") });
                 foreach (string tab in new[] { "randomObj", "friendObj" })
                 {
-                    Child(Set(view, tab, Child(go, tab)), "LightMask");
-                    view.transform.Find(tab).gameObject.AddComponent<Button>();
+                    Child(Set(view, tab, Child(go, tab)), "LightMask").transform.parent.gameObject.AddComponent<Button>();
                 }
                 GameObject box = Set(view, "boxRightObj", Child(go, "boxRightObj"));
                 foreach (string player in new[] { "Player1", "Player2" })
@@ -121,11 +118,6 @@ namespace Player
                 }
                 Button(view, "back", view.back);
             });
-        }
-
-        static Sprite[] Sprites(string name, int count)
-        {
-            return Enumerable.Range(0, count).Select(i => Resources.Load<Sprite>("Textures/PKMatch/" + name + i)).ToArray();
         }
 
         // The views that the archery modes open: the HUDs, the distance picker, the turn intros, the hit number, the

@@ -173,7 +173,7 @@ public class WolfHuntGameMode : ChallengeGameMode {
 	float hurtTweenV1;
 	public void DoTweenHurt() {
 		GameObject screenInjuredObject = gameMgr.transform.Find("ScreenInjured").gameObject;
-		Image screenInjuredImage = screenInjuredObject.GetComponentInChildren<Image>();
+		Image screenInjuredImage = screenInjuredObject.GetComponentInChildren<Image>(true);
 		Color screenInjuredColor = new Color(1, 0.29411766f, 0.29411766f, 0);
 		Blur blur = BowCamera.ins.transform.GetComponent<Blur>();
 		// A running hurt effect is completed first so its end callback resets the blur and overlay

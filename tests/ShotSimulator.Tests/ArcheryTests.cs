@@ -230,7 +230,7 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
 
     // Online PK between two Players on one server: each picks the online match from Home's cell and the server pairs
     // them; turns pass between the machines. The other player hits the centre, this one half way out, so the other
-    // wins 6 to 0, and the result goes to the season ranking.
+    // wins 6 to 0.
     [Fact]
     public void OnlinePK_TwoPlayersOnOneServer_TakeTurnsUntilTheSettleViewShowsTheWinner()
     {
@@ -256,6 +256,10 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.Equal(new[] { 0, 6 }, me == 0 ? mode.gameLogic.totalScores : mode.gameLogic.totalScores.Reverse().ToArray());
         Assert.True(Find($"PKGameSettleView(Clone)/Win{2 - me}"));
         Assert.Null(Find($"PKGameSettleView(Clone)/Win{1 + me}"));
+        // Home, while the other still sends its game: what comes after this player let the room go is dropped.
+        run.Type("click BtnHome", "click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home");
+        run.Type("frames 60");
         run.AssertNoErrors();
     }
 

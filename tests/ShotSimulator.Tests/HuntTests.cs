@@ -182,6 +182,30 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
         run.AssertNoErrors();
     }
 
+    // A wolf's bite near the hunter hurts him and reddens the screen; the next bite, after the red has faded and its
+    // overlay is hidden again, does the same.
+    [Fact]
+    public void WolfHunt_EachBiteHurtsAndReddensTheScreenAgain()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("bitten01");
+        ChallengeGameMode.enterNextLevel = "1";
+        var mode = (WolfHuntGameMode)run.Enter("GameChallenge", 5).gameMode;
+        run.Until(() => Wolf.wolfSet.Count == 1);
+        Wolf wolf = Wolf.wolfSet.Single();
+        wolf.transform.position = new Vector3(0, 0, 2);
+        foreach (int hp in new[] { 18, 16 })
+        {
+            mode.OnAttacked(wolf, 2);
+            run.Type("frames 10");
+            Assert.Equal(hp, mode.hp);
+            Assert.True(Find("ScreenInjured/Image"));
+            run.Type("frames 90");
+            Assert.Null(Find("ScreenInjured"));
+        }
+        run.AssertNoErrors();
+    }
+
     // In train mode a solo hunt's clock stands still.
     [Fact]
     public void RabbitHunt_TrainModeStopsTheClock()
