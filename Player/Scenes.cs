@@ -43,22 +43,6 @@ namespace Player
             Scene("Game", typeof(GameMgr));
             Scene("GameChallenge", typeof(GameMgr));
             Scene("GameDouble", typeof(GameController));
-            Scene("DuckHunter", typeof(DuckHunter.GameManager));
-            Scene("WildAttack", typeof(WildAttack.GameEnter));
-            Scene("WildAttackDouble", typeof(WildAttack.GameEnter));
-            // Fruit Master's game camera is the main camera, which frosts over; Hyperspace's targets are made from a prefab with the target's animation.
-            EngineHost.RegisterScene("FruitMaster", () =>
-            {
-                GamingManager manager = Root("GamingManager", typeof(GamingManager)).GetComponent<GamingManager>();
-                GameObject camera = GameObject.Find("Main Camera");
-                camera.AddComponent<FrostEffect>();
-                Set(manager, "Cam", camera.GetComponent<Camera>());
-            });
-            foreach (string hyperspace in new[] { "Hyperspace01", "Hyperspace02", "Hyperspace03" })
-            {
-                EngineHost.RegisterScene(hyperspace, () =>
-                    Root("GeneratingTarget", typeof(GeneratingTarget)).GetComponent<GeneratingTarget>().target = Resources.Load<GameObject>("Prefabs/SpineAnimationLoader"));
-            }
             // The Shot Simulator: the sniper camera under the main camera, the UI manager with a layer for each
             // view layer, the virtual mouse, and the environment scene that the drills add.
             EngineHost.RegisterScene("ShotSimulatorScene", () =>
@@ -110,8 +94,8 @@ namespace Player
                 go.AddComponent<ScreenLocate>();
                 go.AddComponent<CALRAREXWebCamera>();
             });
-            foreach (string view in new[] { "CursorUIView", "TrainTaskInfoUIView", "ExecuteTrainUIView", "TrainSettlementUIView", "SettingUIView",
-                "RankingUIView", "MainScreenUIView", "TacticalModeSettingUIView", "TrainTaskDetailUIView" })
+            foreach (string view in new[] { "CursorUIView", "TrainTaskInfoUIView", "ExecuteTrainUIView", "SettingUIView",
+                "MainScreenUIView", "TacticalModeSettingUIView", "TrainTaskDetailUIView" })
             {
                 EngineHost.RegisterPrefab(view, UIView);
             }

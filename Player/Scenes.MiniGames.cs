@@ -1,0 +1,322 @@
+// The mini games' scenes and prefabs: Duck Hunter, Wild Attack (and its two-player scene), Fruit Master, the three
+// Hyperspace levels and the Shot Simulator's ranking rows.
+using System.Collections.Generic;
+using System.Linq;
+using DragonBones;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        static partial void RegisterMiniGames()
+        {
+            RegisterDuckHunter();
+            RegisterWildAttack();
+            RegisterFruitMaster();
+            RegisterHyperspace();
+            RegisterShotSimulatorRanking();
+        }
+
+        // Duck Hunter: one canvas with the game, its overlay and the aim; the ducks fly in a screen-sized box. The
+        // bow's aim turns the CameraToLook. The overlay's labels are filled from the language table, its shot and duck rows hold a skipped first child and
+        // then an icon per shot or duck, and the arrow box a template per device mode, in the order of their values.
+        static void RegisterDuckHunter()
+        {
+            EngineHost.RegisterScene("DuckHunter", () =>
+            {
+                GameObject canvas = Root("Canvas", typeof(DuckHunter.GameManager));
+                DuckHunter.GameManager manager = canvas.GetComponent<DuckHunter.GameManager>();
+                RectTransform ducks = (RectTransform)Child(canvas, "duckBox").transform;
+                ducks.sizeDelta = new Vector2(1920, 1080);
+                Set(manager, "duckBox", ducks);
+                DuckHunter.GameUI ui = canvas.AddComponent<DuckHunter.GameUI>();
+                Set(ui, "textLevel", Label(canvas, "textLevel", "DuckHunter_Level"));
+                Set(ui, "textScoreBest", Label(canvas, "textScoreBest", "game_challenge_pk_score"));
+                Label(Set(ui, "levelSlider", Child(canvas, "levelSlider").AddComponent<Slider>()).gameObject, "Text", "DuckHunter_Level");
+                Set(ui, "bulletRTF", Icons(canvas, "bulletRTF", 4));
+                Set(ui, "duckCountRTF", Icons(canvas, "duckCountRTF", 11));
+                Set(ui, "btnCrosshair", Child(canvas, "btnCrosshair").AddComponent<Image>().gameObject.AddComponent<Button>());
+                RectTransform arrows = (RectTransform)Child(canvas, "arrowBox").transform;
+                Child(arrows.gameObject, "Arrow", false).AddComponent<Image>();
+                Child(arrows.gameObject, "Bullet", false).AddComponent<Image>();
+                Set(ui, "arrowBox", arrows);
+                canvas.AddComponent<DuckHunter.TextGameScreenCenter>();
+                GameObject crossHair = Child(canvas, "CrossHair");
+                Child(crossHair, "Image").AddComponent<Image>();
+                crossHair.AddComponent<DuckHunter.CrossHair>();
+                canvas.AddComponent<DuckHunter.ValsaNiaController>();
+                new GameObject("CameraToLook", typeof(CameraToLook));
+            });
+            // A duck: a look (armature) per duck type, then the arrow that sticks in a shot duck.
+            EngineHost.RegisterPrefab("DuckHunter/Prefabs/Duck", go =>
+            {
+                go.AddComponent<RectTransform>();
+                for (int i = 1; i <= 3; i++)
+                {
+                    Child(go, "Look" + i).AddComponent<UnityArmatureComponent>();
+                }
+                Child(go, "Arrow");
+            });
+        }
+
+        // Wild Attack: the objects that GameMananger, ProcessManager, EnemyManager, the pools and UIManager find by name
+        // (the bow looks down -x: yaw 270, from which GameMananger's yaw limits are measured, less 360), the CameraToLook
+        // that a bow's aim turns, a barrel, and
+        // the prefabs of the panels, the balloons and the yellow monsters (a head and a body collider on layer Enemy,
+        // and an armour and an armour-break child for each hp above one).
+        static void RegisterWildAttack()
+        {
+            EngineHost.RegisterScene("WildAttack", () => WildAttackScene(false));
+            EngineHost.RegisterScene("WildAttackDouble", () => WildAttackScene(true));
+            EngineHost.RegisterPrefab("UI/MainPanel", go => Set(go.GetComponent<WildAttack.MainPanel>(), "_btnResetAim", Child(go, "ResetAim").AddComponent<Text>().gameObject.AddComponent<Button>()));
+            EngineHost.RegisterPrefab("UI/HPBarPanel", go =>
+            {
+                GameObject bar = Child(go, "HPBar");
+                bar.AddComponent<CanvasGroup>();
+                foreach (string fill in new[] { "addHp", "hpBar", "subHp" })
+                {
+                    Child(bar, fill).AddComponent<Image>();
+                }
+                Set(go.GetComponent<WildAttack.HPBarPanel>(), "_HPBarTrans", bar.transform);
+            });
+            // The bow's held arrow is a plain model until a shot adds WildAttack.Arrow: not the archery Arrow.
+            EngineHost.RegisterPrefab("Player/Arrow", go => Object.DestroyImmediate(go.GetComponent<global::Arrow>(), true));
+            EngineHost.RegisterPrefab("UI/CrossHairPanel", go => Child(go, "CrossHair").AddComponent<WildAttack.CrossHair>());
+            EngineHost.RegisterPrefab("UI/FlotagePanel", go => Child(go, "Pool"));
+            for (int i = 1; i <= 6; i++)
+            {
+                EngineHost.RegisterPrefab("StageProperty/balloon_" + i, go =>
+                {
+                    go.AddComponent<AudioSource>();
+                    go.AddComponent<MeshRenderer>();
+                    Child(go, "balloon_trigger").AddComponent<ParticleSystem>();
+                });
+            }
+            foreach (string skin in new[] { "flag", "jiandun", "fudun", "maodun" })
+            {
+                EngineHost.RegisterPrefab("Enemy/yellow/duyanguai_skin_" + skin, go =>
+                {
+                    go.AddComponent<Animator>();
+                    go.AddComponent<AudioSource>();
+                    go.AddComponent<Rigidbody>();
+                    Child(go, "Head").AddComponent<SphereCollider>().gameObject.layer = LayerMask.NameToLayer("Enemy");
+                    Child(go, "Body").AddComponent<CapsuleCollider>().gameObject.layer = LayerMask.NameToLayer("Enemy");
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Child(go, "ArmorTrans/Armor" + i, false);
+                        GameObject armourBreak = Child(go, "AnimTrans/Break" + i);
+                        armourBreak.AddComponent<Animator>();
+                        armourBreak.AddComponent<AudioSource>();
+                    }
+                    go.AddComponent<WildAttack.Enemy>();
+                });
+            }
+        }
+
+        // Fruit Master: the game camera is the main camera at the origin looking down +z, which frosts over; the cannon
+        // is far ahead. The "GameManager" object (ArrowBehavior finds it by that name) holds the game, its sounds and
+        // fruit lists, the start and game-over panels, and the bow's aim, which turns the CameraToLook. The fruit, the
+        // bullet and the fruit mesh are prefabs that the scene refers to.
+        static void RegisterFruitMaster()
+        {
+            EngineHost.RegisterScene("FruitMaster", () =>
+            {
+                GameObject root = Root("GameManager", typeof(AudioSource));
+                GameObject canvas = GameObject.Find("Canvas");
+                Camera camera = Camera.main;
+                camera.gameObject.AddComponent<FrostEffect>();
+                new GameObject("CameraToLook", typeof(CameraToLook));
+                root.AddComponent<ValsaNiaManager>();
+                AudioManager sounds = root.AddComponent<AudioManager>();
+                foreach (string pool in new[] { "FruitSmashSounds", "BombExplodeSounds", "ArrowFiringSounds", "CannonFiringSounds", "GunSounds" })
+                {
+                    Set(sounds, pool, new[] { Resources.Load<AudioClip>("Audios/" + pool) });
+                }
+                FruitTypeList fruits = root.AddComponent<FruitTypeList>();
+                GameObject apple = Resources.Load<GameObject>("Fruits/Apple");
+                Set(fruits, "NormalList", new List<GameObject> { apple });
+                Set(fruits, "FruitPostSplitMats", new List<Material> { Resources.Load<Material>("Fruits/Flesh") });
+                Set(fruits, "Splashes", new List<GameObject> { Resources.Load<GameObject>("Fruits/Splash") });
+                Set(fruits, "StainList", new List<Sprite> { Resources.Load<Sprite>("Fruits/Stain") });
+                Set(fruits, "Bomb", apple);
+                GamingManager manager = root.AddComponent<GamingManager>();
+                Set(manager, "Cam", camera);
+                Set(manager, "FruitPrefab", Resources.Load<GameObject>("FruitBehavior"));
+                Set(manager, "BulletPrefab", Resources.Load<GameObject>("ArrowBehavior"));
+                Set(manager, "hitLayers", (LayerMask)~0);
+                foreach (string button in new[] { "Resume_btn", "Pause_btn", "Exit_btn" })
+                {
+                    Set(manager, button, Child(canvas, button).AddComponent<Image>().gameObject).AddComponent<Button>();
+                }
+                GameObject cross = Child(canvas, "AimingCross_img");
+                Set(manager, "AimingCross_img", cross.AddComponent<Image>());
+                cross.AddComponent<JCFruitMaster>();
+                GameObject cannonObject = Child(root, "Cannon");
+                cannonObject.AddComponent<AudioSource>();
+                CannonController cannon = Set(manager, "Cannon", cannonObject.AddComponent<CannonController>());
+                Child(cannonObject, "FiringPoint");
+                GameObject model = Set(cannon, "_GOCannon", Child(cannonObject, "Model"));
+                model.AddComponent<Animator>();
+                model.AddComponent<CannonFireBehavior>().CannonParent = cannon;
+                Set(root.AddComponent<OverallLogics>(), "CrossHair_Btn", Child(canvas, "CrossHair_Btn").AddComponent<Image>().gameObject.AddComponent<Button>());
+            });
+            EngineHost.RegisterPrefab("Fruits/Apple", go => Child(go, "Flesh").AddComponent<MeshRenderer>().gameObject.tag = "ShatterIncluded");
+            EngineHost.RegisterPrefab("FruitBehavior", go => go.AddComponent<SphereCollider>().radius = 1f);
+            EngineHost.RegisterPrefab("ArrowBehavior", go => go.AddComponent<Rigidbody>());
+        }
+
+        // A Hyperspace level: the canvas with the crosshair (ShootingEvent), the targets' parent and the hidden target
+        // template (a disc of radius 150 with its collider, named so that a shot's ray knows it), and the GeneratingTarget
+        // with its grade sprites, start clips, score popups and bullet icons. It makes the UIManager prefab, whose
+        // crosshair button shows its state on its picture.
+        static void RegisterHyperspace()
+        {
+            foreach (string level in new[] { "Hyperspace01", "Hyperspace02", "Hyperspace03" })
+            {
+                EngineHost.RegisterScene(level, () =>
+                {
+                    GameObject root = Root("GeneratingTarget", typeof(AudioSource));
+                    GameObject canvas = GameObject.Find("Canvas");
+                    GeneratingTarget game = root.AddComponent<GeneratingTarget>();
+                    game.shootingEvent = Child(canvas, "ShootingEvent").AddComponent<Image>().gameObject.AddComponent<ShootingEvent>();
+                    GameObject target = Child(canvas, "target", false);
+                    ((RectTransform)target.transform).sizeDelta = new Vector2(300, 300);
+                    target.AddComponent<SphereCollider>().radius = 150;
+                    target.AddComponent<SpineAnimationLoader>();
+                    game.target = target;
+                    game.tp = Child(canvas, "tp").transform;
+                    game.UI = Child(canvas, "UI").transform;
+                    game.ScoreLevel = game.EnScoreLevel = game.JPScoreLevel = Enumerable.Range(0, 10).Select(i => Resources.Load<Sprite>("Textures/Grade" + i)).ToList();
+                    game.gameSatrtClips = Enumerable.Range(0, 3).Select(i => Resources.Load<AudioClip>("Audios/Start" + i)).ToArray();
+                    Score popup = Child(canvas, "Score").AddComponent<Score>();
+                    popup.font = Child(popup.gameObject, "font").AddComponent<HyperspaceGame.Font>();
+                    popup.font.sprites = Enumerable.Range(0, 11).Select(i => Resources.Load<Sprite>("Textures/Digit" + i)).ToList();
+                    game.scoreCom = game.scoreCom1 = popup;
+                    game.bulletImages = Enumerable.Range(0, 15).Select(i => Child(canvas, "Bullets/Bullet" + i).AddComponent<Image>().gameObject).ToArray();
+                });
+            }
+            EngineHost.RegisterPrefab("UIManager", go => Set(go.AddComponent<HyperspaceGame.UIManager>(), "_btnCrosshair", Child(go, "_btnCrosshair").AddComponent<Image>().gameObject.AddComponent<Button>()));
+        }
+
+        // The Shot Simulator's leaderboard and the settlement's: rows with a medal for each of the first three ranks, the
+        // player's own row, and on the leaderboard a toggle for each value of its five filters, tagged with that value
+        // and labelled from the string table, under a header that shows the one chosen.
+        static void RegisterShotSimulatorRanking()
+        {
+            EngineHost.RegisterPrefab("Prefabs/UI/Ranking/RankingItem", go => Medals(go.GetComponent<ShotSimulator.UI.RankingItem>()));
+            EngineHost.RegisterPrefab("Prefabs/UI/Ranking/SettlementRankingItem", go => Medals(go.AddComponent<ShotSimulator.UI.RankingItem>()));
+            EngineHost.RegisterPrefab("TrainSettlementUIView", go =>
+            {
+                UIView(go);
+                Medals(Set(go.GetComponent<ShotSimulator.UI.TrainSettlementUIView>(), "selfRankingItem", Child(go, "selfRankingItem").AddComponent<ShotSimulator.UI.RankingItem>()));
+            });
+            EngineHost.RegisterPrefab("RankingUIView", go =>
+            {
+                UIView(go);
+                ShotSimulator.UI.RankingUIView view = go.GetComponent<ShotSimulator.UI.RankingUIView>();
+                Medals(Set(view, "selfRankingItem", Child(go, "selfRankingItem").AddComponent<ShotSimulator.UI.RankingItem>()));
+                view.TimeLocalize = Filters(go, "Time", view.m_TimeFilterToggles, new[] { "rank_time_week", "rank_time_month", "rank_time_year" },
+                    (toggle, i) => toggle.AddComponent<ShotSimulator.Tool.TimeTypeEnumTag>().m_TimeFilterType = (ShotSimulator.TimeFilterType)i);
+                ShotSimulator.Train.Info.BaseTrainInfo[] drills = Resources.LoadAll<ShotSimulator.Train.Info.BaseTrainInfo>("ScriptableObjects/TrainInfo")
+                    .Where(info => info.trainType != ShotSimulator.Train.Info.TrainType.Customize).ToArray();
+                view.TrainTaskLocalize = Filters(go, "TrainTask", view.m_TrainTaskToggles, drills.Select(info => info.detail.nameID).ToArray(),
+                    (toggle, i) => toggle.AddComponent<ShotSimulator.Tool.TrainTaskTypeEnumTag>().m_TrainTaskType = drills[i].trainTaskType);
+                view.DifficultyLocalize = Filters(go, "Difficulty", view.m_DifficultyTypeToggles, new[] { "train_level_recruit", "train_level_vanguard", "train_level_elite" },
+                    (toggle, i) => toggle.AddComponent<ShotSimulator.Tool.DifficultyTypeEnumTag>().m_DifficultyType = (ShotSimulator.DifficultyType)i);
+                view.modeLocalize = Filters(go, "Mode", view.m_ModeTypeToggles, new[] { "train_mode_non_tactical", "train_mode_tactical" },
+                    (toggle, i) => toggle.AddComponent<ShotSimulator.Tool.ModeTypeEnumTag>().m_ModeType = (ShotSimulator.ModeType)i);
+                view.deviceLocalize = Filters(go, "Device", view.m_DeviceTypeToggles, new[] { "firearm_m9", "firearm_m17", "firearm_m416" },
+                    (toggle, i) => toggle.AddComponent<ShotSimulator.Tool.DeviceTypeEnumTag>().m_DeviceType = (ShotSimulator.FirearmDeviceType)i);
+            });
+        }
+
+        static void Medals(ShotSimulator.UI.RankingItem row)
+        {
+            row.rankSprits = Enumerable.Range(1, 3).Select(rank => Resources.Load<Sprite>("Textures/Ranking/Rank" + rank)).ToArray();
+        }
+
+        // A filter's panel ("TimeFilter"): a toggle for each label key (its name the key), tagged by tag with its index;
+        // gives the header label.
+        static UnityEngine.Localization.Components.LocalizeStringEvent Filters(GameObject view, string name, List<Toggle> toggles, string[] keys, System.Action<GameObject, int> tag)
+        {
+            for (int i = 0; i < keys.Length; i++)
+            {
+                GameObject toggle = Child(view, name + "Filter/" + keys[i]);
+                toggles.Add(toggle.AddComponent<Toggle>());
+                tag(toggle, i);
+                Localized(Child(toggle, "Label"), keys[i]);
+            }
+            return Localized(Child(view, name + "Filter/Header"), null);
+        }
+
+        // A Text that shows an entry of the string table.
+        static UnityEngine.Localization.Components.LocalizeStringEvent Localized(GameObject go, string key)
+        {
+            go.AddComponent<Text>();
+            UnityEngine.Localization.Components.LocalizeStringEvent text = go.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+            text.SetTable("LanguagesTable");
+            if (key != null)
+            {
+                text.SetEntry(key);
+            }
+            return text;
+        }
+
+        // The two-player scene has the second player's bow and crosshair, and its GameEnter plays for two.
+        static void WildAttackScene(bool twoPlayers)
+        {
+            new GameObject("Main Camera", typeof(Camera), typeof(AudioSource)).tag = "MainCamera";
+            foreach (string name in new[] { "GameOver", "HpBarRoot", "EnemyPool", "BalloonPool" })
+            {
+                new GameObject(name);
+            }
+            foreach (string player in twoPlayers ? new[] { "", "_2P" } : new[] { "" })
+            {
+                new GameObject("CrossHairTrans" + player).transform.eulerAngles = new Vector3(0, 270, 0);
+                new GameObject("Bow" + player, typeof(WildAttack.Bow), typeof(Animator));
+            }
+            new GameObject("CameraToLook", typeof(CameraToLook));
+            new GameObject("Wall", typeof(Animator));
+            new GameObject("ProcessAudioSource", typeof(AudioSource));
+            GameObject particles = Child(new GameObject("finalPos"), "ParticleTrans");
+            foreach (string name in new[] { "addhp", "fail", "victory" })
+            {
+                Child(particles, name + "/Particle").AddComponent<ParticleSystem>();
+            }
+            GameObject barrel = Child(new GameObject("BarrelTrans"), "Barrel");
+            barrel.AddComponent<AudioSource>();
+            barrel.AddComponent<Animator>();
+            barrel.AddComponent<CapsuleCollider>();
+            Child(barrel, "bomm");
+            Child(barrel, "Mesh").AddComponent<SkinnedMeshRenderer>();
+            barrel.AddComponent<WildAttack.Barrel>();
+            Canvas("UIRoot");
+            Canvas("FlotageRoot");
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            GameObject enter = new GameObject("GameEnter", typeof(WildAttack.ValsaNiaController));
+            Set(enter.AddComponent<WildAttack.GameEnter>(), "initGameType", twoPlayers ? WildAttack.GameTypeEnum.LocalTwoPlayer : WildAttack.GameTypeEnum.SinglePlayer);
+        }
+
+        // A row of icons after a first child that the code skips.
+        static RectTransform Icons(GameObject parent, string name, int count)
+        {
+            GameObject row = Child(parent, name);
+            for (int i = 0; i < count; i++)
+            {
+                Child(row, "Icon" + i).AddComponent<Image>();
+            }
+            return (RectTransform)row.transform;
+        }
+
+        // A Text that TextAutoLanguage2 fills from the language table's key.
+        static Text Label(GameObject parent, string name, string key)
+        {
+            GameObject go = Child(parent, name);
+            Text text = go.AddComponent<Text>();
+            Set(go.AddComponent<TextAutoLanguage2>(), "textKey", key);
+            return text;
+        }
+    }
+}
