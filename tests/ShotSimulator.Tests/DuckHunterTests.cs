@@ -1,4 +1,3 @@
-using DragonBones;
 using DuckHunter;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,49 +5,79 @@ using Xunit;
 
 namespace ShotSimulator.Tests;
 
-public class DuckHunterTests
+// A mini game played from Home with a simulated gun: signed in, on the gun tab, the gun paired through Home's connect
+// button. Until the device screens can pick a model, the pick is made as they make it (AimHandler). The infrared camera's
+// report of the aim spot is stood for by the game's own position handler, which the report reaches.
+public static class GunRun
 {
-    // The DuckHunter scene as its scene file would hold it: one canvas with the game's components, the
-    // labels GameUI formats through TextAutoLanguage2, and a Duck prefab with its three looks.
-    static void RegisterScene()
+    public const string Gun = "BluetoothLE#MiniGun-A1B2C3D4E519";
+    static int s_Shot;
+
+    public static PlayerRun Home(string user)
     {
-        EngineHost.RegisterScene("DuckHunter", () =>
-        {
-            var canvas = new GameObject("Canvas", typeof(RectTransform));
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<CanvasScaler>();
-            var manager = canvas.AddComponent<GameManager>();
-            ((RectTransform)Build.Child(canvas, "duckBox").transform).sizeDelta = new Vector2(1920, 1080);
-            Build.Set(manager, "duckBox", canvas.transform.Find("duckBox"));
-            var ui = canvas.AddComponent<GameUI>();
-            Build.Set(ui, "textLevel", Build.Label(canvas, "textLevel", "LevelDuckHunter"));
-            Build.Set(ui, "textScoreBest", Build.Label(canvas, "textScoreBest", "game_challenge_pk_score"));
-            var slider = Build.Child(canvas, "levelSlider").AddComponent<Slider>();
-            Build.Label(slider.gameObject, "Text", "LevelDuckHunter");
-            Build.Set(ui, "levelSlider", slider);
-            var bullets = Build.Child(canvas, "bulletRTF");
-            for (int i = 0; i <= 3; i++) Build.Child(bullets, "Icon").AddComponent<Image>();
-            Build.Set(ui, "bulletRTF", bullets.transform);
-            Build.Set(ui, "btnCrosshair", Build.Child(canvas, "btnCrosshair", typeof(Image)).AddComponent<Button>());
-            var counts = Build.Child(canvas, "duckCountRTF");
-            for (int i = 0; i <= 10; i++) Build.Child(counts, "Icon").AddComponent<Image>();
-            Build.Set(ui, "duckCountRTF", counts.transform);
-            var arrows = Build.Child(canvas, "arrowBox");
-            Build.Child(arrows, "Arrow").AddComponent<Image>();
-            Build.Child(arrows, "Bullet").AddComponent<Image>();
-            Build.Set(ui, "arrowBox", arrows.transform);
-            canvas.AddComponent<TextGameScreenCenter>();
-            var crossHair = Build.Child(canvas, "CrossHair");
-            Build.Child(crossHair, "Image").AddComponent<Image>();
-            crossHair.AddComponent<DuckHunter.CrossHair>();
-            canvas.AddComponent<DuckHunter.ValsaNiaController>();
-        });
-        EngineHost.RegisterPrefab("Duck", go =>
-        {
-            go.AddComponent<RectTransform>();
-            for (int i = 0; i < 3; i++) Build.Child(go, "Look").AddComponent<UnityArmatureComponent>();
-            Build.Child(go, "Arrow");
-        });
+        var run = new PlayerRun();
+        run.SignIn(user);
+        run.Type("click Gun", "device " + Gun + " Pistol M9");
+        AimHandler.ins.SetAimDeviceSelectIndex(0);
+        AimHandler.ins.onCreateAimDeviceInfoById();
+        AimHandler.ins.SetAimDeviceType(AimDeviceType.Gun);
+        run.Type("click btnConnectBow");
+        while (Player.Program.Find("BtnConfirm")) run.Type("click BtnConfirm");
+        run.Type("click btnConnectBow");
+        run.Until(() => BluetoothAim.ins.status == global::BluetoothStatusEnum.ConnectSuccess);
+        return run;
+    }
+
+    // A trigger pull: the gun's shot packet (a new id each time, as the link drops a repeat), then a few frames.
+    public static void Shoot(PlayerRun run)
+    {
+        byte id = (byte)++s_Shot;
+        run.Type($"ble {Gun} 5B{id:X2}0A0A{(byte)(0x5B + id + 20):X2}", "frames 12");
+    }
+
+    public static void Play(PlayerRun run, string cell, string scene)
+    {
+        run.Type("click " + cell);
+        run.Until(() => PlayerRun.Scene == scene);
+    }
+}
+
+public class DuckHunterTests : IClassFixture<GameServerFixture>
+{
+    static void Aim(Vector2 at)
+    {
+        DuckHunter.ValsaNiaController.Instance.OnVec2PositionUpdate(at, at);
+    }
+
+    static Duck NextDuck(PlayerRun run)
+    {
+        run.Until(() => Duck.DuckList.Count > 0 && !Duck.DuckList[0].dead && Duck.DuckList[0].transform.position.y > 0);
+        return Duck.DuckList[0];
+    }
+
+    // From Home: the shot at the start duck starts the level; a duck shot is hit and scores 100 per duck type, a duck
+    // missed three times flies off.
+    [Fact]
+    public void ADuckHitScoresAndADuckMissedFliesOff()
+    {
+        using var run = GunRun.Home("duck01");
+        GunRun.Play(run, "LevelDuckHunter", "DuckHunter");
+        run.Type("frames 60");
+        Aim(GameObject.Find("duckForGameStart").transform.position);
+        GunRun.Shoot(run);
+        Duck duck = NextDuck(run);
+        Aim(duck.transform.position);
+        GunRun.Shoot(run);
+        Assert.True(duck.dead);
+        run.Type("frames 60");
+        Assert.Equal((100 * duck.config.type).ToString(), GameObject.Find("textScore").GetComponent<Text>().text);
+        run.Until(() => !duck);
+        Duck next = NextDuck(run);
+        Aim(new Vector2(-500, -500));
+        for (int i = 0; i < 3; i++) GunRun.Shoot(run);
+        Assert.False(next.dead);
+        run.Until(() => !next);
+        run.AssertNoErrors();
     }
 
     static void Shoot(Vector2 at)
@@ -97,7 +126,7 @@ public class DuckHunterTests
     public void OutBoundArrowsShowWhereTheAimLeftTheScreen()
     {
         using var env = new GameEnv();
-        RegisterScene();
+        Player.Scenes.Register();
         EngineHost.LoadScene("DuckHunter");
         EngineHost.RunFrames(2);
         var checker = UnityEngine.Object.FindObjectOfType<CrossHairOutBoundChecker1>();
@@ -117,7 +146,7 @@ public class DuckHunterTests
     public void HitsScoreByDuckTypeAndSixHitsPassTheLevel(int hits, int nextLevel)
     {
         using var env = new GameEnv();
-        RegisterScene();
+        Player.Scenes.Register();
         GameManager.DefaultLevel = 1;
         EngineHost.LoadScene("DuckHunter");
         int score = PlayLevel(hits);
