@@ -81,8 +81,16 @@ namespace Player
                 }
                 Set(go.GetComponent<WildAttack.HPBarPanel>(), "_HPBarTrans", bar.transform);
             });
-            // The bow's held arrow is a plain model until a shot adds WildAttack.Arrow: not the archery Arrow.
-            EngineHost.RegisterPrefab("Player/Arrow", go => Object.DestroyImmediate(go.GetComponent<global::Arrow>(), true));
+            // The bow's held arrow is a plain model until a shot adds WildAttack.Arrow (not the archery Arrow): its sound,
+            // its trigger and its two trails.
+            EngineHost.RegisterPrefab("Player/Arrow", go =>
+            {
+                Object.DestroyImmediate(go.GetComponent<global::Arrow>(), true);
+                go.AddComponent<AudioSource>();
+                go.AddComponent<CapsuleCollider>().isTrigger = true;
+                Child(go, "Trail1");
+                Child(go, "Trail2");
+            });
             EngineHost.RegisterPrefab("UI/CrossHairPanel", go => Child(go, "CrossHair").AddComponent<WildAttack.CrossHair>());
             EngineHost.RegisterPrefab("UI/FlotagePanel", go => Child(go, "Pool"));
             for (int i = 1; i <= 6; i++)
@@ -264,7 +272,8 @@ namespace Player
             return text;
         }
 
-        // The two-player scene has the second player's bow and crosshair, and its GameEnter plays for two.
+        // The two-player scene has the second player's bow and crosshair, and its GameEnter plays for two. A bow's animator
+        // starts in its drawn state ("Start", played through), from which it shoots.
         static void WildAttackScene(bool twoPlayers)
         {
             new GameObject("Main Camera", typeof(Camera), typeof(AudioSource)).tag = "MainCamera";
@@ -275,7 +284,7 @@ namespace Player
             foreach (string player in twoPlayers ? new[] { "", "_2P" } : new[] { "" })
             {
                 new GameObject("CrossHairTrans" + player).transform.eulerAngles = new Vector3(0, 270, 0);
-                new GameObject("Bow" + player, typeof(WildAttack.Bow), typeof(Animator));
+                new GameObject("Bow" + player, typeof(WildAttack.Bow), typeof(Animator)).GetComponent<Animator>().Play("Start", 0, 1f);
             }
             new GameObject("CameraToLook", typeof(CameraToLook));
             new GameObject("Wall", typeof(Animator));

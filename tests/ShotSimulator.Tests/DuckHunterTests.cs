@@ -5,22 +5,24 @@ using Xunit;
 
 namespace ShotSimulator.Tests;
 
-// A mini game played from Home with a simulated gun: signed in, on the gun tab, the gun paired through Home's connect
-// button. Until the device screens can pick a model, the pick is made as they make it (AimHandler). The infrared camera's
-// report of the aim spot is stood for by the game's own position handler, which the report reaches.
-public static class GunRun
+// A mini game played from Home with a simulated device: signed in, on the gun tab with a gun (or on the bow tab with a
+// bow), the device paired through Home's connect button. Until the device screens can pick a model, the pick is made as
+// they make it (AimHandler). The infrared camera's report of the aim spot is stood for by the game's own position
+// handler, which the report reaches.
+public static class DeviceRun
 {
-    public const string Gun = "BluetoothLE#MiniGun-A1B2C3D4E519";
+    public const string Device = "BluetoothLE#MiniGame-A1B2C3D4E519";
     static int s_Shot;
 
-    public static PlayerRun Home(string user)
+    public static PlayerRun Home(string user, bool bow = false)
     {
         var run = new PlayerRun();
         run.SignIn(user);
-        run.Type("click Gun", "device " + Gun + " Pistol M9");
+        if (!bow) run.Type("click Gun");
+        run.Type("device " + Device + (bow ? " HOUYI" : " Pistol M9"));
         AimHandler.ins.SetAimDeviceSelectIndex(0);
         AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(AimDeviceType.Gun);
+        AimHandler.ins.SetAimDeviceType(bow ? AimDeviceType.HOUYI : AimDeviceType.Gun);
         run.Type("click btnConnectBow");
         while (Player.Program.Find("BtnConfirm")) run.Type("click BtnConfirm");
         run.Type("click btnConnectBow");
@@ -28,11 +30,11 @@ public static class GunRun
         return run;
     }
 
-    // A trigger pull: the gun's shot packet (a new id each time, as the link drops a repeat), then a few frames.
+    // A trigger pull: the device's shot packet (a new id each time, as the link drops a repeat), then a few frames.
     public static void Shoot(PlayerRun run)
     {
         byte id = (byte)++s_Shot;
-        run.Type($"ble {Gun} 5B{id:X2}0A0A{(byte)(0x5B + id + 20):X2}", "frames 12");
+        run.Type($"ble {Device} 5B{id:X2}0A0A{(byte)(0x5B + id + 20):X2}", "frames 12");
     }
 
     public static void Play(PlayerRun run, string cell, string scene)
@@ -60,21 +62,21 @@ public class DuckHunterTests : IClassFixture<GameServerFixture>
     [Fact]
     public void ADuckHitScoresAndADuckMissedFliesOff()
     {
-        using var run = GunRun.Home("duck01");
-        GunRun.Play(run, "LevelDuckHunter", "DuckHunter");
+        using var run = DeviceRun.Home("duck01");
+        DeviceRun.Play(run, "LevelDuckHunter", "DuckHunter");
         run.Type("frames 60");
         Aim(GameObject.Find("duckForGameStart").transform.position);
-        GunRun.Shoot(run);
+        DeviceRun.Shoot(run);
         Duck duck = NextDuck(run);
         Aim(duck.transform.position);
-        GunRun.Shoot(run);
+        DeviceRun.Shoot(run);
         Assert.True(duck.dead);
         run.Type("frames 60");
         Assert.Equal((100 * duck.config.type).ToString(), GameObject.Find("textScore").GetComponent<Text>().text);
         run.Until(() => !duck);
         Duck next = NextDuck(run);
         Aim(new Vector2(-500, -500));
-        for (int i = 0; i < 3; i++) GunRun.Shoot(run);
+        for (int i = 0; i < 3; i++) DeviceRun.Shoot(run);
         Assert.False(next.dead);
         run.Until(() => !next);
         run.AssertNoErrors();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Animator (UnityEngine): the parameters the code sets, as plain state. There is no
-// animator controller, so a layer is in no state: IsName is false for every name and normalizedTime stays 0.
+// animator controller, so a layer is in no state (IsName is false for every name and normalizedTime stays 0) until Play
+// puts it in one, at the normalized time given (1: played through), where it stays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,9 +24,16 @@ namespace UnityEngine
             m_Triggers.Add(name);
         }
 
+        private AnimatorStateInfo m_State = new AnimatorStateInfo(null, 0f);
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+        {
+            m_State = new AnimatorStateInfo(stateName, normalizedTime);
+        }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(null, 0f);
+            return m_State;
         }
     }
 }
