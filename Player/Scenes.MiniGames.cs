@@ -124,7 +124,7 @@ namespace Player
         }
 
         // Fruit Master: the game camera is the main camera at the origin looking down +z, which frosts over; the cannon
-        // is far ahead. The "GameManager" object (ArrowBehavior finds it by that name) holds the game, its sounds and
+        // is far ahead, and its model's firing animation (while "Shot" is set) fires the cannon halfway and ends the shot. The "GameManager" object (ArrowBehavior finds it by that name) holds the game, its sounds and
         // fruit lists, the start and game-over panels, and the bow's aim, which turns the CameraToLook. The fruit, the
         // bullet and the fruit mesh are prefabs that the scene refers to.
         static void RegisterFruitMaster()
@@ -166,7 +166,8 @@ namespace Player
                 CannonController cannon = Set(manager, "Cannon", cannonObject.AddComponent<CannonController>());
                 Child(cannonObject, "FiringPoint");
                 GameObject model = Set(cannon, "_GOCannon", Child(cannonObject, "Model"));
-                model.AddComponent<Animator>();
+                model.AddComponent<Animator>().AddState("Fire", "Shot", 1f, new AnimationEvent { time = 0.5f, functionName = "CannonFire" },
+                    new AnimationEvent { time = 1f, functionName = "ExitCannonFire" });
                 model.AddComponent<CannonFireBehavior>().CannonParent = cannon;
                 Set(root.AddComponent<OverallLogics>(), "CrossHair_Btn", Child(canvas, "CrossHair_Btn").AddComponent<Image>().gameObject.AddComponent<Button>());
             });

@@ -4,65 +4,35 @@ using Xunit;
 
 namespace ShotSimulator.Tests;
 
-public class FruitMasterTests
+public class FruitMasterTests : IClassFixture<GameServerFixture>
 {
-    // The FruitMaster scene: the camera at the origin looking down +z, the cannon far ahead, the
-    // "GameManager" object with the game's components, its panels and buttons; fruit, bullet and
-    // fruit-mesh prefabs.
-    static void RegisterScene()
+    static void Frames(int count) => EngineHost.RunFrames(count);
+
+    static TMPro.TextMeshProUGUI ScoreText => (TMPro.TextMeshProUGUI)Build.Get(UnityEngine.Object.FindObjectOfType<GamingManager>(), "ScoreText");
+
+    // The infrared camera reports the aim spot at the fruit (GamingManager's handler of the report).
+    static void AimAt(FruitBehavior fruit)
     {
-        EngineHost.RegisterPrefab("Apple", go => Build.Child(go, "Flesh", typeof(MeshRenderer)).tag = "ShatterIncluded");
-        EngineHost.RegisterPrefab("FruitBehavior", go => go.AddComponent<SphereCollider>().radius = 1f);
-        EngineHost.RegisterPrefab("ArrowBehavior", go => go.AddComponent<Rigidbody>());
-        EngineHost.RegisterScene("FruitMaster", () =>
-        {
-            var cam = new GameObject("Main Camera", typeof(Camera));
-            cam.tag = "MainCamera";
-            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
-            var root = new GameObject("GameManager", typeof(AudioSource), typeof(ValsaNiaManager));
-            var sounds = root.AddComponent<AudioManager>();
-            foreach (var pool in new[] { "FruitSmashSounds", "BombExplodeSounds", "ArrowFiringSounds", "CannonFiringSounds", "GunSounds" })
-                Build.Set(sounds, pool, new[] { Resources.Load<AudioClip>("Sound") });
-            var fruits = root.AddComponent<FruitTypeList>();
-            var apple = Resources.Load<GameObject>("Fruits/Apple");
-            Build.Set(fruits, "NormalList", new List<GameObject> { apple });
-            Build.Set(fruits, "FruitPostSplitMats", new List<Material> { Resources.Load<Material>("Flesh") });
-            Build.Set(fruits, "Splashes", new List<GameObject> { Resources.Load<GameObject>("Splash") });
-            Build.Set(fruits, "StainList", new List<Sprite> { Resources.Load<Sprite>("Stain") });
-            Build.Set(fruits, "Bomb", apple);
-            var manager = root.AddComponent<GamingManager>();
-            Build.Set(manager, "Cam", cam.GetComponent<Camera>());
-            Build.Set(manager, "FruitPrefab", Resources.Load<GameObject>("FruitBehavior"));
-            Build.Set(manager, "BulletPrefab", Resources.Load<GameObject>("ArrowBehavior"));
-            Build.Set(manager, "hitLayers", (LayerMask)~0);
-            foreach (var button in new[] { "Resume_btn", "Pause_btn", "Exit_btn" })
-                Build.Set(manager, button, Build.Child(canvas, button, typeof(Image), typeof(Button)));
-            var cross = Build.Child(canvas, "AimingCross_img", typeof(Image), typeof(JCFruitMaster));
-            Build.Set(manager, "AimingCross_img", cross.GetComponent<Image>());
-            var cannon = Build.Child(root, "Cannon", typeof(AudioSource)).AddComponent<CannonController>();
-            Build.Child(cannon.gameObject, "FiringPoint");
-            var model = Build.Child(cannon.gameObject, "Model", typeof(Animator));
-            model.AddComponent<CannonFireBehavior>().CannonParent = cannon;
-            Build.Set(cannon, "_GOCannon", model);
-            Build.Set(manager, "Cannon", cannon);
-            var logic = root.AddComponent<OverallLogics>();
-            Build.Set(logic, "CrossHair_Btn", Build.Child(canvas, "CrossHair_Btn", typeof(Image), typeof(Button)).GetComponent<Button>());
-        });
+        Vector2 at = Camera.main.WorldToScreenPoint(fruit.transform.position);
+        typeof(GamingManager).GetMethod("UpdateCrossHairPosition", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(UnityEngine.Object.FindObjectOfType<GamingManager>(), new object[] { at, at });
     }
 
-    // Runs frames; the cannon's firing animation calls its events while its Shot flag is set.
-    static void Frames(int count)
+    // From Home: a shot leaves the start panel, the cannon fires a fruit, and a shot at it splits it and scores.
+    [Fact]
+    public void AFruitShotByTheGunSplitsAndScores()
     {
-        for (int i = 0; i < count; i++)
-        {
-            EngineHost.RunFrame();
-            var cannon = UnityEngine.Object.FindObjectOfType<CannonFireBehavior>();
-            if (cannon && cannon.CannonParent.IsFireAnimating())
-            {
-                cannon.CannonFire();
-                cannon.ExitCannonFire();
-            }
-        }
+        using var run = DeviceRun.Home("fruit01");
+        DeviceRun.Play(run, "FruitExpert", "FruitMaster");
+        DeviceRun.Shoot(run);
+        run.Until(() => UnityEngine.Object.FindObjectOfType<FruitBehavior>());
+        var fruit = UnityEngine.Object.FindObjectOfType<FruitBehavior>();
+        run.Type("frames 30");
+        AimAt(fruit);
+        DeviceRun.Shoot(run);
+        Assert.False(fruit);
+        Assert.Equal("Scores : 10", ScoreText.text);
+        run.AssertNoErrors();
     }
 
     static FruitBehavior NextFruit()
@@ -82,7 +52,7 @@ public class FruitMasterTests
     public void FruitComesByWaveAShotSplitsItAndABombEndsTheGame()
     {
         using var env = new GameEnv();
-        RegisterScene();
+        Player.Scenes.Register();
         EngineHost.LoadScene("FruitMaster");
         Frames(2);
         Shoot();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop (UnityEngine, internal): runs one frame as Unity orders it
-// (pending loads, Start, FixedUpdate, Invoke timers, Update, coroutines, LateUpdate, end-of-frame coroutines,
+// (pending loads, Start, FixedUpdate, Invoke timers, Update, coroutines, animators, LateUpdate, end-of-frame coroutines,
 // due Destroy calls) and drives the life cycle of MonoBehaviours: Awake, OnEnable, OnDisable and OnDestroy
 // as objects are created, activated, deactivated and destroyed.
 using System;
@@ -56,6 +56,7 @@ namespace UnityEngine
             RunInvokes();
             Broadcast("Update");
             ResumeCoroutines(false);
+            Animator.Tick(Time.deltaTime);
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
             DestroyDue();
