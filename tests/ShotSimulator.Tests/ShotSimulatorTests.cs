@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ShotSimulator.Tests;
 
-public class ShotSimulatorTests
+public class ShotSimulatorTests : IClassFixture<GameServerFixture>
 {
     static readonly List<string> Errors = new();
 
@@ -53,6 +53,50 @@ public class ShotSimulatorTests
     }
 
     static double Metric(BaseTrainHandle handle, MetricsType type) => handle.GetTrainResultData().GetMetrics(type).value;
+
+    // From Home on the gun tab: the drill list's first drill, started on Standard; one left-button shot, with the infrared
+    // cursor on a target or off every target; the drill runs out and settles, and its score goes up to the board, which
+    // the settlement lists. Gives the drill's name key.
+    static string Drill(string user, bool hit)
+    {
+        using var run = new PlayerRun();
+        run.SignIn(user);
+        run.Type("click Gun", "click ShotSimulator");
+        run.Until(() => PlayerRun.Scene == "ShotSimulatorScene" && Player.Program.Find("m_ItemButton"));
+        run.Type("click m_ItemButton", "click startButton");
+        var loader = TrainTaskLoader.GetInstance();
+        run.Until(() => loader.CurTrainHandle?.IsRunning ?? false);
+        var target = UnityEngine.Object.FindObjectOfType<BaseShotTarget>();
+        VirtualMouse.GetInstance().screenPos = hit ? (Vector2)Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().transform.position) : new Vector2(2, 2);
+        run.Type("frames 1", "key Mouse0", "frames 2");
+        run.Until(() => Player.Program.Find("rankViewContent/SettlementRankingItem(Clone)"));
+        run.AssertNoErrors();
+        return loader.CurTrainHandle.TrainInfo.detail.nameID;
+    }
+
+    static string[] Board() => Enumerable.Range(0, 2).Select(i => Player.Program.Find("RankingUIView(Clone)/rankViewContent").transform.GetChild(i))
+        .Select(row => row.Find("userNameText").GetComponent<UnityEngine.UI.Text>().text + " " + row.Find("scoreText").GetComponent<UnityEngine.UI.Text>().text).ToArray();
+
+    // Two players' drills make the drill's leaderboard, this week's and this month's: both rows, ranked by score.
+    [Fact]
+    public void TwoPlayersDrillsMakeTheLeaderboardUnderItsFilters()
+    {
+        string drill = Drill("sim01", true);
+        Drill("sim02", false);
+        using var run = new PlayerRun();
+        run.SignIn("sim01");
+        run.Type("click Gun", "click ShotSimulator");
+        run.Until(() => PlayerRun.Scene == "ShotSimulatorScene" && Player.Program.Find("rankingButton"));
+        run.Type("click rankingButton", "set TrainTaskFilter/" + drill + " true");
+        run.Until(() => Player.Program.Find("RankingUIView(Clone)/rankViewContent").transform.childCount == 2);
+        string[] week = Board();
+        run.Type("set TimeFilter/rank_time_month true", "frames 1");
+        run.Until(() => Player.Program.Find("RankingUIView(Clone)/rankViewContent").transform.childCount == 2);
+        Assert.Equal(week, Board());
+        Assert.StartsWith("sim01 ", week[0]);
+        Assert.StartsWith("sim02 ", week[1]);
+        run.AssertNoErrors();
+    }
 
     [Fact]
     public void EveryDrillAssetStartsItsHandleWithTheDevicesFirearm()
