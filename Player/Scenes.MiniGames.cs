@@ -19,9 +19,10 @@ namespace Player
             RegisterShotSimulatorRanking();
         }
 
-        // Duck Hunter: one canvas with the game, its overlay and the aim; the ducks fly in a screen-sized box. The
-        // bow's aim turns the CameraToLook. The overlay's labels are filled from the language table, its shot and duck rows hold a skipped first child and
-        // then an icon per shot or duck, and the arrow box a template per device mode, in the order of their values.
+        // Duck Hunter: one canvas with the game, its overlay and the aim; the ducks fly in a screen-sized box, and a
+        // bow's aim turns the CameraToLook. The overlay's labels are filled from the language table, its shot and duck
+        // rows hold a skipped first child and then an icon per shot or duck, its crosshair button shows its state on its
+        // picture, and the arrow box holds a template per device mode, in the order of their values.
         static void RegisterDuckHunter()
         {
             EngineHost.RegisterScene("DuckHunter", () =>
@@ -63,9 +64,8 @@ namespace Player
 
         // Wild Attack: the objects that GameMananger, ProcessManager, EnemyManager, the pools and UIManager find by name
         // (the bow looks down -x: yaw 270, from which GameMananger's yaw limits are measured, less 360), the CameraToLook
-        // that a bow's aim turns, a barrel, and
-        // the prefabs of the panels, the balloons and the yellow monsters (a head and a body collider on layer Enemy,
-        // and an armour and an armour-break child for each hp above one).
+        // that a bow's aim turns, a barrel, and the prefabs of the panels, the balloons and the yellow monsters (a head
+        // and a body collider on layer Enemy, and an armour and an armour-break child for each hp above one).
         static void RegisterWildAttack()
         {
             EngineHost.RegisterScene("WildAttack", () => WildAttackScene(false));
