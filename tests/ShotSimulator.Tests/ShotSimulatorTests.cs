@@ -77,7 +77,8 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
     static string[] Board() => Enumerable.Range(0, 2).Select(i => Player.Program.Find("RankingUIView(Clone)/rankViewContent").transform.GetChild(i))
         .Select(row => row.Find("userNameText").GetComponent<UnityEngine.UI.Text>().text + " " + row.Find("scoreText").GetComponent<UnityEngine.UI.Text>().text).ToArray();
 
-    // Two players' drills make the drill's leaderboard, this week's and this month's: both rows, ranked by score.
+    // Two players' drills make the drill's leaderboard, this week's and this month's: both rows, ranked by score; the
+    // board of a mode they didn't play is empty.
     [Fact]
     public void TwoPlayersDrillsMakeTheLeaderboardUnderItsFilters()
     {
@@ -95,6 +96,10 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.Equal(week, Board());
         Assert.StartsWith("sim01 ", week[0]);
         Assert.StartsWith("sim02 ", week[1]);
+        // Nobody has played the drill in tactical mode: that board is empty.
+        run.Type("set ModeFilter/train_mode_tactical true");
+        run.Until(() => Player.Program.Find("RankingUIView(Clone)/rankViewContent").transform.childCount == 0);
+        Assert.Null(Player.Program.Find("RankingUIView(Clone)/selfRankingItem"));
         run.AssertNoErrors();
     }
 
