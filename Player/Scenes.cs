@@ -240,9 +240,8 @@ namespace Player
             Set(options, "productsPanel", products.gameObject.AddComponent<OBVATO.ScrollPanel>());
         }
 
-        // The infrared debug panel: what its Start finds by name, the see button's label, the full-screen
-        // button and calibration text in boxes of their own (their boxes are hidden, not the panel), and on the camera
-        // picture a crosshair for each of the two spots that its position handlers show.
+        // The infrared debug panel: what its Start finds by name, the see button's label, and the full-screen
+        // button and calibration text in boxes of their own (their boxes are hidden, not the panel).
         static void InfraredDemo(GameObject go)
         {
             InfraredDemo demo = go.GetComponent<InfraredDemo>();
@@ -255,8 +254,6 @@ namespace Player
             Set(demo, "cameraObj1", Child(go, "cameraObj1").AddComponent<Button>().transform);
             Set(demo, "toggleButton", Child(go, "FullScreen/toggleButton").AddComponent<Button>());
             Set(demo, "_calibrationFixedText", Child(go, "CalibrationFixed/_calibrationFixedText").AddComponent<Text>());
-            GameObject render = Set(demo, "_cameraRender", Child(go, "_cameraRender").AddComponent<RawImage>()).gameObject;
-            Set(demo, "_crosshairsInCamera", new List<RectTransform> { (RectTransform)Child(render, "Crosshair0").transform, (RectTransform)Child(render, "Crosshair1").transform });
         }
 
         // A Shot Simulator view holds its config (Resources/ScriptableObjects/UI); the countdown has a picture a
