@@ -273,8 +273,9 @@ namespace Player
             return text;
         }
 
-        // The two-player scene has the second player's bow and crosshair, and its GameEnter plays for two. A bow's animator
-        // starts in its drawn state ("Start", played through), from which it shoots.
+        // The two-player scene has the second player's bow (whose arrows are that player's) and crosshair, and its
+        // GameEnter plays for two. A bow's animator starts in its drawn state ("Start", played through), from which it
+        // shoots.
         static void WildAttackScene(bool twoPlayers)
         {
             new GameObject("Main Camera", typeof(Camera), typeof(AudioSource)).tag = "MainCamera";
@@ -285,7 +286,9 @@ namespace Player
             foreach (string player in twoPlayers ? new[] { "", "_2P" } : new[] { "" })
             {
                 new GameObject("CrossHairTrans" + player).transform.eulerAngles = new Vector3(0, 270, 0);
-                new GameObject("Bow" + player, typeof(WildAttack.Bow), typeof(Animator)).GetComponent<Animator>().Play("Start", 0, 1f);
+                GameObject bow = new GameObject("Bow" + player, typeof(Animator));
+                bow.GetComponent<Animator>().Play("Start", 0, 1f);
+                Set(bow.AddComponent<WildAttack.Bow>(), "playerTypeEnum", player == "" ? WildAttack.PlayerTypeEnum.First : WildAttack.PlayerTypeEnum.Second);
             }
             new GameObject("CameraToLook", typeof(CameraToLook));
             new GameObject("Wall", typeof(Animator));

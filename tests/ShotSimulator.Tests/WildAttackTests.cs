@@ -19,35 +19,58 @@ public class WildAttackTests : IClassFixture<GameServerFixture>
     }
 
     // A trigger pull releases the bow's arrow; what the physics engine does when it flies into the monster's collider.
-    static void ShootAt(PlayerRun run, Collider collider)
+    static void ShootAt(PlayerRun run, string device, Collider collider)
     {
         run.Type("frames 61");
-        DeviceRun.Shoot(run);
+        DeviceRun.Shoot(run, device);
         var arrow = UnityEngine.Object.FindObjectOfType<WildAttack.Arrow>();
         Assert.NotNull(arrow);
         arrow.gameObject.SendMessage("OnTriggerEnter", collider);
     }
 
-    // From Home: the tables load and the stage starts; the monster standing by the flag falls to one arrow, and the end
-    // of its death animation (ResetEnemy: the stand-in animator plays no states) starts stage one. Each arrow takes one
-    // hp (one armour layer); the last one kills and scores the monster's points.
+    // The tables load and the stage starts; the monster standing by the flag falls to one arrow, and the end of its death
+    // animation (ResetEnemy: the stand-in animator plays no states) starts stage one. Each arrow takes one hp (one armour
+    // layer); the last one kills the monster and scores its points for the player who shot it.
+    static GameMananger KillAMonster(PlayerRun run, string device)
+    {
+        run.Until(() => GameMananger.GetInstance().HP == 10);
+        var flag = Assert.Single(EnemyManager.GetInstance().enemyList);
+        ShootAt(run, device, flag.GetComponentInChildren<CapsuleCollider>());
+        flag.ResetEnemy();
+        run.Until(() => ProcessManager.GetInstance().CurrLevel == 1 && EnemyManager.GetInstance().enemyList.Count == 3);
+        var monster = EnemyManager.GetInstance().enemyList.First(e => e.transform.Find("ArmorTrans/Armor0").gameObject.activeSelf);
+        ShootAt(run, device, monster.GetComponentInChildren<SphereCollider>());
+        Assert.False(monster.transform.Find("ArmorTrans/Armor0").gameObject.activeSelf);
+        Assert.Equal(0, GameMananger.GetInstance().TotalScore + GameMananger.GetInstance().TotalScore_2P);
+        ShootAt(run, device, monster.GetComponentInChildren<CapsuleCollider>());
+        return GameMananger.GetInstance();
+    }
+
     [Fact]
     public void AMonsterShotByTheBowIsKilledAndScored()
     {
         using var run = DeviceRun.Home("wild01", bow: true);
         DeviceRun.Play(run, "LevelWildAttack", "WildAttack");
-        run.Until(() => GameMananger.GetInstance().HP == 10);
-        var game = GameMananger.GetInstance();
-        var flag = Assert.Single(EnemyManager.GetInstance().enemyList);
-        ShootAt(run, flag.GetComponentInChildren<CapsuleCollider>());
-        flag.ResetEnemy();
-        run.Until(() => ProcessManager.GetInstance().CurrLevel == 1 && EnemyManager.GetInstance().enemyList.Count == 3);
-        var monster = EnemyManager.GetInstance().enemyList.First(e => e.transform.Find("ArmorTrans/Armor0").gameObject.activeSelf);
-        ShootAt(run, monster.GetComponentInChildren<SphereCollider>());
-        Assert.False(monster.transform.Find("ArmorTrans/Armor0").gameObject.activeSelf);
-        Assert.Equal(0, game.TotalScore);
-        ShootAt(run, monster.GetComponentInChildren<CapsuleCollider>());
-        Assert.Equal(20, game.TotalScore);
+        Assert.Equal(20, KillAMonster(run, DeviceRun.Device).TotalScore);
+        run.AssertNoErrors();
+    }
+
+    // The two-player scene, which no code loads (the editor plays it): the second player's gun, paired beside the first
+    // player's bow, shoots the second bow, and its kill scores for the second player.
+    [Fact]
+    public void InTheTwoPlayerSceneTheSecondPlayersKillScoresForThem()
+    {
+        const string second = "BluetoothLE#MiniGame2-A1B2C3D4E529";
+        using var run = DeviceRun.Home("wild02", bow: true);
+        run.Type("device " + second + " Pistol M9");
+        AimHandler.ins.SetAimDeviceSelectIndex((int)BluetoothPlayer.SECOND_PLAYER);
+        AimHandler.ins.onCreateAimDeviceInfoById();
+        AimHandler.ins.SetAimDeviceType(AimDeviceType.Gun);
+        BluetoothAim.ins.DoConnect2P();
+        run.Until(() => BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
+        run.Type("scene WildAttackDouble");
+        var game = KillAMonster(run, second);
+        Assert.Equal((0, 20), (game.TotalScore, game.TotalScore_2P));
         run.AssertNoErrors();
     }
 
