@@ -25,21 +25,6 @@ namespace Player
                 Canvas("CanvasLogo");
                 new GameObject("Entry", typeof(Entry));
             });
-            EngineHost.RegisterScene("Login", () =>
-            {
-                GameObject canvas = Root("Canvas", typeof(LoginMgr));
-                LoginMgr mgr = canvas.GetComponent<LoginMgr>();
-                LoginView login = Set(mgr, "loginView", Child(canvas, "LoginView").AddComponent<LoginView>());
-                Button(login, "Login", login.OnClick_Login);
-                Button(login, "Register", login.OnClick_Register);
-                Button(login, "RetrievePassword", login.OnClick_RetrievePassword);
-                // The register form and its agreement popup start hidden: opening the form opens the popup.
-                Set(mgr, "registerView", RegisterView(Child(canvas, "RegisterView", false)));
-                AgreementPopup popup = Child(canvas, "AgreementPopup", false).AddComponent<AgreementPopup>();
-                Button(popup, "Agree", popup.OnClick_Agree);
-                Button(popup, "Disagree", popup.OnClick_Disagree);
-            });
-            Scene("Home", typeof(HomeMgr));
             Scene("Game", typeof(GameMgr));
             Scene("GameChallenge", typeof(GameMgr));
             Scene("GameDouble", typeof(GameController));
@@ -65,35 +50,7 @@ namespace Player
             RegisterArchery();
             RegisterMiniGames();
 
-            EngineHost.RegisterPrefab("HomeView", HomeView);
-            EngineHost.RegisterPrefab("InfraredDemo", InfraredDemo);
             EngineHost.RegisterPrefab("LogReporter", go => go.AddComponent<Reporter>());
-            // The confirm dialog: ModalConfirmView.Show adds the class itself, so the prefab holds only the frame.
-            EngineHost.RegisterPrefab("ModalConfirmView", go =>
-            {
-                UnityEngine.Object.DestroyImmediate(go.GetComponent<ModalConfirmView>());
-                Child(go, "Frame/Text").AddComponent<Text>();
-                Child(go, "Frame/BtnConfirm").AddComponent<Button>();
-                Set(Child(go, "Frame/BtnConfirm/Text").AddComponent<Text>().gameObject.AddComponent<TextAutoLanguage2>(), "textKey", "common_confirm");
-            });
-            // The puzzle that guards sending a code: labels, the success mask, the piece and its drag bar.
-            EngineHost.RegisterPrefab("ValidateJigsawView", go =>
-            {
-                go.AddComponent<RectTransform>();
-                Child(go, "Frame/Label").AddComponent<Text>();
-                Child(go, "Frame/Tip").AddComponent<Text>();
-                Child(go, "Frame/MaskValidateOK/Text").AddComponent<Text>();
-                Child(go, "Frame/MaskValidateOK", false);
-                Child(go, "Frame/Jigsaw").AddComponent<Image>().gameObject.AddComponent<VelnoVel.UI.ValidateJigsaw>();
-                ((RectTransform)Child(go, "Frame/DragBar").transform).sizeDelta = new Vector2(300, 40);
-                ((RectTransform)Child(go, "Frame/DragBar/Handle").AddComponent<VelnoVel.UI.ValidateJigsawDragBar>().transform).sizeDelta = new Vector2(40, 40);
-            });
-            // The infrared camera's view on PC: the screen locator and the PC camera.
-            EngineHost.RegisterPrefab("WebCameraView_Pc", go =>
-            {
-                go.AddComponent<ScreenLocate>();
-                go.AddComponent<CALRAREXWebCamera>();
-            });
             foreach (string view in new[] { "CursorUIView", "TrainTaskInfoUIView", "ExecuteTrainUIView", "SettingUIView",
                 "MainScreenUIView", "TacticalModeSettingUIView", "TrainTaskDetailUIView" })
             {
@@ -169,91 +126,6 @@ namespace Player
         {
             owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
             return value;
-        }
-
-        // The register form as RegisterView finds its parts: fields with a label "Text" and an input
-        // "GameObject/InputField" (with a "Placeholder") or an input "InputField", the code's send button and
-        // picture, the gender toggles, the agreement box, the buttons and the puzzle that guards sending a code.
-        static RegisterView RegisterView(GameObject go)
-        {
-            RegisterView view = go.AddComponent<RegisterView>();
-            foreach (string part in new[] { "registerInUser", "registerInPhone", "registerInCaptcha" })
-            {
-                GameObject field = Set(view, part, Child(go, part));
-                Child(field, "Text").AddComponent<Text>();
-                Child(field, "GameObject/InputField").AddComponent<InputField>();
-                Child(field, "GameObject/InputField/Placeholder").AddComponent<Text>();
-            }
-            foreach (string part in new[] { "registerInPWD1", "registerInPWD2", "registerInEmail", "registerInNickname", "registerInBirthday", "registerInLocation" })
-            {
-                Child(Set(view, part, Child(go, part)), "InputField").AddComponent<InputField>();
-            }
-            Child(go, "registerInPhone/GameObject/Send/Text").AddComponent<Text>();
-            Child(go, "registerInCaptcha/GameObject/Mask/CodeImage").AddComponent<Image>();
-            Child(Set(view, "registerInGender", Child(go, "registerInGender")), "ToggleGroup/Male").AddComponent<Toggle>();
-            Child(go, "registerInGender/ToggleGroup/Female").AddComponent<Toggle>();
-            Set(view, "agreenment", Child(go, "agreenment")).AddComponent<AgreenmentOption>();
-            Set(view, "SendBtn", Child(go, "SendBtn").AddComponent<Button>()).onClick.AddListener(view.OnClick_SendCode);
-            Set(view, "btnNext", Child(go, "btnNext")).AddComponent<Button>().onClick.AddListener(view.RegisterNext);
-            Set(view, "btnSave", Child(go, "btnSave")).AddComponent<Button>().onClick.AddListener(view.RegisterSave);
-            Set(view, "_prefabValidateJigsawView", Resources.Load<GameObject>("ValidateJigsawView"));
-            return view;
-        }
-
-        // Home's page: the two gender icons, the connect button, the battery bars, the top bar's device-mode tabs, the
-        // bottom bar's buttons, and the game carousel: a level for each game it offers (the Shot Simulator's is added by
-        // HomeView) and the product panel's scroll view.
-        static void HomeView(GameObject go)
-        {
-            HomeView view = go.GetComponent<HomeView>();
-            Set(view, "genders", new[] { Child(go, "Gender1"), Child(go, "Gender2") });
-            Set(view, "btnConnectBow", Child(go, "btnConnectBow")).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(view.OnClick_ConnectBLE);
-            // A tab for each device mode, in the order of their values: its icon, label, button, and the container that
-            // the battery icons move into.
-            HomeView_TopBarView top = Set(view, "topBarView", Child(go, "topBarView").AddComponent<HomeView_TopBarView>());
-            top.topBarButtonInfos = new List<TopBarButtonInfo>();
-            foreach (DeviceMode mode in new[] { DeviceMode.BaShou505, DeviceMode.Gun })
-            {
-                GameObject tab = Child(top.gameObject, mode.ToString());
-                Text label = Child(tab, "Text").AddComponent<Text>();
-                label.text = mode.ToString();
-                top.topBarButtonInfos.Add(new TopBarButtonInfo { Name = mode.ToString(), Icon = Child(tab, "Icon").AddComponent<Image>(), text = label, deviceMode = mode, container = Child(tab, "Container") });
-                tab.AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(() => top.onChangeType((int)mode));
-            }
-            HomeView_BottomBarView bottom = Child(go, "BottomBarView").AddComponent<HomeView_BottomBarView>();
-            foreach ((string icon, UnityEngine.Events.UnityAction onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("IconConnect", bottom.GoToConnect),
-                ("IconGuider", bottom.GoToGuider), ("IconFriend", bottom.GoToFriends), ("IconRank", bottom.GoToRanking), ("IconSetUp", bottom.GoToSetup) })
-            {
-                Child(bottom.gameObject, icon).AddComponent<Image>().gameObject.AddComponent<Button>().onClick.AddListener(onClick);
-            }
-            Set(view, "betteryBar", Child(go, "betteryBar")).AddComponent<Image>();
-            Set(view, "betteryBar2", Child(go, "betteryBar2")).AddComponent<Image>();
-            HomeView_ChallengeOption options = Set(view, "challengeOption", Child(go, "challengeOption").AddComponent<HomeView_ChallengeOption>());
-            options.levelInfos = new List<LevelInfo>();
-            foreach ((string textId, int gameType) in new[] { ("OlynpicArchery", 1), ("OlynpicArcheryGun", 1), ("HareHunt", 3), ("PheasuntHunt", 4), ("WolfHunt", 5),
-                ("LevelDuckHunter", 13), ("LevelWildAttack", 14), ("FruitExpert", 15), ("MovingTarget", 16) })
-            {
-                options.levelInfos.Add(new LevelInfo(textId, textId, Resources.Load<Sprite>("Textures/GameIcon/" + textId + "_level"), 2, gameType));
-            }
-            ScrollRect products = Child(options.gameObject, "productsPanel").AddComponent<ScrollRect>();
-            products.content = (RectTransform)Child(products.gameObject, "Content").transform;
-            Set(options, "productsPanel", products.gameObject.AddComponent<OBVATO.ScrollPanel>());
-        }
-
-        // The infrared debug panel: what its Start finds by name, the see button's label, and the full-screen
-        // button and calibration text in boxes of their own (their boxes are hidden, not the panel).
-        static void InfraredDemo(GameObject go)
-        {
-            InfraredDemo demo = go.GetComponent<InfraredDemo>();
-            Child(go, "Background");
-            Child(go, "InfraredCamera");
-            Child(go, "SPText").AddComponent<Text>();
-            GameObject seeText = Child(Set(demo, "mBtnSee", Child(go, "mBtnSee").AddComponent<Button>()).gameObject, "Text");
-            seeText.AddComponent<Text>();
-            Set(seeText.AddComponent<TextAutoLanguage2>(), "textKey", "DebugInfrared");
-            Set(demo, "cameraObj1", Child(go, "cameraObj1").AddComponent<Button>().transform);
-            Set(demo, "toggleButton", Child(go, "FullScreen/toggleButton").AddComponent<Button>());
-            Set(demo, "_calibrationFixedText", Child(go, "CalibrationFixed/_calibrationFixedText").AddComponent<Text>());
         }
 
         // A Shot Simulator view holds its config (Resources/ScriptableObjects/UI); the countdown has a picture a

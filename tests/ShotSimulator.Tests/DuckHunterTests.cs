@@ -23,9 +23,9 @@ public static class DeviceRun
         AimHandler.ins.SetAimDeviceSelectIndex(0);
         AimHandler.ins.onCreateAimDeviceInfoById();
         AimHandler.ins.SetAimDeviceType(bow ? AimDeviceType.HOUYI : AimDeviceType.Gun);
-        run.Type("click btnConnectBow");
+        run.Type("click BtnConnectBLE");
         while (Player.Program.Find("BtnConfirm")) run.Type("click BtnConfirm");
-        run.Type("click btnConnectBow");
+        run.Type("click BtnConnectBLE");
         run.Until(() => BluetoothAim.ins.status == global::BluetoothStatusEnum.ConnectSuccess);
         return run;
     }
