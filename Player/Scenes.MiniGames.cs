@@ -92,7 +92,8 @@ namespace Player
                 Child(go, "Trail2");
             });
             EngineHost.RegisterPrefab("UI/CrossHairPanel", go => Child(go, "CrossHair").AddComponent<WildAttack.CrossHair>());
-            EngineHost.RegisterPrefab("UI/FlotagePanel", go => Child(go, "Pool"));
+            // A floating score or hp: the text that a Flotage, added by its pool, writes.
+            EngineHost.RegisterPrefab("UI/TextFlotage", go => go.AddComponent<Text>());
             for (int i = 1; i <= 6; i++)
             {
                 EngineHost.RegisterPrefab("StageProperty/balloon_" + i, go =>
