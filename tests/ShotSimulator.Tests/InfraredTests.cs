@@ -104,6 +104,9 @@ public class InfraredTests : IClassFixture<GameServerFixture>, IDisposable
         AssertScreen(new(60f / W, 40f / H), new(260f / W, 50f / H), new(70f / W, 200f / H), new(250f / W, 190f / H));
         Assert.Equal(4, PlayerPrefs.GetString("ScreenLocateVectorList").Split(';').Length);
         Assert.StartsWith("左下(0.19, 0.17),右下(0.81, 0.21)", Player.Program.Find("_quadUnityVectorListText").GetComponent<Text>().text);
+        // The panel exports the pass's six pictures.
+        run.Type("click exportAllButton");
+        Assert.Equal(6, Directory.GetFiles(Application.persistentDataPath, "*_Texture_*.png").Length);
         run.AssertNoErrors();
     }
 

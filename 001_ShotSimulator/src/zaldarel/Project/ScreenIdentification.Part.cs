@@ -66,8 +66,8 @@ namespace zaldarel.Project
         /// the four inner screen lines found; QuadSemiAuto is the manual quad (else the automatic
         /// one) with the sides of the best opposite pair of inner lines put in, which
         /// LastQuadSemiAutoState marks (top, right, bottom, left). The quad of each image goes to
-        /// quadTemp; the image with the quad drawn and the lines found go to the debug outputs 4
-        /// and 5.
+        /// quadTemp; the image, the choosable lines, the edges and the image with the quad drawn go
+        /// to the debug outputs 0 to 3, that image again and the lines found to 4 and 5.
         /// </summary>
         private void QuadrilateralFit(List<Texture2D> images)
         {
@@ -121,6 +121,12 @@ namespace zaldarel.Project
                 }
                 var allLinesTex = allLinesMat.ToTex();
                 var quadTex = quadMat.ToTex();
+                // The debug panel's images A to D: the lit screen, the lines the semi-automatic quad can take, the
+                // edges, and the result.
+                ScreenLocate.DebugTexture(0, image);
+                ScreenLocate.DebugTexture(1, choosableMat.ToTex());
+                ScreenLocate.DebugTexture(2, edgeGradient.gradient.ToTex());
+                ScreenLocate.DebugTexture(3, quadMat.ToTex());
                 ScreenLocate.DebugTexture(4, quadTex);
                 ScreenLocate.DebugTexture(5, allLinesTex);
                 if (ScreenLocate.Main.SaveToggle != null && ScreenLocate.Main.SaveToggle.isOn)
