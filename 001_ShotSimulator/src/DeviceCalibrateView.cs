@@ -317,16 +317,16 @@ public class DeviceCalibrateView : MonoBehaviour, MenuBackInterface
         {
             Color color;
             ColorUtility.TryParseHtmlString("#005AB6", out color);
-            this.magReset.GetComponentInChildren<Text>().color = color;
+            this.magReset.GetComponentInChildren<Text>(true).color = color;
             //如果磁校准已经完成
             if (AimHandler.ins.IsMagCompleted())
             {
-                this.magReset.GetComponentInChildren<TextAutoLanguage>().SetText(116);
+                this.magReset.GetComponentInChildren<TextAutoLanguage>(true).SetText(116);
             }
             //如果磁校准未完成
             else
             {
-                this.magReset.GetComponentInChildren<TextAutoLanguage>().SetText(85);
+                this.magReset.GetComponentInChildren<TextAutoLanguage>(true).SetText(85);
             }
         }
     }
@@ -560,7 +560,7 @@ public class DeviceCalibrateView : MonoBehaviour, MenuBackInterface
             {
                 btnCalibrate.enabled = false;
                 btnCalibrate.GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/Common/ButtonGray");
-                btnCalibrate.GetComponentInChildren<Text>().color = Color.gray;
+                btnCalibrate.GetComponentInChildren<Text>(true).color = Color.gray;
             }
         }
         else
@@ -572,11 +572,11 @@ public class DeviceCalibrateView : MonoBehaviour, MenuBackInterface
             }
             else
             {
-                btnCalibrate.GetComponentInChildren<TextAutoLanguage>().SetText(AimHandler.ins.IsGyrCompleted() ? 116 : 85);
+                btnCalibrate.GetComponentInChildren<TextAutoLanguage>(true).SetText(AimHandler.ins.IsGyrCompleted() ? 116 : 85);
 
                 Color color;
                 ColorUtility.TryParseHtmlString("#005AB6", out color);
-                btnCalibrate.GetComponentInChildren<Text>().color = color;
+                btnCalibrate.GetComponentInChildren<Text>(true).color = color;
             }
         }
     }

@@ -10,7 +10,7 @@ using VelnoVel;
 /// actions for the selected device item (infrared calibration, connect, disconnect, add a second
 /// player, switch device).
 /// </summary>
-public class DeviceViewInfrared : ViewBase, MenuBackInterface
+public partial class DeviceViewInfrared : ViewBase, MenuBackInterface
 {
     [SerializeField] private GameObject Connect1Parent;
     [SerializeField] private List<Button> smartConnect1Buttons;

@@ -146,15 +146,15 @@ namespace UnityEngine
             return null;
         }
 
-        // Depth first from this object, active objects only.
-        public T GetComponentInChildren<T>()
+        // Depth first from this object, active objects only unless includeInactive.
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!activeInHierarchy) return default(T);
+            if (!includeInactive && !activeInHierarchy) return default(T);
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform child in m_Transform.m_Children)
             {
-                T found = child.gameObject.GetComponentInChildren<T>();
+                T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }
             return default(T);

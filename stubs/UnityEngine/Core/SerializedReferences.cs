@@ -30,7 +30,8 @@ namespace UnityEngine
         {
             foreach (FieldInfo field in Object.SerializedFields(c.GetType()))
             {
-                if (field.GetValue(c) != null || FillPlain(c, field, 0)) continue;
+                // A reference hidden from the inspector ([HideInInspector]) is one the editor cannot set: it stays null.
+                if (field.GetValue(c) != null || FillPlain(c, field, 0) || field.IsDefined(typeof(HideInInspector), false)) continue;
                 Type type = field.FieldType;
                 if (type == typeof(GameObject))
                 {
