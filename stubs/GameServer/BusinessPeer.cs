@@ -51,7 +51,7 @@ sealed class BusinessPeer : Peer
             // Calls before a successful authToken2 get no service.
             return;
         }
-        DateTime season = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, 1);
+        DateTime season = Store.Season;
         switch (func)
         {
             case "userComp.getUserInfo":

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the HTTP gate server (accounts, codes, avatars, custom
-// leaderboards, calibration records, agreement texts), the business WebSocket at /business
+// leaderboards, calibration records, agreement texts, the SDK's account and season calls), the business WebSocket at /business
 // (BusinessPeer.cs) and the PK room WebSocket at /pk (PkPeer.cs). It keeps everything in memory
 // (Store.cs) and listens on 127.0.0.1 only, on the port given by --port or GAME_SERVER_PORT
 // (default 11432; 0 picks a free one).
@@ -84,6 +84,27 @@ Gate("/gameLogin/getUserInfo", (ctx, p) =>
 {
     User? u = Store.ByToken(p("token"));
     return u == null ? R(1, "登录认证过期") : R(0, "获取成功", u.Info.ToJsonString(Store.Json));
+});
+
+// The SDK's (ValsaNiaNetwork's) account calls: the same accounts, a login that answers with the bare session token,
+// the profile as an object, and a registration that needs the code sent to the phone (serverIndex 0) or else to the
+// email.
+Gate("/BelraLio/login", (ctx, p) =>
+{
+    User? u = Store.ByName(p("username"));
+    return u == null ? R(1, "该用户尚未注册") : u.Password != p("password") ? R(2, "密码错误") : R(0, "登录成功", Store.NewToken(u, "-"));
+});
+
+Gate("/BelraLio/getUserInfo", (ctx, p) =>
+{
+    User? u = Store.ByToken(p("token"));
+    return u == null ? R(1, "登录认证过期") : R(0, "获取成功", u.Info.DeepClone());
+});
+
+Gate("/gameLogin/registerByCode", (ctx, p) =>
+{
+    string kind = p("serverIndex") == "0" ? "phone" : "email";
+    return Store.UseCode(kind + ":" + p(kind), p("code")) ? Register(p, p("email"), p("phone")) : R(2, "验证码错误");
 });
 
 // A code is "sent" by printing it here, in the language the client asks for (0 Chinese).
@@ -190,6 +211,40 @@ Gate("/BelraLio/GetCustomLeaderboard", (ctx, p) =>
     User? u = Store.ByToken(p("token"));
     return u == null ? R(1, "尚未登录") : R(0, "获取成功", Store.Board(u, BoardKey(p), Since(p("timeType"))));
 });
+
+// The SDK's season calls: its secret names the caller's game, which ranks as a game type of its own. Scores and PK
+// results go in with the app's; a ranking is the season's (this month's) top rows of the asking player's area with
+// the player's own row. rankType, which the SDK passes on without saying what it picks, is not read.
+JsonObject SeasonRank(User me, Func<string, string> p, int count)
+{
+    var (list, mine) = Store.RankList(me, int.TryParse(p("rankArea"), out int area) ? area : 0, Store.SdkGameType(p("secret")),
+        p("countryCode"), p("stateCode"), p("cityCode"), Store.Season);
+    return new JsonObject { ["season"] = Store.Season.ToString("yyyy-MM"), ["list"] = new JsonArray(list.Take(count).Select(r => r!.DeepClone()).ToArray()), ["mine"] = mine[0]!.DeepClone() };
+}
+
+void Season(string path, Func<User, Func<string, string>, JsonObject> handler) => Gate("/BelraLio/" + path, (ctx, p) =>
+    Store.ByToken(p("token")) is User u ? handler(u, p) : R(1, "尚未登录"));
+
+Season("UploadSeasonSinglePlayerGameRes", (u, p) =>
+{
+    Store.Scores.Add(new ScoreRecord(u.Id, Store.SdkGameType(p("secret")), int.TryParse(p("score"), out int score) ? score : 0, DateTime.UtcNow));
+    return R(0, "上传成功");
+});
+
+// Both players upload the same match; the room key keeps it once. gameRes 0 is the uploader's win, 1 the other's.
+Season("UploadSeasonPKGameRes", (u, p) =>
+{
+    if (!Store.PkResults.Any(r => r.RoomKey == p("roomKey")))
+    {
+        Store.PkResults.Add(new PkRecord(p("roomKey"), Store.SdkGameType(p("secret")), u.Id, int.TryParse(p("p2ID"), out int p2) ? p2 : 0,
+            int.TryParse(p("gameRes"), out int res) ? res : -1, DateTime.UtcNow));
+    }
+    return R(0, "上传成功");
+});
+
+Season("GetSeasonRankListByGameType", (u, p) => R(0, "获取成功", SeasonRank(u, p, 50)));
+Season("GetSeasonRankListByCustom", (u, p) => R(0, "获取成功", SeasonRank(u, p, int.TryParse(p("count"), out int count) ? count : 50)));
+Season("getUserRankByGameType", (u, p) => R(0, "获取成功", SeasonRank(u, p, 0)["mine"]!.DeepClone()));
 
 // The SDK's remote calibration storage, by device MAC; the business socket's
 // saveCalibrateRecord2 writes the same records.

@@ -61,10 +61,18 @@ static class Store
     public static readonly List<PlayRecord> Plays = new List<PlayRecord>();
     public static readonly List<BoardRecord> Boards = new List<BoardRecord>();
 
+    // The game type that an SDK caller's secret ranks as, numbered after the app's own.
+    static readonly Dictionary<string, int> SdkGames = new Dictionary<string, int>();
+
     static readonly byte[] SignKey = RandomNumberGenerator.GetBytes(32);
     static int nextId = 10001;
 
     public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+    // The season is the calendar month.
+    public static DateTime Season => new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, 1);
+
+    public static int SdkGameType(string secret) => SdkGames.TryGetValue(secret, out int type) ? type : SdkGames[secret] = 1000 + SdkGames.Count;
 
     public static User? ByName(string username) => Users.Values.FirstOrDefault(u => u.Username == username);
 
@@ -91,10 +99,11 @@ static class Store
     }
 
     // A token is "<user id>&<secret>"; the gate appends the business socket URL as the third
-    // field, so only the first two fields name the session.
-    public static string NewToken(User u)
+    // field, so only the first two fields name the session. The SDK puts its token into query
+    // strings unescaped, so its token joins the two with "-".
+    public static string NewToken(User u, string separator = "&")
     {
-        string key = u.Id + "&" + Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+        string key = u.Id + separator + Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
         Tokens[key] = u.Id;
         return key;
     }
