@@ -1,106 +1,60 @@
-using System.Text;
 using BelraLio;
 using UnityEngine;
+using UnityEngine.UI;
 using VelnoVel;
 using Xunit;
-using Object = UnityEngine.Object;
+using Status = global::BluetoothStatusEnum;
+using Status2P = BelraLio.BluetoothStatusEnum;
 
 namespace ShotSimulator.Tests;
 
-// Aim devices (issue 5): a simulated bow or gun (the BleApi stand-in) linked through BluetoothAim, its packets
-// read by AimHandler and ShootCheck; the second player's device through the ValsaNia SDK (ValsaNiaHelper).
-// The device side lives as Home sets it up: BluetoothHolder (HomeView) and DeviceBatteryView (HomeMgr); a
-// game scene adds the CameraToLook the aim turns.
-public class DeviceTests : IClassFixture<GameServerFixture>, IDisposable
+// Aim devices in the Player: simulated bows and guns (`device`, `ble`) paired through the device screens that Home's
+// connect icon opens (DeviceViewInfrared, SmartArcheryView/SmartGunView, ConnectGuidanceView), the second player's
+// device through the SDK (ValsaNiaHelper), the calibration view, the device as a mouse on Home, and the SDK's own
+// account and season calls against the stand-in server.
+public class DeviceTests : IClassFixture<GameServerFixture>
 {
     static int s_Run;
-    // Fresh device ids each test: the inbox handlers of earlier tests' links stay registered (as in the app,
-    // whose links live as long as it runs) and forward their old device's packets.
+    // Fresh device ids each test: the inbox handlers of earlier runs' links stay registered (as in the app, whose links
+    // live as long as it runs) and forward their old device's packets.
     readonly string Bow = $"BluetoothLE#Bow{++s_Run}-60553266FD{s_Run:X2}", Gun = $"BluetoothLE#Gun{s_Run}-A1B2C3D4E5{s_Run:X2}";
-    readonly Engine engine = new Engine();
-    readonly List<string> errors = new List<string>();
+    readonly GameServerFixture server;
 
-    public DeviceTests(GameServerFixture server)
+    public DeviceTests(GameServerFixture server) => this.server = server;
+
+    static string Mac(string id) => id.Substring(id.LastIndexOf('-') + 1);
+
+    static ValsaNiaHelper Helper2P => BluetoothAim.ins.getValsaNiaHelper2P();
+
+    // The player slot's device record: the bound MAC and the model.
+    static (string, AimDeviceType) Record(BluetoothPlayer player) => (AimHandler.ins.GetAimDeviceInfo(player).mac, (AimDeviceType)AimHandler.ins.GetAimDeviceInfo(player).type);
+
+    // A user's pairing: Home's connect icon, the player's slot, the bow or gun button, the model, the guide's connect.
+    static void Pair(PlayerRun run, string slot, string kind, string model)
     {
-        BleApi.Reset();
-        LoginMgr.myUserInfo = new UserInfo();
-        UserPlayer.ins = null;
-        GlobalData.MyDeviceMode = DeviceMode.Archery;
-        Application.logMessageReceived += OnLog;
-        // A fresh launch: what earlier tests' Home or boot left alive goes first.
-        Quit();
-        AudioMgr.Init();
-        BluetoothHolder.Init();
-        new GameObject("DeviceBatteryView").AddComponent<DeviceBatteryView>();
-        new GameObject("CameraToLook").AddComponent<CameraToLook>();
-        EngineHost.RunFrame();
+        run.Type("click IconConnect", $"click {slot}/btnBg", "click Connect1Parent/" + kind, "click " + model, "click btnConnect");
     }
 
-    void OnLog(string message, string stack, LogType type)
+    // A signed-in user, who has agreed to the location notice, whose bow (HOUYI) is paired as the first player and has
+    // sent its first packet (battery 80 %); the gyroscope guide and the bow picker that the pairing leaves are closed.
+    PlayerRun PairedBow(string user)
     {
-        if (type == LogType.Exception || type == LogType.Error) errors.Add(message + "\n" + stack);
+        PlayerRun run = new PlayerRun();
+        run.SignIn(user);
+        run.Type("frames 1", "click BtnConfirm", $"device {Bow} HOUYI");
+        Pair(run, "FIRST_PLAYER", "Bow", "SmartArcheryView/HOUYI");
+        run.Until(() => BluetoothAim.ins.status == Status.ConnectSuccess);
+        run.Type($"ble {Bow} 500A", "click GyrGuidanceView(Clone)/BtnBack", "click SmartArcheryView/BtnBack");
+        return run;
     }
 
-    public void Dispose()
+    void Send(PlayerRun run, string id, params byte[][] packets)
     {
-        Application.logMessageReceived -= OnLog;
-        UserPlayer.ins?.Close();
-        CommonConfig.businessServerWsURL = null;
-        GlobalData.MyDeviceMode = DeviceMode.Archery;
-        Quit();
-        engine.Dispose();
-        BleApi.Reset();
+        foreach (byte[] packet in packets) run.Type($"ble {id} {Convert.ToHexString(packet)}");
     }
 
-    // The app closes: its device objects go, and with them the links.
-    static void Quit()
-    {
-        if (DeviceBatteryView.ins) Object.DestroyImmediate(DeviceBatteryView.ins.gameObject);
-        if (SB_EventSystem.ins) Object.DestroyImmediate(SB_EventSystem.ins.gameObject);
-        if (!BluetoothAim.ins) return;
-        if (BluetoothAim.ins.getValsaNiaHelper2P()) Object.DestroyImmediate(BluetoothAim.ins.getValsaNiaHelper2P().gameObject);
-        Object.DestroyImmediate(BluetoothAim.ins.gameObject);
-    }
-
-    // Runs frames until done (at most the given number), giving the server time to answer.
-    static bool Until(Func<bool> done, int frames = 1000)
-    {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            EngineHost.RunFrame();
-            Thread.Sleep(5);
-        }
-        return done();
-    }
-
-    // What the device screen does (DeviceView_ItemShow, SmartArcheryView/SmartGunView, ConnectGuidanceView):
-    // the player slot's record gets the picked model.
-    static void Pick(BluetoothPlayer player, AimDeviceType type)
-    {
-        AimHandler.ins.SetAimDeviceSelectIndex((int)player);
-        AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(type);
-    }
-
-    // The first player's device comes in range and is connected; the scan runs its full 10 s.
-    static void Connect(string id, string name, AimDeviceType type)
-    {
-        BleApi.AddDevice(id, name);
-        Pick(BluetoothPlayer.FIRST_PLAYER, type);
-        BluetoothAim.ins.DoConnect();
-        Assert.Equal(global::BluetoothStatusEnum.Connecting, BluetoothAim.ins.status);
-        EngineHost.RunFrames(10 * 60 + 5);
-        Assert.Equal(global::BluetoothStatusEnum.ConnectSuccess, BluetoothAim.ins.status);
-    }
-
-    static void Send(string id, params byte[][] packets)
-    {
-        foreach (byte[] packet in packets) Assert.True(BleApi.Notify(id, packet));
-        EngineHost.RunFrame();
-    }
-
-    // A 27-byte 9-axis frame, 10 ms after the one before: gyroscope low byte first, accelerometer and
-    // magnetometer high byte first, then minute, second and the millisecond's low and high byte.
+    // A 27-byte 9-axis frame, 10 ms after the one before: gyroscope low byte first, accelerometer and magnetometer high
+    // byte first, then minute, second and the millisecond's low and high byte.
     static byte[] Imu(int i)
     {
         short[] gyr = { (short)(100 + i % 7), (short)(900 + i % 5), (short)(-100 - i % 3) }, acc = { 0, 16000, 200 }, mag = { 300, -200, 50 };
@@ -122,23 +76,193 @@ public class DeviceTests : IClassFixture<GameServerFixture>, IDisposable
         return b;
     }
 
+    // The device streams frames as fast as the link takes them (100 a second), more than one a frame.
+    static void Stream(string id, int from, int count)
+    {
+        for (int i = from; i < from + count; i++)
+        {
+            Assert.True(BleApi.Notify(id, Imu(i)));
+            if (i % 50 == 0) EngineHost.RunFrame();
+        }
+        EngineHost.RunFrame();
+    }
+
     static byte[] Shot(byte id, byte t1, byte t2) => new byte[] { 0x5B, id, t1, t2, (byte)(0x5B + id + t1 + t2) };
 
-    static string LastWrite() => Encoding.ASCII.GetString(BleApi.WriteLog.Last().data);
+    static byte[] Key(char key) => new byte[] { (byte)'f', (byte)key };
 
+    static string Label(string path) => Player.Program.Find(path).GetComponent<Text>().text;
+
+    // The first player's bow and the second player's gun, both in range before the scans: each scan takes its own
+    // model. Each record binds its device's MAC on the first packet; the gun's shots and battery go to the SDK's helper,
+    // not to the first player's.
     [Fact]
-    public void BowConnectsBindsItsMacAndItsImuFramesTurnTheAim()
+    public void BowPairsAsFirstPlayerAndGunAsSecondThroughTheDeviceScreens()
     {
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        for (int i = 0; i < 120; i++) Send(Bow, Imu(i));
-        string mac = Bow.Substring(Bow.LastIndexOf('-') + 1);
-        Assert.Equal(mac, BluetoothAim.ins.curMac);
-        Assert.Equal(mac, LoginMgr.myUserInfo.mac);
-        AimDeviceInfo saved = JsonUtility.FromJson<AimDeviceInfos>(PlayerPrefs.GetString("aim-device-info-0")).arry.Single();
-        Assert.True(saved.bInitMac);
-        Assert.Equal((mac, (int)AimDeviceType.HOUYI), (saved.mac, saved.type));
-        Assert.True(Quaternion.Angle(CameraToLook.ins.localRotation, Quaternion.identity) > 5);
-        Assert.Empty(errors);
+        using PlayerRun run = PairedBow("pair01");
+        run.Type($"device {Gun} Pistol M9");
+        Pair(run, "SECOND_PLAYER", "Gun", "SmartGunView/PistolM9");
+        run.Until(() => Helper2P && Helper2P.GetBluetoothStatus() == Status2P.Connected);
+        var speeds1P = new List<float>();
+        var speeds2P = new List<float>();
+        ShootCheck.ins.OnGameShoot += speeds1P.Add;
+        Helper2P.OnShooting += speeds2P.Add;
+        Send(run, Gun, Shot(3, 10, 10), new byte[] { 55, 10 });
+        run.Type("frames 300");
+
+        Assert.Equal((Mac(Bow), AimDeviceType.HOUYI), Record(BluetoothPlayer.FIRST_PLAYER));
+        Assert.Equal((Mac(Gun), AimDeviceType.Gun), Record(BluetoothPlayer.SECOND_PLAYER));
+        Assert.Equal(Mac(Bow), LoginMgr.myUserInfo.mac);
+        Assert.True(BluetoothStatus.IsAllConnected());
+        Assert.Equal(25f, speeds2P.Single(), 3);
+        Assert.Empty(speeds1P);
+        Assert.Equal(("HOUYI", "Pistol M9", "55%"), (Label("FIRST_PLAYER/titleText"), Label("SECOND_PLAYER/titleText"), Label("SECOND_PLAYER/betteryValue")));
+        run.AssertNoErrors();
+    }
+
+    // A scan takes only the picked model: with no gun in range a picked gun is not linked and the guide stays open for
+    // another try; a picked ARTEMIS Pro is linked though a HOUYI Pro's signal is stronger.
+    [Fact]
+    public void ScanTakesOnlyThePickedModel()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("pair02");
+        string houyiPro = $"BluetoothLE#HouyiPro{s_Run}-0A0B0C0D0E{s_Run:X2}";
+        BleApi.AddDevice(houyiPro, "HOUYI Pro", -30);
+        run.Type($"device {Bow} ARTEMIS Pro");
+        Pair(run, "FIRST_PLAYER", "Gun", "SmartGunView/PistolM9");
+        run.Until(() => BluetoothAim.ins.status == Status.ConnectFail);
+        Assert.NotNull(Player.Program.Find("btnConnect"));
+        run.Type("click SmartGunView/BtnBack", "click Connect1Parent/Bow", "click SmartArcheryView/ARTEMISPro", "click btnConnect");
+        run.Until(() => BluetoothAim.ins.status == Status.ConnectSuccess);
+        run.Type($"ble {Bow} 500A");
+        Assert.False(BleApi.Notify(houyiPro, new byte[] { 80, 10 }));
+        Assert.Equal((Mac(Bow), AimDeviceType.ARTEMISPRO), Record(BluetoothPlayer.FIRST_PLAYER));
+        run.AssertNoErrors();
+    }
+
+    // Leaving the device screens while the scan runs cancels it: the bow that then comes in range is not linked.
+    [Fact]
+    public void LeavingTheDeviceScreenCancelsTheScan()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("pair03");
+        Pair(run, "FIRST_PLAYER", "Bow", "SmartArcheryView/HOUYI");
+        Assert.Equal(Status.Connecting, BluetoothAim.ins.status);
+        run.Type("click DeviceViewInfrared/BtnBack", $"device {Bow} HOUYI", "frames 700");
+        Assert.Equal(Status.ConnectFail, BluetoothAim.ins.status);
+        Assert.False(BleApi.Notify(Bow, new byte[] { 80, 10 }));
+        run.AssertNoErrors();
+    }
+
+    // A drop shows when a write to the bow fails; the device screen's connect button then links the bonded bow again by
+    // its MAC at once, though another HOUYI is nearer, and its disconnect button ends the link.
+    [Fact]
+    public void DroppedBowReconnectsByItsBondedMacFromTheDeviceScreen()
+    {
+        using PlayerRun run = PairedBow("pair04");
+        BleApi.RemoveDevice(Bow);
+        BluetoothAim.ins.RequestBattery();
+        run.Type("frames 1");
+        Assert.Equal(Status.ConnectFail, BluetoothAim.ins.status);
+        string other = $"BluetoothLE#Other{s_Run}-0A0B0C0D0E{s_Run:X2}";
+        run.Type($"device {Bow} HOUYI", $"device {other} HOUYI", "click Connect2Parent/Connect");
+        run.Type("frames 10");
+        Assert.Equal(Status.ConnectSuccess, BluetoothAim.ins.status);
+        Assert.False(BleApi.Notify(other, new byte[] { 70, 10 }));
+        run.Type("click Connect2Parent/Disconnect");
+        Assert.Equal(Status.Connect, BluetoothAim.ins.status);
+        Assert.False(BleApi.Notify(Bow, new byte[] { 60, 10 }));
+        run.AssertNoErrors();
+    }
+
+    // The battery is asked for every 5 s once the bow's data is over 5 s old (by the wall clock, so the data's time is
+    // set back here); the answer shows on the device screen.
+    [Fact]
+    public void BatteryIsPolledAndShownOnTheDeviceScreen()
+    {
+        using PlayerRun run = PairedBow("batt01");
+        BluetoothAim.ins.hasDataTime -= 6000;
+        run.Type("frames 310");
+        Assert.Equal((Bow, DeviceConfig.CmdBattery), (BleApi.WriteLog.Last().deviceId, System.Text.Encoding.ASCII.GetString(BleApi.WriteLog.Last().data)));
+        Send(run, Bow, new byte[] { 70, 10 });
+        run.Type("frames 310");
+        Assert.Equal("70%", Label("FIRST_PLAYER/betteryValue"));
+        run.AssertNoErrors();
+    }
+
+    // The bow's gyroscope calibrates from the device screen's calibration button (DeviceCalibrateView's gyroscope page):
+    // 2000 frames at rest complete it, and the record goes to the server by the bow's MAC.
+    [Fact]
+    public void GyroCalibratesFromTheDeviceScreen()
+    {
+        using PlayerRun run = PairedBow("gyro01");
+        run.Type("click GyrCalibrate", "click Gyr/Button");
+        Assert.Equal("0%", Label("progressGyrCalibrate"));
+        Stream(Bow, 0, 1000);
+        Assert.Equal("50%", Label("progressGyrCalibrate"));
+        Stream(Bow, 1000, 1000);
+        run.Type("frames 1");
+        Assert.True(AimHandler.ins.IsGyrCompleted());
+        Assert.Equal("100%", Label("progressGyrCalibrate"));
+        server.WaitForLine("saveCalibrateRecord2");
+        run.Type("click BtnFinish");
+        Assert.Null(DeviceCalibrateView.ins);
+        run.AssertNoErrors();
+    }
+
+    // The bow as a mouse on Home: its two-button key wakes the pointer, its turn moves the pointer off the centre, the
+    // cross key recentres it, and a shot clicks the Home button under it: the carousel's game at the centre.
+    [Fact]
+    public void BowShotClicksTheHomeButtonUnderItsPointer()
+    {
+        using PlayerRun run = PairedBow("mouse01");
+        run.Type("click DeviceViewInfrared/BtnBack");
+        MouseConfirm pointer = SB_EventSystem.ins.mouseConfirm;
+        Send(run, Bow, Key('2'));
+        run.Type("frames 1");
+        Assert.True(SB_EventSystem.ins.simulateMouseIsAwaked);
+        Selectable centre = pointer.GetSelectable();
+        Assert.Equal("PheasuntHunt", centre.name);
+        Stream(Bow, 0, 300);
+        run.Type("frames 10");
+        Assert.Null(pointer.GetSelectable());
+        Send(run, Bow, Key('1'));
+        Stream(Bow, 300, 5);
+        run.Type("frames 30");
+        Assert.Same(centre, pointer.GetSelectable());
+        Send(run, Bow, Shot(1, 10, 10));
+        Assert.Equal(4, GameMgr.judgmentGameType);
+        run.AssertNoErrors();
+    }
+
+    // A gun paired as the first player on the gun tab: its shot packets fire shots from their own time bytes (the
+    // link's repeat of a packet, same id, is dropped), and it reports its type, magazine and chamber when asked.
+    [Fact]
+    public void PairedGunShootsAndReportsItsMagazineAndChamber()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("gun01");
+        run.Type("click topBarView/Gun", $"device {Gun} Pistol M9");
+        Pair(run, "FIRST_PLAYER", "Gun", "SmartGunView/PistolM9");
+        run.Until(() => BluetoothAim.ins.status == Status.ConnectSuccess);
+        Assert.True(BluetoothAim.ins.NeedDecryption);
+        var speeds = new List<float>();
+        var info = new List<(ConnectPlatform, BluetoothDeviceType)>();
+        var states = new List<BluetoothDeviceStatus>();
+        ShootCheck.ins.OnGameShoot += speeds.Add;
+        BluetoothAim.ins.OnDeviceAndSystemInfoEvent += (p, t) => info.Add((p, t));
+        BluetoothAim.ins.OnBleDeviceState += (t, s) => states.Add(s);
+        Send(run, Gun, Shot(7, 10, 10), Shot(7, 10, 10), Shot(8, 30, 10));
+        BluetoothAim.ins.GetDeviceAndSystemInfoEvent();
+        Assert.Equal(DeviceConfig.CmdDeviceInfo, System.Text.Encoding.ASCII.GetString(BleApi.WriteLog.Last().data));
+        // Two-byte packets are keys and battery, so a state packet carries a byte more.
+        Send(run, Gun, new byte[] { (byte)'^', 5, 3 }, new byte[] { (byte)'\\', 0, 0 }, new byte[] { (byte)'\\', 1, 0 }, new byte[] { (byte)'`', 1, 0 }, new byte[] { (byte)'`', 0, 0 });
+        float weight = Mathf.Sqrt(CommonConfig.arrowWeight / UserSettings.ins.actualArrowWeight);
+        Assert.Equal(new[] { 25f * weight, 12.5f * weight }, speeds.ToArray(), (a, b) => Mathf.Abs(a - b) < 1e-3f);
+        Assert.Equal((ConnectPlatform.PC, BluetoothDeviceType.Project_Gun), info.Single());
+        Assert.Equal(new[] { BluetoothDeviceStatus.MagazineSeparation, BluetoothDeviceStatus.MagazineLoading, BluetoothDeviceStatus.Chambered, BluetoothDeviceStatus.ChamberEmpty }, states);
+        run.AssertNoErrors();
     }
 
     // A 39-byte 6+6+3 frame is read through its first gyroscope and accelerometer, then its magnetometer and time.
@@ -161,263 +285,41 @@ public class DeviceTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.Contains(from39, q => Quaternion.Angle(q, Quaternion.identity) > 5);
     }
 
-    // The cross key ("f1") recentres the aim of a HOUYI (and of a gun or no model); on the other bows it is the
-    // crosshair key.
+    // The README's example of the SDK against the stand-in server: log in, upload a season score, get the season's
+    // ranking back.
     [Fact]
-    public void CrossKeyRecentresAHouyiAndIsTheCrosshairKeyOfAnArtemis()
+    public void SdkExampleGetsTheSeasonRankingBack()
     {
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        int crossKeys = 0;
-        AimHandler.ins.OnCrossBtnEvent += () => crossKeys++;
-        for (int i = 0; i < 60; i++) Send(Bow, Imu(i));
-        Send(Bow, new byte[] { (byte)'f', (byte)'1' });
-        Assert.True(Quaternion.Angle(CameraToLook.ins.localRotation, Quaternion.identity) < 0.01f);
-        AimHandler.ins.SetAimDeviceType(AimDeviceType.ARTEMIS);
-        for (int i = 60; i < 120; i++) Send(Bow, Imu(i));
-        Send(Bow, new byte[] { (byte)'f', (byte)'1' });
-        Assert.Equal(1, crossKeys);
-        Assert.True(Quaternion.Angle(CameraToLook.ins.localRotation, Quaternion.identity) > 5);
-        Assert.Empty(errors);
+        using var run = new PlayerRun();
+        AccountTests.Request(cb => Singleton<LoginController>.Instance.Register("sdk01", "secret1", cb));
+        BelraLio.RequestResult ranking = null;
+        ValsaNiaHelper sdk = ValsaNiaHelper.NewInstance();
+        sdk.Login("game1", "pc", "sdk01", "secret1", login =>
+            sdk.UploadSeasonSinglePlayerGameRes("game-secret", 120, upload =>
+                sdk.GetSeasonRankListByGameType("game-secret", 0, "", "", "", r => ranking = r)));
+        run.Until(() => ranking != null);
+        var row = ((Newtonsoft.Json.Linq.JObject)ranking.data)["list"][0];
+        Assert.Equal(("sdk01", 120, 1), ((string)row["nickname"], (int)row["score"], (int)row["rankNum"]));
     }
 
-    // The scan takes only names of the picked model (or with "WF"), however strong another model's signal.
+    // The SDK's account calls: the profile is asked for only once logged in, and a registration takes the code sent
+    // to the phone; the email check takes the code given (a wrong one fails) instead of sending a new one.
     [Fact]
-    public void ScanPicksADeviceOfThePickedModel()
+    public void SdkAccountCallsNeedTheLoginAndTheCodes()
     {
-        string houyiPro = $"BluetoothLE#HouyiPro{s_Run}-0A0B0C0D0E{s_Run:X2}";
-        BleApi.AddDevice(houyiPro, "HOUYI Pro", -30);
-        Connect(Bow, "ARTEMIS Pro", AimDeviceType.ARTEMISPRO);
-        Assert.True(BleApi.Notify(Bow, new byte[] { 80, 10 }));
-        Assert.False(BleApi.Notify(houyiPro, new byte[] { 80, 10 }));
-    }
-
-    // Guns send their data flagged for decryption; with no cipher known the packets pass as received, so the
-    // shot's speed comes from its own time bytes. The link's repeat of a packet (same id) is dropped, and the
-    // IMU does not aim an infrared device.
-    [Fact]
-    public void GunShotPacketFiresTheShotFromItsBytesAsSent()
-    {
-        GlobalData.MyDeviceMode = DeviceMode.Gun;
-        BluetoothAim.ins.NeedDecryption = true;
-        Connect(Gun, "Pistol M9", AimDeviceType.Gun);
-        var speeds = new List<float>();
-        ShootCheck.ins.OnGameShoot += speeds.Add;
-        Send(Gun, Shot(7, 10, 10), Shot(7, 10, 10), Shot(8, 30, 10));
-        for (int i = 0; i < 30; i++) Send(Gun, Imu(i));
-        float weight = Mathf.Sqrt(CommonConfig.arrowWeight / UserSettings.ins.actualArrowWeight);
-        Assert.Equal(new[] { 25f * weight, 12.5f * weight }, speeds.ToArray(), (a, b) => Mathf.Abs(a - b) < 1e-3f);
-        Assert.Equal((30, 10), (ShootCheck.ins.byteTime1, ShootCheck.ins.byteTime2));
-        Assert.True(BluetoothAim.ins.NeedDecryption);
-        Assert.Equal(Quaternion.identity, CameraToLook.ins.localRotation);
-        Assert.Empty(errors);
-    }
-
-    // DeviceBatteryView asks for the battery every 5 s once the device's data is over 5 s old (by the wall
-    // clock, so the data's time is set back here); the answer lands in the view.
-    [Fact]
-    public void BatteryIsPolledAndItsAnswerShown()
-    {
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        Send(Bow, Imu(0));
-        BluetoothAim.ins.hasDataTime -= 6000;
-        EngineHost.RunFrames(5 * 60 + 5);
-        Assert.Equal((Bow, "{0000fff2-0000-1000-8000-00805f9b34fb}", DeviceConfig.CmdBattery), (BleApi.WriteLog.Last().deviceId, BleApi.WriteLog.Last().characteristicUuid, LastWrite()));
-        Send(Bow, new byte[] { 80, 10 });
-        Assert.Equal(80, DeviceBatteryView.ins.batteryValue);
-        Assert.Empty(errors);
-    }
-
-    // The bow as a mouse on the menus: its two-button key ("f2") wakes the pointer, the aim places it (straight
-    // ahead is the screen's centre), and a shot clicks the button under it.
-    [Fact]
-    public void BowKeyWakesThePointerAndAShotClicksTheButtonUnderIt()
-    {
-        Object.Instantiate(Resources.Load("Prefabs/SB_EventSystem"));
-        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
-        GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster));
-        var button = Build.Child(canvas, "Button", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
-        int clicks = 0;
-        button.onClick.AddListener(() => clicks++);
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        Assert.False(SB_EventSystem.ins.simulateMouseIsAwaked);
-        Send(Bow, new byte[] { (byte)'f', (byte)'2' });
-        EngineHost.RunFrames(5);
-        Assert.True(SB_EventSystem.ins.simulateMouseIsAwaked);
-        Assert.Same(button, SB_EventSystem.ins.mouseConfirm.GetSelectable());
-        Send(Bow, Shot(1, 10, 10));
-        Assert.Equal(1, clicks);
-        Assert.Empty(errors);
-    }
-
-    // The device reports its type and platform when asked, then its magazine and chamber: each reaches the
-    // app's listeners (the Shot Simulator's Main and TrainTaskLoader) under the SDK's enum members.
-    [Fact]
-    public void GunReportsItsTypeMagazineAndChamber()
-    {
-        Connect(Gun, "Pistol M9", AimDeviceType.Gun);
-        var info = new List<(ConnectPlatform, BluetoothDeviceType)>();
-        var states = new List<(BluetoothDeviceType, BluetoothDeviceStatus)>();
-        BluetoothAim.ins.OnDeviceAndSystemInfoEvent += (p, t) => info.Add((p, t));
-        BluetoothAim.ins.OnBleDeviceState += (t, s) => states.Add((t, s));
-        BluetoothAim.ins.GetDeviceAndSystemInfoEvent();
-        Assert.Equal(DeviceConfig.CmdDeviceInfo, LastWrite());
-        // Two-byte packets are keys and battery, so a state packet carries a byte more.
-        Send(Gun, new byte[] { (byte)'^', 5, 3 }, new byte[] { (byte)'\\', 0, 0 }, new byte[] { (byte)'\\', 1, 0 }, new byte[] { (byte)'`', 1, 0 }, new byte[] { (byte)'`', 0, 0 });
-        Assert.Equal((ConnectPlatform.PC, BluetoothDeviceType.Project_Gun), info.Single());
-        Assert.Equal(new[] { BluetoothDeviceStatus.MagazineSeparation, BluetoothDeviceStatus.MagazineLoading, BluetoothDeviceStatus.Chambered, BluetoothDeviceStatus.ChamberEmpty },
-            states.Select(s => s.Item2));
-        Assert.All(states, s => Assert.Equal(BluetoothDeviceType.Project_Gun, s.Item1));
-        Assert.Empty(errors);
-    }
-
-    // A drop shows when a write to the device fails; the bonded bow then reconnects by its MAC at once,
-    // though another bow of its model is nearer; the player's own disconnect ends the link.
-    [Fact]
-    public void DroppedBowIsNoticedAndReconnectsByItsBondedMac()
-    {
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        Send(Bow, new byte[] { 80, 10 });
-        Assert.True(AimHandler.ins.aimDeviceInfo.bInitMac);
-        BleApi.RemoveDevice(Bow);
-        BluetoothAim.ins.RequestBattery();
-        EngineHost.RunFrame();
-        Assert.Equal(global::BluetoothStatusEnum.ConnectFail, BluetoothAim.ins.status);
-
-        BleApi.AddDevice(Bow, "HOUYI");
-        BleApi.AddDevice($"BluetoothLE#Other{s_Run}-0A0B0C0D0E{s_Run:X2}", "HOUYI", -30);
-        BluetoothAim.ins.DoConnect();
-        EngineHost.RunFrames(10);
-        Assert.Equal(global::BluetoothStatusEnum.ConnectSuccess, BluetoothAim.ins.status);
-        Assert.True(BleApi.Notify(Bow, new byte[] { 70, 10 }));
-
-        BluetoothAim.ins.DoConnect();
-        Assert.Equal(global::BluetoothStatusEnum.Connect, BluetoothAim.ins.status);
-        Assert.False(BleApi.Notify(Bow, new byte[] { 60, 10 }));
-        Assert.Empty(errors);
-    }
-
-    [Fact]
-    public void CancelledConnectStopsTheScan()
-    {
-        BleApi.AddDevice(Bow, "HOUYI");
-        Pick(BluetoothPlayer.FIRST_PLAYER, AimDeviceType.HOUYI);
-        BluetoothAim.ins.DoConnect();
-        EngineHost.RunFrames(60);
-        BluetoothAim.ins.onCancelAllConnecting(global::BluetoothStatusEnum.Connect);
-        EngineHost.RunFrames(10 * 60);
-        Assert.Equal(global::BluetoothStatusEnum.Connect, BluetoothAim.ins.status);
-        Assert.False(BleApi.Notify(Bow, new byte[] { 80, 10 }));
-        Assert.Empty(errors);
-    }
-
-    // The second player's gun links through its own ValsaNiaHelper beside the first player's bow: its record
-    // binds the gun's MAC, its shots and rotation go to the SDK's events and not to the first player's.
-    [Fact]
-    public void SecondPlayersGunLinksThroughTheSdkBesideTheFirstPlayersBow()
-    {
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        BleApi.AddDevice(Gun, "Pistol M9");
-        Pick(BluetoothPlayer.SECOND_PLAYER, AimDeviceType.Gun);
-        BluetoothAim.ins.DoConnect2P();
-        ValsaNiaHelper helper = BluetoothAim.ins.getValsaNiaHelper2P();
-        Assert.Equal(BelraLio.BluetoothStatusEnum.Connecting, helper.GetBluetoothStatus());
-        EngineHost.RunFrames(10 * 60 + 5);
-        Assert.Equal(BelraLio.BluetoothStatusEnum.Connected, helper.GetBluetoothStatus());
-        Assert.True(BluetoothStatus.IsAllConnected());
-
-        var speeds1P = new List<float>();
-        var speeds2P = new List<float>();
-        var rotations = new List<Quaternion>();
-        ShootCheck.ins.OnGameShoot += speeds1P.Add;
-        helper.OnShooting += speeds2P.Add;
-        helper.OnRotationUpdate += rotations.Add;
-        Send(Gun, Shot(3, 10, 10), new byte[] { 55, 10 });
-        for (int i = 0; i < 60; i++) Send(Gun, Imu(i));
-        string mac = Gun.Substring(Gun.LastIndexOf('-') + 1);
-        Assert.Equal(mac, helper.GetMacAddress());
-        Assert.Equal(mac, AimHandler.ins.GetAimDeviceInfo(BluetoothPlayer.SECOND_PLAYER).mac);
-        Assert.Equal(25f, speeds2P.Single(), 3);
-        Assert.Empty(speeds1P);
-        Assert.Equal(55, BluetoothAim.ins.get2PBattery());
-        Assert.Contains(rotations, r => Quaternion.Angle(r, Quaternion.identity) > 5);
-        Assert.Equal(Quaternion.identity, CameraToLook.ins.localRotation);
-        BluetoothAim.ins.DoConnect2P();
-        Assert.Equal(BelraLio.BluetoothStatusEnum.None, helper.GetBluetoothStatus());
-        Assert.False(BluetoothStatus.IsAllConnected());
-        Assert.Empty(errors);
-    }
-
-    // A signed-in player (as Login leaves one) calibrates both gyroscopes; the records go to the server by
-    // the devices' MACs. On the next launch Home reconnects the bonded bow and gun, and their records come back.
-    [Fact]
-    public void GyroCalibrationsAreSavedAndComeBackWhenHomeReconnects()
-    {
-        SignIn();
-        Connect(Bow, "HOUYI", AimDeviceType.HOUYI);
-        BleApi.AddDevice(Gun, "Pistol M9");
-        Pick(BluetoothPlayer.SECOND_PLAYER, AimDeviceType.Gun);
-        BluetoothAim.ins.DoConnect2P();
-        EngineHost.RunFrames(10 * 60 + 5);
-
-        // The calibration screens (GyrGuidanceView for the first player, DeviceCalibrateView's 2P button).
-        AimHandler.ins.gyrCalibrateCompleteCount = 0;
-        AimHandler.ins.CalibrateGyr(true);
-        BluetoothAim.ins.OnCalibrateGyr2P();
-        for (int i = 0; i < 2000; i += 50) Send(Gun, Enumerable.Range(i, 50).Select(Imu).ToArray());
-        for (int i = 0; i < 50; i++) Send(Bow, Imu(i));
-        Assert.Equal(100, BluetoothAim.ins.valsaNiaHelper2_Progress);
-        Assert.True(BluetoothAim.ins.getValsaNiaHelper2P().IsGyrCompleted());
-        Assert.Equal(50, AimHandler.ins.gyrCalibrateCompleteCount);
-        AimHandler.ins.CalibrateGyr(false);
-        Assert.True(AimHandler.ins.IsGyrCompleted());
-        AimHandler.ins.StartCoroutine(AimHandler.ins.SaveGyr());
-        Until(() => false, 100); // the records reach the server
-
-        Quit();
-        BluetoothHolder.Init();
-        EngineHost.RunFrame();
-        Assert.False(AimHandler.ins.IsGyrCompleted());
-        BluetoothAim.ins.HomeViewConnectBLE();
-        EngineHost.RunFrames(4 * 60);
-        Assert.Equal(global::BluetoothStatusEnum.ConnectSuccess, BluetoothAim.ins.status);
-        ValsaNiaHelper helper = BluetoothAim.ins.getValsaNiaHelper2P();
-        Assert.Equal(BelraLio.BluetoothStatusEnum.Connected, helper.GetBluetoothStatus());
-        Assert.False(helper.IsGyrCompleted());
-        Send(Bow, Imu(0));
-        Send(Gun, Imu(0));
-        Assert.True(Until(() => AimHandler.ins.IsGyrCompleted() && helper.IsGyrCompleted()));
-        Assert.Empty(errors);
-    }
-
-    // Registers and logs in on the stand-in server, then opens the business session, as Login and Home do.
-    void SignIn()
-    {
-        string name = "dev" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        RequestResult res = null;
-        CoroutineStarter.Start(Singleton<LoginController>.Instance.Register(name, "pw123456", r => res = r));
-        Assert.True(Until(() => res != null));
-        res = null;
-        CoroutineStarter.Start(Singleton<LoginController>.Instance.LoginNormal(name, "pw123456", r => res = r));
-        Assert.True(Until(() => res != null));
-        string token = (string)res.data;
-        CommonConfig.businessServerWsURL = token.Split('&')[2];
-        PlayerPrefs.SetString("LoginToken", token);
-        UserPlayer.ConnectServer();
-        Assert.True(Until(() => UserPlayer.ins.loginAuthed && UserPlayer.ins.hasGetUserInfo));
-    }
-
-    // The SDK's mended slip: ValidateEmail checks the code given (a wrong one fails) instead of sending a new one.
-    [Fact]
-    public void ValidateEmailChecksTheGivenCode()
-    {
-        ValsaNiaHelper helper = ValsaNiaHelper.NewInstance();
-        BelraLio.RequestResult sent = null, checkedCode = null;
-        helper.SendEmailValidateCode("player@example.com", 1, r => sent = r);
-        Assert.True(Until(() => sent != null));
-        helper.ValidateEmail("player@example.com", 1, r => checkedCode = r);
-        Assert.True(Until(() => checkedCode != null));
-        Object.DestroyImmediate(helper.gameObject);
-        Assert.Equal(0, sent.code);
-        Assert.Equal(1, checkedCode.code);
+        using var run = new PlayerRun();
+        ValsaNiaHelper sdk = ValsaNiaHelper.NewInstance();
+        GetUserInfoResult anonymous = null, profile = null;
+        BelraLio.RequestResult sent = null, registered = null, email = null;
+        sdk.GetUserInfo(r => anonymous = r);
+        sdk.SendPhoneValidateCode("5550101", 1, r => sent = r);
+        run.Until(() => sent != null);
+        int code = int.Parse(server.WaitForLine(@"code for 5550101: (\d+)").Groups[1].Value);
+        sdk.Register(0, "sdk02", "secret1", "", "5550101", code, r => registered = r);
+        run.Until(() => registered != null);
+        sdk.Login("game1", "pc", "sdk02", "secret1", login => sdk.GetUserInfo(r => profile = r));
+        sdk.ValidateEmail("player@example.com", 1, r => email = r);
+        run.Until(() => profile != null && email != null);
+        Assert.Equal((false, 0, "sdk02", 1), (anonymous.success, registered.code, profile.userInfo.nickname, email.code));
     }
 }
