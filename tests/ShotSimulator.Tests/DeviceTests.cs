@@ -211,28 +211,30 @@ public class DeviceTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
-    // The bow as a mouse on Home: its two-button key wakes the pointer, its turn moves the pointer off the centre, the
-    // cross key recentres it, and a shot clicks the Home button under it: the carousel's game at the centre.
+    // The bow as a mouse on Home: its two-button key wakes the pointer, which the bow held still puts at the screen's
+    // centre, and a shot clicks the Home button under it: the carousel's game there, whose mode choice opens again (the
+    // back key closed the one that Home opens). Turned away, the pointer leaves the button and a shot clicks nothing.
     [Fact]
     public void BowShotClicksTheHomeButtonUnderItsPointer()
     {
         using PlayerRun run = PairedBow("mouse01");
-        run.Type("click DeviceViewInfrared/BtnBack");
+        run.Type("click DeviceViewInfrared/BtnBack", "key Escape");
+        Assert.Null(ModeSelectView.ins);
         MouseConfirm pointer = SB_EventSystem.ins.mouseConfirm;
         Send(run, Bow, Key('2'));
         run.Type("frames 1");
         Assert.True(SB_EventSystem.ins.simulateMouseIsAwaked);
-        Selectable centre = pointer.GetSelectable();
-        Assert.Equal("PheasuntHunt", centre.name);
+        Assert.Equal("PheasuntHunt", pointer.GetSelectable().name);
+        Send(run, Bow, Shot(1, 10, 10));
+        Assert.NotNull(ModeSelectView.ins);
+        Assert.Equal(4, GameMgr.judgmentGameType);
+
+        run.Type("key Escape", "frames 60");
         Stream(Bow, 0, 300);
         run.Type("frames 10");
         Assert.Null(pointer.GetSelectable());
-        Send(run, Bow, Key('1'));
-        Stream(Bow, 300, 5);
-        run.Type("frames 30");
-        Assert.Same(centre, pointer.GetSelectable());
-        Send(run, Bow, Shot(1, 10, 10));
-        Assert.Equal(4, GameMgr.judgmentGameType);
+        Send(run, Bow, Shot(2, 10, 10));
+        Assert.Null(ModeSelectView.ins);
         run.AssertNoErrors();
     }
 
