@@ -6,9 +6,8 @@ using Xunit;
 namespace ShotSimulator.Tests;
 
 // A mini game played from Home with a simulated device: signed in, on the gun tab with a gun (or on the bow tab with a
-// bow), the device paired through Home's connect button. Until the device screens can pick a model, the pick is made as
-// they make it (AimHandler). The infrared camera's report of the aim spot is stood for by the game's own position
-// handler, which the report reaches.
+// bow), the device paired through the device screens that Home's connect icon opens, back on Home. The infrared
+// camera's report of the aim spot is stood for by the game's own position handler, which the report reaches.
 public static class DeviceRun
 {
     public const string Device = "BluetoothLE#MiniGame-A1B2C3D4E519";
@@ -18,15 +17,13 @@ public static class DeviceRun
     {
         var run = new PlayerRun();
         run.SignIn(user);
-        if (!bow) run.Type("click Gun");
-        run.Type("device " + Device + (bow ? " HOUYI" : " Pistol M9"));
-        AimHandler.ins.SetAimDeviceSelectIndex(0);
-        AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(bow ? AimDeviceType.HOUYI : AimDeviceType.Gun);
-        run.Type("click BtnConnectBLE");
-        while (Player.Program.Find("BtnConfirm")) run.Type("click BtnConfirm");
-        run.Type("click BtnConnectBLE");
+        string kind = bow ? "Bow" : "Gun", picker = bow ? "SmartArcheryView" : "SmartGunView";
+        run.Type("frames 1", "click BtnConfirm", "click topBarView/" + (bow ? "BaShou505" : "Gun"), "device " + Device + (bow ? " HOUYI" : " Pistol M9"));
+        run.Type("click IconConnect", "click FIRST_PLAYER/btnBg", "click Connect1Parent/" + kind, $"click {picker}/" + (bow ? "HOUYI" : "PistolM9"), "click btnConnect");
         run.Until(() => BluetoothAim.ins.status == global::BluetoothStatusEnum.ConnectSuccess);
+        // A bow's first packet (its battery) shows the gyroscope guide, which is closed.
+        if (bow) run.Type($"ble {Device} 500A", "click GyrGuidanceView(Clone)/BtnBack");
+        run.Type($"click {picker}/BtnBack", "click DeviceViewInfrared/BtnBack");
         return run;
     }
 

@@ -55,20 +55,16 @@ public class WildAttackTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
-    // The two-player scene, which no code loads (the editor plays it): the second player's gun, paired beside the first
-    // player's bow, shoots the second bow, and its kill scores for the second player.
+    // The two-player scene, which no code loads (the editor plays it): the second player's gun, paired through the device
+    // screens beside the first player's bow, shoots the second bow, and its kill scores for the second player.
     [Fact]
     public void InTheTwoPlayerSceneTheSecondPlayersKillScoresForThem()
     {
         const string second = "BluetoothLE#MiniGame2-A1B2C3D4E529";
         using var run = DeviceRun.Home("wild02", bow: true);
-        run.Type("device " + second + " Pistol M9");
-        AimHandler.ins.SetAimDeviceSelectIndex((int)BluetoothPlayer.SECOND_PLAYER);
-        AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(AimDeviceType.Gun);
-        BluetoothAim.ins.DoConnect2P();
-        run.Until(() => BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
-        run.Type("scene WildAttackDouble");
+        run.Type("device " + second + " Pistol M9", "click IconConnect", "click SECOND_PLAYER/btnBg", "click Connect1Parent/Gun", "click SmartGunView/PistolM9", "click btnConnect");
+        run.Until(() => BluetoothAim.ins.getValsaNiaHelper2P() && BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
+        run.Type("click SmartGunView/BtnBack", "click DeviceViewInfrared/BtnBack", "scene WildAttackDouble");
         var game = KillAMonster(run, second);
         Assert.Equal((0, 20), (game.TotalScore, game.TotalScore_2P));
         run.AssertNoErrors();
