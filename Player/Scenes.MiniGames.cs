@@ -20,9 +20,10 @@ namespace Player
         }
 
         // Duck Hunter: one canvas with the game, its overlay and the aim; the ducks fly in a screen-sized box, and a
-        // bow's aim turns the CameraToLook. The overlay's labels are filled from the language table, its shot and duck
-        // rows hold a skipped first child and then an icon per shot or duck, its crosshair button shows its state on its
-        // picture, and the arrow box holds a template per device mode, in the order of their values.
+        // bow's aim turns the CameraToLook. The overlay's labels are filled from the language table (the best score's is
+        // shown once there is one), its shot and duck rows hold a skipped first child and then an icon per shot or duck,
+        // its crosshair button shows its state on its picture, and the arrow box holds a template per device mode, in the
+        // order of their values.
         static void RegisterDuckHunter()
         {
             EngineHost.RegisterScene("DuckHunter", () =>
@@ -34,7 +35,7 @@ namespace Player
                 Set(manager, "duckBox", ducks);
                 DuckHunter.GameUI ui = canvas.AddComponent<DuckHunter.GameUI>();
                 Set(ui, "textLevel", Label(canvas, "textLevel", "DuckHunter_Level"));
-                Set(ui, "textScoreBest", Label(canvas, "textScoreBest", "game_challenge_pk_score"));
+                Set(ui, "textScoreBest", Label(canvas, "textScoreBest", "game_challenge_pk_score")).gameObject.SetActive(false);
                 Label(Set(ui, "levelSlider", Child(canvas, "levelSlider").AddComponent<Slider>()).gameObject, "Text", "DuckHunter_Level");
                 Set(ui, "bulletRTF", Icons(canvas, "bulletRTF", 4));
                 Set(ui, "duckCountRTF", Icons(canvas, "duckCountRTF", 11));
@@ -126,8 +127,8 @@ namespace Player
 
         // Fruit Master: the game camera is the main camera at the origin looking down +z, which frosts over; the cannon
         // is far ahead, and its model's firing animation (while "Shot" is set) fires the cannon halfway and ends the shot. The "GameManager" object (ArrowBehavior finds it by that name) holds the game, its sounds and
-        // fruit lists, the start and game-over panels, and the bow's aim, which turns the CameraToLook. The fruit, the
-        // bullet and the fruit mesh are prefabs that the scene refers to.
+        // fruit lists, the start and game-over panels, and the bow's aim, which turns the CameraToLook; a gun's magazine
+        // shows a bullet a round. The fruit, the bullet and the fruit mesh are prefabs that the scene refers to.
         static void RegisterFruitMaster()
         {
             EngineHost.RegisterScene("FruitMaster", () =>
@@ -171,6 +172,14 @@ namespace Player
                     new AnimationEvent { time = 1f, functionName = "ExitCannonFire" });
                 model.AddComponent<CannonFireBehavior>().CannonParent = cannon;
                 Set(root.AddComponent<OverallLogics>(), "CrossHair_Btn", Child(canvas, "CrossHair_Btn").AddComponent<Image>().gameObject.AddComponent<Button>());
+                Set(manager, "bulletManager", Child(canvas, "bulletManager").AddComponent<BulletManager>()).bulletImages =
+                    Enumerable.Range(0, 15).Select(i => Child(canvas, "bulletManager/Bullet" + i).AddComponent<Image>()).ToArray();
+            });
+            // The tip that the magazine is empty: its text, and its picture in the player's language.
+            EngineHost.RegisterPrefab("Common/TipBulletNumber", go =>
+            {
+                go.AddComponent<RectTransform>();
+                Child(go, "Image").AddComponent<Image>().gameObject.AddComponent<BulletNullTip>();
             });
             EngineHost.RegisterPrefab("Fruits/Apple", go => Child(go, "Flesh").AddComponent<MeshRenderer>().gameObject.tag = "ShatterIncluded");
             EngineHost.RegisterPrefab("FruitBehavior", go => go.AddComponent<SphereCollider>().radius = 1f);

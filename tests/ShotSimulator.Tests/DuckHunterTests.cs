@@ -28,10 +28,10 @@ public static class DeviceRun
     }
 
     // A trigger pull: the device's shot packet (a new id each time, as the link drops a repeat), then a few frames.
-    public static void Shoot(PlayerRun run, string device = Device)
+    public static void Shoot(PlayerRun run, string device = Device, int frames = 12)
     {
         byte id = (byte)++s_Shot;
-        run.Type($"ble {device} 5B{id:X2}0A0A{(byte)(0x5B + id + 20):X2}", "frames 12");
+        run.Type($"ble {device} 5B{id:X2}0A0A{(byte)(0x5B + id + 20):X2}", "frames " + frames);
     }
 
     public static void Play(PlayerRun run, string cell, string scene)

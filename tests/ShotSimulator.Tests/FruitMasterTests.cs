@@ -35,6 +35,28 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
+    static BulletManager Magazine => (BulletManager)Build.Get(UnityEngine.Object.FindObjectOfType<GamingManager>(), "bulletManager");
+
+    // The gun's magazine runs out after 15 shots: a shot is then dropped and a tip says so, until the magazine is changed
+    // (out, then in), which fills it again.
+    [Fact]
+    public void AnEmptyMagazineDropsTheShotUntilItIsChanged()
+    {
+        using var run = DeviceRun.Home("fruit02");
+        DeviceRun.Play(run, "FruitExpert", "FruitMaster");
+        DeviceRun.Shoot(run);
+        for (int i = 0; i < 15; i++) DeviceRun.Shoot(run, frames: 15);
+        Assert.Equal(0, Magazine.getBulletCount);
+        DeviceRun.Shoot(run, frames: 15);
+        Assert.NotNull(Player.Program.Find("TipBulletNumber(Clone)"));
+        run.Type($"ble {DeviceRun.Device} 5C0000", $"ble {DeviceRun.Device} 5C0100");
+        Assert.Equal(15, Magazine.getBulletCount);
+        Assert.Null(Player.Program.Find("TipBulletNumber(Clone)"));
+        DeviceRun.Shoot(run, frames: 15);
+        Assert.Equal(14, Magazine.getBulletCount);
+        run.AssertNoErrors();
+    }
+
     static FruitBehavior NextFruit()
     {
         for (int i = 0; i < 900; i++)
