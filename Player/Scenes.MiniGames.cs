@@ -300,7 +300,6 @@ namespace Player
                 bow.GetComponent<Animator>().Play("Start", 0, 1f);
                 Set(bow.AddComponent<WildAttack.Bow>(), "playerTypeEnum", player == "" ? WildAttack.PlayerTypeEnum.First : WildAttack.PlayerTypeEnum.Second);
             }
-            new GameObject("CameraToLook", typeof(CameraToLook));
             new GameObject("Wall", typeof(Animator));
             new GameObject("ProcessAudioSource", typeof(AudioSource));
             GameObject particles = Child(new GameObject("finalPos"), "ParticleTrans");
@@ -320,6 +319,8 @@ namespace Player
             new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             GameObject enter = new GameObject("GameEnter", typeof(WildAttack.ValsaNiaController));
             Set(enter.AddComponent<WildAttack.GameEnter>(), "initGameType", twoPlayers ? WildAttack.GameTypeEnum.LocalTwoPlayer : WildAttack.GameTypeEnum.SinglePlayer);
+            // After the game's controller, which lets go of it as the scene unloads.
+            new GameObject("CameraToLook", typeof(CameraToLook));
         }
 
         // A row of icons after a first child that the code skips.

@@ -52,6 +52,7 @@ public class WildAttackTests : IClassFixture<GameServerFixture>
         using var run = DeviceRun.Home("wild01", bow: true);
         DeviceRun.Play(run, "LevelWildAttack", "WildAttack");
         Assert.Equal(20, KillAMonster(run, DeviceRun.Device).TotalScore);
+        Engine.Empty(); // the scene unloads: the game lets go of the bow's aim
         run.AssertNoErrors();
     }
 
