@@ -172,8 +172,11 @@ namespace Player
                     new AnimationEvent { time = 1f, functionName = "ExitCannonFire" });
                 model.AddComponent<CannonFireBehavior>().CannonParent = cannon;
                 Set(root.AddComponent<OverallLogics>(), "CrossHair_Btn", Child(canvas, "CrossHair_Btn").AddComponent<Image>().gameObject.AddComponent<Button>());
-                Set(manager, "bulletManager", Child(canvas, "bulletManager").AddComponent<BulletManager>()).bulletImages =
-                    Enumerable.Range(0, 15).Select(i => Child(canvas, "bulletManager/Bullet" + i).AddComponent<Image>()).ToArray();
+                BulletManager magazine = Set(manager, "bulletManager", Child(canvas, "bulletManager").AddComponent<BulletManager>());
+                magazine.bulletImages = Enumerable.Range(0, 15).Select(i => Child(canvas, "bulletManager/Bullet" + i).AddComponent<Image>()).ToArray();
+                magazine.bulletSprite = Resources.Load<Sprite>("Textures/Bullet/Bullet");
+                magazine.bulletHalfSprite = Resources.Load<Sprite>("Textures/Bullet/BulletHalf");
+                magazine.emptyBulletSprite = Resources.Load<Sprite>("Textures/Bullet/BulletEmpty");
             });
             // The tip that the magazine is empty: its text, and its picture in the player's language.
             EngineHost.RegisterPrefab("Common/TipBulletNumber", go =>
@@ -214,6 +217,8 @@ namespace Player
                     popup.font.sprites = Enumerable.Range(0, 11).Select(i => Resources.Load<Sprite>("Textures/Digit" + i)).ToList();
                     game.scoreCom = game.scoreCom1 = popup;
                     game.bulletImages = Enumerable.Range(0, 15).Select(i => Child(canvas, "Bullets/Bullet" + i).AddComponent<Image>().gameObject).ToArray();
+                    game.bulletFull = Resources.Load<Sprite>("Textures/Bullet/Bullet");
+                    game.bulletHalf = Resources.Load<Sprite>("Textures/Bullet/BulletHalf");
                 });
             }
             EngineHost.RegisterPrefab("UIManager", go => Set(go.AddComponent<HyperspaceGame.UIManager>(), "_btnCrosshair", Child(go, "_btnCrosshair").AddComponent<Image>().gameObject.AddComponent<Button>()));
