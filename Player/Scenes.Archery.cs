@@ -96,8 +96,8 @@ namespace Player
                 }
                 Button(view, "back", view.Back);
             });
-            // The hunt picker: an entry per game type (the wolf hunt's, Item1, is offered in PK, the mini games only
-            // alone).
+            // The hunt picker: an entry per game type, the hunts' and the mini games'; which of them show depends on the
+            // app's area and on PK (ChallengeOptionView.OnInitView).
             EngineHost.RegisterPrefab("ChallengeOptionView", go =>
             {
                 ChallengeOptionView view = go.GetComponent<ChallengeOptionView>();

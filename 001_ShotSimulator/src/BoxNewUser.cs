@@ -145,7 +145,6 @@ public class BoxNewUser : MonoBehaviour
             string text = TextAutoLanguage2.GetTextByKey("course_title_" + titleId);
 
             GameObject item = Instantiate(scrollViewContentItem, scrollViewContent.transform);
-            item.SetActive(true);
 
             var com = item.GetComponentInChildren<Text>();
             // The display number counts separately from the id, starting at 1.
@@ -172,6 +171,8 @@ public class BoxNewUser : MonoBehaviour
                     Application.OpenURL(videoUrlDict[titleId]);
                 }
             });
+
+            item.SetActive(true);
         }
     }
 }

@@ -15,22 +15,30 @@ static class Archery
     static byte s_Shots;
 
     /// <summary>
-    /// A new user on Home, past the device calibration guide (the device screens' part), with a simulated HOUYI paired:
-    /// in range, its model picked as the device screen picks it, connected from Home's connect button.
+    /// A new user on Home, past the device calibration guide, with a simulated HOUYI paired as the first player through
+    /// the device screens (Home's connect icon, the player's slot, the bow button, the model, the guide's connect).
     /// </summary>
     public static string SignInWithBow(this PlayerRun run, string user)
     {
         run.SignIn(user);
         LoginMgr.myUserInfo.guideFinish |= 1 << 3;
         string bow = $"BluetoothLE#ArcheryBow{++s_Bows}-B0B1B2B3B4{s_Bows:X2}";
-        run.Type($"device {bow} HOUYI");
-        AimHandler.ins.SetAimDeviceSelectIndex(0);
-        AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(AimDeviceType.HOUYI);
-        if (Find("BtnConfirm")) run.Type("click BtnConfirm");
-        run.Type("click BtnConnectBLE");
-        run.Until(() => BluetoothAim.ins.status == BluetoothStatusEnum.ConnectSuccess);
+        run.Pair("FIRST_PLAYER", bow, "HOUYI", "HOUYI", () => BluetoothAim.ins.status == BluetoothStatusEnum.ConnectSuccess);
         return bow;
+    }
+
+    /// <summary>
+    /// A bow of that model in range, paired for that player's slot until linked, and its first packet (its battery); the
+    /// screens that the pairing leaves are closed.
+    /// </summary>
+    public static void Pair(this PlayerRun run, string slot, string bow, string name, string model, Func<bool> linked)
+    {
+        if (Find("BtnConfirm")) run.Type("click BtnConfirm");
+        run.Type($"device {bow} {name}", "click IconConnect", $"click {slot}/btnBg", "click Connect1Parent/Bow", "click SmartArcheryView/" + model, "click btnConnect");
+        run.Until(linked);
+        run.Type($"ble {bow} 500A");
+        if (Find("GyrGuidanceView(Clone)/BtnBack")) run.Type("click GyrGuidanceView(Clone)/BtnBack");
+        run.Type("click SmartArcheryView/BtnBack", "click DeviceViewInfrared/BtnBack");
     }
 
     /// <summary>Signed in (with a bow or without), past every guide, straight into the scene of that game type, as its picker loads it.</summary>
@@ -95,33 +103,34 @@ static class Archery
 }
 
 /// <summary>
-/// A second Player (another user on another machine) on the same stand-in server: it boots signed in (a kept
-/// login) with its bonded bow in range, and plays the commands given; it aims straight ahead.
+/// A second Player (another user on another machine) on the same stand-in server: it signs in, pairs its bow through the
+/// device screens and plays the commands given; its bow aims straight ahead. Said tells whether it has printed a line.
 /// </summary>
 sealed class Opponent : IDisposable
 {
     readonly Process player;
     readonly string data = Directory.CreateTempSubdirectory("opponent-").FullName;
+    readonly List<string> lines = new List<string>();
 
     public Opponent(string user, string bow, string commands)
     {
         AccountTests.Register(user);
-        string token = AccountTests.Token(user);
-        string mac = bow.Substring(bow.LastIndexOf('-') + 1);
-        string devices = "{\"arry\":[{\"id\":0,\"type\":0,\"bInitMac\":true,\"mac\":\"" + mac + "\"}]}";
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), new Newtonsoft.Json.Linq.JObject
-        {
-            ["LoginToken"] = token, ["Location-Prominent"] = 1, ["aim-device-info-" + token.Split('&')[0]] = devices
-        }.ToString());
         ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
         start.Environment["UNITY_PERSISTENT_DATA_PATH"] = data;
         start.Environment["UNITY_ASSETS_FOLDER"] = Path.Combine(Engine.RepoRoot, "Assets");
         player = Process.Start(start);
-        player.OutputDataReceived += (_, _) => { };
+        player.OutputDataReceived += (_, e) => { lock (lines) lines.Add(e.Data); };
         player.BeginOutputReadLine();
-        player.StandardInput.Write($"device {bow} HOUYI\n{commands}\n");
+        player.StandardInput.Write($"frames 120\ntype inputUsername {user}\ntype inputPassword secret1\nclick Login\nframes 240\nclick BtnConfirm\n"
+            + $"device {bow} HOUYI\nclick IconConnect\nclick FIRST_PLAYER/btnBg\nclick Connect1Parent/Bow\nclick SmartArcheryView/HOUYI\nclick btnConnect\nframes 700\n"
+            + $"ble {bow} 500A\nclick GyrGuidanceView(Clone)/BtnBack\nclick SmartArcheryView/BtnBack\nclick DeviceViewInfrared/BtnBack\n{commands}\n");
         player.StandardInput.Flush();
+    }
+
+    public bool Said(string line)
+    {
+        lock (lines) return lines.Contains(line);
     }
 
     public void Dispose()
@@ -236,9 +245,10 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
     {
         using var run = new PlayerRun();
         string shots = string.Concat(Enumerable.Range(1, 60).Select(i => Archery.Shot("BluetoothLE#Rival-C0C1C2C3C4C5") + "\nframes 120\n"));
-        using var rival = new Opponent("rival01", "BluetoothLE#Rival-C0C1C2C3C4C5", "frames 300\nclick btnNetworkPK\nclick btnMatchObj\nframes 300\n" + shots);
+        using var rival = new Opponent("rival01", "BluetoothLE#Rival-C0C1C2C3C4C5", "click OlynpicArchery\nclick btnNetworkPK\nclick btnMatchObj\nframes 300\n" + shots);
         string bow = run.SignInWithBow("online01");
         LoginMgr.myUserInfo.guideFinish = ~0;
+        run.Until(() => rival.Said("> done: click btnMatchObj"), 60);
         run.Type("click OlynpicArchery", "click btnNetworkPK", "click btnMatchObj");
         run.Until(() => PlayerRun.Scene == "Game" && ((PKGameMode_OnlinePK)GameMgr.ins.gameMode).IsMyPlayerInited());
         var mode = (PKGameMode_OnlinePK)GameMgr.ins.gameMode;
@@ -271,12 +281,7 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         using var run = new PlayerRun();
         string bow = run.SignInWithBow("split01");
         const string second = "BluetoothLE#SecondBow-D0D1D2D3D4D5";
-        run.Type($"device {second} HOUYI Pro");
-        AimHandler.ins.SetAimDeviceSelectIndex(1);
-        AimHandler.ins.onCreateAimDeviceInfoById();
-        AimHandler.ins.SetAimDeviceType(AimDeviceType.HOUYIPRO);
-        BluetoothAim.ins.DoConnect2P();
-        run.Until(() => BluetoothAim.ins.getValsaNiaHelper2P().GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
+        run.Pair("SECOND_PLAYER", second, "HOUYI Pro", "HOUYIPro", () => BluetoothAim.ins.getValsaNiaHelper2P()?.GetBluetoothStatus() == BelraLio.BluetoothStatusEnum.Connected);
         run.Type("scene GameDouble", "click Layout/Item(Clone)");
         var faces = UnityEngine.Object.FindObjectsOfType<TargetBodyNew>().OrderBy(t => t.transform.position.x).ToArray();
         Assert.All(faces, f => Assert.Equal(20, f.GetDistance()));

@@ -7,10 +7,6 @@ namespace ShotSimulator.Tests;
 /// <summary>Scene GameChallenge: the hunts GameMgr builds from gameType 3 (rabbit), 4 (pheasant), 5 (wolf), 6 (rabbit, local PK) and 11 (pheasant, online PK).</summary>
 public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
 {
-    readonly GameServerFixture server;
-
-    public HuntTests(GameServerFixture server) => this.server = server;
-
     public void Dispose() => Archery.Reset();
 
     static Rabbit LiveRabbit() => Rabbit.rabbitSet.First(r => r.hp > 0);
@@ -129,10 +125,10 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
     {
         using var run = new PlayerRun();
         string shots = string.Concat(Enumerable.Range(1, 40).Select(i => Archery.Shot("BluetoothLE#Hunter-E0E1E2E3E4E5") + "\nframes 90\n"));
-        using var host = new Opponent("birdhost01", "BluetoothLE#Hunter-E0E1E2E3E4E5", "frames 240\nclick RightPanel/Item (1)\nclick Game4\nclick btnMatchObj\n" + shots);
+        using var host = new Opponent("birdhost01", "BluetoothLE#Hunter-E0E1E2E3E4E5", "click RightPanel/Item (1)\nclick Game4\nclick btnMatchObj\n" + shots);
         string bow = run.SignInWithBow("birdguest01");
         LoginMgr.myUserInfo.guideFinish = ~0;
-        server.WaitForLine(@"\d+ pkComp\.randomMatch");
+        run.Until(() => host.Said("> done: click btnMatchObj"), 60);
         run.Type("click RightPanel/Item (1)", "click Game4", "click btnMatchObj");
         run.Until(() => PlayerRun.Scene == "GameChallenge" && GlobalData.playerIndexInRoom == 1 && Find("HunterGameView_LocalPK"), 30);
         var mode = (YejiHuntGameMode_OnlinePK)GameMgr.ins.gameMode;
@@ -182,8 +178,8 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
         run.AssertNoErrors();
     }
 
-    // A wolf's bite near the hunter hurts him and reddens the screen; the next bite, after the red has faded and its
-    // overlay is hidden again, does the same.
+    // A wolf's bite near the hunter hurts him, reddens the screen and blurs the view; the next bite, after the red has
+    // faded and its overlay is hidden again, does the same.
     [Fact]
     public void WolfHunt_EachBiteHurtsAndReddensTheScreenAgain()
     {
@@ -192,7 +188,9 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
         ChallengeGameMode.enterNextLevel = "1";
         var mode = (WolfHuntGameMode)run.Enter("GameChallenge", 5).gameMode;
         run.Until(() => Wolf.wolfSet.Count == 1);
+        // The wolf stands by the hunter, held from biting on its own.
         Wolf wolf = Wolf.wolfSet.Single();
+        wolf.enabled = false;
         wolf.transform.position = new Vector3(0, 0, 2);
         foreach (int hp in new[] { 18, 16 })
         {

@@ -147,14 +147,15 @@ namespace UnityEngine
             return null;
         }
 
-        // Depth first from this object, active objects only.
+        // Depth first from this object, which is searched even when inactive, through the children that are active
+        // themselves (all of them with includeInactive).
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!includeInactive && !activeInHierarchy) return default(T);
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform child in m_Transform.m_Children)
             {
+                if (!includeInactive && !child.gameObject.m_ActiveSelf) continue;
                 T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }
