@@ -1,6 +1,6 @@
 // Stand-in for DOTween's DOTween class (DG.Tweening, Demigiant): makes sequences and value tweens and plays
 // every tween on the engine's frames. The first tween creates a hidden DontDestroyOnLoad object whose Update
-// moves each playing tween on by Time.deltaTime (Time.unscaledDeltaTime for SetUpdate(true)).
+// moves each playing tween on by Time.deltaTime (Time.unscaledDeltaTime for SetUpdate(true)), in safe mode.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -66,11 +66,22 @@ namespace DG.Tweening
             s_Driver = go.AddComponent<DOTweenComponent>();
         }
 
+        // In safe mode, DOTween's default, a tween whose setter or callback throws (its objects gone with their scene,
+        // say) is killed, and the error shown as a warning.
         internal static void Update()
         {
             foreach (Tween t in s_Tweens.ToArray())
             {
-                if (t.m_Active && !t.m_Nested) t.Advance(t.m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime, false);
+                if (!t.m_Active || t.m_Nested) continue;
+                try
+                {
+                    t.Advance(t.m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime, false);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("DOTween safe mode: a tween stopped on an error in it: " + e.GetType().Name + ": " + e.Message);
+                    t.Kill();
+                }
             }
             s_Tweens.RemoveAll(t => !t.m_Active || t.m_Nested);
         }
