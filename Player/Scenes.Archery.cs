@@ -120,8 +120,8 @@ namespace Player
             });
         }
 
-        // The views that the archery modes open: the HUDs, the distance picker, the turn intros, the hit number, the
-        // rules, the result of a left game, and the settle views.
+        // The views that the archery modes open (the HUDs hold only texts, which the engine's fill gives them): the
+        // distance picker, the turn intros, the hit number, the rules, the result of a left game, and the settle views.
         static void RegisterGameViews()
         {
             EngineHost.RegisterPrefab("TimeLimitGameDistanceSelectView", go => Child(go, "Layout/Item/Text").AddComponent<Text>().transform.parent.gameObject.AddComponent<Button>());
@@ -132,7 +132,7 @@ namespace Player
                     Child(go, "Panel/Avatar/Sprite").AddComponent<Image>();
                     Child(go, "Panel/Name").AddComponent<Text>();
                     Child(go, "Mask", false).AddComponent<Image>();
-                    Child(go, "Panel").SetActive(false);
+                    Child(go, "Panel", false);
                     if (go.name == "PKGameReadyView")
                     {
                         Child(go, "Round", false).AddComponent<Text>().gameObject.AddComponent<TextAutoLanguage>();
@@ -152,9 +152,10 @@ namespace Player
             // The result of a left game, on a canvas of its own that sorts over the game.
             EngineHost.RegisterPrefab("GameResultView", go =>
             {
+                GameResultView view = go.GetComponent<GameResultView>();
                 go.AddComponent<Canvas>();
-                Set(go.GetComponent<GameResultView>(), "gameName", Child(go, "gameName").AddComponent<Text>()).gameObject.AddComponent<TextAutoLanguage2>();
-                Button(go.GetComponent<GameResultView>(), "back", go.GetComponent<GameResultView>().OnClick_Back);
+                Set(view, "gameName", Child(go, "gameName").AddComponent<Text>()).gameObject.AddComponent<TextAutoLanguage2>();
+                Button(view, "back", view.OnClick_Back);
             });
             EngineHost.RegisterPrefab("TimeLimitGameSettleView", go =>
             {
