@@ -1,6 +1,7 @@
 // Stand-in for Best HTTP's WebSocket client (BestHTTP.WebSocket): a System.Net.WebSockets.ClientWebSocket.
 // Open connects in the background; OnOpen, OnMessage (text), OnBinary, OnClosed (code, reason) and OnError
-// come on the engine's main thread at the next frame (none once the player that opened it has ended). Send and Close go out in the order they were called.
+// come on the engine's main thread at the next frame (none once the player that opened it has ended; no message once
+// the client has called Close). Send and Close go out in the order they were called.
 // StartPingThread keeps the connection alive with pings. InternalRequest.Response holds the server's answer
 // to the upgrade request.
 using System;
@@ -21,6 +22,7 @@ namespace BestHTTP.WebSocket
         readonly object m_Lock = new object();
         Task m_Chain = Task.CompletedTask;
         HTTPUpdateDelegator m_Delegator;
+        bool m_Closing;
 
         public Action<WebSocket> OnOpen;
         public Action<WebSocket, string> OnMessage;
@@ -57,6 +59,7 @@ namespace BestHTTP.WebSocket
 
         public void Close()
         {
+            m_Closing = true;
             Chain(async () =>
             {
                 if (m_Socket.State == WebSocketState.Open) await m_Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "Bye!", CancellationToken.None);
@@ -128,11 +131,11 @@ namespace BestHTTP.WebSocket
                     if (r.MessageType == WebSocketMessageType.Text)
                     {
                         string text = Encoding.UTF8.GetString(data);
-                        Raise(() => OnMessage?.Invoke(this, text));
+                        Raise(() => { if (!m_Closing) OnMessage?.Invoke(this, text); });
                     }
                     else
                     {
-                        Raise(() => OnBinary?.Invoke(this, data));
+                        Raise(() => { if (!m_Closing) OnBinary?.Invoke(this, data); });
                     }
                 }
             }

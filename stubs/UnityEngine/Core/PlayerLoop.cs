@@ -47,6 +47,7 @@ namespace UnityEngine
                 try
                 {
                     Broadcast("FixedUpdate");
+                    Physics.Step();
                 }
                 finally
                 {

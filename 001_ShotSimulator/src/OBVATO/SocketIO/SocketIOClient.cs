@@ -185,12 +185,6 @@ namespace OBVATO.SocketIO
             };
             _ws.OnMessage = (WebSocket webSocket, string message) =>
             {
-                // A socket this client has let go (on destroy or reconnect) delivers nothing more,
-                // though messages it had already received still come in.
-                if (webSocket != _ws)
-                {
-                    return;
-                }
                 // Every message must deserialize to a DataPack. Malformed JSON throws inside this
                 // handler.
                 DataPack dataPack = JsonConvert.DeserializeObject<DataPack>(message);

@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine's Physics (UnityEngine): the gravity setting and geometric queries (rays, lines, spheres)
-// against the colliders of active objects in the layers asked for. There is no simulation. Triggers are hit as Unity's
+// against the colliders of active objects in the layers asked for, and trigger contacts: after each FixedUpdate, two
+// colliders that overlap, one of them a trigger and one of them on a Rigidbody (on its object or a parent), send
+// OnTriggerEnter (the first step they touch) and OnTriggerExit (the first step they don't) to both their objects, each
+// given the other collider. There is no other simulation: nothing moves by itself. Triggers are hit as Unity's
 // default query setting does; the "Ignore Raycast" layer is left out of the default mask. Queries see the colliders that
 // existed at the last sync: the first query of each frame, SyncTransforms, or every query with autoSyncTransforms.
 using System.Collections.Generic;
@@ -83,6 +86,60 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
         {
             return Raycast(start, end - start, out hitInfo, (end - start).magnitude);
+        }
+
+        private static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+        // The trigger contacts of one physics step.
+        internal static void Step()
+        {
+            HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+            List<Collider> colliders = new List<Collider>(Object.FindObjectsOfType<Collider>()).FindAll(c => c.isQueryable);
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider a = colliders[i], b = colliders[j];
+                    Rigidbody bodyA = a.GetComponentInParent<Rigidbody>(), bodyB = b.GetComponentInParent<Rigidbody>();
+                    if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && (bodyA == null || bodyA != bodyB) && Touch(a, b))
+                    {
+                        touching.Add((a, b));
+                    }
+                }
+            }
+            foreach ((Collider a, Collider b) in touching)
+            {
+                if (!s_Touching.Contains((a, b))) Contact("OnTriggerEnter", a, b);
+            }
+            foreach ((Collider a, Collider b) in s_Touching)
+            {
+                if (!touching.Contains((a, b)) && a != null && b != null) Contact("OnTriggerExit", a, b);
+            }
+            s_Touching = touching;
+        }
+
+        // Whether two convex shapes share a point: a point of a taken to b, back to a, and so on, meets itself.
+        private static bool Touch(Collider a, Collider b)
+        {
+            Vector3 p = a.ClosestPoint(b.transform.position);
+            for (int k = 0; k < 8; k++)
+            {
+                Vector3 q = b.ClosestPoint(p);
+                if ((q - p).sqrMagnitude < 1e-8f) return true;
+                p = a.ClosestPoint(q);
+            }
+            return (b.ClosestPoint(p) - p).sqrMagnitude < 1e-6f;
+        }
+
+        private static void Contact(string message, Collider a, Collider b)
+        {
+            foreach ((Collider self, Collider other) in new[] { (a, b), (b, a) })
+            {
+                if (self == null || other == null) continue;
+                self.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                Rigidbody body = self.GetComponentInParent<Rigidbody>();
+                if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            }
         }
 
         // The colliders that reach within radius of position.
