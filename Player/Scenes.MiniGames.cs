@@ -63,10 +63,10 @@ namespace Player
             });
         }
 
-        // Wild Attack: the objects that GameMananger, ProcessManager, EnemyManager, the pools and UIManager find by name
-        // (the bow looks down -x: yaw 270, from which GameMananger's yaw limits are measured, less 360), the CameraToLook
-        // that a bow's aim turns, a barrel, and the prefabs of the panels, the balloons and the yellow monsters (a head
-        // and a body collider on layer Enemy, and an armour and an armour-break child for each hp above one).
+        // Wild Attack: the objects that GameMananger, ProcessManager, EnemyManager, the pools and UIManager find by name,
+        // the CameraToLook that a bow's aim turns, a barrel, and the prefabs of the panels, the balloons and the yellow
+        // monsters: 3 m tall, a head and a body collider on layer Enemy, an armour and an armour-break child for each hp
+        // above one, and an animator whose birth and death play for a second, and whose attack strikes halfway.
         static void RegisterWildAttack()
         {
             EngineHost.RegisterScene("WildAttack", () => WildAttackScene(false));
@@ -83,12 +83,19 @@ namespace Player
                 Set(go.GetComponent<WildAttack.HPBarPanel>(), "_HPBarTrans", bar.transform);
             });
             // The bow's held arrow is a plain model until a shot adds WildAttack.Arrow (not the archery Arrow): its sound,
-            // its trigger and its two trails.
+            // its body (kinematic, so that its trigger meets the ground too) and trigger (an 80 cm shaft along its flight),
+            // its model (shaft and fletching, which grey once it lands) and its two trails.
             EngineHost.RegisterPrefab("Player/Arrow", go =>
             {
                 Object.DestroyImmediate(go.GetComponent<global::Arrow>(), true);
                 go.AddComponent<AudioSource>();
-                go.AddComponent<CapsuleCollider>().isTrigger = true;
+                go.AddComponent<Rigidbody>().isKinematic = true;
+                CapsuleCollider shaft = go.AddComponent<CapsuleCollider>();
+                shaft.isTrigger = true;
+                shaft.direction = 2;
+                shaft.radius = 0.05f;
+                shaft.height = 0.8f;
+                Child(go, "Model").AddComponent<MeshRenderer>().materials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
                 Child(go, "Trail1");
                 Child(go, "Trail2");
             });
@@ -99,6 +106,8 @@ namespace Player
             {
                 EngineHost.RegisterPrefab("StageProperty/balloon_" + i, go =>
                 {
+                    go.layer = LayerMask.NameToLayer("StageProperty");
+                    go.AddComponent<SphereCollider>();
                     go.AddComponent<AudioSource>();
                     go.AddComponent<MeshRenderer>();
                     Child(go, "balloon_trigger").AddComponent<ParticleSystem>();
@@ -108,11 +117,25 @@ namespace Player
             {
                 EngineHost.RegisterPrefab("Enemy/yellow/duyanguai_skin_" + skin, go =>
                 {
-                    go.AddComponent<Animator>();
+                    Animator animator = go.AddComponent<Animator>();
+                    animator.AddState("Born", "born", 1f);
+                    animator.AddState("Dead1", "dead1", 1f);
+                    animator.AddState("Dead2", "dead2", 1f);
+                    for (int weapon = 1; weapon <= 3; weapon++)
+                    {
+                        animator.AddState("Attack" + weapon, "attack" + weapon, 1f, new AnimationEvent { time = 0.5f, functionName = "Attack" });
+                    }
                     go.AddComponent<AudioSource>();
                     go.AddComponent<Rigidbody>();
-                    Child(go, "Head").AddComponent<SphereCollider>().gameObject.layer = LayerMask.NameToLayer("Enemy");
-                    Child(go, "Body").AddComponent<CapsuleCollider>().gameObject.layer = LayerMask.NameToLayer("Enemy");
+                    GameObject head = Child(go, "Head");
+                    head.layer = LayerMask.NameToLayer("Enemy");
+                    head.transform.localPosition = new Vector3(0, 2.5f, 0);
+                    head.AddComponent<SphereCollider>().radius = 0.4f;
+                    GameObject body = Child(go, "Body");
+                    body.layer = LayerMask.NameToLayer("Enemy");
+                    CapsuleCollider trunk = body.AddComponent<CapsuleCollider>();
+                    trunk.center = new Vector3(0, 1, 0);
+                    trunk.radius = 0.6f;
                     for (int i = 0; i < 2; i++)
                     {
                         Child(go, "ArmorTrans/Armor" + i, false);
@@ -288,34 +311,60 @@ namespace Player
             return text;
         }
 
-        // The two-player scene has the second player's bow (whose arrows are that player's) and crosshair, and its
-        // GameEnter plays for two. A bow's animator starts in its drawn state ("Start", played through), from which it
-        // shoots.
+        // The field looks down -x: the camera, the bows and their crosshairs stand at eye height behind the wall, yaw 270
+        // (from which GameMananger's yaw limits are measured, less 360), so that a bow held still shoots straight down the
+        // field. The ground ('Plane', a sphere so large that it is flat here, its top at y = 0) holds the monsters and stops
+        // a missed arrow; the flag's monster and the tables' paths (Assets/StreamingAssets) lie ahead, the paths meeting
+        // at the gate in front of the wall (finalPos, where the wall's hp bar hangs). The barrel stands aside, off the
+        // paths, and the game-over view looks down on the field from above. A bow's animator starts in its drawn state
+        // ("Start", played through), from which it shoots; the barrel's bursts on its trigger. The two-player scene has
+        // the second player's bow (whose arrows are that player's) and crosshair, and its GameEnter plays for two.
         static void WildAttackScene(bool twoPlayers)
         {
-            new GameObject("Main Camera", typeof(Camera), typeof(AudioSource)).tag = "MainCamera";
-            foreach (string name in new[] { "GameOver", "HpBarRoot", "EnemyPool", "BalloonPool" })
+            Vector3 eye = new Vector3(0, 1.6f, 0), ahead = new Vector3(0, 270, 0);
+            GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioSource));
+            camera.tag = "MainCamera";
+            camera.transform.position = eye;
+            camera.transform.eulerAngles = ahead;
+            GameObject ground = new GameObject("Plane");
+            ground.layer = LayerMask.NameToLayer("Plane");
+            SphereCollider earth = ground.AddComponent<SphereCollider>();
+            earth.radius = 10000;
+            earth.center = new Vector3(0, -10000, 0);
+            Transform gameOver = new GameObject("GameOver").transform;
+            gameOver.position = new Vector3(0, 8, 0);
+            gameOver.eulerAngles = new Vector3(15, 270, 0);
+            new GameObject("HpBarRoot").transform.position = new Vector3(-10, 0, 0);
+            foreach (string name in new[] { "EnemyPool", "BalloonPool" })
             {
                 new GameObject(name);
             }
             foreach (string player in twoPlayers ? new[] { "", "_2P" } : new[] { "" })
             {
-                new GameObject("CrossHairTrans" + player).transform.eulerAngles = new Vector3(0, 270, 0);
+                Transform crossHair = new GameObject("CrossHairTrans" + player).transform;
+                crossHair.position = eye;
+                crossHair.eulerAngles = ahead;
                 GameObject bow = new GameObject("Bow" + player, typeof(Animator));
+                bow.transform.position = eye;
                 bow.GetComponent<Animator>().Play("Start", 0, 1f);
                 Set(bow.AddComponent<WildAttack.Bow>(), "playerTypeEnum", player == "" ? WildAttack.PlayerTypeEnum.First : WildAttack.PlayerTypeEnum.Second);
             }
-            new GameObject("Wall", typeof(Animator));
+            new GameObject("Wall", typeof(Animator)).transform.position = new Vector3(-10, 0, 0);
             new GameObject("ProcessAudioSource", typeof(AudioSource));
-            GameObject particles = Child(new GameObject("finalPos"), "ParticleTrans");
+            GameObject finalPos = new GameObject("finalPos");
+            finalPos.transform.position = new Vector3(-10, 0, 0);
+            GameObject particles = Child(finalPos, "ParticleTrans");
             foreach (string name in new[] { "addhp", "fail", "victory" })
             {
                 Child(particles, name + "/Particle").AddComponent<ParticleSystem>();
             }
-            GameObject barrel = Child(new GameObject("BarrelTrans"), "Barrel");
+            GameObject barrels = new GameObject("BarrelTrans");
+            barrels.transform.position = new Vector3(-20, 0, -12);
+            GameObject barrel = Child(barrels, "Barrel");
+            barrel.layer = LayerMask.NameToLayer("Barrel");
             barrel.AddComponent<AudioSource>();
-            barrel.AddComponent<Animator>();
-            barrel.AddComponent<CapsuleCollider>();
+            barrel.AddComponent<Animator>().AddState("Boom", "trigger", 1f);
+            barrel.AddComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
             Child(barrel, "bomm");
             Child(barrel, "Mesh").AddComponent<SkinnedMeshRenderer>();
             barrel.AddComponent<WildAttack.Barrel>();

@@ -1,9 +1,10 @@
 // Stand-in for the Unity engine's Animator (UnityEngine): the parameters the code sets, as plain state. A layer is in no
 // state (IsName is false for every name and normalizedTime stays 0) until Play puts it in one, at the normalized time given
 // (1: played through), where it stays. Of an animator controller there is what a scene gives with AddState (the
-// stand-in's own call): a state that a bool parameter leads into. Once the bool turns true the state plays for its length,
-// after the frame's Update, each event of its clip sent to the animator's object once its time has come; at its end, or
-// once the bool turns false, the layer is in no state again.
+// stand-in's own call): a state that a bool parameter or a trigger leads into. Once the bool turns true (and no state
+// plays), or once the trigger is set (from whatever plays, as a transition from any state), the state plays for its
+// length, after the frame's Update, each event of its clip sent to the animator's object once its time has come; at its
+// end, or once its bool turns false, the layer is in no state again.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,36 +20,45 @@ namespace UnityEngine
         private sealed class State
         {
             public string name;
-            public string whenBool;
+            public string parameter;
             public float length;
             public AnimationEvent[] events;
         }
 
-        private readonly List<State> m_Controller = new List<State>();
+        // The controller's states, which a copy of the object shares.
+        [SerializeField] private List<State> m_Controller = new List<State>();
         private State m_Playing;
         private float m_PlayTime;
         private int m_NextEvent;
         private static readonly List<Animator> s_Playing = new List<Animator>();
 
-        public void AddState(string name, string whenBool, float length, params AnimationEvent[] events)
+        public void AddState(string name, string parameter, float length, params AnimationEvent[] events)
         {
-            m_Controller.Add(new State { name = name, whenBool = whenBool, length = length, events = events });
+            m_Controller.Add(new State { name = name, parameter = parameter, length = length, events = events });
         }
 
         public void SetBool(string name, bool value)
         {
             m_Bools[name] = value;
-            if (value && m_Playing == null && m_Controller.Find(s => s.whenBool == name) is State state)
+            if (value && m_Playing == null && m_Controller.Find(s => s.parameter == name) is State state)
             {
-                m_Playing = state;
-                m_PlayTime = 0f;
-                m_NextEvent = 0;
-                m_State = new AnimatorStateInfo(state.name, 0f);
-                s_Playing.Add(this);
+                Begin(state);
             }
-            else if (!value && m_Playing != null && m_Playing.whenBool == name)
+            else if (!value && m_Playing != null && m_Playing.parameter == name)
             {
                 Stop();
+            }
+        }
+
+        private void Begin(State state)
+        {
+            m_Playing = state;
+            m_PlayTime = 0f;
+            m_NextEvent = 0;
+            m_State = new AnimatorStateInfo(state.name, 0f);
+            if (!s_Playing.Contains(this))
+            {
+                s_Playing.Add(this);
             }
         }
 
@@ -97,10 +107,17 @@ namespace UnityEngine
             }
         }
 
-        // A trigger stays set until a transition uses it; with no controller none does.
+        // A trigger that leads into a state plays it at once; any other stays set until a transition uses it, which none does.
         public void SetTrigger(string name)
         {
-            m_Triggers.Add(name);
+            if (m_Controller.Find(s => s.parameter == name) is State state)
+            {
+                Begin(state);
+            }
+            else
+            {
+                m_Triggers.Add(name);
+            }
         }
 
         private AnimatorStateInfo m_State = new AnimatorStateInfo(null, 0f);
