@@ -20,11 +20,12 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
     static string Hunt(PlayerRun run, string user, string cell)
     {
         string bow = run.SignInWithBow(user);
-        UnityEngine.Random.InitState(7);
         run.Type("click " + cell, "click btnSingle");
-        // The picker's buttons take clicks from its first frame on.
+        // The picker's buttons take clicks from its first frame on. The animals' moves are drawn from here on, however
+        // many frames the picker took to come.
         run.Until(() => Find("Level1"));
         run.Type("frames 1");
+        UnityEngine.Random.InitState(7);
         return bow;
     }
 
