@@ -286,12 +286,13 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         var faces = UnityEngine.Object.FindObjectsOfType<TargetBodyNew>().OrderBy(t => t.transform.position.x).ToArray();
         Assert.All(faces, f => Assert.Equal(20, f.GetDistance()));
         var game = GameController.ins;
+        // Both bows drawn, then aimed: the shot takes the aim that each holds then.
+        run.Until(() => game.GetArmBowDoublePlayer(PlayerType.FirstPlayer).IsCanShoot() && game.GetArmBowDoublePlayer(PlayerType.SecondPlayer).IsCanShoot());
         // The first player's aim as its IMU gives it (AimHandler turns CameraToLook to it while the bow runs its nine axes).
         Quaternion aim = Quaternion.LookRotation(faces[0].transform.position - game.GetBowCameraDoublePlayer(PlayerType.FirstPlayer).transform.position);
         AimHandler.ins.SetNewRotation(aim);
         CameraToLook.ins.localRotation = aim;
         CameraToLookNew.ins.localRotation2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
-        run.Until(() => game.GetArmBowDoublePlayer(PlayerType.FirstPlayer).IsCanShoot() && game.GetArmBowDoublePlayer(PlayerType.SecondPlayer).IsCanShoot());
         // The second player's device reports its rail speed as such (50 m/s), the first player's is weighed for the arrow.
         run.Type("frames 10", Archery.Shot(bow), Archery.Shot(second, 5));
         run.Until(() => game.scores[0] > 0 && game.scores[1] > 0);

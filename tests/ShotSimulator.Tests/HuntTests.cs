@@ -106,12 +106,13 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
         run.Until(() => Wolf.wolfSet.Count == 1);
         Wolf wolf = Wolf.wolfSet.Single();
         Assert.Equal((2, 5), (mode.animalCount, wolf.hp));
-        ShootAt(run, bow, () => Part(wolf, "Body"));
+        // A running wolf can leave the aim before the arrow comes (arrows are unlimited here): the body shot that meets it.
+        for (int shot = 0; shot < 3 && wolf.hp == 5; shot++) ShootAt(run, bow, () => Part(wolf, "Body"));
         Assert.Equal(2, wolf.hp);
-        ShootAt(run, bow, () => Part(wolf, "Head"));
+        for (int shot = 0; shot < 3 && !wolf.state.dead; shot++) ShootAt(run, bow, () => Part(wolf, "Head"));
         Assert.True(wolf.state.dead);
         Wolf next = Wolf.wolfSet.Single(w => !w.state.dead);
-        ShootAt(run, bow, () => Part(next, "Head"));
+        for (int shot = 0; shot < 3 && !next.state.dead; shot++) ShootAt(run, bow, () => Part(next, "Head"));
         run.Until(() => SettleView.gameObject.activeSelf);
         run.Type("frames 1");
         Assert.Null(Find("HunterGameSettleView/Fail"));

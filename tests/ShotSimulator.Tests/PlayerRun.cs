@@ -89,6 +89,8 @@ namespace ShotSimulator.Tests
             InfraredManager.InfraredCameraHelper.GetInstance().Dispose();
             InfraredDemo.infraredCameraHelper = null;
             ScreenLocate.quadUnityVectorList = new List<Vector2>();
+            GlobalData.MyDeviceMode = DeviceMode.BaShou505;
+            typeof(UserSettings).GetField("_ins", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()
