@@ -329,7 +329,7 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         GameMgr.ins.removeLockerForGamePause(a);
         EngineHost.RunFrames(120);
         Assert.NotEqual("00 : 59", mode.GetTimeStr());
-        Engine.Empty();
+        run.Type("scene Home");
         EngineHost.RunFrame();
         Assert.True(GameMgr.bShowDistance);
     }

@@ -15,20 +15,11 @@ namespace ShotSimulator.Tests
         public void EntryOpensLoginOrHomeByToken(string token, string scene)
         {
             using Engine engine = new Engine();
-            HashSet<GameObject> before = Roots().ToHashSet();
             if (token.Length > 0) PlayerPrefs.SetString("LoginToken", token);
             Scenes.Register();
             EngineHost.Start("Entry", typeof(Entry).Assembly);
             for (int i = 0; i < 300 && SceneManager.GetActiveScene().name == "Entry"; i++) EngineHost.RunFrame();
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
-            // What the boot and Home keep across scenes goes too, as when the app closes.
-            Engine.Empty();
-            foreach (GameObject root in Roots().Where(r => !before.Contains(r))) UnityEngine.Object.DestroyImmediate(root);
-        }
-
-        static IEnumerable<GameObject> Roots()
-        {
-            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.hideFlags == HideFlags.None).Select(t => t.gameObject);
         }
     }
 }

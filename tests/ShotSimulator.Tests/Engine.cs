@@ -21,13 +21,6 @@ namespace ShotSimulator.Tests
             EngineHost.PersistentDataPath = DataPath;
             if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null) Environment.SetEnvironmentVariable("GAME_SERVER_URL", NoServer);
             EngineHost.Reset();
-            Empty();
-        }
-
-        public static void Empty()
-        {
-            EngineHost.RegisterScene("Empty", () => { });
-            EngineHost.LoadScene("Empty");
         }
 
         public void Dispose()

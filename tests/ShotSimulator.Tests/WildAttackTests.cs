@@ -40,7 +40,7 @@ public class WildAttackTests : IClassFixture<GameServerFixture>
         using var run = DeviceRun.Home("wild01", bow: true);
         DeviceRun.Play(run, "LevelWildAttack", "WildAttack");
         Assert.True(KillAMonster(run, DeviceRun.Device).TotalScore > 0);
-        Engine.Empty(); // the scene unloads: the game lets go of the bow's aim
+        run.Type("scene Home"); // the scene unloads: the game lets go of the bow's aim
         run.AssertNoErrors();
     }
 

@@ -11,7 +11,7 @@
 //             name (the last segment of a Resources path), or of that whole path, carries: build adds its components. LoadScene(name) loads a scene at once.
 //             SceneManager.GetActiveScene().GetRootGameObjects() lists what is loaded.
 //   Frames:   RunFrame() runs one frame, RunFrames(n) runs n; QuitRequested turns true on Application.Quit.
-//             Reset() starts a new run, as after a quit and a new start of the player.
+//             Reset() starts a new run, as after a quit and a new start of the player, in an empty, untitled scene.
 //   Input:    for the next frame: KeyDown/KeyUp/PressKey(KeyCode), MousePosition, MouseDown/MouseUp/Click(button),
 //             ClickObject(go), TypeText(go, text) and DragObject(go, delta) click, type into or drag a UI object at once.
 //             SetAxis(name, value), SetTouch(fingerId, position) (a touch begins or moves), EndTouch(fingerId). UnityEngine.Random.InitState(seed) makes random numbers repeatable.
@@ -96,13 +96,14 @@ namespace UnityEngine
         }
 
         // Every object goes, DontDestroyOnLoad, hidden and prefab ones too, with their coroutines and timers; the loaded
-        // assets load anew, no key is held, and QuitRequested is false again.
+        // assets load anew, no key is held, QuitRequested is false again, and an empty, untitled scene is the active one.
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_All.ToArray())
             {
                 if (go.transform.parent == null) Object.DestroyImmediate(go);
             }
+            SceneManager.Reset();
             Resources.s_Loaded.Clear();
             Input.Reset();
             QuitRequested = false;

@@ -114,6 +114,17 @@ namespace UnityEngine.SceneManagement
             Raise(() => sceneLoaded?.Invoke(new Scene(handle), mode));
         }
 
+        // A new run: what is loaded or waiting to load goes, and an empty, untitled scene (named "", as Unity's editor has
+        // before a scene is opened) is the active one, which the objects made before the first load join.
+        internal static void Reset()
+        {
+            s_Pending.Clear();
+            foreach (int loaded in s_Loaded.ToArray()) Unload(loaded);
+            s_ActiveHandle = s_NextHandle++;
+            s_Names[s_ActiveHandle] = "";
+            s_Loaded.Add(s_ActiveHandle);
+        }
+
         static void Unload(int handle)
         {
             foreach (GameObject root in new Scene(handle).GetRootGameObjects()) PlayerLoop.DestroyNow(root);
