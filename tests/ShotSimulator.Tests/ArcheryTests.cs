@@ -288,13 +288,24 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         var game = GameController.ins;
         // Both bows drawn, then aimed: the shot takes the aim that each holds then.
         run.Until(() => game.GetArmBowDoublePlayer(PlayerType.FirstPlayer).IsCanShoot() && game.GetArmBowDoublePlayer(PlayerType.SecondPlayer).IsCanShoot());
-        // The first player's aim as its IMU gives it (AimHandler turns CameraToLook to it while the bow runs its nine axes).
+        // Each device held on its aim, frame by frame as its sensors report it (AimHandler turns CameraToLook to the first
+        // player's IMU rotation while the bow runs its nine axes), before and while it shoots.
         Quaternion aim = Quaternion.LookRotation(faces[0].transform.position - game.GetBowCameraDoublePlayer(PlayerType.FirstPlayer).transform.position);
-        AimHandler.ins.SetNewRotation(aim);
-        CameraToLook.ins.localRotation = aim;
-        CameraToLookNew.ins.localRotation2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
+        Quaternion aim2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
+        void Hold(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                AimHandler.ins.SetNewRotation(aim);
+                CameraToLook.ins.localRotation = aim;
+                CameraToLookNew.ins.localRotation2P = aim2P;
+                run.Type("frames 1");
+            }
+        }
+        Hold(10);
         // The second player's device reports its rail speed as such (50 m/s), the first player's is weighed for the arrow.
-        run.Type("frames 10", Archery.Shot(bow), Archery.Shot(second, 5));
+        run.Type(Archery.Shot(bow), Archery.Shot(second, 5));
+        Hold(10);
         run.Until(() => game.scores[0] > 0 && game.scores[1] > 0);
         Assert.InRange(game.scores[0], 9.8f, 10f);
         Assert.InRange(game.scores[1], 4.8f, 5f);
