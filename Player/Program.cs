@@ -14,6 +14,7 @@
 //   ble [<id>] <hex bytes>  that simulated device sends the packet (without an id, each one put in range does)
 //   scene <name>          load a scene, as the editor plays an open scene (GameDouble and WildAttackDouble, which
 //                         no code loads)
+//   where <object>        print the screen point where the object is seen (to aim the gun's infrared spot at it)
 //   show                  print the active objects with their texts, values and pictures (and a shader's vectors: the
 //                         puzzle's gap)
 //   quit
@@ -109,6 +110,9 @@ namespace Player
                     string[] save = arg.Split(' ', 2);
                     done = Say(Find(save[0]) is GameObject picture && Save(picture, save[1]), line);
                     break;
+                case "where":
+                    done = Say(Find(arg) is GameObject seen && Where(seen), line);
+                    break;
                 case "scene":
                     SceneManager.LoadScene(arg);
                     break;
@@ -165,6 +169,17 @@ namespace Player
         {
             Console.WriteLine((done ? "> done: " : "> failed: ") + line);
             return done;
+        }
+
+        // A UI object on an overlay canvas stands at its screen point; the others are seen through their canvas's or the main camera.
+        static bool Where(GameObject seen)
+        {
+            Canvas canvas = seen.GetComponentInParent<Canvas>();
+            Camera camera = canvas != null ? (canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera) : Camera.main;
+            if (canvas == null && camera == null) return false;
+            Vector2 point = RectTransformUtility.WorldToScreenPoint(camera, seen.transform.position);
+            Console.WriteLine($"> {seen.name} at {point.x:0} {point.y:0}");
+            return true;
         }
 
         // An active object by name, or by a path of names from a root or from any object on the way down.

@@ -54,7 +54,9 @@ namespace Player
             // A duck: a look (armature) per duck type, then the arrow that sticks in a shot duck.
             EngineHost.RegisterPrefab("DuckHunter/Prefabs/Duck", go =>
             {
-                go.AddComponent<RectTransform>();
+                // A duck's place is measured from the bottom left of the duck box, where it rises and falls.
+                RectTransform duck = go.AddComponent<RectTransform>();
+                duck.anchorMin = duck.anchorMax = Vector2.zero;
                 for (int i = 1; i <= 3; i++)
                 {
                     Child(go, "Look" + i).AddComponent<UnityArmatureComponent>();

@@ -65,6 +65,9 @@ public class DuckHunterTests : IClassFixture<GameServerFixture>
         Aim(GameObject.Find("duckForGameStart").transform.position);
         DeviceRun.Shoot(run);
         Duck duck = NextDuck(run);
+        // The duck rises from the bottom of the screen, where the gun's spot can reach it.
+        Assert.InRange(duck.transform.position.x, 0, EngineHost.ScreenWidth);
+        Assert.InRange(duck.transform.position.y, 0, EngineHost.ScreenHeight / 2);
         Aim(duck.transform.position);
         DeviceRun.Shoot(run);
         Assert.True(duck.dead);

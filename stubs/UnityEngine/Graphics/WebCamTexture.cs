@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's WebCamTexture (UnityEngine): a camera that plays the image files (PNG, JPG, BMP...) of the
 // folder named by the environment variable UNITY_WEBCAM_FOLDER, in file name order, looping. It is the one device, named
-// after the folder. While playing, each frame of the engine brings the next picture; its size is the picture's size.
+// after the folder. While playing, each frame of the engine brings the next picture; its size is the picture's size. A
+// picture file written anew while the camera plays is read again, as a camera sees the scene in front of it change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +10,7 @@ namespace UnityEngine
 {
     public sealed class WebCamTexture : Texture
     {
-        private static readonly Dictionary<string, Texture2D> s_Frames = new Dictionary<string, Texture2D>();
+        private static readonly Dictionary<string, (DateTime, Texture2D)> s_Frames = new Dictionary<string, (DateTime, Texture2D)>();
 
         private int m_StartFrame;
         private readonly List<string> m_Files = new List<string>();
@@ -103,16 +104,17 @@ namespace UnityEngine
 
         private static Texture2D LoadFrame(string file)
         {
-            if (!s_Frames.TryGetValue(file, out Texture2D frame))
+            DateTime written = File.GetLastWriteTimeUtc(file);
+            if (!s_Frames.TryGetValue(file, out (DateTime written, Texture2D frame) loaded) || loaded.written != written)
             {
-                frame = new Texture2D(0, 0);
-                if (!frame.LoadImage(File.ReadAllBytes(file)))
+                loaded = (written, new Texture2D(0, 0));
+                if (!loaded.frame.LoadImage(File.ReadAllBytes(file)))
                 {
-                    frame = null;
+                    loaded.frame = null;
                 }
-                s_Frames[file] = frame;
+                s_Frames[file] = loaded;
             }
-            return frame;
+            return loaded.frame;
         }
 
         public override int width
