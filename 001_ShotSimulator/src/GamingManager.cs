@@ -119,6 +119,7 @@ public class GamingManager : MonoBehaviour
 
     void Awake()
     {
+        _otherGamesGravity = Physics.gravity;
         audioManager = this.gameObject.GetComponent<AudioManager>();
         bowManager = this.gameObject.GetComponent<ValsaNiaManager>();
         // Integer division of the screen size, so on odd widths the midpoint is rounded down.
@@ -149,7 +150,8 @@ public class GamingManager : MonoBehaviour
         Resume_btn.gameObject.SetActive(false);
         ShowGamingUI(false);
 
-        // Sets the global gravity for every rigidbody in the scene, not only the fruit.
+        // Sets the global gravity for every rigidbody in the scene, not only the fruit; the other games' gravity comes
+        // back in OnDestroy.
         Physics.gravity = new Vector3(0, -9.8f * GravityMultiplier, 0);
         // Start playback 3000 samples into the clip.
         BowFireAudio.timeSamples = 3000;
@@ -170,8 +172,11 @@ public class GamingManager : MonoBehaviour
         userGameAnalyse1 = UserGameAnalyse1.CreateWhenGameStartAndReturn(15);
     }
 
+    Vector3 _otherGamesGravity;
+
     void OnDestroy()
     {
+        Physics.gravity = _otherGamesGravity;
         if (ShootCheck.ins)
         {
             // Must mirror the subscriptions in Start so that the singletons do not keep calling a

@@ -58,7 +58,6 @@ namespace ShotSimulator.Tests
             engine.Dispose();
             UnityEngine.Object.DestroyImmediate(devices);
             GlobalData.MyDeviceMode = DeviceMode.BaShou505;
-            Physics.gravity = new Vector3(0, -9.81f, 0); // FruitMaster's is 2.5 times as strong
             InfraredDemo.infraredCameraHelper = null;
             UserPlayer.ins = null;
         }

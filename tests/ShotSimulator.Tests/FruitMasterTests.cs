@@ -18,7 +18,8 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
             .Invoke(UnityEngine.Object.FindObjectOfType<GamingManager>(), new object[] { at, at });
     }
 
-    // From Home: a shot leaves the start panel, the cannon fires a fruit, and a shot at it splits it and scores.
+    // From Home: a shot leaves the start panel, the cannon fires a fruit, and a shot at it splits it and scores; the
+    // stronger gravity of the fruit game ends with it.
     [Fact]
     public void AFruitShotByTheGunSplitsAndScores()
     {
@@ -32,6 +33,10 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         DeviceRun.Shoot(run);
         Assert.False(fruit);
         Assert.Equal("Scores : 10", ScoreText.text);
+        // Home again, the other games' arrows fall as before.
+        run.Type("click Exit_btn", "click GameResultView(Clone)/back");
+        run.Until(() => PlayerRun.Scene == "Home");
+        Assert.Equal(-9.81f, Physics.gravity.y);
         run.AssertNoErrors();
     }
 

@@ -96,7 +96,8 @@ namespace UnityEngine
         }
 
         // Every object goes, DontDestroyOnLoad, hidden and prefab ones too, with their coroutines and timers; the loaded
-        // assets load anew, no key is held, QuitRequested is false again, and an empty, untitled scene is the active one.
+        // assets load anew, no key is held, gravity is the project's again, QuitRequested is false again, and an empty,
+        // untitled scene is the active one.
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_All.ToArray())
@@ -106,6 +107,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Resources.s_Loaded.Clear();
             Input.Reset();
+            Physics.gravity = Physics.DefaultGravity;
             QuitRequested = false;
         }
 

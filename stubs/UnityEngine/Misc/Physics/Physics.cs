@@ -14,7 +14,10 @@ namespace UnityEngine
         private const int DefaultRaycastLayers = ~(1 << 2);
         private const int AllLayers = ~0;
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        // The project's setting, which a new run of the player starts with (EngineHost.Reset); a game may change it.
+        internal static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
+
+        public static Vector3 gravity { get; set; } = DefaultGravity;
 
         private static Collider[] s_Colliders = new Collider[0];
         private static int s_SyncedFrame = -1;
