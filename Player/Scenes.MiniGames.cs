@@ -180,6 +180,7 @@ namespace Player
                 Set(manager, "Cam", camera);
                 Set(manager, "FruitPrefab", Resources.Load<GameObject>("FruitBehavior"));
                 Set(manager, "BulletPrefab", Resources.Load<GameObject>("ArrowBehavior"));
+                Set(manager, "ArrowPrefab", Resources.Load<GameObject>("ArrowBehavior"));
                 Set(manager, "hitLayers", (LayerMask)~0);
                 foreach (string button in new[] { "Resume_btn", "Pause_btn", "Exit_btn" })
                 {

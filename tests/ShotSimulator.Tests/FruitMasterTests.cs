@@ -40,6 +40,19 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
+    // With a bow, a shot leaves the start panel and the next looses an arrow (the bow's own prefab).
+    [Fact]
+    public void ABowLoosesAnArrow()
+    {
+        using var run = DeviceRun.Home("fruit03", bow: true);
+        DeviceRun.Play(run, "FruitExpert", "FruitMaster");
+        DeviceRun.Shoot(run);
+        run.Type("frames 70");
+        DeviceRun.Shoot(run);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<ArrowBehavior>());
+        run.AssertNoErrors();
+    }
+
     static BulletManager Magazine => (BulletManager)Build.Get(UnityEngine.Object.FindObjectOfType<GamingManager>(), "bulletManager");
 
     // The gun's magazine runs out after 15 shots: a shot is then dropped and a tip says so, until the magazine is changed
