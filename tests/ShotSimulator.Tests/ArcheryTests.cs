@@ -92,10 +92,9 @@ static class Archery
 
     public static T Text<T>(string path) where T : Component => Find(path).GetComponent<T>();
 
-    /// <summary>UserSettings as a fresh install has them (its cached instance dropped), and no game picked.</summary>
+    /// <summary>No game picked (UserSettings as a fresh install has them comes with each PlayerRun).</summary>
     public static void Reset()
     {
-        typeof(UserSettings).GetField("_ins", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         GlobalData.pkMatchType = GlobalDataTemp.pkMatchType = PKMatchType.None;
         ChallengeGameMode.enterNextLevel = null;
         GameMgr.gameType = 0;
@@ -288,24 +287,13 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         var game = GameController.ins;
         // Both bows drawn, then aimed: the shot takes the aim that each holds then.
         run.Until(() => game.GetArmBowDoublePlayer(PlayerType.FirstPlayer).IsCanShoot() && game.GetArmBowDoublePlayer(PlayerType.SecondPlayer).IsCanShoot());
-        // Each device held on its aim, frame by frame as its sensors report it (AimHandler turns CameraToLook to the first
-        // player's IMU rotation while the bow runs its nine axes), before and while it shoots.
+        // The first player's aim as its IMU gives it (AimHandler turns CameraToLook to it while the bow runs its nine axes).
         Quaternion aim = Quaternion.LookRotation(faces[0].transform.position - game.GetBowCameraDoublePlayer(PlayerType.FirstPlayer).transform.position);
-        Quaternion aim2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
-        void Hold(int frames)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                AimHandler.ins.SetNewRotation(aim);
-                CameraToLook.ins.localRotation = aim;
-                CameraToLookNew.ins.localRotation2P = aim2P;
-                run.Type("frames 1");
-            }
-        }
-        Hold(10);
+        AimHandler.ins.SetNewRotation(aim);
+        CameraToLook.ins.localRotation = aim;
+        CameraToLookNew.ins.localRotation2P = Quaternion.LookRotation(faces[1].transform.position + new Vector3(0, 0.3f, 0) - game.GetBowCameraDoublePlayer(PlayerType.SecondPlayer).transform.position);
         // The second player's device reports its rail speed as such (50 m/s), the first player's is weighed for the arrow.
-        run.Type(Archery.Shot(bow), Archery.Shot(second, 5));
-        Hold(10);
+        run.Type("frames 10", Archery.Shot(bow), Archery.Shot(second, 5));
         run.Until(() => game.scores[0] > 0 && game.scores[1] > 0);
         Assert.InRange(game.scores[0], 9.8f, 10f);
         Assert.InRange(game.scores[1], 4.8f, 5f);
