@@ -150,10 +150,16 @@ namespace Player
             }
         }
 
+        // The fruits: five normal ones, whose post-split materials, splashes and stains are lists in their order, then the
+        // bomb and the three bonus fruits, each with its splash and (all but the bomb) its stain.
+        static readonly string[] s_NormalFruits = { "Apple", "Orange", "Pear", "Peach", "Lemon" };
+        static readonly string[] s_SpecialFruits = { "Bomb", "FrozenBanana", "ComboPomegranate", "RainbowApple" };
+
         // Fruit Master: the game camera is the main camera at the origin looking down +z, which frosts over; the cannon
         // is far ahead, and its model's firing animation (while "Shot" is set) fires the cannon halfway and ends the shot. The "GameManager" object (ArrowBehavior finds it by that name) holds the game, its sounds and
         // fruit lists, the start and game-over panels, and the bow's aim, which turns the CameraToLook; a gun's magazine
-        // shows a bullet a round. The fruit, the bullet and the fruit mesh are prefabs that the scene refers to.
+        // shows a bullet a round. The fruit, the bullet, the fruit meshes, the hit texts and the rainbow apple's bubble are
+        // prefabs that the scene refers to.
         static void RegisterFruitMaster()
         {
             EngineHost.RegisterScene("FruitMaster", () =>
@@ -170,13 +176,24 @@ namespace Player
                     Set(sounds, pool, new[] { Resources.Load<AudioClip>("Audios/" + pool) });
                 }
                 FruitTypeList fruits = root.AddComponent<FruitTypeList>();
-                GameObject apple = Resources.Load<GameObject>("Fruits/Apple");
-                Set(fruits, "NormalList", new List<GameObject> { apple });
-                Set(fruits, "FruitPostSplitMats", new List<Material> { Resources.Load<Material>("Fruits/Flesh") });
-                Set(fruits, "Splashes", new List<GameObject> { Resources.Load<GameObject>("Fruits/Splash") });
-                Set(fruits, "StainList", new List<Sprite> { Resources.Load<Sprite>("Fruits/Stain") });
-                Set(fruits, "Bomb", apple);
+                Set(fruits, "NormalList", s_NormalFruits.Select(n => Resources.Load<GameObject>("Fruits/" + n)).ToList());
+                Set(fruits, "FruitPostSplitMats", s_NormalFruits.Select(n => Resources.Load<Material>("Fruits/" + n + "Flesh")).ToList());
+                Set(fruits, "Splashes", s_NormalFruits.Select(n => Resources.Load<GameObject>("Fruits/" + n + "Splash")).ToList());
+                Set(fruits, "StainList", s_NormalFruits.Select(n => Resources.Load<Sprite>("Fruits/" + n + "Stain")).ToList());
+                foreach (string special in s_SpecialFruits)
+                {
+                    Set(fruits, special, Resources.Load<GameObject>("Fruits/" + special));
+                    Set(fruits, special + "Splash", Resources.Load<GameObject>("Fruits/" + special + "Splash"));
+                    if (special != "Bomb")
+                    {
+                        Set(fruits, special + "Stain", Resources.Load<Sprite>("Fruits/" + special + "Stain"));
+                    }
+                }
                 GamingManager manager = root.AddComponent<GamingManager>();
+                Set(manager, "ComboTextPrefab", Resources.Load<GameObject>("ComboTextBehavior"));
+                Set(manager, "CriticalTextPrefab", Resources.Load<GameObject>("CriticalTextBehavior"));
+                Set(manager, "AddLifeTextPrefab", Resources.Load<GameObject>("AddLifeTextScript"));
+                Set(manager, "FullscreenClearBubble", Resources.Load<GameObject>("FullscreenClearBubbleBehavior"));
                 Set(manager, "Cam", camera);
                 Set(manager, "FruitPrefab", Resources.Load<GameObject>("FruitBehavior"));
                 Set(manager, "BulletPrefab", Resources.Load<GameObject>("ArrowBehavior"));
@@ -210,8 +227,24 @@ namespace Player
                 go.AddComponent<RectTransform>();
                 Child(go, "Image").AddComponent<Image>().gameObject.AddComponent<BulletNullTip>();
             });
-            EngineHost.RegisterPrefab("Fruits/Apple", go => Child(go, "Flesh").AddComponent<MeshRenderer>().gameObject.tag = "ShatterIncluded");
-            EngineHost.RegisterPrefab("FruitBehavior", go => go.AddComponent<SphereCollider>().radius = 1f);
+            foreach (string fruit in s_NormalFruits.Concat(s_SpecialFruits))
+            {
+                EngineHost.RegisterPrefab("Fruits/" + fruit, go => Child(go, "Flesh").AddComponent<MeshRenderer>().gameObject.tag = "ShatterIncluded");
+            }
+            // The fruit, with the ice it is frosted with (a part with or without a texture of its own).
+            EngineHost.RegisterPrefab("FruitBehavior", go =>
+            {
+                go.AddComponent<SphereCollider>().radius = 1f;
+                go.GetComponent<FruitBehavior>().IceMat_Tex = Resources.Load<Material>("Fruits/Ice");
+                go.GetComponent<FruitBehavior>().IceMat_NoTex = Resources.Load<Material>("Fruits/IceTinted");
+            });
+            // The hit texts (a critical hit, a combo, a life won back, with its heart) are UI texts shown under the game's UI.
+            foreach (string text in new[] { "CriticalTextBehavior", "ComboTextBehavior", "AddLifeTextScript" })
+            {
+                EngineHost.RegisterPrefab(text, go => go.AddComponent<TMPro.TextMeshProUGUI>());
+            }
+            // The rainbow apple's bubble: a trigger sphere that grows over the field, splitting each fruit it meets.
+            EngineHost.RegisterPrefab("FullscreenClearBubbleBehavior", go => go.AddComponent<SphereCollider>().isTrigger = true);
             EngineHost.RegisterPrefab("ArrowBehavior", go => go.AddComponent<Rigidbody>());
         }
 

@@ -53,6 +53,62 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
+    static FruitBehavior Fruit(FruitType type) => UnityEngine.Object.FindObjectsOfType<FruitBehavior>().FirstOrDefault(f => f.GetFruitType() == type);
+
+    static GamingManager Game => UnityEngine.Object.FindObjectOfType<GamingManager>();
+
+    // A gun's shot at the next fruit of that type out of the cannon.
+    static void ShootAt(PlayerRun run, FruitType type)
+    {
+        run.Until(() => Fruit(type));
+        run.Type("frames 20");
+        AimAt(Fruit(type));
+        DeviceRun.Shoot(run);
+    }
+
+    // From Home with a gun, through the five set waves: a critical hit says so, two hits in a row show the combo, a fruit
+    // let through costs a life and the hundredth point brings it back; the frozen banana slows the game under frost
+    // for five seconds, and the rainbow apple's bubble splits the fruits in flight. The result view counts every shot.
+    [Fact]
+    public void TheBonusFruitsFreezeAndClearTheFieldAndEachHitShowsItsText()
+    {
+        using var run = DeviceRun.Home("fruit04");
+        DeviceRun.Play(run, "FruitExpert", "FruitMaster");
+        DeviceRun.Shoot(run);
+        ShootAt(run, FruitType.Normal);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CriticalTextBehavior>());
+        ShootAt(run, FruitType.Normal);
+        Assert.Equal("Combo × 2", UnityEngine.Object.FindObjectOfType<ComboTextBehavior>().GetComponent<TMPro.TextMeshProUGUI>().text);
+        ShootAt(run, FruitType.Bomb);
+        // Wave three: the first fruit goes by.
+        run.Until(() => Fruit(FruitType.Normal));
+        var missed = Fruit(FruitType.Normal);
+        run.Until(() => !missed);
+        Assert.True(((Image)Build.Get(Game, "Life_0_img")).gameObject.activeSelf);
+        ShootAt(run, FruitType.Normal);
+        // Wave four: the banana, shot while the last fruit is in flight, frosts it and slows the game for five seconds.
+        ShootAt(run, FruitType.Normal);
+        ShootAt(run, FruitType.Normal);
+        ShootAt(run, FruitType.FrozenBanana);
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.True(Camera.main.GetComponent<FrostEffect>().FrostAmount > 0);
+        ShootAt(run, FruitType.Normal);
+        run.Type("frames 300");
+        Assert.Equal(1f, Time.timeScale);
+        // Wave five: the hundredth point brings the life back; the apple's bubble splits the two fruits in flight.
+        ShootAt(run, FruitType.Normal);
+        ShootAt(run, FruitType.Normal);
+        Assert.Equal("Scores : 100", ScoreText.text);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AddLifeTextScript>());
+        Assert.False(((Image)Build.Get(Game, "Life_0_img")).gameObject.activeSelf);
+        ShootAt(run, FruitType.RainbowApple);
+        run.Until(() => !Fruit(FruitType.Normal));
+        Assert.Equal("Scores : 120", ScoreText.text);
+        run.Type("click Exit_btn");
+        Assert.Equal("11", Player.Program.Find("GameResultView(Clone)/shootCount").GetComponent<Text>().text);
+        run.AssertNoErrors();
+    }
+
     static BulletManager Magazine => (BulletManager)Build.Get(UnityEngine.Object.FindObjectOfType<GamingManager>(), "bulletManager");
 
     // The gun's magazine runs out after 15 shots: a shot is then dropped and a tip says so, until the magazine is changed
