@@ -135,8 +135,8 @@ public class CannonController : MonoBehaviour
         {
             audioSource.Play();    // playing the sound
         }
-        // Throws if nothing subscribed to OnCannonFire.
-        this.OnCannonFire.Invoke();
+        // Nothing is subscribed once the game has ended, while the firing animation plays on.
+        this.OnCannonFire?.Invoke();
     }
 
     public bool IsFireAnimating()

@@ -68,7 +68,8 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
 
     // From Home with a gun, through the five set waves: a critical hit says so, two hits in a row show the combo, a fruit
     // let through costs a life and the hundredth point brings it back; the frozen banana slows the game under frost
-    // for five seconds, and the rainbow apple's bubble splits the fruits in flight. The result view counts every shot.
+    // for five seconds, and the rainbow apple's bubble splits the fruits in flight. Left while the cannon fires, the
+    // result view counts every shot.
     [Fact]
     public void TheBonusFruitsFreezeAndClearTheFieldAndEachHitShowsItsText()
     {
@@ -104,7 +105,9 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         ShootAt(run, FruitType.RainbowApple);
         run.Until(() => !Fruit(FruitType.Normal));
         Assert.Equal("Scores : 120", ScoreText.text);
-        run.Type("click Exit_btn");
+        // The next wave: left while the cannon fires its second fruit.
+        run.Until(() => Fruit(FruitType.Normal) || Fruit(FruitType.Bomb));
+        run.Type("frames 40", "click Exit_btn", "frames 40");
         Assert.Equal("11", Player.Program.Find("GameResultView(Clone)/shootCount").GetComponent<Text>().text);
         run.AssertNoErrors();
     }
