@@ -85,6 +85,18 @@ namespace Player
                 Child(go, "FriendSelectView/FrameBox/BtnClose").AddComponent<Button>().onClick.AddListener(view.btnEvent_CloseFriendSelectView);
                 Button(view, "back", view.Back);
             });
+            // Another player's PK invite over any scene: the inviter's avatar and name, the game, and yes and no (the notice
+            // wires them itself).
+            EngineHost.RegisterPrefab("PKInviteNotice", go =>
+            {
+                go.AddComponent<RectTransform>();
+                GameObject item = Child(go, "Item");
+                Child(item, "BtnYes").AddComponent<Button>();
+                Child(item, "BtnNo").AddComponent<Button>();
+                Child(item, "Avatar/Sprite").AddComponent<Image>();
+                Child(item, "Name").AddComponent<Text>();
+                Child(item, "Tip").AddComponent<Text>();
+            });
             // The start menu's entries: the hunt picker, the time-limit game and a local PK ("Item (1)" is where the
             // new-user guide points).
             EngineHost.RegisterPrefab("GameStartView", go =>

@@ -144,7 +144,11 @@ sealed class Opponent : IDisposable
 /// <summary>Scene Game (the time-limit game and local or online PK, built by GameMgr) and the split screen of GameDouble.</summary>
 public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
 {
-    public void Dispose() => Archery.Reset();
+    public void Dispose()
+    {
+        Archery.Reset();
+        AccountTests.EndOpenSessions();
+    }
 
     // From Home's first cell, alone: the rules, the distance picker, an arrow scored by its distance from the centre,
     // and at the end of the clock the settle view with the score kept as the best at that distance; home shows the
@@ -269,6 +273,36 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         run.Type("click BtnHome", "click GameResultView(Clone)/back");
         run.Until(() => PlayerRun.Scene == "Home");
         run.Type("frames 60");
+        run.AssertNoErrors();
+    }
+
+    // A friend's PK invite from the match view's friend tab reaches this player as a notice with the friend's name and
+    // the game. Refused, it closes the friend's matching view; the next one, accepted, takes both into the game.
+    [Fact]
+    public void FriendPK_TheInviteIsRefusedThenAccepted_BothEnterTheGame()
+    {
+        using var run = new PlayerRun();
+        UserPlayer inviter = HomeTests.Other("inviter01");
+        int inviterId = LoginMgr.myUserInfo.id;
+        run.SignIn("invitee01");
+        int me = LoginMgr.myUserInfo.id;
+        inviter.call("friendComp.requestAddFriend", me);
+        run.Until(() => Find("friendBarTipBottom"));
+        run.Type("click IconFriend");
+        run.Until(() => Find($"{inviterId}/BtnAgree"));
+        run.Type($"click {inviterId}/BtnAgree", "click SocialView(Clone)/BtnBack");
+        using var friend = new Opponent("inviter01", "BluetoothLE#Friend-F0F1F2F3F4F5", "click OlynpicArchery\nclick btnNetworkPK\nclick friendObj\n"
+            + $"click Player2/MatchHeadBG\nframes 60\nclick {me}/BtnPK\nclick btnMatchObj\nframes 600\nclick PKMatchingView(Clone)/btnBack\nclick btnMatchObj\nframes 1200\n");
+        run.Until(() => Find("PKInviteNotice(Clone)"), 60);
+        Assert.Equal("inviter01", Archery.Text<UnityEngine.UI.Text>("Item/Name").text);
+        Assert.EndsWith(TextAutoLanguage2.GetTextByKey("tip_pk_gametype_1"), Archery.Text<UnityEngine.UI.Text>("Item/Tip").text);
+        run.Type("click Item/BtnNo");
+        run.Until(() => friend.Said("> failed: click PKMatchingView(Clone)/btnBack"), 60);
+        run.Until(() => Find("PKInviteNotice(Clone)"), 60);
+        run.Type("click Item/BtnYes");
+        run.Until(() => PlayerRun.Scene == "Game" && ((PKGameMode_OnlinePK)GameMgr.ins.gameMode).IsMyPlayerInited());
+        run.Type("frames 1");
+        Assert.Equal(("inviter01", "invitee01"), (Archery.Text<UnityEngine.UI.Text>("name1P").text, Archery.Text<UnityEngine.UI.Text>("name2P").text));
         run.AssertNoErrors();
     }
 

@@ -20,7 +20,7 @@ public class HomeTests : IClassFixture<GameServerFixture>, IDisposable
 
     static string Text(string path) => Find(path).GetComponent<Text>().text;
 
-    static UserPlayer Other(string user)
+    internal static UserPlayer Other(string user)
     {
         Register(user);
         UserPlayer other = Session(Token(user));
