@@ -3,7 +3,8 @@
 // [RuntimeInitializeOnLoadMethod] methods around loading scene Entry, and runs frames. Between frames it reads
 // typed commands on standard input, one a line (the end of the input quits):
 //   frames N              run N frames, 1/60 s of real time each (an empty line runs one)
-//   click <object>        click a UI object: its name, or a path of names (LoginView/Login)
+//   click <object>        click a UI object: its name, or a path of names (LoginView/Login); "#N" after it takes the
+//                         Nth of several (m_ItemButton#2, the second drill of the list)
 //   type <object> <text>  type the text into an input field
 //   key <KeyCode>         press a key (down for a frame, then up)
 //   drag <object> <dx> <dy>  drag a UI object by that many pixels (press, move, release)
@@ -28,6 +29,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -182,12 +184,15 @@ namespace Player
             return true;
         }
 
-        // An active object by name, or by a path of names from a root or from any object on the way down.
+        // An active object by name, or by a path of names from a root or from any object on the way down; "#N" after it
+        // takes the Nth of those, in the order they were made (a list's items in the list's order).
         public static GameObject Find(string path)
         {
-            string[] names = path.Split('/', 2);
+            Match nth = Regex.Match(path, @"^(.+)#(\d+)$");
+            string[] names = (nth.Success ? nth.Groups[1].Value : path).Split('/', 2);
             Transform found = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .Select(t => t.name != names[0] ? null : names.Length == 1 ? t : t.Find(names[1])).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy);
+                .Select(t => t.name != names[0] ? null : names.Length == 1 ? t : t.Find(names[1])).Where(t => t != null && t.gameObject.activeInHierarchy)
+                .ElementAtOrDefault(nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0);
             return found == null ? null : found.gameObject;
         }
 

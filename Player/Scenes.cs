@@ -10,6 +10,7 @@ using ProjectBase.UI;
 using ShotSimulator.Target;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 
 namespace Player
@@ -56,6 +57,9 @@ namespace Player
             EngineHost.RegisterPrefab("SphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SmallSphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SpiderObj", go => Child(go, "Spider"));
+            // A drill in the list: its name from the string table, a button and its icon.
+            EngineHost.RegisterPrefab("TrainTaskItem", go =>
+                go.GetComponent<ShotSimulator.UI.TrainTaskItem>().m_Localize = Child(go, "NameText").AddComponent<Text>().gameObject.AddComponent<LocalizeStringEvent>());
             // A metric's row on the settlement screen: its name from the string table and its value.
             EngineHost.RegisterPrefab("MetricsItem", go =>
             {
