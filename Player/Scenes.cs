@@ -9,6 +9,7 @@ using System.Reflection;
 using ProjectBase.UI;
 using ShotSimulator.Target;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization.Components;
 using UnityEngine.UI;
@@ -57,6 +58,18 @@ namespace Player
             EngineHost.RegisterPrefab("SphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SmallSphereTarget", SphereTarget);
             EngineHost.RegisterPrefab("SpiderObj", go => Child(go, "Spider"));
+            // The roaming humanoid of EnemyTide walks with an agent; Mozambique's asks for two body hits, then the head, and
+            // a part counts once, so it has two body parts, in the order asked.
+            EngineHost.RegisterPrefab("AIHumanoidShotTarget", go =>
+            {
+                go.AddComponent<NavMeshAgent>();
+                Humanoid(go, ("Body", HumanoidPartType.Body, 1.1f, 0.3f), ("Head", HumanoidPartType.Head, 1.65f, 0.15f));
+            });
+            EngineHost.RegisterPrefab("MozambiqueHumanoidShotTarget", go =>
+            {
+                go.GetComponent<MozambiqueHumanoidShotTarget>().m_NeedOrder.AddRange(new[] { HumanoidPartType.Body, HumanoidPartType.Body, HumanoidPartType.Head });
+                Humanoid(go, ("Chest", HumanoidPartType.Body, 1.3f, 0.2f), ("Belly", HumanoidPartType.Body, 0.9f, 0.2f), ("Head", HumanoidPartType.Head, 1.65f, 0.15f));
+            });
             // A drill in the list: its name from the string table, a button and its icon.
             EngineHost.RegisterPrefab("TrainTaskItem", go =>
                 go.GetComponent<ShotSimulator.UI.TrainTaskItem>().m_Localize = Child(go, "NameText").AddComponent<Text>().gameObject.AddComponent<LocalizeStringEvent>());
@@ -122,10 +135,12 @@ namespace Player
             Child(parent.gameObject, name).AddComponent<Button>().onClick.AddListener(onClick);
         }
 
-        // A reference the scene file holds in a private serialized field.
+        // A reference the scene file holds in a private serialized field, the class's own or a base class's.
         static T Set<T>(Component owner, string field, T value)
         {
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+            FieldInfo info = null;
+            for (Type type = owner.GetType(); info == null; type = type.BaseType) info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            info.SetValue(owner, value);
             return value;
         }
 
@@ -145,6 +160,33 @@ namespace Player
         static List<Toggle> Colours(GameObject go)
         {
             return Enumerable.Range(0, 4).Select(i => Child(go, "TargetColor" + i).AddComponent<Toggle>()).ToList();
+        }
+
+        // A humanoid on its feet: its hit parts (spheres one above the other on the shot layer, each with its type), a
+        // health bar over its head on a canvas that faces the camera, and the pieces it breaks into, hidden till then.
+        static void Humanoid(GameObject go, params (string name, HumanoidPartType type, float y, float radius)[] parts)
+        {
+            HumanoidShotTarget target = go.GetComponent<HumanoidShotTarget>();
+            List<HumanoidPartShotTarget> hitParts = new List<HumanoidPartShotTarget>();
+            foreach ((string name, HumanoidPartType type, float y, float radius) in parts)
+            {
+                GameObject part = Child(go, name);
+                part.transform.localPosition = new Vector3(0, y, 0);
+                part.AddComponent<SphereCollider>().radius = radius;
+                part.layer = LayerMask.NameToLayer("ShotTarget");
+                hitParts.Add(part.AddComponent<HumanoidPartShotTarget>());
+                Set(hitParts[^1], "m_HumanoidPartType", type);
+            }
+            Set(target, "m_HumanoidParts", hitParts);
+            GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
+            canvas.transform.SetParent(go.transform, false);
+            canvas.transform.localPosition = new Vector3(0, 2.1f, 0);
+            Set(target, "m_Canvas", canvas.AddComponent<Canvas>()).renderMode = RenderMode.WorldSpace;
+            Slider bar = Set(target, "healthBar", Child(canvas, "HealthBar").AddComponent<Slider>());
+            target.healthBarImage = Child(bar.gameObject, "Fill").AddComponent<Image>();
+            GameObject fragment = Child(go, "BrokenFragment", false);
+            for (int i = 0; i < 4; i++) Child(fragment, "Piece" + i);
+            Set(target, "brokenFragment", fragment);
         }
 
         // A sphere of diameter 1 on layer ShotTarget, which the drills' raycasts look for.

@@ -170,6 +170,62 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.Equal(count, labels.Count(l => l.StartsWith("<color=")));
     }
 
+    // The Reaction list names its drills (in Japanese on a new install), each chosen by its place. EnemyTide: a
+    // body hit takes a health, a head hit fells the humanoid, a kill. Mozambique: a head first doesn't count, body, body,
+    // head do and the target breaks, a kill in the asked order. Each settles with a score and the precision a miss lowered.
+    [Fact]
+    public void HumanoidDrillsChosenFromTheListScoreHitsOnTheirParts()
+    {
+        using var run = new PlayerRun();
+        run.SignIn("sim03");
+        run.Type("click Gun", "click ShotSimulator");
+        run.Until(() => PlayerRun.Scene == "ShotSimulatorScene" && Player.Program.Find("m_ItemButton"));
+        var loader = TrainTaskLoader.GetInstance();
+        BaseTrainHandle Play(int place)
+        {
+            run.Type($"click m_ItemButton#{place}", "click startButton");
+            run.Until(() => loader.CurTrainHandle?.IsRunning ?? false);
+            return loader.CurTrainHandle;
+        }
+        BaseTrainHandle Settle(BaseTrainHandle handle)
+        {
+            run.Until(() => handle.IsComplete && Player.Program.Find("rankViewContent/SettlementRankingItem(Clone)"), 120);
+            Assert.True(Metric(handle, MetricsType.Score) > 0);
+            Assert.Equal(1, Metric(handle, MetricsType.KillTotal));
+            return handle;
+        }
+
+        run.Type("set reactionToggle true");
+        Assert.Equal(new[] { "エネミータイド", "グリッドショット", "モザンビーク" }, Enumerable.Range(1, 3).Select(i => Player.Program.Find("NameText#" + i).GetComponent<UnityEngine.UI.Text>().text));
+        var handle = Play(1);
+        Assert.IsType<EnemyTideShotTrainHandle>(handle);
+        var humanoid = UnityEngine.Object.FindObjectOfType<AIHumanoidShotTarget>();
+        Shoot(humanoid.transform.Find("Body").position);
+        Assert.Equal(2, humanoid.Health);
+        Shoot(null);
+        Shoot(humanoid.transform.Find("Head").position);
+        Assert.False(humanoid);
+        Assert.Equal(0.67, Metric(Settle(handle), MetricsType.Precision));
+        Assert.Equal(1, Metric(handle, MetricsType.Headshots));
+
+        run.Type("click TrainSettlementUIView(Clone)/backButton");
+        handle = Play(3);
+        var target = UnityEngine.Object.FindObjectOfType<MozambiqueHumanoidShotTarget>();
+        var fragment = target.brokenFragment;
+        Shoot(target.transform.Find("Head").position);
+        Assert.Equal(3, target.Health);
+        Shoot(null);
+        Shoot(target.transform.Find("Chest").position);
+        Shoot(target.transform.Find("Belly").position);
+        Assert.Equal(1, target.Health);
+        Shoot(target.transform.Find("Head").position);
+        Assert.False(target);
+        Assert.True(fragment.activeInHierarchy && fragment.transform.parent == null);  // its pieces thrown out
+        Assert.Equal(0.8, Metric(Settle(handle), MetricsType.Precision));
+        Assert.Equal(1, Metric(handle, MetricsType.VisualMemory));
+        run.AssertNoErrors();
+    }
+
     [Fact]
     public void ReloadDrillSpendsTheMagazineAndTimesTheReload()
     {

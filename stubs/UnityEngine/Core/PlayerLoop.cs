@@ -178,10 +178,12 @@ namespace UnityEngine
             foreach (Transform child in go.m_Transform.m_Children.ToArray()) Disable(child.gameObject);
         }
 
+        // The Transform goes last, as in Unity: an OnDestroy still finds its object in the hierarchy, and may take a child out.
         static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c);
+            foreach (Component c in go.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
             foreach (Transform child in go.m_Transform.m_Children.ToArray()) DestroyTree(child.gameObject);
+            DestroyComponent(go.m_Transform);
             go.m_Destroyed = true;
             GameObject.s_All.Remove(go);
         }

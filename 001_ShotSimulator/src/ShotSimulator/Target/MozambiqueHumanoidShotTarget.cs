@@ -49,7 +49,7 @@ namespace ShotSimulator.Target{
                 }
 
                 part.SetColor(Color.red);
-                m_NeedOrder.Add(part.PartType);
+                m_CauseHumanoidPartReduceHPOrder.Add(part.PartType);
                 // currentHitIndex keeps the position of the last accepted hit, and
                 // next_MozambiqueIndex the one expected next.
                 currentHitIndex = next_MozambiqueIndex;
