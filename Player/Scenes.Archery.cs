@@ -25,6 +25,28 @@ namespace Player
             });
             RegisterHunts();
             RegisterDouble();
+            // The recentre countdown of the game scenes (AutoResetView.DoIdentity), on a canvas of its own: the icon that
+            // scene Game moves, and a tip for each device (nine axes, infrared gun, infrared bow), hidden until the view
+            // picks one, whose {0} is the seconds left.
+            EngineHost.RegisterPrefab("Prefabs/Views/AutoResetView", go =>
+            {
+                Child(go.AddComponent<Canvas>().gameObject, "IconHumanShoot");
+                foreach ((string text, string key) in new[] { ("Text", "auto-reset-view_tip"), ("Text-Infrared-Gun", "auto-reset-view_tip_infrared-gun"),
+                    ("Text-Infrared", "auto-reset-view_tip_infrared") })
+                {
+                    Label(Child(go, "FrameTip/" + text, false), key);
+                }
+            });
+            // The split screen's countdown of one player: its frame over that player's half, and the tip in it.
+            EngineHost.RegisterPrefab("AutoResetViewNew", go =>
+            {
+                AutoResetViewNew view = go.GetComponent<AutoResetViewNew>();
+                go.AddComponent<Canvas>();
+                RectTransform frame = Set(view, "frame", (RectTransform)Child(go, "Frame").transform);
+                Set(view, "tipText", Label(frame.gameObject, "Text", "new-user-guider_tip_视角归位-瞄准-infraredD").GetComponent<TextAutoLanguage2>());
+            });
+            // The hunts' mark to aim at while the countdown runs, on a canvas of its own.
+            EngineHost.RegisterPrefab("Prefabs/Views/ChallengeTargetForResetView", go => go.AddComponent<Canvas>());
         }
 
         static partial void RegisterHunts();

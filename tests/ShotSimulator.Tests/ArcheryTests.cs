@@ -416,4 +416,29 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.InRange(mode.singleShootReadyTime, 19.9f, 20f);
         run.AssertNoErrors();
     }
+
+    // The HUD's recentre button with the bow turned off the target: the countdown shows the seconds of the settings'
+    // calibration time (10) counting down, then the aim is back on the target's centre.
+    [Fact]
+    public void RecentreButton_CountsDownThenTheAimIsBackOnTheCentre()
+    {
+        using var run = new PlayerRun();
+        run.SignInWithBow("recentre01");
+        run.Enter("Game", 1);
+        run.Until(() => Find("Layout/Item(Clone)"));
+        run.Type("click Layout/Item(Clone)");
+        Transform centre = TargetBody.ins.transform.Find("CenterPoint");
+        Vector2 middle = new Vector2(EngineHost.ScreenWidth, EngineHost.ScreenHeight) / 2;
+        float OffMiddle() => Vector2.Distance(middle, Camera.main.WorldToScreenPoint(centre.position));
+        run.Aim(centre.position + new Vector3(3, 2, 0));
+        Assert.True(OffMiddle() > 100);
+        string tip = TextAutoLanguage2.GetTextByKey("auto-reset-view_tip");
+        run.Type("click GameAssistUI/Button4");
+        Assert.Equal(string.Format(tip, 10), Archery.Text<UnityEngine.UI.Text>("FrameTip/Text").text);
+        run.Type("frames 120");
+        Assert.Equal(string.Format(tip, 8), Archery.Text<UnityEngine.UI.Text>("FrameTip/Text").text);
+        run.Until(() => !AutoResetView.ins);
+        Assert.True(OffMiddle() < 1);
+        run.AssertNoErrors();
+    }
 }
