@@ -196,7 +196,7 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         }
 
         run.Type("set reactionToggle true");
-        Assert.Equal(new[] { "エネミータイド", "グリッドショット", "モザンビーク" }, Enumerable.Range(1, 3).Select(i => Player.Program.Find("NameText#" + i).GetComponent<UnityEngine.UI.Text>().text));
+        Assert.Equal(new[] { "enemy_tide", "grid", "mozambique" }.Select(n => LocalizationSettings.StringDatabase.GetTableEntry("LanguagesTable", "train_name_" + n + "_shot").Entry.GetLocalizedString()), Enumerable.Range(1, 3).Select(i => Player.Program.Find("NameText#" + i).GetComponent<UnityEngine.UI.Text>().text));
         var handle = Play(1);
         Assert.IsType<EnemyTideShotTrainHandle>(handle);
         var humanoid = UnityEngine.Object.FindObjectOfType<AIHumanoidShotTarget>();
