@@ -106,13 +106,18 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
         run.Until(() => Wolf.wolfSet.Count == 1);
         Wolf wolf = Wolf.wolfSet.Single();
         Assert.Equal((2, 5), (mode.animalCount, wolf.hp));
-        // A running wolf can leave the aim before the arrow comes (arrows are unlimited here): the body shot that meets it.
-        for (int shot = 0; shot < 3 && wolf.hp == 5; shot++) ShootAt(run, bow, () => Part(wolf, "Body"));
+        // A wolf walks off the aim before the arrow comes: it is shot where it stops (for 2 s at least).
+        Func<Vector3> standing(Wolf target, string part) => () =>
+        {
+            run.Until(() => target.state.staying && target.state.stayingTime < 1);
+            return Part(target, part);
+        };
+        ShootAt(run, bow, standing(wolf, "Body"));
         Assert.Equal(2, wolf.hp);
-        for (int shot = 0; shot < 3 && !wolf.state.dead; shot++) ShootAt(run, bow, () => Part(wolf, "Head"));
+        ShootAt(run, bow, standing(wolf, "Head"));
         Assert.True(wolf.state.dead);
         Wolf next = Wolf.wolfSet.Single(w => !w.state.dead);
-        for (int shot = 0; shot < 3 && !next.state.dead; shot++) ShootAt(run, bow, () => Part(next, "Head"));
+        ShootAt(run, bow, standing(next, "Head"));
         run.Until(() => SettleView.gameObject.activeSelf);
         run.Type("frames 1");
         Assert.Null(Find("HunterGameSettleView/Fail"));

@@ -200,6 +200,9 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         var handle = Play(1);
         Assert.IsType<EnemyTideShotTrainHandle>(handle);
         var humanoid = UnityEngine.Object.FindObjectOfType<AIHumanoidShotTarget>();
+        Vector3 from = humanoid.transform.position;
+        run.Type("frames 30");
+        Assert.NotEqual(from, humanoid.transform.position);  // it roams
         Shoot(humanoid.transform.Find("Body").position);
         Assert.Equal(2, humanoid.Health);
         Shoot(null);

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop (UnityEngine, internal): runs one frame as Unity orders it
-// (pending loads, Start, FixedUpdate, Invoke timers, Update, coroutines, animators, LateUpdate, end-of-frame coroutines,
-// due Destroy calls) and drives the life cycle of MonoBehaviours: Awake, OnEnable, OnDisable and OnDestroy
-// as objects are created, activated, deactivated and destroyed.
+// (pending loads, Start, FixedUpdate, Invoke timers, Update, coroutines, navigation agents, animators, LateUpdate,
+// end-of-frame coroutines, due Destroy calls) and drives the life cycle of MonoBehaviours: Awake, OnEnable, OnDisable
+// and OnDestroy as objects are created, activated, deactivated and destroyed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +57,7 @@ namespace UnityEngine
             RunInvokes();
             Broadcast("Update");
             ResumeCoroutines(false);
+            AI.NavMeshAgent.Tick(Time.deltaTime);
             Animator.Tick(Time.deltaTime);
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
