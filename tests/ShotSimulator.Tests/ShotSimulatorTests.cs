@@ -170,9 +170,10 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.Equal(count, labels.Count(l => l.StartsWith("<color=")));
     }
 
-    // The Reaction list names its drills (in Japanese on a new install), each chosen by its place. EnemyTide: a
-    // body hit takes a health, a head hit fells the humanoid, a kill. Mozambique: a head first doesn't count, body, body,
-    // head do and the target breaks, a kill in the asked order. Each settles with a score and the precision a miss lowered.
+    // The Reaction list names its drills (in Japanese on a new install), each chosen by its place. EnemyTide: the
+    // humanoid roams, a body hit takes a health, a head hit fells it, a kill. Mozambique: a head first doesn't count,
+    // body, body, head do and the target breaks, a kill in the asked order. Each settles with a score and the precision
+    // a miss lowered.
     [Fact]
     public void HumanoidDrillsChosenFromTheListScoreHitsOnTheirParts()
     {
@@ -202,7 +203,7 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         var humanoid = UnityEngine.Object.FindObjectOfType<AIHumanoidShotTarget>();
         Vector3 from = humanoid.transform.position;
         run.Type("frames 30");
-        Assert.NotEqual(from, humanoid.transform.position);  // it roams
+        Assert.NotEqual(from, humanoid.transform.position);
         Shoot(humanoid.transform.Find("Body").position);
         Assert.Equal(2, humanoid.Health);
         Shoot(null);
