@@ -170,7 +170,7 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.Equal(count, labels.Count(l => l.StartsWith("<color=")));
     }
 
-    // The Reaction list names its drills (in Japanese on a new install), each chosen by its place. EnemyTide: the
+    // The Reaction list names its drills (in the game's language), each chosen by its place. EnemyTide: the
     // humanoid roams, a body hit takes a health, a head hit fells it, a kill. Mozambique: a head first doesn't count,
     // body, body, head do and the target breaks, a kill in the asked order. Each settles with a score and the precision
     // a miss lowered.
