@@ -283,6 +283,8 @@ namespace Player
             GameObject canvas = GameObject.Find("Canvas");
             GameObject crossHair = Child(canvas, "CrossHair");
             crossHair.AddComponent<Image>();
+            // A gun's crosshair picture, which the scope swaps for the crosshair's own.
+            crossHair.AddComponent<SwitchCrossHair>().crossHairSprite = Resources.Load<Sprite>("Textures/GunCrossHair");
             CrossHair hair = crossHair.AddComponent<CrossHair>();
             hair.crosshairTran = hair.transform;
             hair.mainCamera = mgr.GetComponentInChildren<Camera>();

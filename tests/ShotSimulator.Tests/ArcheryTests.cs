@@ -180,6 +180,20 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         run.AssertNoErrors();
     }
 
+    // With a gun, from Home's gun cell: the time-limit game shows the gun's crosshair, and a shot straight ahead scores.
+    [Fact]
+    public void TimeLimitGame_WithAGun_AShotScores()
+    {
+        using var run = DeviceRun.Home("gunarch01");
+        run.Type("click OlynpicArcheryGun", "click btnSingle");
+        run.ReadRules();
+        run.Type("click Layout/Item(Clone)");
+        var mode = (TimeLimitGameMode)GameMgr.ins.gameMode;
+        DeviceRun.Shoot(run);
+        run.Until(() => mode.score > 0);
+        run.AssertNoErrors();
+    }
+
     // The mistake case: a shot fired while a picker holds the game (the distance picker, a hunt's level picker) is
     // dropped; no arrow leaves the bow.
     [Fact]
