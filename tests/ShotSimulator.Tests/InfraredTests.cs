@@ -211,15 +211,16 @@ public class InfraredTests : IClassFixture<GameServerFixture>, IDisposable
         run.AssertNoErrors();
     }
 
-    // Aiming at the screen's centre with the spot elsewhere, the aim-centre button stores how far the spot is from
-    // the centre; from the next start the same spot reads as the centre. Where the expiry check clears the spots,
-    // nothing is stored and nothing reported.
+    // Aiming at the screen's centre with the spot elsewhere, the aim-centre button makes the same spot read as the
+    // centre at once, and stores how far it is from the centre, so it reads so from the next start too. Where the
+    // expiry check clears the spots, nothing is stored and nothing reported.
     [Fact]
     public void TheAimCentreCalibrationMakesTheSpotTheScreenCentre()
     {
         using PlayerRun run = StartOnMarkedScreen("infrared07", 200, 170);
         run.Type("click _infraredOffsetBtn1P");
         Assert.Equal(CheckPasses(), PlayerPrefs.HasKey("ic_screenUV_x") && PlayerPrefs.HasKey("ic_cameraLocation_x"));
+        AssertCentreReported(run);
         Restart(run);
         AssertCentreReported(run);
         run.AssertNoErrors();

@@ -55,15 +55,19 @@ namespace o0InfraredLocate.CALRAREX
 
         /// <summary>
         /// Offset of a point from the screen centre: in camera pixels for "CameraLocation", else
-        /// in screen units (0..1).
+        /// in screen units (0..1). In single-spot mode it becomes the offset in effect at once.
         /// </summary>
         public Vector2 GetCenterOffset(Vector2 point, string type)
         {
             if (type == "CameraLocation")
             {
-                return point - screen.TransformToCamera(new Vector2(0.5f, 0.5f) * screen.UVSize);
+                var cameraOffset = point - screen.TransformToCamera(new Vector2(0.5f, 0.5f) * screen.UVSize);
+                if (bSinglePoint) CameraLocationOffset = cameraOffset;
+                return cameraOffset;
             }
-            return point - new Vector2(0.5f, 0.5f);
+            var uvOffset = point - new Vector2(0.5f, 0.5f);
+            if (bSinglePoint) UVOffset = uvOffset;
+            return uvOffset;
         }
 
         /// <summary>
