@@ -122,8 +122,8 @@ public class Arrow : MonoBehaviour
             Billboard.ins?.SetArrowSpeedScale(GameAssistUI.ins.shootScaleValue);
         }
 
-        // Reads GameAssistUI.ins unguarded, unlike the check above.
-        Debug.Log($"Speed:{speed},mySpeed:{mySpeed},shootScaleValue :{GameAssistUI.ins.shootScaleValue}");
+        // Reads GameAssistUI.ins guarded, like the check above.
+        Debug.Log($"Speed:{speed},mySpeed:{mySpeed},shootScaleValue :{(GameAssistUI.ins ? GameAssistUI.ins.shootScaleValue.ToString() : "none")}");
         
         // 显示射箭速度
         Billboard.ins?.ShowSpeed();
