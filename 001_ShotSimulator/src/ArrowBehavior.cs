@@ -152,7 +152,8 @@ public class ArrowBehavior : MonoBehaviour
         if (this.Lifetime >= MissShootTime && this.bHit == false)
         {
             // trigger the event delegate
-            this.OnMissShoot.Invoke();
+            this.OnMissShoot?.Invoke();
+            this.bHit = true;
         }
         // 3. implementing the destoying function: when the object exceed the preset LifetimeLimit
         if (this.Lifetime > LifetimeLimit)
