@@ -49,7 +49,8 @@ public class BoxScreenDistance : MonoBehaviour
         inputSize.onEndEdit.AddListener(delegate (string str)
         {
             inputSize.SetTextWithoutNotify("");
-            float v = (float)System.Math.Round(System.Double.Parse(str), 2);
+            System.Double.TryParse(str, out double parsed);
+            float v = (float)System.Math.Round(parsed, 2);
             if (v < 1 || v > 120)
             {
                 PopupMgr.ins.ShowTip(TextAutoLanguage2.GetTextByCNKey("输入值不在常规范围内"));
