@@ -371,6 +371,11 @@ public class BoxUserSettings : MonoBehaviour
                         customAvatarObj = Instantiate(avatarPrefab, gridLayoutGroup.transform);
                         customAvatarObj.name = avatarID.ToString();
                         customAvatarObj.transform.SetSiblingIndex(1);
+                        customAvatarObj.GetComponent<Button>().onClick.AddListener(() =>
+                        {
+                            AudioMgr.ins.PlayBtn();
+                            updateCheck(avatarID);
+                        });
                     }
                     RoleMgr.SetAvatarToImage(customAvatarObj.transform.Find("Mask/Sprite").GetComponent<Image>(), avatarID, avatarUrl);
                     // Marks the new avatar as selected, so closing the picker will not overwrite
