@@ -75,6 +75,8 @@ namespace CALRAREX.Image
 		private void LevelAdjust(float[] p)
 		{
 			float pmax = p.Max();
+			// An all-zero input has nothing to scale and is left as it is.
+			if (!(pmax > 0)) return;
 			float scale = 1f / (float)Math.Sqrt(pmax);
 			System.Threading.Tasks.Parallel.For(0, p.Length, i => p[i] = (float)Math.Sqrt(p[i]) * scale);
 		}
@@ -86,7 +88,8 @@ namespace CALRAREX.Image
 
 			// 归一化，确保最大值为 1
 			float pmax = p.Max();
-			// An all-zero input gives an infinite scale, with no guard here.
+			// An all-zero input has nothing to equalise and is left as it is.
+			if (!(pmax > 0)) return;
 			float scale = 1f / pmax;
 			System.Threading.Tasks.Parallel.For(0, p.Length, i => p[i] *= scale);
 
