@@ -118,7 +118,9 @@ public class CALRAREXWebCamera : MonoBehaviour
     }
     public void newWebCamTexture(string name)
     {
-        // Replaces any open texture without stopping it.
+        // Stops and replaces any open texture.
+        if (_webCamTexture != null)
+            _webCamTexture.Stop();
         _webCamTexture = new WebCamTexture(name, width, height, fps);
         // 开启摄像头
         _webCamTexture.Play();
