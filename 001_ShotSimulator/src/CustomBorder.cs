@@ -26,16 +26,19 @@ using UnityEngine.UI;
             Vector2 bottomLeft = new Vector2(xMin, yMin);
             Vector2 topRight = new Vector2(xMax, yMax);
 
-            // The four corners are pushed outward by borderThickness from the rect edges; vertex
-            // colours are left default, so borderColor is never applied here.
-            Vector2 topLeft = new Vector2(bottomLeft.x, bottomLeft.y - borderThickness);
-            Vector2 topRight2 = new Vector2(bottomLeft.x, topRight.y + borderThickness);
-            Vector2 bottomRight = new Vector2(topRight.x + borderThickness, topRight.y);
-            Vector2 bottomLeft2 = new Vector2(topRight.x - borderThickness, bottomLeft.y);
+            // The four outer corners are pushed outward by borderThickness from the rect edges; vertex
+            // colours are set to borderColor in GetQuad.
+            Vector2 topLeft = new Vector2(xMin - borderThickness, yMax + borderThickness);
+            Vector2 topRight2 = new Vector2(xMax + borderThickness, yMax + borderThickness);
+            Vector2 bottomRight = new Vector2(xMax + borderThickness, yMin - borderThickness);
+            Vector2 bottomLeft2 = new Vector2(xMin - borderThickness, yMin - borderThickness);
 
             // Vertex order matters: AddUIVertexQuad builds two triangles from consecutive corners,
             // so the points must go around the quad.
-            vh.AddUIVertexQuad(GetQuad(topLeft, topRight2, bottomRight, bottomLeft2));
+            vh.AddUIVertexQuad(GetQuad(bottomLeft2, new Vector2(xMin - borderThickness, yMin), new Vector2(xMax + borderThickness, yMin), bottomRight));
+            vh.AddUIVertexQuad(GetQuad(new Vector2(xMin - borderThickness, yMax), topLeft, topRight2, new Vector2(xMax + borderThickness, yMax)));
+            vh.AddUIVertexQuad(GetQuad(new Vector2(xMin - borderThickness, yMin), new Vector2(xMin - borderThickness, yMax), new Vector2(xMin, yMax), bottomLeft));
+            vh.AddUIVertexQuad(GetQuad(new Vector2(xMax, yMin), topRight, new Vector2(xMax + borderThickness, yMax), new Vector2(xMax + borderThickness, yMin)));
         }
 
         // This method returns a quad (as a set of UIVertex objects) given four points
@@ -50,6 +53,8 @@ using UnityEngine.UI;
             quad[2].position = v3;
             quad[3] = new UIVertex();
             quad[3].position = v4;
+            for (int i = 0; i < 4; i++)
+                quad[i].color = borderColor;
 
             return quad;
         }
