@@ -252,6 +252,7 @@ public class DeviceView_ItemShow : MonoBehaviour
         AimDeviceInfo curAimDInfo = AimHandler.ins.aimDeviceInfos.arry.Find(obj => obj.id == deviceIndex);
         if (curAimDInfo == null || curAimDInfo.type == -1 || curAimDInfo.bInitMac == false)
         {
+            bShowInfo = false;
             if (!unConnected.activeSelf)
             {
                 unConnected.SetActive(true);
@@ -265,8 +266,8 @@ public class DeviceView_ItemShow : MonoBehaviour
             return;
         }
         // Set before the switch so every known type shows the info panel; the default branch
-        // clears it again for unknown types. It is never cleared on the early-return path, so a
-        // previously shown entry stays flagged until an unknown type is seen.
+        // clears it again for unknown types. It is also cleared on the early-return path above, so
+        // a missing or reset record stops showing the info panel.
         bShowInfo = true;
         // The picture index follows the device family: bowBgs[0] is used for the HOUYI types,
         // bowBgs[1] for the ARTEMIS types, and gunBgs[0..2] for the guns. Each array must hold at
