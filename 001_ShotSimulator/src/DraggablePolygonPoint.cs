@@ -38,9 +38,8 @@ public class DraggablePolygonPoint : MonoBehaviour, IBeginDragHandler, IEndDragH
     {
         if (dragging)
         {
-            // Moves this transform, not rect, so with a separate parent the reported position does
-            // not follow the drag.
-            transform.position = eventData.position - pointerOffset;
+            // Moves rect, so with a separate parent the reported position follows the drag.
+            rect.position = eventData.position - pointerOffset;
             OnDragEvent.Invoke(index,rect.localPosition);
         }
     }
