@@ -89,7 +89,7 @@ public class GamingManager : MonoBehaviour
     int uploadScore;
     int Scores, Combos;
     int Life;
-    bool bGameStarted, bGamePaused;
+    bool bGameStarted, bGamePaused, bEndGamePending;
     bool bFreeze, bFreezing;
     float FreezeTimeEclipsed;
     bool bEnterComboTime, bComboTime;
@@ -554,8 +554,8 @@ public class GamingManager : MonoBehaviour
     {
         if (fb.GetFruitType() != FruitType.Bomb)
         {
-            // Losing the last life schedules the end after 2 s; further misses in that window can
-            // schedule another EndGame.
+            // Losing the last life schedules the end after 2 s; further misses in that window
+            // schedule no second end.
             if (UpdateLife(true))
             {
                 DelayEndGame(EndGameReason.GameOver, 2f);
@@ -601,12 +601,17 @@ public class GamingManager : MonoBehaviour
         }
 
         FruitsInField.Clear();
-        // Resuming restores timeScale to 1; otherwise a game ended while paused or frozen would
-        // leave time stopped or slowed.
+        // Resuming and clearing the freeze restore timeScale to 1, so a game ended while paused or
+        // frozen does not leave time stopped or slowed.
         if (IsGamePaused())
         {
             ResumeGame();
         }
+        Time.timeScale = 1.0f;
+        bFreeze = false;
+        bFreezing = false;
+        FreezeTimeEclipsed = 0f;
+        Cam.GetComponent<FrostEffect>().FrostAmount = 0f;
         bGameStarted = false;
         ShowGamingUI(false);
         onUploadScore();
@@ -640,13 +645,24 @@ public class GamingManager : MonoBehaviour
 
     void DelayEndGame(EndGameReason reason, float wait_secs)
     {
+        // Only the first end scheduled counts; a later miss or bomb within the wait adds none.
+        if (bEndGamePending)
+        {
+            return;
+        }
+        bEndGamePending = true;
         StartCoroutine(DelayEndGame_CR(reason, wait_secs));
     }
 
     IEnumerator DelayEndGame_CR(EndGameReason reason, float wait_secs)
     {
         yield return new WaitForSeconds(wait_secs);
-        EndGame(reason);
+        bEndGamePending = false;
+        // The game may already have been left by the exit button.
+        if (bGameStarted)
+        {
+            EndGame(reason);
+        }
     }
     
     public static void DelayDestroy(MonoBehaviour excutor, GameObject to_destroy, float wait_secs)
@@ -791,12 +807,12 @@ public class GamingManager : MonoBehaviour
             }
             else
             {
-                // Turns the crosshair's screen position at depth 1 into a world point; that point
-                // is passed as the direction, not as a vector relative to the camera.
+                // Turns the crosshair's screen position at depth 1 into a world point; the vector
+                // from the camera to that point is passed as the direction.
                 Vector3 ArrowDir = AimingCross_img.GetComponent<RectTransform>().position;
                 ArrowDir.z = 1;
                 Vector3 WorldArrowDir = Cam.ScreenToWorldPoint(ArrowDir);
-                FireArrow(speed * ArrowSpeedMultiplier, WorldArrowDir, true);
+                FireArrow(speed * ArrowSpeedMultiplier, WorldArrowDir - Cam.transform.position, true);
             }
         }
         else//start the game:

@@ -112,6 +112,27 @@ public class FruitMasterTests : IClassFixture<GameServerFixture>
         run.AssertNoErrors();
     }
 
+    // The last life goes with two fruits flying by inside the end's 2 s wait: the game ends once, and a shot plays again.
+    [Fact]
+    public void TheLastLifeLostTwiceEndsTheGameOnce()
+    {
+        using var run = DeviceRun.Home("fruit05");
+        DeviceRun.Play(run, "FruitExpert", "FruitMaster");
+        DeviceRun.Shoot(run);
+        int ends = 0;
+        Game.OnGameEnd += (reason, scores) => ends++;
+        // Wave one's fruit goes by, wave two's bomb is shot and its fruit goes by, then wave three's two fruits.
+        ShootAt(run, FruitType.Bomb);
+        var gameOver = (GameObject)Build.Get(UnityEngine.Object.FindObjectOfType<OverallLogics>(), "GameOverPanel");
+        run.Until(() => gameOver.activeSelf, 60);
+        run.Type("frames 180");
+        Assert.Equal(1, ends);
+        DeviceRun.Shoot(run);
+        run.Type("frames 180");
+        Assert.True(Game.IsGameStarted());
+        run.AssertNoErrors();
+    }
+
     static BulletManager Magazine => (BulletManager)Build.Get(UnityEngine.Object.FindObjectOfType<GamingManager>(), "bulletManager");
 
     // The gun's magazine runs out after 15 shots: a shot is then dropped and a tip says so, until the magazine is changed
