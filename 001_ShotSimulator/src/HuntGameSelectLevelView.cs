@@ -26,12 +26,14 @@ public class HuntGameSelectLevelView : MonoBehaviour
             var levelRecord = i;
 
             // Example: with passLevel 2, levels 1-2 show passed, 3 shows the avatar and 4-5 show
-            // locked; locked buttons still get a click handler.
+            // locked; a tap on a locked level only plays the click sound.
             bool noPass = levelRecord > passLevel + 1;
 
             levelButton.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
             {
                 AudioMgr.ins.PlayBtn();
+
+                if (noPass) return;
 
                 ChallengeGameMode gameMode = (ChallengeGameMode)GameMgr.ins.gameMode;
                 gameMode.SetLevel(levelRecord);

@@ -46,7 +46,7 @@ public class HuntTests : IClassFixture<GameServerFixture>, IDisposable
     {
         using var run = new PlayerRun();
         string bow = Hunt(run, "rabbit01", "HareHunt");
-        run.Type("click Level1");
+        run.Type("click Level2", "click Level1");   // level 2 is locked: the picker stays
         var mode = (RabbitHuntGameMode)GameMgr.ins.gameMode;
         Assert.Equal((2, 4), (mode.animalCount, mode.arrowCount));
         ShootAt(run, bow, () => Part(LiveRabbit(), "Head"));
