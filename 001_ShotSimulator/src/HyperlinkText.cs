@@ -106,11 +106,11 @@ public class HyperlinkText : Text, IPointerClickHandler
             {
                 hrefText = firstColor.Groups[2]; //去除color的影响,内层color
             }
-            sb.Append(hrefText.Value);//追加a标签里面有颜色的文本,有个bug，追加带空格和回车的文本，但是会被去掉
+            sb.Append(hrefText.Value);//追加a标签里面有颜色的文本,其中的空格和回车会被去掉，不计入长度
             HyperlinkInfo info = new HyperlinkInfo
             {
                 StartIndex = startIndex,
-                EndIndex = startIndex + hrefText.Length,
+                EndIndex = startIndex + hrefText.Value.Replace(" ", "").Replace("\n", "").Length,
                 Name = hrefValue.Value,
             };
             indexText = match.Index + match.Length;
