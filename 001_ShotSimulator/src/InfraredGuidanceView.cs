@@ -12,8 +12,8 @@ public class InfraredGuidanceView : ViewBase
 
     void Start()
     {
-        // Reads ins before the null check below, so this throws if SB_EventSystem has no instance.
-        Debug.Log("Start*********************************AwakenSimulateMouse:" + SB_EventSystem.ins.simulateMouseIsAwaked.ToString());
+        // Logs the simulated mouse state only when SB_EventSystem has an instance.
+        if (SB_EventSystem.ins != null) Debug.Log("Start*********************************AwakenSimulateMouse:" + SB_EventSystem.ins.simulateMouseIsAwaked.ToString());
         // Only re-awakens the simulated mouse when it is already awake.
         if (SB_EventSystem.ins != null && SB_EventSystem.ins.simulateMouseIsAwaked)
         {
