@@ -166,7 +166,7 @@ namespace JCEngineCore
                     // declared type, e.g. long 3 to int 3.
                     args[index] = Convert.ChangeType(args[index], type);
                 }
-                else if (args[index].GetType().IsSubclassOf(typeof(JContainer)))
+                else if (args[index] != null && args[index].GetType().IsSubclassOf(typeof(JContainer)))
                 {
                     // JObject and JArray derive from JContainer and are converted to the parameter
                     // type. Plain JValue tokens are passed unchanged.
