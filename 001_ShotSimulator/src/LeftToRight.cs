@@ -13,7 +13,7 @@ public class LeftToRight : Move, IUpdate
             // Only PosType.Left is sampled, so spawns stay on one side.
             var pos = tempDict[i].GetRandomPos(PosType.Left, 0, 0);
             var num = Move.RamdomNum;
-            while (IsUIBlock(tempDict[i], pos, MoveType.LeftToRight) || CheckOverLap(tempDict[i], pos, MoveType.LeftToRight) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.LeftToRight) || CheckOverLap(tempDict[i], pos, MoveType.LeftToRight)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(PosType.Left, 0, 0);
                 num--;
             }
