@@ -29,9 +29,12 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            // No result check here: on a network error the body may be empty or not JSON, so the
-            // callback can get null or the deserializer can throw.
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            // A failed request calls back with the default -9999 result instead of parsing the body.
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -132,8 +135,12 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            // Like the normal login, a failed request is not checked before parsing the body.
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            // Like the normal login, a failed request calls back with the default -9999 result.
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -149,7 +156,11 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -172,7 +183,11 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -300,7 +315,11 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -314,7 +333,11 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -333,7 +356,11 @@ public class LoginController : VelnoVel.Singleton<LoginController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }

@@ -177,6 +177,24 @@ public class AccountTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.False(LoginMgr.HasToken());
     }
 
+    // With the server down, a login and a phone code request call back with the failure code, which the forms refuse.
+    [Fact]
+    public void RequestsWhileTheServerIsDownCallBackWithTheFailureCode()
+    {
+        using var run = new PlayerRun();
+        string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", Engine.NoServer);
+        try
+        {
+            Assert.Equal(-9999, Request(cb => Singleton<LoginController>.Instance.LoginNormal("down01", "secret1", cb)).code);
+            Assert.Equal(-9999, Request(cb => Singleton<PhoneValidateController>.Instance.SendPhoneValidateCode("13800000000", cb)).code);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+        }
+    }
+
     // A bad token in Home: the server answers onAuthRes(false); the session ends, forgets the token and the
     // player is sent back to Login.
     [Fact]
