@@ -95,11 +95,8 @@ public class NewUserGuiderManager : MonoBehaviour
                         break;
                     case KEY_视角归位_触发:
                         {
-                            // Removing this key makes the step after the crosshair step fall off
-                            // the end of the list. Both the end dialog and OnEnd are then skipped
-                            // for this run, and because the removal changes the shared list, they
-                            // stay skipped for later replays as well.
-                            configKeyList.Remove(KEY_教程结束);
+                            // The tour then continues through the crosshair step to the end step,
+                            // which runs OnEnd.
                             ExecuteCurConfig();
                         }
                         break;
@@ -152,8 +149,8 @@ public class NewUserGuiderManager : MonoBehaviour
         }
         foreach (var item in GameObject.FindObjectsOfType<NewUserGuider>())
         {
-            // This destroys only the NewUserGuider component, not its GameObject.
-            Destroy(item);
+            // This destroys the whole guider GameObject, including its mask and UI.
+            Destroy(item.gameObject);
         }
 
         curConfigKey = KEY_投屏建议;
