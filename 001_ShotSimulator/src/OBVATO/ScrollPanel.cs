@@ -149,6 +149,7 @@ namespace OBVATO
             if (startIndex >= 0 && startIndex < itemList.Count)
             {
                 SetCurrentItemIndex(startIndex);
+                snapIndex = startIndex;
                 MoveItemToCenter(itemList[startIndex]);
             }
         }
