@@ -24,9 +24,12 @@ public class PhoneValidateController : Singleton<PhoneValidateController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            // The body is parsed without checking the request result, so a network failure can
-            // give null or throw.
-            RequestResult data = Newtonsoft.Json.JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            // A failed request calls back with the default -9999 result instead of parsing the body.
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = Newtonsoft.Json.JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -39,7 +42,11 @@ public class PhoneValidateController : Singleton<PhoneValidateController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = Newtonsoft.Json.JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = Newtonsoft.Json.JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
