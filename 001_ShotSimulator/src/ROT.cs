@@ -15,7 +15,7 @@ public class ROT : Move, IUpdate
             var pos = tempDict[i].GetRandomPos(PosType.Rotate, 0, 0);
             // This pattern gets twice the usual retry budget.
             var num = 2 * Move.RamdomNum;
-            while (IsUIBlock(tempDict[i], pos, MoveType.ROT) || CheckOverLap(tempDict[i], pos, MoveType.Stay) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.ROT) || CheckOverLap(tempDict[i], pos, MoveType.Stay)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(PosType.Rotate, 0, 0);
                 num--;
             }
