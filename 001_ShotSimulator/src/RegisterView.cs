@@ -598,7 +598,7 @@ public class RegisterView : MonoBehaviour
         }
 
         // 查看账户是否密码一致。。修复使用券发送验证码，使用电话验证的问题
-        if (sendCodeAccount != _inputRelateAccount.text)
+        if (!CommonConfig.banBindRelateAccount && sendCodeAccount != _inputRelateAccount.text)
         {
             PopupMgr.ins.ShowTip( TextAutoLanguage2.GetTextByKey("RelateValidateView-a11"));
             return;
