@@ -16,7 +16,7 @@ public class RelativeVet : Move
             var type = i % 2 == 0 ? PosType.LeftBarrier : PosType.RightBarrier;
             var pos = tempDict[i].GetRandomPos(type, 0, 0);
             var num = Move.RamdomNum;
-            while (IsUIBlock(tempDict[i], pos, MoveType.RelativeVet) || CheckOverLap(tempDict[i], pos, MoveType.RelativeVet, gos.Count) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.RelativeVet) || CheckOverLap(tempDict[i], pos, MoveType.RelativeVet, gos.Count)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(type, 0, 0);
                 num--;
             }
