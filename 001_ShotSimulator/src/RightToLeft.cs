@@ -14,7 +14,7 @@ public class RightToLeft : Move
             // The first sample uses PosType.Right, while the retries sample PosType.RightDown.
             var pos = tempDict[i].GetRandomPos(PosType.Right, 0, 0);
             var num = Move.RamdomNum;
-            while (IsUIBlock(tempDict[i], pos, MoveType.RightToLeft) || CheckOverLap(tempDict[i], pos, MoveType.RightToLeft) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.RightToLeft) || CheckOverLap(tempDict[i], pos, MoveType.RightToLeft)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(PosType.RightDown, 0, 0);
                 num--;
             }
