@@ -1084,6 +1084,8 @@ public class ScreenLocate : o0InfraredCameraHandler
     public void ResetPointsOffests()
     {
         SetPointsOffsets(PlayerType.FirstPlayer, Vector2.zero, "CameraLocation");
+        SetPointsOffsets(PlayerType.SecondPlayer, Vector2.zero, "CameraLocation");
+        SetPointsOffsets(PlayerType.FirstPlayer, Vector2.zero, "ScreenUV");
         SetPointsOffsets(PlayerType.SecondPlayer, Vector2.zero, "ScreenUV");
     }
 
