@@ -16,7 +16,7 @@ public class SettingsView : ViewBase, MenuBackInterface
         if (CommonConfig.needToExamine)
         {
             transform.Find("Items/GameSetup").GetComponentInChildren<TextAutoLanguage>().SetText(1234560);
-            transform.Find("BtnQuitGame").GetComponentInChildren<TextAutoLanguage>().SetText(1234561);
+            transform.Find("Items/BtnsRow/BtnQuitGame").GetComponentInChildren<TextAutoLanguage>().SetText(1234561);
         }
 
         // In standalone mode there is no login to leave, so the logout button is hidden and Quit
