@@ -180,6 +180,7 @@ namespace ShotSimulator.Train
                     }
                 }
                 TotalHoverTime += UnityEngine.Time.deltaTime;
+                punitiveTime = 0;
             }
         }
 
