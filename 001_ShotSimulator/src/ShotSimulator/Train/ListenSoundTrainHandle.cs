@@ -56,6 +56,7 @@ namespace ShotSimulator.Train
         }
         private double m_TotalHitNum;
         private double m_MissHitNum;
+        private double m_TimeoutNum;
 
         private float totaleObserveTime;
         private float gunSoundTime;
@@ -77,6 +78,7 @@ namespace ShotSimulator.Train
             gunSoundTime = 0;
             m_MissHitNum = 0;
             m_TotalHitNum = 0;
+            m_TimeoutNum = 0;
             totaleObserveTime = 0;
 
             MonoSingleton<TimerSystem>.GetInstance().RemoveTimeTask(m_IntervalTimer);
@@ -117,9 +119,9 @@ namespace ShotSimulator.Train
         }
         public override void CalculateTrainResult()
         {
-            // Reaction time averages over valid hits only, although unanswered rounds also add 3 s
-            // to the total. With no valid hits the division is by zero.
-            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(totaleObserveTime / TotalHitNum, 2));
+            // Reaction time averages over valid hits and unanswered rounds, since unanswered rounds
+            // also add 3 s to the total.
+            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(totaleObserveTime / (TotalHitNum + m_TimeoutNum), 2));
             SetResultMetricsDataValue(MetricsType.FalseAlarms, MissHitNum);
         }
         private void OnShottedTargetEvent(BaseShotTarget target)
@@ -207,6 +209,7 @@ namespace ShotSimulator.Train
             // A missed round breaks the combo and adds the full 3 s window to the reaction total.
             comboNums = 0;
             totaleObserveTime += 3;
+            m_TimeoutNum++;
             m_ObserveTimer = null;
             if (m_TrainTaskFinishType == TrainTaskFinishType.Number)
             {
