@@ -72,6 +72,11 @@ namespace ShotSimulator.Train
         private double m_MissHitNum;
 
         /// <summary>
+        /// 累计超时的数量
+        /// </summary>
+        private double m_TimeoutNum;
+
+        /// <summary>
         /// 累计的反应时间
         /// </summary>
         protected float totalReactionTime;
@@ -93,6 +98,7 @@ namespace ShotSimulator.Train
             ResetTarget();
             m_TotalHitNum = 0;
             m_MissHitNum = 0;
+            m_TimeoutNum = 0;
             totalReactionTime = 0;
             MonoSingleton<TimerSystem>.GetInstance().RemoveTimeTask(m_ObserveTimer);
             m_ObserveTimer = null;
@@ -140,7 +146,7 @@ namespace ShotSimulator.Train
             // The average covers hits and timeouts alike. A timeout adds the full 2.5 s. Example:
             // hits taking 0.5 s and 0.7 s plus one timeout give 3.7 / 3 ≈ 1.23 s. Misses also
             // count in the divisor.
-            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(this.totalReactionTime / (this.TotalHitNum + this.MissHitNum), 2));
+            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(this.totalReactionTime / (this.TotalHitNum + this.MissHitNum + this.m_TimeoutNum), 2));
             SetResultMetricsDataValue(MetricsType.Kill_Sec, Math.Round(this.TotalHitNum / TrainInfo.duration, 2));
             SetResultMetricsDataValue(MetricsType.KillTotal, this.TotalHitNum);
         }
@@ -241,6 +247,7 @@ namespace ShotSimulator.Train
             // This must match the 2.5 s observe delay so timeouts add a full window to the
             // reaction total.
             this.totalReactionTime = this.totalReactionTime + 2.5f;
+            this.m_TimeoutNum++;
             this.DestroyShootTarget(curTarget);
         }
 
