@@ -33,6 +33,7 @@ namespace ShotSimulator.Train
 
         private double totalTargetNum;
         private float totalReactionTime;
+        private double timedTargetNum;
         public SmallTargetShotTrainHandle(BaseTrainCallBack callBack, Info.BaseTrainInfo info, DifficultyType difficultyType) : base(callBack, info, difficultyType)
         {
             SetShotTargetInteractiveEvent(ShotTargetInteractiveType.OnClick, OnShottedTargetEvent);
@@ -50,6 +51,7 @@ namespace ShotSimulator.Train
             m_MissHitNum = 0;
             totalTargetNum = 0;
             totalReactionTime = 0;
+            timedTargetNum = 0;
         }
 
         public override void StartTrain()
@@ -83,9 +85,9 @@ namespace ShotSimulator.Train
         {
             SetResultMetricsDataValue(Info.MetricsType.Kill_Sec, System.Math.Round((double)TotalHitNum / (double)TrainInfo.duration, 2));
             SetResultMetricsDataValue(Info.MetricsType.KillTotal, TotalHitNum);
-            // Reaction time is summed from timed (even-round) targets only, but it is divided by
-            // all shots, misses included. With no shots the divisor is zero.
-            SetResultMetricsDataValue(Info.MetricsType.ReactionTime, System.Math.Round((double)totalReactionTime / (TotalHitNum + MissHitNum), 2));
+            // Reaction time is summed from timed (even-round) targets only and divided by their
+            // count.
+            SetResultMetricsDataValue(Info.MetricsType.ReactionTime, System.Math.Round((double)totalReactionTime / timedTargetNum, 2));
             SetResultMetricsDataValue(Info.MetricsType.Target, totalTargetNum);
         }
 
@@ -119,6 +121,7 @@ namespace ShotSimulator.Train
                     // Centre targets have no timer, so only random-target hits add reaction time,
                     // equal to the time elapsed on their timeout.
                     totalReactionTime += m_ObserveTimer.delay - m_ObserveTimer.remainingTime;
+                    ++timedTargetNum;
                 }
                 TimerSystem.GetInstance().RemoveTimeTask(m_ObserveTimer);
                 m_ObserveTimer = null;
@@ -177,6 +180,7 @@ namespace ShotSimulator.Train
             // A timeout counts the full timeout as the reaction time. This callback exists only on
             // even rounds, where the timer was set.
             totalReactionTime += m_ObserveTimer.delay;
+            ++timedTargetNum;
             m_ObserveTimer = null;
             DestroyShootTarget(curTarget);
             GenerateShotTarget();
