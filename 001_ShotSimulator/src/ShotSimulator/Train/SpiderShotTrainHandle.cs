@@ -82,9 +82,9 @@ namespace ShotSimulator.Train
 
             var spider = Resources.Load<GameObject>("Prefabs/SpiderObj");
             spiderObj = GameObject.Instantiate<GameObject>(spider);
-            // Always uses the Standard layout whatever the chosen difficulty.
-            spiderObj.transform.GetChild(0).transform.localPosition = m_SpiderObjTransform[DifficultyType.Standard][0];
-            spiderObj.transform.GetChild(0).transform.localScale = m_SpiderObjTransform[DifficultyType.Standard][1];
+            // Uses the layout of the chosen difficulty.
+            spiderObj.transform.GetChild(0).transform.localPosition = m_SpiderObjTransform[m_DifficultyType][0];
+            spiderObj.transform.GetChild(0).transform.localScale = m_SpiderObjTransform[m_DifficultyType][1];
         }
 
 
