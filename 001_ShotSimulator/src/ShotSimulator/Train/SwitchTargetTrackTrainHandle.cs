@@ -192,6 +192,7 @@ namespace ShotSimulator.Train
                     IncreaseScore(m_ScoreData.firstBaseScore + baseScore);
                 }
                 TotalHoverTime += UnityEngine.Time.deltaTime;
+                punitiveTime = 0;
             }
         }
 
