@@ -148,6 +148,12 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.True(targets[1]);
         Assert.Equal(left, handle.m_TaskTimer.remainingTime);
         loader.SetContinueOrPauseTrain(false);
+        // The drill's pause menu pauses and continues, again and again.
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(Player.Program.Run("click pauseButton") && handle.IsPause);
+            Assert.True(Player.Program.Run("click continueButton") && !handle.IsPause);
+        }
 
         EngineHost.RunFrames(60 * 60);
         Assert.True(handle.IsComplete, string.Join("\n", Errors));

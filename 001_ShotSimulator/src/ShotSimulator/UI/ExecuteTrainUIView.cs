@@ -287,6 +287,7 @@ namespace ShotSimulator.UI
             // Each menu button disables itself when clicked so it cannot fire twice while the
             // loader acts.
             pauseButton.interactable = false;
+            continueButton.interactable = true;
             TrainTaskLoader.GetInstance().SetContinueOrPauseTrain(true);
             pausePanel.SetActive(true);
         }
