@@ -42,6 +42,7 @@ namespace ShotSimulator.UI
             string pre = string.Empty;
             // Gains show as "+n" in red and losses as "-n" in green. A zero change hides the
             // label.
+            incNumText.gameObject.SetActive(true);
             if(add > 0)
             {
                 pre = "+";
