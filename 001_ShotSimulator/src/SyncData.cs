@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -9,9 +10,9 @@ public class SyncDataUtil
 {
     public static string QuatToStr(Quaternion quat)
     {
-        // Uses the current culture's float format; a culture with a comma decimal separator would
-        // add extra commas and break StrToQuat on the other side.
-        return quat.x.ToString() + "," + quat.y.ToString() + "," + quat.z.ToString() + "," + quat.w.ToString();
+        // Uses the invariant culture's float format so the decimal separator never adds extra
+        // commas, whatever the local culture.
+        return quat.x.ToString(CultureInfo.InvariantCulture) + "," + quat.y.ToString(CultureInfo.InvariantCulture) + "," + quat.z.ToString(CultureInfo.InvariantCulture) + "," + quat.w.ToString(CultureInfo.InvariantCulture);
     }
 
     public static Quaternion StrToQuat(string str)
@@ -20,16 +21,16 @@ public class SyncDataUtil
         // throw IndexOutOfRangeException and bad text throws FormatException.
         string[] strs = str.Split(',');
         Quaternion quat = new Quaternion();
-        quat.x = float.Parse(strs[0]);
-        quat.y = float.Parse(strs[1]);
-        quat.z = float.Parse(strs[2]);
-        quat.w = float.Parse(strs[3]);
+        quat.x = float.Parse(strs[0], CultureInfo.InvariantCulture);
+        quat.y = float.Parse(strs[1], CultureInfo.InvariantCulture);
+        quat.z = float.Parse(strs[2], CultureInfo.InvariantCulture);
+        quat.w = float.Parse(strs[3], CultureInfo.InvariantCulture);
         return quat;
     }
 
     public static string Vec3ToStr(Vector3 v3)
     {
-        return v3.x.ToString() + "," + v3.y.ToString() + "," + v3.z.ToString();
+        return v3.x.ToString(CultureInfo.InvariantCulture) + "," + v3.y.ToString(CultureInfo.InvariantCulture) + "," + v3.z.ToString(CultureInfo.InvariantCulture);
     }
 
     public static Vector3 StrToVec3(string str)
@@ -38,9 +39,9 @@ public class SyncDataUtil
         // the writer.
         string[] strs = str.Split(',');
         Vector3 v3 = new Vector3();
-        v3.x = float.Parse(strs[0]);
-        v3.y = float.Parse(strs[1]);
-        v3.z = float.Parse(strs[2]);
+        v3.x = float.Parse(strs[0], CultureInfo.InvariantCulture);
+        v3.y = float.Parse(strs[1], CultureInfo.InvariantCulture);
+        v3.z = float.Parse(strs[2], CultureInfo.InvariantCulture);
         return v3;
     }
 }
