@@ -16,7 +16,7 @@ public class VET : Move
             var pos = tempDict[i].GetRandomPos(type, 0, 0);
             var num = Move.RamdomNum;
             // The overlap test is passed MoveType.Stay, not MoveType.VET.
-            while (IsUIBlock(tempDict[i], pos, MoveType.VET) || CheckOverLap(tempDict[i], pos, MoveType.Stay) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.VET) || CheckOverLap(tempDict[i], pos, MoveType.Stay)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(type, 0, 0);
                 num--;
             }
