@@ -139,7 +139,8 @@ namespace VelnoVel
 					Array arr = (Array)o;
 					for (int i = 0; i < arr.Length; ++i)
 					{
-						ret.Add(importer(arr.GetValue(i)));
+						object elem = arr.GetValue(i);
+						ret.Add(elem == null ? null : importer(elem));
 					}
 
 					return ret;
@@ -181,7 +182,7 @@ namespace VelnoVel
 					Array array = Array.CreateInstance(elemType, jarray.Count);
 					for (int i = 0; i < array.Length; ++i)
 					{
-						array.SetValue(exporter(jarray[i]), i);
+						array.SetValue(jarray[i].Type == JTokenType.Null ? null : exporter(jarray[i]), i);
 					}
 
 					return array;
