@@ -85,6 +85,7 @@ public class VirtualMouse : MonoSingleton<VirtualMouse>
 
         if (results.Count > 0)
         {
+            bool found = false;
             foreach (RaycastResult result in results)
             {
                 Selectable s = result.gameObject.GetComponentInParent<Selectable>();
@@ -99,8 +100,13 @@ public class VirtualMouse : MonoSingleton<VirtualMouse>
                     }
                     // Stops at the first interactable hit even when it is already the current
                     // control.
+                    found = true;
                     break;
                 }
+            }
+            if (!found && m_currentSelectable)
+            {
+                Select(null, m_excluded);
             }
         }
         else if (m_currentSelectable || m_excluded)
