@@ -59,6 +59,7 @@ namespace WildAttack
             enemyAnim = GetComponent<Animator>();
             arriveTarget = false;
             nextWayIndex = 0;
+            isJumping = false;
             wayList = new List<Vector2>();
             audioSource = GetComponent<AudioSource>();
         }
