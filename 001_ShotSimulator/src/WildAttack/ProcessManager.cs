@@ -87,6 +87,8 @@ namespace WildAttack
         public void RestartLevel()
         {
             isOver = false;
+            ableChanged = false;
+            processInterval = 0f;
             Vector2 ballon = Singleton<GameModule>.GetInstance().GetDoubleParams("balloonSpawnTime");
             balloonTime = UnityEngine.Random.Range(ballon.x, ballon.y);
 
