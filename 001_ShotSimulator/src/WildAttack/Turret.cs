@@ -11,6 +11,7 @@ namespace WildAttack
     public class Turret: StageProperty
     {
         private int currEnemyIndex = -1;
+        private Coroutine shootRoutine;
         private Transform paocheTrans;
         private bool allowRotate;
 
@@ -47,10 +48,11 @@ namespace WildAttack
                 paocheTrans.localRotation = Quaternion.Lerp(paocheTrans.localRotation,
                     Quaternion.Euler(Vector3.zero), 10 * Time.deltaTime);
             }
-            else
+            else if (currEnemyIndex >= 0 &&
+                     currEnemyIndex < Singleton<EnemyManager>.GetInstance().enemyList.Count)
             {
-                // This indexes enemyList live, so the list must still hold currEnemyIndex while
-                // allowRotate is true.
+                // This indexes enemyList live, so it only aims while the list still holds
+                // currEnemyIndex.
                 paocheTrans.rotation = Quaternion.Slerp(paocheTrans.rotation, Quaternion.LookRotation(
                     new Vector3(Singleton<EnemyManager>.GetInstance().enemyList[currEnemyIndex].transform.position.x -
                                 paocheTrans.position.x,
@@ -78,7 +80,7 @@ namespace WildAttack
 
                 allowRotate = true;
 
-                StartCoroutine(ShootEnemys(Singleton<EnemyManager>.GetInstance().enemyList));
+                shootRoutine = StartCoroutine(ShootEnemys(Singleton<EnemyManager>.GetInstance().enemyList));
 
                 // The cooldown starts when firing starts. A volley of n enemies takes 1.6·n s, for
                 // example 5 enemies take 8 s.
@@ -95,10 +97,22 @@ namespace WildAttack
             for (var i = enemyList.Count - 1; i >= 0; i--)
             {
                 // Aims for 0.8 s, fires, then waits another 0.8 s before the next target.
+                if (i >= enemyList.Count)
+                {
+                    continue;
+                }
+
+                Enemy target = enemyList[i];
                 currEnemyIndex = i;
                 allowRotate = true;
                 yield return new WaitForSeconds(.8f);
                 allowRotate = false;
+                currEnemyIndex = enemyList.IndexOf(target);
+                if (currEnemyIndex < 0)
+                {
+                    continue;
+                }
+
                 paocheTrans.GetComponent<Animator>().SetTrigger("attack");
                 paocheTrans.GetComponentInChildren<ParticleSystem>().Play();
                 if (UserSettings.ins.openEffect)
@@ -120,6 +134,12 @@ namespace WildAttack
 
         public override void ResetProp()
         {
+            if (shootRoutine != null)
+            {
+                StopCoroutine(shootRoutine);
+                shootRoutine = null;
+            }
+
             cdLimit = 0;
             allowRotate = false;
             currEnemyIndex = -1;
