@@ -6,6 +6,7 @@ using o0NetLib;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -538,10 +539,10 @@ public class WolfHuntGameMode_OnlinePK : WolfHuntGameMode, ChallengeGameModeLoca
                     // Format is qx,qy,qz,qw,phase,aimScale; any other field count is ignored.
                     if (pos.Length == 6)
                     {
-                        bowTargetQua.x = float.Parse(pos[0]);
-                        bowTargetQua.y = float.Parse(pos[1]);
-                        bowTargetQua.z = float.Parse(pos[2]);
-                        bowTargetQua.w = float.Parse(pos[3]);
+                        bowTargetQua.x = float.Parse(pos[0], CultureInfo.InvariantCulture);
+                        bowTargetQua.y = float.Parse(pos[1], CultureInfo.InvariantCulture);
+                        bowTargetQua.z = float.Parse(pos[2], CultureInfo.InvariantCulture);
+                        bowTargetQua.w = float.Parse(pos[3], CultureInfo.InvariantCulture);
                         hasBowTargBtQua = true;
 
                         ArmBow.ins.phase = int.Parse(pos[4]);
@@ -840,10 +841,10 @@ public class WolfHuntGameMode_OnlinePK : WolfHuntGameMode, ChallengeGameModeLoca
                 scaleAimValue = 0;
             }
 
-            // Floats are written with the current culture and read back with float.Parse, so both
-            // devices need the same decimal separator.
+            // Floats are written and read back with the invariant culture, so the decimal
+            // separator never clashes with the field separator.
             this.socketPlayer.UploadPKGameData("bow",
-                bowCameraQua.x + "," + bowCameraQua.y + "," + bowCameraQua.z + "," + bowCameraQua.w + "," + ArmBow.ins.phase + "," + scaleAimValue
+                bowCameraQua.x.ToString(CultureInfo.InvariantCulture) + "," + bowCameraQua.y.ToString(CultureInfo.InvariantCulture) + "," + bowCameraQua.z.ToString(CultureInfo.InvariantCulture) + "," + bowCameraQua.w.ToString(CultureInfo.InvariantCulture) + "," + ArmBow.ins.phase + "," + scaleAimValue
                 );
         }
 
