@@ -84,6 +84,15 @@ public class InfraredTests : IClassFixture<GameServerFixture>, IDisposable
     // pictures it takes. This camera cannot see the screen, so its pictures change by themselves: four dark, then
     // four with the screen lit. The pass takes its black picture 60 frames after it starts and its white one 60 later
     // (half a round of pictures on), so it starts just after the lit pictures come round: the black one is then dark.
+    // The edge finder that auto-locating rests on: an edge bright on its left points at 180 degrees.
+    [Fact]
+    public void AnEdgeBrightOnItsLeftPointsAt180Degrees()
+    {
+        var picture = new zaldarel.Matrix((20, 20));
+        for (int x = 0; x < 10; x++) for (int y = 0; y < 20; y++) picture[x, y] = 1;
+        Assert.Equal(180f, zaldarel.Project.Extension.calrarexIdentifyEdgeGradientAny(picture, 7).direction[7, 7]);
+    }
+
     [Fact]
     public void AutoLocatingFindsTheLitScreen()
     {

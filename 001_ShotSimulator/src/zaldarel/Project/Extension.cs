@@ -582,7 +582,7 @@ namespace zaldarel.Project
 			float xToYRate = (end.y - start.y) / xToYValue;
 			Func<float, float> xToY = (x) => { return ((x - start.x) * xToYRate) + start.y; };
 			int x0 = Mathf.RoundToInt(start.x);
-			float bestValue = mat[x0, Mathf.RoundToInt(start.y)];
+			float bestValue = reverseXY ? mat[Mathf.RoundToInt(start.y), x0] : mat[x0, Mathf.RoundToInt(start.y)];
 
 			foreach (int x in global::zaldarel.Extension.Range(sx, ex))
 			{
@@ -759,8 +759,8 @@ namespace zaldarel.Project
 			}
 
 			// With sampleCount 1000 on a 640x480 frame the step is 307, so about 1000 pixels are
-			// read. A sampleCount above the pixel count gives step 0 and never ends.
-			int sampleStep = sampleCount < 1 ? 1 : pixel.Length / sampleCount;
+			// read. A sampleCount above the pixel count gives step 1, reading every pixel.
+			int sampleStep = sampleCount < 1 ? 1 : Math.Max(1, pixel.Length / sampleCount);
 			for (float i = 0; i < pixel.Length; i += sampleStep)
 			{
 				var index = Mathf.FloorToInt(i);
@@ -1111,7 +1111,7 @@ namespace zaldarel.Project
 				float series_GB = mat.Element[x + 4 * conSizeLevel + ((y + 2 * conSizeLevel) * mat.Size.x)] * 1
 				                + mat.Element[x + 4 * conSizeLevel + ((y + 3 * conSizeLevel) * mat.Size.x)] * 1.5F
 				                + mat.Element[x + 4 * conSizeLevel + ((y + 4 * conSizeLevel) * mat.Size.x)] * 1
-				                - mat.Element[x + 0 + ((y + 2) * mat.Size.x)] * 1
+				                - mat.Element[x + 0 + ((y + 2 * conSizeLevel) * mat.Size.x)] * 1
 				                - mat.Element[x + 0 + ((y + conSizeLevel) * mat.Size.x)] * 1.5F
 				                - mat.Element[x + 0 + (y * mat.Size.x)] * 1;
 
@@ -1344,10 +1344,9 @@ namespace zaldarel.Project
 				}
 
 				int maxIndex = 0;
-				// maxValue starts from the signed series[0] rather than its absolute value. A
-				// negative first entry is therefore beaten by any other entry, and if none beats
-				// it, pixelC receives a negative value.
-				float maxValue = series[0];
+				// maxValue starts from the absolute value of series[0], so every entry is
+				// compared by magnitude and pixelC is never negative.
+				float maxValue = Math.Abs(series[0]);
 				for (int i = 1; i < series.Length; i++)
 				{
 					float absValue = Math.Abs(series[i]);
@@ -1481,7 +1480,7 @@ namespace zaldarel.Project
 			int x0 = Mathf.RoundToInt(start.x);
 			// The score starts from the start pixel itself, so a zero-length result can still
 			// score above 0. The early exit above returns 0, though.
-			float bestValue = mat[x0, Mathf.RoundToInt(start.y)];//0轴的值
+			float bestValue = reverseXY ? mat[Mathf.RoundToInt(start.y), x0] : mat[x0, Mathf.RoundToInt(start.y)];//0轴的值
 
 			// 遍历每个在x轴的坐标点
 			foreach (int x in global::zaldarel.Extension.Range(sx, ex))
