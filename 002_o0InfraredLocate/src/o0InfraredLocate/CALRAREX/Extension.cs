@@ -181,7 +181,7 @@ namespace o0InfraredLocate.CALRAREX
         public static float DegreeToXAxis(this Vector2 v)
         {
             // The result is in [0,360): (1,-1) gives 315 and (-1,-1) gives 225.
-            var degree = v.x > 0 ? (Math.Atan(v.y / v.x) * 180 / Math.PI) : (180 + Math.Atan(v.y / v.x) * 180 / Math.PI);
+            var degree = Math.Atan2(v.y, v.x) * 180 / Math.PI;
             degree = degree < 0 ? (360 + degree) : degree;
             return (float)degree;
         }
