@@ -288,8 +288,8 @@ namespace zaldarel.Geometry
                 var img = SixLabors.ImageSharp.Image.LoadPixelData(
                     t.SelectMany(x => x.Flatten().Select(m =>
                     {
-                        var (R, B, G, A) = (((float)m.b) / (float.MaxValue / 2), ((float)m.g) / (float.MaxValue / 2),
-                            ((float)m.r) / (float.MaxValue / 2),
+                        var (R, B, G, A) = (((float)m.r) / (float.MaxValue / 2), ((float)m.g) / (float.MaxValue / 2),
+                            ((float)m.b) / (float.MaxValue / 2),
                             ((float)m.a) / (float.MaxValue / 2));
                         return new SixLabors.ImageSharp.PixelFormats.RgbaVector(R, B, G, A);
                     })).ToArray(), width, height);
@@ -302,12 +302,13 @@ namespace zaldarel.Geometry
                 {
                     if (++count % 16384 == 0)
                         Console.WriteLine($"search @ {count} / {compareAndCopyPos.Count * sample.Count}");
-                    int SampleIndex = r.Next(sample.Count);
+                    int SampleIndex;
+                    lock (r) SampleIndex = r.Next(sample.Count);
                     ref var matrix = ref block22[SampleIndex];
                     var copyPos = compareAndCopyPos[i];
                     Vector<int> G(int k1, (List<(Vector<int>, Vector<int>)> N, List<(Vector<int>, Vector<int>)> P) k2)
                     {
-                        return (k1 == 0 ? k2.P : k2.N)[r.Next(compareCount)].Item1;
+                        lock (r) return (k1 == 0 ? k2.P : k2.N)[r.Next(compareCount)].Item1;
                     }
 
                     // Scores every 2x2 cell by the sum of colour differences along its four sides.
