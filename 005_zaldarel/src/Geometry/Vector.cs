@@ -202,10 +202,10 @@ namespace zaldarel.Geometry
 			return 0;
 		}
 		int IComparable<Vector<T>>.CompareTo(Vector<T> b) => CompareTo(in b);
-		public static bool operator >(in Vector<T> a, in Vector<T> b) => a.CompareTo(in b) == 1;
-		public static bool operator <(in Vector<T> a, in Vector<T> b) => a.CompareTo(in b) == -1;
-		public static bool operator >=(in Vector<T> a, in Vector<T> b) => !(a.CompareTo(in b) == -1);
-		public static bool operator <=(in Vector<T> a, in Vector<T> b) => !(a.CompareTo(in b) == 1);
+		public static bool operator >(in Vector<T> a, in Vector<T> b) => a.CompareTo(in b) > 0;
+		public static bool operator <(in Vector<T> a, in Vector<T> b) => a.CompareTo(in b) < 0;
+		public static bool operator >=(in Vector<T> a, in Vector<T> b) => !(a.CompareTo(in b) < 0);
+		public static bool operator <=(in Vector<T> a, in Vector<T> b) => !(a.CompareTo(in b) > 0);
 		public override bool Equals(object o)
 		{
 			// A boxed value of any other type, including another Vector instantiation, is never
