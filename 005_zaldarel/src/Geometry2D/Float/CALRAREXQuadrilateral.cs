@@ -94,11 +94,18 @@ namespace zaldarel.Geometry2D.Float
 				// No real root: the point cannot be mapped, and the zero vector is returned.
 				if (delta < 0) return default;
 				var sqrtDelta = (float)Math.Sqrt(delta);
-				y = (-k1 + sqrtDelta) / (2f * k2);
+				var q = -0.5f * (k1 + (k1 < 0 ? -sqrtDelta : sqrtDelta));
+				var rootQ = q / k2;
+				var rootK0 = q != 0 ? k0 / q : 0f;
+				y = k1 < 0 ? rootQ : rootK0;
 				// Prefer the root in 0..1; if neither lies there, the second root is kept anyway.
-				if (y < 0 || y > 1) y = (-k1 - sqrtDelta) / (2f * k2);
+				if (y < 0 || y > 1) y = k1 < 0 ? rootK0 : rootQ;
 			}
-			x = (p.x - C.x - (A.x - C.x) * y) / (D.x - C.x + (C.x - D.x + B.x - A.x) * y);
+			var denX = D.x - C.x + (C.x - D.x + B.x - A.x) * y;
+			var denY = D.y - C.y + (C.y - D.y + B.y - A.y) * y;
+			x = Math.Abs(denX) >= Math.Abs(denY)
+				? (p.x - C.x - (A.x - C.x) * y) / denX
+				: (p.y - C.y - (A.y - C.y) * y) / denY;
 			// y is flipped, so factors refer to the unit square laid out as in Identity.
 			return new Vector(x, 1f - y);
 		}
