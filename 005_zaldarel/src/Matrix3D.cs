@@ -66,7 +66,7 @@ namespace zaldarel {
         /// </summary>
         public virtual void Clear() => Element = new T[Capacity];
 
-        public bool IsEmpty { get { foreach (var it in Element) if (!it.IsDefault()) return false; return true; } }
+        public bool IsEmpty { get { if (Element == null) return true; foreach (var it in Element) if (!it.IsDefault()) return false; return true; } }
 
         public int Index(int x, int y, int z) => _Index(x, y, z);
 
