@@ -239,9 +239,9 @@ namespace zaldarel.Serialization
                 {
                     if (Serializer.Nullable && ReadNull(stream)) return null;
                    int Count;
-                   // This reads the count prefix only when there is no fixed Count, which must
-                   // match what the writer produced.
-                   if (Serializer.Count == null)Count = ReadCount(stream); else Count = Serializer.Count();
+                   // This reads the count prefix when CountByInstance is set or there is no fixed
+                   // Count, which must match what the writer produced.
+                   if (Serializer.CountByInstance != null || Serializer.Count == null) Count = ReadCount(stream); else Count = Serializer.Count();
                     var ElementDeserializer = new ElementDeserializer(stream);
                     // The enumerator is lazy and shares one stream reader, so elements must be
                     // read in order while the stream is still open.
