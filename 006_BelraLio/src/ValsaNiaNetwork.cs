@@ -503,7 +503,7 @@ namespace BelraLio
             {
                 WWWForm form = new WWWForm();
                 form.AddField("mac", mac);
-                form.AddField("record", record);
+                form.AddField("record", record == null ? "" : record);
                 // Sent with no callback, so a failed remote save is never reported.
                 StartCoroutine(Post(serverURL + "/BelraLio/saveCalibrateRecord", form, null));
             }
