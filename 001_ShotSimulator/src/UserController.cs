@@ -34,9 +34,12 @@ public class UserController:Singleton<UserController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            // The result is not checked before parsing, so a failed request can give null or
-            // throw.
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            // A failed request calls back with the default -9999 result instead of parsing the body.
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
@@ -51,7 +54,11 @@ public class UserController:Singleton<UserController>
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             yield return request.SendWebRequest();
-            RequestResult data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            RequestResult data = new RequestResult();
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                data = JsonConvert.DeserializeObject<RequestResult>(request.downloadHandler.text);
+            }
             callback?.Invoke(data);
         }
     }
