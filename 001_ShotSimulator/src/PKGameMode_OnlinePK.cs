@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -125,10 +126,10 @@ public class PKGameMode_OnlinePK : GameMode//联机pk，指定玩家，随机地
                 // Messages with a field count other than six are dropped silently.
                 if (res.Length == 6)//qx,qy,qz,qw,phase,aimScale
                 {
-                    bowTargetQua.x = float.Parse(res[0]);
-                    bowTargetQua.y = float.Parse(res[1]);
-                    bowTargetQua.z = float.Parse(res[2]);
-                    bowTargetQua.w = float.Parse(res[3]);
+                    bowTargetQua.x = float.Parse(res[0], CultureInfo.InvariantCulture);
+                    bowTargetQua.y = float.Parse(res[1], CultureInfo.InvariantCulture);
+                    bowTargetQua.z = float.Parse(res[2], CultureInfo.InvariantCulture);
+                    bowTargetQua.w = float.Parse(res[3], CultureInfo.InvariantCulture);
                     hasBowTargBtQua = true;
                     ArmBow.ins.phase = int.Parse(res[4]);
                     GameAssistUI.ins.playerScaleAimValue_OnlinePK = int.Parse(res[5]);
@@ -336,7 +337,7 @@ public class PKGameMode_OnlinePK : GameMode//联机pk，指定玩家，随机地
                 g = 0;
             }
             // When assisted aim scaling is off, the value 0 is sent.
-            socketPlayer.UploadPKGameData("bow", qua.x + "," + qua.y + "," + qua.z + "," + qua.w + "," + ArmBow.ins.phase + "," + g);//bow手势
+            socketPlayer.UploadPKGameData("bow", qua.x.ToString(CultureInfo.InvariantCulture) + "," + qua.y.ToString(CultureInfo.InvariantCulture) + "," + qua.z.ToString(CultureInfo.InvariantCulture) + "," + qua.w.ToString(CultureInfo.InvariantCulture) + "," + ArmBow.ins.phase + "," + g);//bow手势
         }
     }
     private void upload2()//射速 射手 飞行箭 射中 时间
