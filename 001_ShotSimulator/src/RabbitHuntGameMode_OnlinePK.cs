@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -149,10 +150,10 @@ public class RabbitHuntGameMode_OnlinePK : RabbitHuntGameMode, ChallengeGameMode
 			if (key == "bow" && !IsMyPlayerRunning()) {
 				var strs = data.Split(',');
 				if (strs.Length == 6) {
-					bowTargetQua.x = float.Parse(strs[0]);
-					bowTargetQua.y = float.Parse(strs[1]);
-					bowTargetQua.z = float.Parse(strs[2]);
-					bowTargetQua.w = float.Parse(strs[3]);
+					bowTargetQua.x = float.Parse(strs[0], CultureInfo.InvariantCulture);
+					bowTargetQua.y = float.Parse(strs[1], CultureInfo.InvariantCulture);
+					bowTargetQua.z = float.Parse(strs[2], CultureInfo.InvariantCulture);
+					bowTargetQua.w = float.Parse(strs[3], CultureInfo.InvariantCulture);
 					hasBowTargBtQua = true;
 					ArmBow.ins.phase = int.Parse(strs[4]);
 					GameAssistUI.ins.playerScaleAimValue_OnlinePK = int.Parse(strs[5]);
@@ -353,10 +354,10 @@ public class RabbitHuntGameMode_OnlinePK : RabbitHuntGameMode, ChallengeGameMode
 			if (!GameAssistUI.ins.scaleAimOn) {
 				scaleV = 0;
 			}
-			socketPlayer.UploadPKGameData("bow", "" + ca.x + "," + 
-												   ca.y + "," +
-												   ca.z + "," +
-												   ca.w + "," +
+			socketPlayer.UploadPKGameData("bow", "" + ca.x.ToString(CultureInfo.InvariantCulture) + "," + 
+												   ca.y.ToString(CultureInfo.InvariantCulture) + "," +
+												   ca.z.ToString(CultureInfo.InvariantCulture) + "," +
+												   ca.w.ToString(CultureInfo.InvariantCulture) + "," +
 												   ArmBow.ins.phase + "," +
 												   scaleV);
 		}
