@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -158,7 +159,7 @@ public class YejiHuntGameMode_OnlinePK : YejiHuntGameMode, ChallengeGameModeLoca
                 string[] strs = data.Split(',');
                 if (strs.Length == 6)
                 {
-                    bowTargetQua = new Quaternion(float.Parse(strs[0]), float.Parse(strs[1]), float.Parse(strs[2]), float.Parse(strs[3]));
+                    bowTargetQua = new Quaternion(float.Parse(strs[0], CultureInfo.InvariantCulture), float.Parse(strs[1], CultureInfo.InvariantCulture), float.Parse(strs[2], CultureInfo.InvariantCulture), float.Parse(strs[3], CultureInfo.InvariantCulture));
                     hasBowTargBtQua = true;
                     ArmBow.ins.phase = int.Parse(strs[4]);
                     GameAssistUI.ins.playerScaleAimValue_OnlinePK = int.Parse(strs[5]);
@@ -320,7 +321,7 @@ public class YejiHuntGameMode_OnlinePK : YejiHuntGameMode, ChallengeGameModeLoca
                 Quaternion ca = BowCamera.ins.transform.rotation;
                 // An aim scale of 0 is sent when scaled aiming is off.
                 int scaleV = GameAssistUI.ins.scaleAimOn ? GameAssistUI.ins.aimScaleValue : 0;
-                socketPlayer.UploadPKGameData("bow", ca.x + "," + ca.y + "," + ca.z + "," + ca.w + "," + ArmBow.ins.phase + "," + scaleV);
+                socketPlayer.UploadPKGameData("bow", ca.x.ToString(CultureInfo.InvariantCulture) + "," + ca.y.ToString(CultureInfo.InvariantCulture) + "," + ca.z.ToString(CultureInfo.InvariantCulture) + "," + ca.w.ToString(CultureInfo.InvariantCulture) + "," + ArmBow.ins.phase + "," + scaleV);
             }
             List<ArrowSync.SyncData> arrowSyncDatas = new List<ArrowSync.SyncData>();
             foreach (Arrow arrow in Arrow.arrowSet)
