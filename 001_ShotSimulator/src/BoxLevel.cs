@@ -256,7 +256,8 @@ public class BoxLevel : MonoBehaviour
         calibrationInput.onEndEdit.AddListener(delegate (string str)
         {
             calibrationInput.SetTextWithoutNotify("");
-            float v = (float)System.Math.Round(System.Double.Parse(str), 2);
+            System.Double.TryParse(str, out double parsed);
+            float v = (float)System.Math.Round(parsed, 2);
             // Valid calibration times range from 3 to 20 seconds, the same as the slider bounds
             // set in OnEnable.
             if (v < 3 || v > 20)
