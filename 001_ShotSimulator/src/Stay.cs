@@ -18,7 +18,7 @@ public class Stay : Move
             var num = Move.RamdomNum;
             // The retry budget starts at Move.RamdomNum and drops by one per attempt. When it
             // reaches zero, a grid search replaces random sampling.
-            while (IsUIBlock(tempDict[i], pos, MoveType.Stay) || CheckOverLap(tempDict[i], pos, MoveType.Stay) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.Stay) || CheckOverLap(tempDict[i], pos, MoveType.Stay)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(PosType.Random, 0, 0);
                 num--;
                 // The grid fallback runs only on the attempt that brings num down to zero. If no
