@@ -21,7 +21,7 @@ public class RelativeHor : Move
             var num = Move.RamdomNum;
             // gos.Count is passed to the overlap check so the test can account for how many
             // targets share the screen.
-            while (IsUIBlock(tempDict[i], pos, MoveType.RelativeHor) || CheckOverLap(tempDict[i], pos, MoveType.RelativeHor, gos.Count) && num > 0) {
+            while ((IsUIBlock(tempDict[i], pos, MoveType.RelativeHor) || CheckOverLap(tempDict[i], pos, MoveType.RelativeHor, gos.Count)) && num > 0) {
                 pos = tempDict[i].GetRandomPos(type,0.3f);
                 num--;
                 // Once the random budget is used up, the canvas centre is searched on a grid, as
