@@ -288,6 +288,7 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         for (int i = 0; i < 60 * 200 && !handle.IsComplete; i++) EngineHost.RunFrame();
         Assert.True(handle.IsComplete);
         Assert.Equal(Enumerable.Range(0, 21).Reverse(), left);
+        Assert.Equal(3, Metric(handle, MetricsType.ReactionTime));   // each target missed counts its whole 3 s
     }
 
     [Fact]

@@ -61,6 +61,7 @@ namespace ShotSimulator.Train
         }
         private double m_TotalHitNum;
         private double m_MissHitNum;
+        private double m_TimeoutNum;
 
         private float totaleObserveTime;
         private float gunSoundTime;
@@ -83,6 +84,7 @@ namespace ShotSimulator.Train
             gunSoundTime = 0;
             m_TotalHitNum = 0;
             m_MissHitNum = 0;
+            m_TimeoutNum = 0;
             totaleObserveTime = 0;
 
             MonoSingleton<TimerSystem>.GetInstance().RemoveTimeTask(m_IntervalTimer);
@@ -123,7 +125,8 @@ namespace ShotSimulator.Train
         }
         public override void CalculateTrainResult()
         {
-            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(totaleObserveTime / TotalHitNum, 2));
+            // Unanswered targets also add 3 s to the total, so they count in the average.
+            SetResultMetricsDataValue(MetricsType.ReactionTime, Math.Round(totaleObserveTime / (TotalHitNum + m_TimeoutNum), 2));
             SetResultMetricsDataValue(MetricsType.FalseAlarms, MissHitNum);
         }
         private void OnShottedTargetEvent(BaseShotTarget target)
@@ -258,6 +261,7 @@ namespace ShotSimulator.Train
             // An unanswered target adds the whole 3 s window to reaction time and breaks the
             // combo.
             totaleObserveTime += 3;
+            m_TimeoutNum++;
             m_ObserveTimer = null;
             if (m_TrainTaskFinishType == TrainTaskFinishType.Number)
             {
