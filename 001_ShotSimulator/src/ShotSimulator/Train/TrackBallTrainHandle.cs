@@ -154,6 +154,7 @@ namespace ShotSimulator.Train
                 scoreTime = 0;
             }
             TotalHoverTime += UnityEngine.Time.deltaTime;
+            punitiveTime = 0;
         }
 
         //当目标没有被命中时
