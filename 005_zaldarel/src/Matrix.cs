@@ -80,6 +80,7 @@ namespace zaldarel
         {
             get
             {
+                if (Element == null) return true;
                 foreach (var c in Element)
                     if (c.IsDefault() == false)
                         return false;
