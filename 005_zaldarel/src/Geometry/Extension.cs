@@ -288,10 +288,10 @@ namespace zaldarel.Geometry
                 var img = SixLabors.ImageSharp.Image.LoadPixelData(
                     t.SelectMany(x => x.Flatten().Select(m =>
                     {
-                        var (R, B, G, A) = (((float)m.r) / (float.MaxValue / 2), ((float)m.g) / (float.MaxValue / 2),
+                        var (R, G, B, A) = (((float)m.r) / (float.MaxValue / 2), ((float)m.g) / (float.MaxValue / 2),
                             ((float)m.b) / (float.MaxValue / 2),
                             ((float)m.a) / (float.MaxValue / 2));
-                        return new SixLabors.ImageSharp.PixelFormats.RgbaVector(R, B, G, A);
+                        return new SixLabors.ImageSharp.PixelFormats.RgbaVector(R, G, B, A);
                     })).ToArray(), width, height);
                 // Stops one short in x and y so that every cell's +1 neighbours stay inside the
                 // image.
