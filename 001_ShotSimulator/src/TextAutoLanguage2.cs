@@ -748,8 +748,9 @@ public class TextAutoLanguage2 : MonoBehaviour
     {
         Init();
         // In this lookup the Chinese text itself is the key. In Chinese mode it is returned
-        // without a lookup, so no "cn" entry is needed for it.
-        if (currentLanguageEnum == LanguageEnum.Chinese)
+        // without a lookup, so no "cn" entry is needed for it; so is a missing key, such as the
+        // message of a failed request's default result.
+        if (currentLanguageEnum == LanguageEnum.Chinese || textKey == null)
             return textKey;
         string result = null;
         languageDictionary.TryGetValue(textKey, out result);
