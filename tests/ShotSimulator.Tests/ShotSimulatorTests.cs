@@ -148,6 +148,12 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.True(targets[1]);
         Assert.Equal(left, handle.m_TaskTimer.remainingTime);
         loader.SetContinueOrPauseTrain(false);
+        // The drill's pause menu pauses and continues, again and again.
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(Player.Program.Run("click pauseButton") && handle.IsPause);
+            Assert.True(Player.Program.Run("click continueButton") && !handle.IsPause);
+        }
 
         EngineHost.RunFrames(60 * 60);
         Assert.True(handle.IsComplete, string.Join("\n", Errors));
@@ -282,6 +288,7 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         for (int i = 0; i < 60 * 200 && !handle.IsComplete; i++) EngineHost.RunFrame();
         Assert.True(handle.IsComplete);
         Assert.Equal(Enumerable.Range(0, 21).Reverse(), left);
+        Assert.Equal(3, Metric(handle, MetricsType.ReactionTime));   // each target missed counts its whole 3 s
     }
 
     [Fact]
