@@ -176,6 +176,19 @@ public class ShotSimulatorTests : IClassFixture<GameServerFixture>
         Assert.Equal(count, labels.Count(l => l.StartsWith("<color=")));
     }
 
+    // Motion target: the fixed first target's kill scores the fixed base; a miss while the moving one is shown costs
+    // half the moving base.
+    [Fact]
+    public void MotionTargetDrillScoresByTheShownTargetsKind()
+    {
+        using var engine = new Engine();
+        var handle = Start(Open(), "MotionTargetShotTrainInfo");
+        Shoot(UnityEngine.Object.FindObjectOfType<SphereShotTarget>().transform.position);   // 10 + best hit 5
+        Assert.Equal(15, Metric(handle, MetricsType.Score));
+        Shoot(null);                                                                          // ceil(20 x 0.5)
+        Assert.Equal(5, Metric(handle, MetricsType.Score));
+    }
+
     // The Reaction list names its drills (in the game's language), each chosen by its place. EnemyTide: the
     // humanoid roams, a body hit takes a health, a head hit fells it, a kill. Mozambique: a head first doesn't count,
     // body, body, head do and the target breaks, a kill in the asked order. Each settles with a score and the precision

@@ -313,10 +313,10 @@ namespace ShotSimulator.Train
                 int baseScore = 0;
                 switch (roundIndex % 2)
                 {
-                    case 0:
+                    case 1:
                         baseScore = m_ScoreData.staticBaseScore;
                         break;
-                    case 1:
+                    case 0:
                         baseScore = m_ScoreData.motionBaseScore;
                         break;
                 }
