@@ -493,6 +493,7 @@ public class GameAssistUIDoublePlayer : MonoBehaviour
             aimScaleValue = value;
             DisplayScaleAim(true, aimScaleValue);
 
+            onOpenScaleAimSuccess();
             return true;
         }
         else
@@ -559,6 +560,7 @@ public class GameAssistUIDoublePlayer : MonoBehaviour
         }
         // Closing reuses the last level only for the display value; the FOV is not restored here.
         DisplayScaleAim(false, aimScaleValue);
+        onCloseScaleAimSuccess();
     }
 
     /// <summary>
@@ -626,6 +628,7 @@ public class GameAssistUIDoublePlayer : MonoBehaviour
                 btnScaleShoot2P.GetComponentInChildren<Image>().material = outlight;
                 shootScaleValue2P = value.scaleValue;
             }
+            onOpenScaleShootSuccess();
             return true;
         }
         return false;
@@ -647,6 +650,7 @@ public class GameAssistUIDoublePlayer : MonoBehaviour
             btnScaleShoot2P.GetComponentInChildren<Image>().material = null;
             shootScaleValue2P = 1;
         }
+        onCloseScaleShootSuccess();
     }
 
     /// <summary>

@@ -350,6 +350,13 @@ public class ArcheryTests : IClassFixture<GameServerFixture>, IDisposable
         Assert.True(Find("PKGameSettleView/Win1"));
         Assert.Null(Find("PKGameSettleView/Win2"));
         Assert.Equal("9.9", Archery.Text<UnityEngine.UI.Text>("Score1/Text").text);
+
+        // With a scope worn (bought with the test's own diamonds), the first player's scope choice is kept on leaving.
+        PlayerPrefs.SetInt("Diamond", 10);
+        PropMgr.ins.buyProp(PropMgr.ins.ListForShop().First(p => p is PropScaleAim));
+        PropMgr.ins.useProp(PropMgr.ins.ListForBag()[0]);
+        run.Type("click btnScaleAim1P", "click btnBack");
+        Assert.Equal(1, PlayerPrefs.GetInt("ScaleAim,0," + LoginMgr.myUserInfo.id));
         run.AssertNoErrors();
     }
 

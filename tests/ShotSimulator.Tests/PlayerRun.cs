@@ -90,6 +90,7 @@ namespace ShotSimulator.Tests
             InfraredDemo.infraredCameraHelper = null;
             ScreenLocate.quadUnityVectorList = new List<Vector2>();
             GlobalData.MyDeviceMode = DeviceMode.BaShou505;
+            typeof(PropMgr).GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, System.Type.EmptyTypes).Invoke(PropMgr.ins, null);
             typeof(UserSettings).GetField("_ins", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
