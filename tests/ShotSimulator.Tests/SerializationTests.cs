@@ -49,6 +49,13 @@ public class SerializationTests
         var json = Full().ToJson();
         Assert.Contains("\"Name\":\"say \\\"hi\\\"\\r\\nbye\"", json);
         AssertSameAsFull((Sample)Json.Serializer[typeof(Sample)].Deserialize(json));
+        // A char goes in quotes and the text "null" stays text; a null object is written as null; a string-keyed pair
+        // reads as the pair type asked for.
+        Assert.Equal(',', Json.Serializer[typeof(char)].Deserialize(','.ToJson()));
+        Assert.Equal("null", Json.Serializer[typeof(string)].Deserialize("null".ToJson()));
+        Assert.Equal("null", ((object)null).ToJson(typeof(object)));
+        var (key, value) = ((string, IElementDeserializer))Json.Serializer[typeof((string, IElementDeserializer))].Deserialize("{\"a\":5}");
+        Assert.Equal(("a", 5), (key, (int)value.DeserializeNew(typeof(int))));
     }
 
     [Fact]

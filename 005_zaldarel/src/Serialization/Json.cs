@@ -608,13 +608,14 @@ namespace zaldarel.Serialization
 			return c.Recorded;
 		}
 		/// <summary>
-		/// Only a bare null is treated as null here; a quoted "null" also comes back as the text
-		/// null, since the quotes are removed before the check.
+		/// Only a bare null is treated as null here; a quoted "null" comes back as the text null.
 		/// </summary>
 		public static string ReadString( IStringReader c )
 		{
+			Reader.SkipSpace(c);
+			var quoted = c.Current == '"';
 			var str = ReadStringWithoutCheckingNull(c);
-			if ( str.Length == 4 && str.ToLower() == "null" )
+			if ( !quoted && str.Length == 4 && str.ToLower() == "null" )
 				return null;
 			return str;
 		}
@@ -897,7 +898,7 @@ namespace zaldarel.Serialization
 							break;
 						case TypeCode.Char:
 							r = Add(type, new Json(
-								( o, stream, indent ) => new Writer.JsonToStream(stream).Write(((char)o)),
+								( o, stream, indent ) => { stream.Write('"'); new Writer.JsonToStream(stream).Write(((char)o)); stream.Write('"'); },
 								stream => {
 									var s = ReadString(stream);
 									if ( s == null )
@@ -1013,7 +1014,7 @@ namespace zaldarel.Serialization
 									stream => Extension.FromBase64(ReadString(stream))));
 							else if ( type == typeof(object) || type == typeof(zaldarel.Serialize.Object) )
 								r = Add(type, new Json(
-									( o, stream, indent ) => Json.Serializer[o.GetType()].SerializeFunc(o, stream, indent),
+									( o, stream, indent ) => { if ( !WriteNull(stream, o) ) Json.Serializer[o.GetType()].SerializeFunc(o, stream, indent); },
 									stream => new Object(stream)));
 							else if ( type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>) )
 							{
@@ -1058,7 +1059,7 @@ namespace zaldarel.Serialization
 											return null;
 										var objs = j.GetEnumerator();
 										if ( objs.MoveNext() )
-											return new ValueTuple<string, ElementDeserializerThenAction>(
+											return new ValueTuple<string, IElementDeserializer>(
 												objs.Current.name,
 												new ElementDeserializerThenAction(objs.Current.value, () => { while ( objs.MoveNext() ) ReadNull(objs.Current.value); })
 											);
