@@ -900,7 +900,7 @@ namespace zaldarel
             {
                 var NewID = NewMessageID;
                 SQLMessage.Update().Set(nameof(Message.ID), NewID).Set(nameof(Message.PackCount), 0).Where(SQL.Param(nameof(Message.ID)).Equal(MessageID)).Execute();
-                SQLReceivePack.Delete.Where(SQL.Param(nameof(ReceivePack.ID)).Equal(MessageID)).Execute();
+                SQLReceivePack.Delete.Where(SQL.Param(nameof(ReceivePack.MessageID)).Equal(MessageID)).Execute();
                 if (Resize)
                 {
                     var res = SQLSendPack.Select.Where(SQL.Param(nameof(SendPack.MessageID)).Equal(MessageID)).OrderBy(nameof(SendPack.ID)).Asc.Execute(nameof(SendPack.Data));
